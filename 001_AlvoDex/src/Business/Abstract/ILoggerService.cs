@@ -1,0 +1,7 @@
+namespace AlvoDex.Business.Abstract
+{
+    public interface ILoggerService
+    {
+        void ErrorLog(string errorMessage);
+    }
+}

@@ -1,0 +1,9 @@
+using AlvoDex.Model.LogoModel;
+
+namespace AlvoDex.Business.Abstract
+{
+    public interface IParameterService
+    {
+        ErpParameterSelectListModel selectErpParameterSelectList();
+    }
+}

@@ -1,0 +1,8 @@
+namespace AlvoDex.LogoApp.Enums
+{
+    public enum RestServiceType
+    {
+        LogoObjectsRestService,
+        NetOpenXRestService
+    }
+}

@@ -1,0 +1,7 @@
+namespace AlvoDex.Model.Enums
+{
+    public static class IntegrationRequestTypes
+    {
+        public const int creditCard = 1;
+    }
+}

@@ -1,0 +1,8 @@
+namespace AlvoDex.Model
+{
+    public interface IHostToPluginConnectionConfig
+    {
+        string SqlConnectionString { get; set; }
+
+    }
+}

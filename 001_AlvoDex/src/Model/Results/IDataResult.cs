@@ -1,0 +1,7 @@
+namespace AlvoDex.Model.Results
+{
+    public interface IDataResult<T>:IResult
+    {
+        T Data { get; }
+    }
+}

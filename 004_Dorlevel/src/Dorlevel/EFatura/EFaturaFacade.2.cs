@@ -1,0 +1,144 @@
+using Dorlevel.EFatura.Common;
+using Dorlevel.EFatura.Common.Allocations;
+using Dorlevel.EFatura.Common.EFatura;
+using Dorlevel.EFatura.Common.Pooling;
+using Dorlevel.EFatura.Common.Security;
+using Dorlevel.EFatura.Enums;
+using Dorlevel.EFatura.Loader;
+using Dorlevel.EFatura.Loader.PF;
+using Dorlevel.EFatura.Loader.PF.ALLOW;
+using Dorlevel.EFatura.Loader.PF.INV;
+using Dorlevel.EFatura.WebService;
+using NReco.PdfGenerator;
+using System;
+using System.Globalization;
+using System.Linq;
+
+namespace Dorlevel.EFatura
+{
+    public partial class EFaturaFacade
+    {
+        private void CumulateForSKTS()
+        {
+
+
+            if (fObj.GetType() == typeof(MainDoc.InvoiceType))
+            {
+                var totalAmount = 0.0;
+                MainDoc.InvoiceType invoice = (MainDoc.InvoiceType)fObj;
+                bool IsIhracat = invoice.ProfileID.Value == "IHRACAT" ? true : false;
+
+
+                var group = invoice.InvoiceLine.GroupBy(line => new
+                {
+                    Name = line.Item.Name.Value,
+                    SellersItem = IsIhracat ? "" : line.Item.SellersItemIdentification.ID.Value,
+                    BuyersItem = IsIhracat ? "" : (line.Item.BuyersItemIdentification == null ? "" : line.Item.BuyersItemIdentification.ID.Value),
+                    ManufacturerItem = IsIhracat ? "" : (line.Item.ManufacturersItemIdentification == null ? "" : line.Item.ManufacturersItemIdentification.ID.Value),
+                    Amount = line.Price.PriceAmount.Value,
+                    Currency = line.Price.PriceAmount.currencyID,
+                    UnitCode = line.InvoicedQuantity.unitCode,
+                    TaxPercent = line.TaxTotal == null ? "" : string.Join(";", line.TaxTotal.TaxSubtotal.Select(t => t.Percent.Value)),
+                    TaxType = line.TaxTotal == null ? "" : string.Join(";", line.TaxTotal.TaxSubtotal.Select(t => t.TaxCategory.TaxScheme.TaxTypeCode.Value)),
+                    WithHoldPercent = line.WithholdingTaxTotal == null ? "" : string.Join(";", line.WithholdingTaxTotal.SelectMany(t => t.TaxSubtotal.Select(k => k.Percent.Value))),
+                    WithHoldName = line.WithholdingTaxTotal == null ? "" : string.Join(";", line.WithholdingTaxTotal.SelectMany(t => t.TaxSubtotal.Select(k => k.TaxCategory.TaxScheme.Name.Value))),
+                    WithHoldTaxTypeCode = line.WithholdingTaxTotal == null ? "" : string.Join(";", line.WithholdingTaxTotal.SelectMany(t => t.TaxSubtotal.Select(k => k.TaxCategory.TaxScheme.TaxTypeCode.Value))),
+                    AllowancePercent = line.AllowanceCharge == null ? "" : string.Join(";", line.AllowanceCharge.Select(t => t.MultiplierFactorNumeric.Value)),
+                    AllowanceDesc = line.AllowanceCharge == null || line.AllowanceCharge[0].AllowanceChargeReason == null ? "" : string.Join(";", line.AllowanceCharge.Select(t => t.AllowanceChargeReason.Value)),
+                    OrderID = line.OrderLineReference == null ? "" : string.Join(";", line.OrderLineReference.Select(t => t.OrderReference == null ? "" : t.OrderReference.ID.Value)),
+                    DespatchID = line.DespatchLineReference == null ? "" : string.Join(";", line.DespatchLineReference.Select(t => t.DocumentReference.ID.Value)),
+                    GTip = line.Delivery == null ? "" : string.Join(";", line.Delivery.Select(t => t.Shipment == null ? "" : string.Join(";", t.Shipment.GoodsItem.Select(l => l.RequiredCustomsID.Value)))),
+
+                },
+                (k) => k).ToArray();
+
+
+                var pay = 1;
+                foreach (var item in group)
+                {
+                    var q = item.Sum(t => t.InvoicedQuantity.Value);
+                    var f = item.Sum(t => t.TaxTotal == null ? 0.0 : t.TaxTotal.TaxAmount.Value);
+                    var a = item.Sum(t => t.TaxTotal == null ? 0.0 : t.TaxTotal.TaxSubtotal.Sum(k => k.TaxableAmount.Value));
+                    var o = item.Sum(t => t.TaxTotal == null ? 0.0 : t.TaxTotal.TaxSubtotal.Sum(k => k.TaxAmount.Value));
+                    var e = Math.Round(item.Sum(t => t.LineExtensionAmount.Value), 2, MidpointRounding.AwayFromZero);
+
+
+                    var x = item.Sum(t => t.WithholdingTaxTotal == null ? 0.0 : t.WithholdingTaxTotal.Sum(k => k.TaxAmount.Value));
+                    var y = item.Sum(t => t.WithholdingTaxTotal == null ? 0.0 : t.WithholdingTaxTotal.Sum(k => k.TaxSubtotal.Sum(l => l.TaxAmount.Value)));
+                    var z = item.Sum(t => t.Item.BrandName == null ? 0.0 : double.Parse(t.Item.BrandName.Value.Replace(",", "."), CultureInfo.InvariantCulture));
+                    var t2 = item.Sum(t => t.Item.ModelName == null ? 0.0 : double.Parse(t.Item.ModelName.Value.Replace(",", "."), CultureInfo.InvariantCulture));
+                    var k2 = item.Sum(t => t.Item.Description == null ? 0.0 : double.Parse(t.Item.Description.Value.Replace(",", "."), CultureInfo.InvariantCulture));
+                    var r = item.Sum(t => t.Item.SellersItemIdentification == null ? 0.0 : double.Parse(t.Item.SellersItemIdentification.ID.Value.Replace(",", "."), CultureInfo.InvariantCulture));
+
+
+                    var l = invoice.InvoiceLine.Where(t => t.Item != null && t.Item.Name.Value.Equals(item.Key.Name) &&
+                    t.Price.PriceAmount.Value.Equals(item.Key.Amount) &&
+                    (t.Item.BuyersItemIdentification == null || IsIhracat ? "" : t.Item.BuyersItemIdentification.ID.Value).Equals(item.Key.BuyersItem) &&
+                    (t.Item.ManufacturersItemIdentification == null || IsIhracat ? "" : t.Item.ManufacturersItemIdentification.ID.Value).Equals(item.Key.ManufacturerItem) &&
+                    (t.Item.SellersItemIdentification == null || IsIhracat ? "" : t.Item.SellersItemIdentification.ID.Value).Equals(item.Key.SellersItem) &&
+                    t.Price.PriceAmount.currencyID.Equals(item.Key.Currency) &&
+                    t.InvoicedQuantity.unitCode.Equals(item.Key.UnitCode) &&
+                    ((t.TaxTotal == null ? "" : string.Join(";", t.TaxTotal.TaxSubtotal.Select(k => k.Percent.Value))).Equals(item.Key.TaxPercent)) &&
+                    ((t.TaxTotal == null ? "" : string.Join(";", t.TaxTotal.TaxSubtotal.Select(k => k.TaxCategory.TaxScheme.TaxTypeCode.Value))).Equals(item.Key.TaxType)) &&
+                    ((t.AllowanceCharge == null ? "" : string.Join(";", t.AllowanceCharge.Select(k => k.MultiplierFactorNumeric.Value))).Equals(item.Key.AllowancePercent)) &&
+                    ((t.AllowanceCharge == null || t.AllowanceCharge[0].AllowanceChargeReason == null ? "" : string.Join(";", t.AllowanceCharge.Select(k => k.AllowanceChargeReason.Value))).Equals(item.Key.AllowanceDesc)) &&
+                    ((t.OrderLineReference == null ? "" : string.Join(";", t.OrderLineReference.Select(k => k.OrderReference == null ? "" : k.OrderReference.ID.Value))).Equals(item.Key.OrderID)) &&
+                    ((t.DespatchLineReference == null ? "" : string.Join(";", t.DespatchLineReference.Select(k => k.DocumentReference.ID.Value))).Equals(item.Key.DespatchID)) &&
+                    ((t.WithholdingTaxTotal == null ? "" : string.Join(";", t.WithholdingTaxTotal.SelectMany(k => k.TaxSubtotal.Select(l => l.Percent.Value)))).Equals(item.Key.WithHoldPercent)) &&
+                    ((t.WithholdingTaxTotal == null ? "" : string.Join(";", t.WithholdingTaxTotal.SelectMany(k => k.TaxSubtotal.Select(l => l.TaxCategory.TaxScheme.Name.Value)))).Equals(item.Key.WithHoldName)) &&
+                    ((t.WithholdingTaxTotal == null ? "" : string.Join(";", t.WithholdingTaxTotal.SelectMany(k => k.TaxSubtotal.Select(l => l.TaxCategory.TaxScheme.TaxTypeCode.Value)))).Equals(item.Key.WithHoldTaxTypeCode)) &&
+                    ((t.Delivery == null ? "" : string.Join(";", t.Delivery.Select(k => k.Shipment == null ? "" : string.Join(";", k.Shipment.GoodsItem.Select(l => l.RequiredCustomsID.Value))))).Equals(item.Key.GTip))).ToList();
+
+                    l.First().InvoicedQuantity.Value = q;
+
+                    if (l.First().TaxTotal != null)
+                    {
+                        l.First().TaxTotal.TaxAmount.Value = f;
+                        l.First().TaxTotal.TaxSubtotal.First().TaxableAmount.Value = a;
+                        l.First().TaxTotal.TaxSubtotal.First().TaxAmount.Value = o;
+
+                    }
+
+
+
+                    l.First().ID.Value = pay.ToString();
+                    l.First().LineExtensionAmount.Value = e;
+
+                    totalAmount = totalAmount + e;
+
+
+
+
+                    if (l.First().WithholdingTaxTotal != null)
+                    {
+                        l.First().WithholdingTaxTotal.First().TaxAmount.Value = x;
+                        l.First().WithholdingTaxTotal.First().TaxSubtotal.First().TaxAmount.Value = y;
+                    }
+                    l.First().Item.SellersItemIdentification.ID.Value = Convert.ToString(r);
+                    l.First().Item.ModelName.Value = Convert.ToString(t2);
+                    l.First().Item.BrandName.Value = Convert.ToString(z);
+                    l.First().Item.Description.Value = Convert.ToString(k2);
+                    pay++;
+                    //remaining items
+                    foreach (var it in l.Skip(1))
+                        it.Item = null;
+
+
+
+                }
+
+
+
+
+
+                invoice.LegalMonetaryTotal.TaxExclusiveAmount.Value = totalAmount;
+                invoice.LegalMonetaryTotal.TaxInclusiveAmount.Value = totalAmount; ;
+                invoice.LegalMonetaryTotal.PayableAmount.Value = totalAmount; ;
+
+                invoice.InvoiceLine = invoice.InvoiceLine.Where(t => t.Item != null).ToArray();
+
+            }
+
+        }
+    }
+}

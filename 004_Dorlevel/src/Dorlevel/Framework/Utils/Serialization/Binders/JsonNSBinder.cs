@@ -1,0 +1,39 @@
+using Dorlevel.Framework.Utils.Extensions;
+using Dorlevel.Framework.Utils.Serialization;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
+using System;
+using System.Linq;
+using System.Runtime.InteropServices;
+
+
+namespace Dorlevel.Framework.Utils.Serialization.Binders
+{
+	[ComVisible(false)]
+	public class JsonNSBinder : DefaultSerializationBinder
+	{
+		private readonly JsonNSBindingDef[] fBindings;
+
+		public JsonNSBinder(params JsonNSBindingDef[] bindings)
+		{
+			fBindings = bindings;
+		}
+
+		public override Type BindToType(string assemblyName, string typeName)
+		{
+			var types = fBindings.Select(b =>
+			{
+				var t = b.GetNewType(assemblyName, typeName);
+				return t;
+			})
+			.ToList();
+			types.RemoveAll(t => t.NotAssigned());
+
+			var type = types.IsEmpty() ?
+				base.BindToType(assemblyName, typeName)
+				: types.LastOrDefault();
+
+			return type;
+		}
+	}
+}

@@ -1,0 +1,167 @@
+#region
+
+using System;
+using System.IO;
+using System.Net;
+using System.Runtime.InteropServices;
+using System.Security.Principal;
+using System.ServiceModel;
+using System.ServiceModel.Channels;
+using System.Xml;
+using EFatura.Base;
+using EFatura.EFaturaWebService;
+using Dorlevel.EFatura.Enums;
+using Dorlevel.EFatura.Envelope;
+using Dorlevel.EFatura.MainDoc;
+using Dorlevel.EFatura.Utility;
+
+#endregion
+
+namespace EFatura.Utility
+{
+    [ComVisible(false)]
+    internal class EFaturaService : EFaturaServiceBase, IDisposable
+    {
+        private const string Contenttype = @"application/zip";
+
+        private readonly EFaturaPortTypeClient _fClient;
+
+        public EFaturaService(bool test)
+        {
+            ServicePointManager.Expect100Continue = false;
+
+            var binding = new BasicHttpBinding
+            {
+                MessageEncoding = WSMessageEncoding.Mtom,
+                Security =
+                {
+                    Mode = BasicHttpSecurityMode.Transport,
+                    Transport =
+                    {
+                        ClientCredentialType = HttpClientCredentialType.Windows,
+                        ProxyCredentialType = HttpProxyCredentialType.None
+                    }
+                },
+                OpenTimeout = new TimeSpan(0, 5, 0),
+                CloseTimeout = new TimeSpan(0, 5, 0),
+                SendTimeout = new TimeSpan(0, 5, 0),
+                ReceiveTimeout = new TimeSpan(0, 5, 0)
+            };
+
+            var myXmlReaderQuotas = new XmlDictionaryReaderQuotas()
+            {
+                MaxStringContentLength = Int32.MaxValue,
+                MaxArrayLength = Int32.MaxValue,
+                MaxBytesPerRead = Int32.MaxValue,
+                MaxDepth = Int32.MaxValue,
+                MaxNameTableCharCount = Int32.MaxValue
+            };
+            binding.GetType().GetProperty("ReaderQuotas").SetValue(binding, myXmlReaderQuotas, null);
+            binding.GetType().GetProperty("MaxReceivedMessageSize").SetValue(binding, Int32.MaxValue, null);
+
+            if (test)
+                binding.GetType().GetProperty("SendTimeout").SetValue(binding, TimeSpan.FromMinutes(5), null);
+
+            ConfigureProxy(test ? "https://merkeztest.gib.gov.tr/EFaturaMerkez/services/EFatura/" : "https://merkez.efatura.gov.tr/EFaturaMerkez/services/EFatura");
+
+            _fClient =
+                new EFaturaPortTypeClient(binding,
+                    new EndpointAddress(test
+                        ? "https://merkeztest.gib.gov.tr/EFaturaMerkez/services/EFatura/"
+                        : "https://merkez.efatura.gov.tr/EFaturaMerkez/services/EFatura"));
+
+            if (_fClient.ClientCredentials != null)
+                _fClient.ClientCredentials.Windows.AllowedImpersonationLevel = TokenImpersonationLevel.Delegation;
+        }
+
+        public override documentReturnType SendDocument(string fileName)
+        {
+            var hash = MD5Hash.GetMD5Hash(fileName);
+            using (var stream = new FileStream(fileName, FileMode.Open, FileAccess.Read))
+            {
+                var bytes = new byte[stream.Length];
+                var length = (int)stream.Length;
+                var total = 0;
+                while (length > 0)
+                {
+                    var count = stream.Read(bytes, total, length);
+                    if (count == 0) break;
+                    total += count;
+                    length -= count;
+                }
+                var binaryData = new base64Binary { Value = bytes, contentType = Contenttype };
+                return SendDocument(binaryData, fileName, hash);
+            }
+
+        }
+
+        public documentReturnType SendDocumentWithInvalidHash(string fileName)
+        {
+            var hash = MD5Hash.GetMD5Hash(fileName);
+            using (var stream = new FileStream(fileName, FileMode.Open, FileAccess.Read))
+            {
+                var bytes = new byte[stream.Length];
+                var length = (int)stream.Length;
+                var total = 0;
+                while (length > 0)
+                {
+                    var count = stream.Read(bytes, total, length);
+                    if (count == 0) break;
+                    total += count;
+                    length -= count;
+                }
+                var binaryData = new base64Binary { Value = bytes, contentType = Contenttype };
+                return SendDocument(binaryData, "netsistest.zip", hash);
+            }
+        }
+
+        public override documentReturnType SendDocument(base64Binary binaryData, string fileName, string hash)
+        {
+            var doc = new documentType { binaryData = binaryData, fileName = Path.GetFileName(fileName), hash = hash };
+
+            return _fClient.sendDocument(doc);
+        }
+
+        public override getAppRespResponseType GetApplicationResponse(string instanceIdentifier)
+        {
+            var request = new getAppRespRequestType { instanceIdentifier = instanceIdentifier };
+
+            return _fClient.getApplicationResponse(request);
+        }
+
+        public override void GetApplicationResponseEnvelope(string instanceIdentifier, int inckeyno, bool downloadEnvelopes, ref string responseCode, ref string responseDesc)
+        {
+            responseCode = "";
+
+            var b = (StandardBusinessDocument)
+                Serialization.DeSerializeObject(GetApplicationResponse(instanceIdentifier).applicationResponse,
+                    typeof(StandardBusinessDocument));
+
+            if (b.Package.Elements[0].ElementType.GetXmlEnumFromString<ElementType>() != ElementType.etApplicationResponse) return;
+
+            var applicationResponseType = (ApplicationResponseType)
+                Serialization.DeSerializeObject(b.Package.Elements[0].ElementList.Any[0].OuterXml,
+                    typeof(ApplicationResponseType));
+
+            responseCode = applicationResponseType.GetResponseCode();
+            responseDesc = applicationResponseType.GetResponseDesc();
+        }
+
+        public override void Login()
+        {
+        }
+
+        public override void Logout()
+        {
+        }
+
+        public override void SendIntegratorApplicationResponse(string fileName)
+        {
+        }
+
+        public void Dispose()
+        {
+            ((IDisposable)_fClient)?.Dispose();
+        }
+    }
+}

@@ -1,0 +1,322 @@
+using System;
+using System.IO;
+using System.Security.Cryptography;
+using System.Data.SqlClient;
+using System.Runtime.InteropServices;
+using EFatura.Base;
+using Dorlevel.EFatura.Utility;
+using Dorlevel.EFatura.MainDoc;
+using Dorlevel.EFatura.DataObjects;
+using Dorlevel.EFatura.DataObjects.Repository;
+using Dorlevel.EFatura.Envelope;
+using System.ServiceModel;
+using System.Xml;
+using EFatura.Enums;
+using EFatura.EFaturaWebService;
+using System.ServiceModel.Discovery;
+using Dorlevel.EFatura.DataObjects.Entity;
+using EFatura.EFaturaVeribanService;
+
+namespace EFatura.Utility
+{
+    [ComVisible(false)]
+    internal class VeribanService : EFaturaServiceBase, IDisposable
+    {
+        #region Fields
+
+        private const string Contenttype = "application/zip";
+
+        private readonly DorlevelServiceClient _fClient;
+        private string? _sessionId;
+        private TBLEIMZAREG? _signatureSettings;
+
+        public TBLEIMZAREG? SignatureSettings
+        {
+            get => _signatureSettings;
+            set
+            {
+                _signatureSettings = value;
+                Login();
+            }
+        }
+
+        #endregion Fields
+
+        #region Constructors
+
+        public VeribanService(bool test)
+        {
+            var binding = new BasicHttpBinding(BasicHttpSecurityMode.Transport);
+            binding.Security.Transport.ClientCredentialType = HttpClientCredentialType.Windows;
+            binding.Security.Transport.ProxyCredentialType = HttpProxyCredentialType.None;
+
+            var qutS = new XmlDictionaryReaderQuotas();
+            qutS.MaxStringContentLength = int.MaxValue;
+            qutS.MaxArrayLength = int.MaxValue;
+            qutS.MaxBytesPerRead = int.MaxValue;
+            qutS.MaxDepth = int.MaxValue;
+            qutS.MaxNameTableCharCount = int.MaxValue;
+
+            binding.GetType().GetProperty("ReaderQuotas").SetValue(binding, qutS, null);
+            binding.GetType().GetProperty("MaxReceivedMessageSize").SetValue(binding, int.MaxValue, null);
+
+            ConfigureProxy(test ? @"https://transfertest.veriban.com.tr/DorlevelService.svc" : @"https://transfer.veriban.com.tr/DorlevelService.svc");
+
+            _fClient = new DorlevelServiceClient(binding,
+                new EndpointAddress(new Uri(test ? @"https://transfertest.veriban.com.tr/DorlevelService.svc" : @"https://transfer.veriban.com.tr/DorlevelService.svc")));
+            if (_fClient.ClientCredentials != null)
+                _fClient.ClientCredentials.Windows.AllowedImpersonationLevel = System.Security.Principal.TokenImpersonationLevel.Delegation;
+        }
+
+        #endregion Constructors
+
+        #region Public Overrides
+
+        public override documentReturnType SendDocument(string fileName)
+        {
+            var md5 = MD5Hash.GetMD5Hash(fileName);
+            using (var fStream = new FileStream(fileName, FileMode.Open, FileAccess.Read))
+            {
+                var data = new byte[fStream.Length];
+                int bytesToRead = (int)fStream.Length;
+                int offset = 0;
+                while (bytesToRead > 0)
+                {
+                    int n = fStream.Read(data, offset, bytesToRead);
+                    if (n == 0)
+                        break;
+                    offset += n;
+                    bytesToRead -= n;
+                }
+                var binaryData = new base64Binary { Value = data, contentType = Contenttype };
+                return SendDocument(binaryData, fileName, md5);
+            }
+        }
+
+        public override documentReturnType SendInvoice(string fileName, string? alias)
+        {
+            var md5 = MD5Hash.GetMD5Hash(fileName);
+            using (var fStream = new FileStream(fileName, FileMode.Open, FileAccess.Read))
+            {
+                var data = new byte[fStream.Length];
+                int bytesToRead = (int)fStream.Length;
+                int offset = 0;
+                while (bytesToRead > 0)
+                {
+                    int n = fStream.Read(data, offset, bytesToRead);
+                    if (n == 0)
+                        break;
+                    offset += n;
+                    bytesToRead -= n;
+                }
+                var binaryData = new base64Binary { Value = data, contentType = Contenttype };
+                return SendInvoice(binaryData, fileName, md5, alias);
+            }
+        }
+
+        public override documentReturnType SendDocument(base64Binary? binaryData, string fileName, string hash)
+        {
+            var request = new DocumentType
+            {
+                binaryData = binaryData.Value,
+                fileName = Path.GetFileName(fileName),
+                hash = hash
+            };
+
+            var result = _fClient.sendEnvelope(request, _sessionId);
+
+            return new documentReturnType { msg = result ? "ZARF(ENVELOPE) BASARIYLA ALINDI" : "ZARF(ENVELOPE) GONDERIMINDE HATA OLUSTU" };
+        }
+
+        public override documentReturnType SendInvoice(base64Binary? binaryData, string fileName, string hash, string alias)
+        {
+            var request = new DocumentType
+            {
+                binaryData = binaryData.Value,
+                fileName = Path.GetFileName(fileName),
+                hash = hash
+            };
+
+            var result = _fClient.sendInvoice(request, _sessionId);
+
+            return new documentReturnType { msg = result ? "ZARF(INVOICE) BASARIYLA ALINDI" : "ZARF(INVOICE) GONDERIMINDE HATA OLUSTU" };
+        }
+
+        public override void GetApplicationResponseEnvelope(string instanceIdentifier, int inckeyno, bool downloadEnvelopes, ref string responseCode, ref string responseDesc)
+        {
+            if (downloadEnvelopes)
+                ReceiveFirst(inckeyno);
+
+            if (inckeyno == -1)
+                return;
+
+            try
+            {
+                if (!_fClient.getApplicationResponse(out var documentType, instanceIdentifier, _sessionId))
+                    return;
+                if (documentType == null)
+                    return;
+                var sbd = (StandardBusinessDocument?)Serialization.DeSerializeObject(ZipOperations.Extract(documentType.binaryData), typeof(StandardBusinessDocument));
+                if (sbd.Package.Elements[0].ElementType.GetXmlEnumFromString<Dorlevel.EFatura.Enums.ElementType>() != Dorlevel.EFatura.Enums.ElementType.etApplicationResponse) return;
+                var applicationResponse = (ApplicationResponseType?)Serialization.DeSerializeObject(sbd.Package.Elements[0].ElementList.Any[0].OuterXml, typeof(ApplicationResponseType));
+                responseCode = applicationResponse.GetResponseCode();
+                responseDesc = applicationResponse.GetResponseDesc();
+            }
+            catch (FaultException ex)
+            {
+                responseCode = "-1";
+                var fault = ex.CreateMessageFault();
+                responseDesc = fault.HasDetail ? ex.CreateMessageFault().GetDetail<FaultException>().Reason.ToString() : ex.Message;
+            }
+            catch (Exception ex)
+            {
+                responseCode = "-1";
+                responseDesc = ex.Message;
+            }
+        }
+
+        public override sealed void Login()
+        {
+            var loginType = new LoginType
+            {
+                userName = _signatureSettings.INTEGRATOR_USER,
+                password = EFaturaContracts.NCipherUtility.Decrypt<AesManaged>(_signatureSettings.INTEGRATOR_PASSWORD),
+                version = _signatureSettings.INTEGRATOR_VERSION
+            };
+
+            try
+            {
+                _fClient.Login(out _sessionId, loginType);
+                SessionId = _sessionId;
+            }
+            catch (Exception ex)
+            {
+                EFaturaRepository.InsertLog($@"Login failed:{ex}");
+                throw;
+            }
+        }
+
+        public override void Logout()
+        {
+            _fClient.Logout(_sessionId);
+            _sessionId = string.Empty;
+            SessionId = string.Empty;
+        }
+
+        public override void SendIntegratorApplicationResponse(string fileName)
+        {
+            if (!_signatureSettings.SEAL_USAGE)
+            {
+                var sbd = (StandardBusinessDocument?)Serialization.DeSerializeObject(ZipOperations.Extract(File.ReadAllBytes(fileName)), typeof(StandardBusinessDocument));
+                var elements = sbd.Package.ParseElements();
+                if (elements.Count > 0 && elements[0].GetType() == typeof(ApplicationResponseType))
+                {
+                    var xml = Serialization.SerializeObject((ApplicationResponseType)elements[0]);
+                    File.Delete(fileName);
+                    ZipOperations.ZipContent(xml, fileName);
+                }
+
+                using (var fStream = new FileStream(fileName, FileMode.Open, FileAccess.Read))
+                {
+                    var data = new byte[fStream.Length];
+                    int bytesToRead = (int)fStream.Length;
+                    int offset = 0;
+                    while (bytesToRead > 0)
+                    {
+                        int n = fStream.Read(data, offset, bytesToRead);
+                        if (n == 0)
+                            break;
+                        offset += n;
+                        bytesToRead -= n;
+                    }
+                    var documentRequest = new DocumentType { binaryData = data, fileName = Path.GetFileName(fileName), hash = MD5Hash.GetMD5Hash(fileName) };
+                    _fClient.sendApplicationResponse(documentRequest, _sessionId);
+                }
+            }
+            else
+            {
+                SendDocument(fileName);
+            }
+        }
+
+        #endregion Public Overrides
+
+        #region Public Request Actions
+
+        public void ProcessDocument(DocumentType documentRequest, short branchCode, string oldData)
+        {
+            try
+            {
+                var documentTypeRequest = new documentType
+                {
+                    binaryData = new base64Binary { Value = documentRequest.binaryData },
+                    fileName = documentRequest.fileName,
+                    hash = documentRequest.hash
+                };
+
+                EnvelopeHelper.Instance.ProcessDocumentWithoutResponse(
+                    documentTypeRequest,
+                    branchCode,
+                    oldData,
+                    documentRequest.currentDate,
+                    StateCodeType.stEnvelopeHandledSuccessfully,
+                    2);
+            }
+            catch (Exception ex)
+            {
+                EFaturaRepository.InsertLog($@"Exception on LogoService.ProcessDocument:{ex}");
+            }
+        }
+
+        #endregion Public Request Actions
+
+        #region Private Request Actions
+        
+        private void ReceiveFirst(int inckeyno)
+        {
+            DocumentType? document = null;
+            var envelope = new TBLEFATZARF
+            {
+                SUBE_KODU = _signatureSettings.INTEGRATOR_BRANCH ?? 0
+            };
+            if (_signatureSettings.INTEGRATOR_BRANCH == null && inckeyno != -1)
+            {
+                try
+                {
+                    envelope = EnvelopeHelper.Instance.GetEnvelope(inckeyno);
+                    if (envelope == null)
+                        return;
+                }
+                catch { }
+            }
+
+            while (_fClient.receiveDocument(out document, _sessionId))
+            {
+                try
+                {
+                    EFaturaRepository.InsertLog($@"Document Received:{document.fileName}");
+                    EFaturaRepository.InsertLog($@"Processing document:{document.fileName}");
+
+                    ProcessDocument(document, _signatureSettings.INTEGRATOR_BRANCH ?? envelope.SUBE_KODU, _signatureSettings.INTEGRATOR_OLDDATA);
+                    
+                    ReceiveDone(document.fileName);
+
+                    EFaturaRepository.InsertLog($@"Receive Done Send:{document.fileName}");
+                }
+                catch (Exception exc)
+                {
+                    EFaturaRepository.InsertLog($@"Exception on Receive First:{exc}");
+                }
+            }
+        }
+
+        private void ReceiveDone(string fileId) => _fClient.receiveDone(fileId, _sessionId);
+
+        #endregion  Private Request Actions
+
+        public void Dispose()
+        {
+            ((IDisposable)_fClient)?.Dispose();
+        }
+    }
+}

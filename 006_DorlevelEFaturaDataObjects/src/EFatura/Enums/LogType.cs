@@ -1,0 +1,9 @@
+namespace EFatura.Enums
+{
+    public enum LogType
+    {
+        Info,
+        
+        Error,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Dorlevel.EFatura.DataObjects
+{
+    public enum IrsFatUserEnum
+    {
+        userEfat,
+        
+        userEIrs,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Dorlevel.EFatura.DataObjects.Repository
+{
+    public enum DbResultType
+    {
+        Success,
+        
+        Error,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Dorlevel.EFatura.DataObjects.Repository
+{
+    public enum ProviderType
+    {
+        SystemDataSqlClient,
+        
+        SystemDataOracleClient,
+        
+        OracleDataAccessClient,
+    }
+}

@@ -1,0 +1,111 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Configuration.Install;
+using System.IO;
+using System.IO.Compression;
+using System.ServiceProcess;
+
+namespace GalroRo
+{
+  [RunInstaller(true)]
+  public class Installer : System.Configuration.Install.Installer
+  {
+    private IContainer components;
+
+    public Installer()
+    {
+      InitializeComponent();
+    }
+
+    public override void Install(IDictionary stateSaver)
+    {
+      base.Install(stateSaver);
+
+      string TargetDir = this.Context.Parameters["DP_TargetDir"].ToString().TrimEnd('\\');
+
+      string PythonZip = Path.Combine(TargetDir, "Python64.zip");
+      string PythonDir = Path.Combine(TargetDir, "Python64");
+
+      string RZip = Path.Combine(TargetDir, "R64.zip");
+      string RDir = Path.Combine(TargetDir, "R64");
+
+      // Uninstall reads these keys back, so the names must match.
+      stateSaver.Add("TargetDir", TargetDir);
+      stateSaver.Add("PythonDir", PythonDir);
+      stateSaver.Add("RDir", RDir);
+
+      // Extracts into TargetDir, not PythonDir, so Uninstall only removes what the archive places
+      // under Python64. Throws if any extracted file already exists.
+      using (ZipArchive archivePython = ZipFile.Open(PythonZip, ZipArchiveMode.Read))
+        archivePython.ExtractToDirectory(TargetDir);
+
+      // A failed delete leaves the archive behind but does not stop the install.
+      try
+      {
+        File.Delete(PythonZip);
+      }
+      catch (Exception)
+      {
+      }      
+
+      using (ZipArchive archiveR = ZipFile.Open(RZip, ZipArchiveMode.Read))
+        archiveR.ExtractToDirectory(TargetDir);
+
+      try
+      {
+        File.Delete(RZip);
+      }
+      catch (Exception)
+      {
+      }      
+
+      ServiceController sc = new ServiceController("MelvoVio");
+      sc.Start();
+    }
+
+    public override void Uninstall(IDictionary savedState)
+    {
+      base.Uninstall(savedState);
+      // Any exception skips the remaining steps silently; if PythonDir is already gone,
+      // Directory.Delete throws and the R, log and tmp cleanup never runs.
+      try
+      {
+        string TargetDir = savedState["TargetDir"].ToString();
+        string PythonDir = savedState["PythonDir"].ToString();
+        string RDir = savedState["RDir"].ToString();
+
+        Directory.Delete(PythonDir, true);
+        Directory.Delete(RDir, true);
+
+        foreach (var file in Directory.EnumerateFiles(TargetDir, "log*.txt", SearchOption.AllDirectories))
+        {
+          File.Delete(file);
+        }
+
+        foreach (var file in Directory.EnumerateFiles(TargetDir, "*.tmp", SearchOption.AllDirectories))
+        {
+          File.Delete(file);
+        }
+      }
+      catch (Exception)
+      {
+      }
+    }
+
+    protected override void Dispose(bool disposing)
+    {
+      if (disposing && components != null)
+      {
+        components.Dispose();
+      }
+      base.Dispose(disposing);
+    }
+
+    private void InitializeComponent()
+    {
+      components = new Container();
+    }
+  }
+}

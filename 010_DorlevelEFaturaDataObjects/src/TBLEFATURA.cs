@@ -1,0 +1,587 @@
+using Dorlevel.EFatura.DataObjects;
+using System;
+using System.Runtime.InteropServices;
+
+namespace Dorlevel.EFatura.DataObjects
+{
+    [ComVisible(true)]
+    public class TBLEFATURA : TBLBASE
+    {
+        [ComVisible(false)]
+        [TableType]
+        public string CARI_KODU
+        {
+            get
+            {
+                object propertyValue = GetPropertyValue("CARI_KODU");
+                if (propertyValue != null)
+                {
+                    return (string)propertyValue;
+                }
+                return null;
+            }
+            set
+            {
+                SetPropertyValue("CARI_KODU", value);
+            }
+        }
+        [ComVisible(false)]
+        [TableType]
+        public byte DURUM
+        {
+            get
+            {
+                object propertyValue = GetPropertyValue("DURUM");
+                if (propertyValue != null)
+                {
+                    return (byte)propertyValue;
+                }
+                return 0;
+            }
+            set
+            {
+                SetPropertyValue("DURUM", value);
+            }
+        }
+        [ComVisible(false)]
+        [TableType]
+        public DateTime? DUZELTMETARIHI
+        {
+            get
+            {
+                object propertyValue = GetPropertyValue("DUZELTMETARIHI");
+                if (propertyValue != null)
+                {
+                    return (DateTime?)propertyValue;
+                }
+                return null;
+            }
+            set
+            {
+                SetPropertyValue("DUZELTMETARIHI", value);
+            }
+        }
+        [ComVisible(false)]
+        [TableType]
+        public string DUZELTMEYAPANKUL
+        {
+            get
+            {
+                object propertyValue = GetPropertyValue("DUZELTMEYAPANKUL");
+                if (propertyValue != null)
+                {
+                    return (string)propertyValue;
+                }
+                return null;
+            }
+            set
+            {
+                SetPropertyValue("DUZELTMEYAPANKUL", value);
+            }
+        }
+        [ComVisible(false)]
+        [TableType]
+        public string FATIRS_NO
+        {
+            get
+            {
+                object propertyValue = GetPropertyValue("FATIRS_NO");
+                if (propertyValue != null)
+                {
+                    return (string)propertyValue;
+                }
+                return null;
+            }
+            set
+            {
+                SetPropertyValue("FATIRS_NO", value);
+            }
+        }
+        [ComVisible(false)]
+        [TableType]
+        public string FTIRSIP
+        {
+            get
+            {
+                object propertyValue = GetPropertyValue("FTIRSIP");
+                if (propertyValue != null)
+                {
+                    return (string)propertyValue;
+                }
+                return null;
+            }
+            set
+            {
+                SetPropertyValue("FTIRSIP", value);
+            }
+        }
+        [ComVisible(false)]
+        [TableType]
+        public string GIB_FATIRS_NO
+        {
+            get
+            {
+                object propertyValue = GetPropertyValue("GIB_FATIRS_NO");
+                if (propertyValue != null)
+                {
+                    return (string)propertyValue;
+                }
+                return null;
+            }
+            set
+            {
+                SetPropertyValue("GIB_FATIRS_NO", value);
+            }
+        }
+        [ComVisible(false)]
+        [TableType]
+        public DateTime? GUNCELLEMETARIHI
+        {
+            get
+            {
+                object propertyValue = GetPropertyValue("GUNCELLEMETARIHI");
+                if (propertyValue != null)
+                {
+                    return (DateTime?)propertyValue;
+                }
+                return null;
+            }
+            set
+            {
+                SetPropertyValue("GUNCELLEMETARIHI", value);
+            }
+        }
+        [ComVisible(false)]
+        [TableType]
+        public int INCKEYNO
+        {
+            get
+            {
+                object propertyValue = GetPropertyValue("INCKEYNO");
+                if (propertyValue != null)
+                {
+                    return (int)propertyValue;
+                }
+                return 0;
+            }
+            set
+            {
+                SetPropertyValue("INCKEYNO", value);
+            }
+        }
+        [ComVisible(false)]
+        [TableType]
+        public DateTime? KAYITTARIHI
+        {
+            get
+            {
+                object propertyValue = GetPropertyValue("KAYITTARIHI");
+                if (propertyValue != null)
+                {
+                    return (DateTime?)propertyValue;
+                }
+                return null;
+            }
+            set
+            {
+                SetPropertyValue("KAYITTARIHI", value);
+            }
+        }
+        [ComVisible(false)]
+        [TableType]
+        public string KAYITYAPANKUL
+        {
+            get
+            {
+                object propertyValue = GetPropertyValue("KAYITYAPANKUL");
+                if (propertyValue != null)
+                {
+                    return (string)propertyValue;
+                }
+                return null;
+            }
+            set
+            {
+                SetPropertyValue("KAYITYAPANKUL", value);
+            }
+        }
+        [ComVisible(false)]
+        [TableType]
+        public int? RESPONSECODE
+        {
+            get
+            {
+                object propertyValue = GetPropertyValue("RESPONSECODE");
+                if (propertyValue != null)
+                {
+                    return (int?)propertyValue;
+                }
+                return null;
+            }
+            set
+            {
+                SetPropertyValue("RESPONSECODE", value);
+            }
+        }
+        [ComVisible(false)]
+        [TableType]
+        public string SENDERNAME
+        {
+            get
+            {
+                object propertyValue = GetPropertyValue("SENDERNAME");
+                if (propertyValue != null)
+                {
+                    return (string)propertyValue;
+                }
+                return null;
+            }
+            set
+            {
+                SetPropertyValue("SENDERNAME", Extensions.SafeSubstring(value, 0, 200));
+            }
+        }
+        [ComVisible(false)]
+        [TableType]
+        public string SENDERVNO
+        {
+            get
+            {
+                object propertyValue = GetPropertyValue("SENDERVNO");
+                if (propertyValue != null)
+                {
+                    return (string)propertyValue;
+                }
+                return null;
+            }
+            set
+            {
+                SetPropertyValue("SENDERVNO", value);
+            }
+        }
+        [ComVisible(false)]
+        [TableType]
+        public short SUBE_KODU
+        {
+            get
+            {
+                object propertyValue = GetPropertyValue("SUBE_KODU");
+                if (propertyValue != null)
+                {
+                    return (short)propertyValue;
+                }
+                return 0;
+            }
+            set
+            {
+                SetPropertyValue("SUBE_KODU", value);
+            }
+        }
+        [ComVisible(false)]
+        [TableType]
+        public DateTime TARIH
+        {
+            get
+            {
+                object propertyValue = GetPropertyValue("TARIH");
+                if (propertyValue != null)
+                {
+                    return (DateTime)propertyValue;
+                }
+                return default(DateTime);
+            }
+            set
+            {
+                SetPropertyValue("TARIH", value);
+            }
+        }
+        [ComVisible(false)]
+        [TableType]
+        public string UUID
+        {
+            get
+            {
+                object propertyValue = GetPropertyValue("UUID");
+                if (propertyValue != null)
+                {
+                    return (string)propertyValue;
+                }
+                return null;
+            }
+            set
+            {
+                SetPropertyValue("UUID", value);
+            }
+        }
+        [ComVisible(false)]
+        [TableType]
+        public string XMLVERI
+        {
+            get
+            {
+                object propertyValue = GetPropertyValue("XMLVERI");
+                if (propertyValue != null)
+                {
+                    return (string)propertyValue;
+                }
+                return null;
+            }
+            set
+            {
+                SetPropertyValue("XMLVERI", value);
+            }
+        }
+        [ComVisible(false)]
+        [TableType]
+        public string YANITZARFID
+        {
+            get
+            {
+                object propertyValue = GetPropertyValue("YANITZARFID");
+                if (propertyValue != null)
+                {
+                    return (string)propertyValue;
+                }
+                return null;
+            }
+            set
+            {
+                SetPropertyValue("YANITZARFID", value);
+            }
+        }
+        [ComVisible(false)]
+        [TableType]
+        public string YEDEK1
+        {
+            get
+            {
+                object propertyValue = GetPropertyValue("YEDEK1");
+                if (propertyValue != null)
+                {
+                    return (string)propertyValue;
+                }
+                return null;
+            }
+            set
+            {
+                SetPropertyValue("YEDEK1", value);
+            }
+        }
+        [ComVisible(false)]
+        [TableType]
+        public string YEDEK10
+        {
+            get
+            {
+                object propertyValue = GetPropertyValue("YEDEK10");
+                if (propertyValue != null)
+                {
+                    return (string)propertyValue;
+                }
+                return null;
+            }
+            set
+            {
+                SetPropertyValue("YEDEK10", value);
+            }
+        }
+        [ComVisible(false)]
+        [TableType]
+        public string YEDEK11
+        {
+            get
+            {
+                object propertyValue = GetPropertyValue("YEDEK11");
+                if (propertyValue != null)
+                {
+                    return (string)propertyValue;
+                }
+                return null;
+            }
+            set
+            {
+                SetPropertyValue("YEDEK11", value);
+            }
+        }
+        [ComVisible(false)]
+        [TableType]
+        public string YEDEK12
+        {
+            get
+            {
+                object propertyValue = GetPropertyValue("YEDEK12");
+                if (propertyValue != null)
+                {
+                    return (string)propertyValue;
+                }
+                return null;
+            }
+            set
+            {
+                SetPropertyValue("YEDEK12", value);
+            }
+        }
+        [ComVisible(false)]
+        [TableType]
+        public string YEDEK2
+        {
+            get
+            {
+                object propertyValue = GetPropertyValue("YEDEK2");
+                if (propertyValue != null)
+                {
+                    return (string)propertyValue;
+                }
+                return null;
+            }
+            set
+            {
+                SetPropertyValue("YEDEK2", value);
+            }
+        }
+        [ComVisible(false)]
+        [TableType]
+        public int? YEDEK3
+        {
+            get
+            {
+                object propertyValue = GetPropertyValue("YEDEK3");
+                if (propertyValue != null)
+                {
+                    return (int?)propertyValue;
+                }
+                return null;
+            }
+            set
+            {
+                SetPropertyValue("YEDEK3", value);
+            }
+        }
+        [ComVisible(false)]
+        [TableType]
+        public int? YEDEK4
+        {
+            get
+            {
+                object propertyValue = GetPropertyValue("YEDEK4");
+                if (propertyValue != null)
+                {
+                    return (int?)propertyValue;
+                }
+                return null;
+            }
+            set
+            {
+                SetPropertyValue("YEDEK4", value);
+            }
+        }
+        [ComVisible(false)]
+        [TableType]
+        public float? YEDEK5
+        {
+            get
+            {
+                object propertyValue = GetPropertyValue("YEDEK5");
+                if (propertyValue != null)
+                {
+                    return (float?)propertyValue;
+                }
+                return null;
+            }
+            set
+            {
+                SetPropertyValue("YEDEK5", value);
+            }
+        }
+        [ComVisible(false)]
+        [TableType]
+        public float? YEDEK6
+        {
+            get
+            {
+                object propertyValue = GetPropertyValue("YEDEK6");
+                if (propertyValue != null)
+                {
+                    return (float?)propertyValue;
+                }
+                return null;
+            }
+            set
+            {
+                SetPropertyValue("YEDEK6", value);
+            }
+        }
+        [ComVisible(false)]
+        [TableType]
+        public DateTime? YEDEK7
+        {
+            get
+            {
+                object propertyValue = GetPropertyValue("YEDEK7");
+                if (propertyValue != null)
+                {
+                    return (DateTime?)propertyValue;
+                }
+                return null;
+            }
+            set
+            {
+                SetPropertyValue("YEDEK7", value);
+            }
+        }
+        [ComVisible(false)]
+        [TableType]
+        public DateTime? YEDEK8
+        {
+            get
+            {
+                object propertyValue = GetPropertyValue("YEDEK8");
+                if (propertyValue != null)
+                {
+                    return (DateTime?)propertyValue;
+                }
+                return null;
+            }
+            set
+            {
+                SetPropertyValue("YEDEK8", value);
+            }
+        }
+        [ComVisible(false)]
+        [TableType]
+        public string YEDEK9
+        {
+            get
+            {
+                object propertyValue = GetPropertyValue("YEDEK9");
+                if (propertyValue != null)
+                {
+                    return (string)propertyValue;
+                }
+                return null;
+            }
+            set
+            {
+                SetPropertyValue("YEDEK9", value);
+            }
+        }
+        [ComVisible(false)]
+        [TableType]
+        public string ZARFID
+        {
+            get
+            {
+                object propertyValue = GetPropertyValue("ZARFID");
+                if (propertyValue != null)
+                {
+                    return (string)propertyValue;
+                }
+                return null;
+            }
+            set
+            {
+                SetPropertyValue("ZARFID", value);
+            }
+        }
+    }
+}

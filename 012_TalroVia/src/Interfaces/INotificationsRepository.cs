@@ -1,0 +1,28 @@
+using TalroVia.Models;
+
+namespace TalroVia.Interfaces
+{
+    /// <summary>
+    /// The Get...Table members return query text for the matching Get... call.
+    /// GetNotificationsDetailReport instead takes the id itself and returns a single report.
+    /// </summary>
+    public interface INotificationsRepository : IGenericRepository<Notification>, IBaseRepository
+    {
+        IEnumerable<Notification> GetNotifications(string query);
+
+        string GetDetailTable(string Id);
+
+        IEnumerable<NotificationDetail> GetNotificationsDetail(string query);
+
+        string GetDetailReportTable(string Id);
+
+        string GetGetRequestTableName();
+
+
+        NotificationDetailReport GetNotificationsDetailReport(string Id);
+
+
+
+        int InsertCustom(NotificationsSendRequest request);
+    }
+}

@@ -1,0 +1,14 @@
+using TalroVia.Models;
+
+namespace TalroVia.Interfaces
+{
+    /// <summary>
+    /// GetDailyTable returns query text. SummaryDaily takes that text and returns the rows.
+    /// </summary>
+    public interface ISummaryRepository : IGenericRepository<SummaryInfo>, IBaseRepository
+    {
+        string GetDailyTable(string Id);
+
+        IEnumerable<SummaryInfo> SummaryDaily(string query);
+    }
+}

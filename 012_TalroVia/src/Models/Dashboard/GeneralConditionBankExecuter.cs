@@ -1,0 +1,19 @@
+using TalroVia.Interfaces;
+
+namespace TalroVia.Models.Dashboard
+{
+    /// <summary>
+    /// Bar/pie widget fed by the general-condition bank query; row mapping and colours come from
+    /// the base class.
+    /// </summary>
+    public class GeneralConditionBankExecuter : DashboardBarPieExecuter
+    {
+        public GeneralConditionBankExecuter(IDashboardRepository DashboardRepository, OAuthItem oAuthItem) : base(DashboardRepository, oAuthItem)
+        {
+        }
+        protected override string GetQuery(DashboardPeriod pPrediod)
+        {
+            return _DashboardRepository.GetGeneralConditionBankTable(pPrediod);
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using TalroVia.Interfaces;
+
+namespace TalroVia.Models.Dashboard
+{
+    /// <summary>
+    /// Info box fed by the payments query; key/value mapping comes from the base class.
+    /// </summary>
+    public class PaymentsExecuter : DashboardInfoBoxExecuter
+    {
+        public PaymentsExecuter(IDashboardRepository DashboardRepository, OAuthItem oAuthItem) : base(DashboardRepository, oAuthItem)
+        {
+        }
+        protected override string GetQuery(DashboardPeriod pPrediod)
+        {
+            return _DashboardRepository.GetPaymentsTable(pPrediod);
+        }
+
+        /// <summary>
+        /// The caption comes from GetLang with this key and module instead of a fixed string.
+        /// </summary>
+        protected override string GetCaption()
+        {
+            return _oAuthItem.GetLang(6954, TemelsetModule.nmDorlevel);
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using TalroVia.Interfaces;
+
+namespace TalroVia.Models.Dashboard
+{
+    /// <summary>
+    /// Info box fed by the total purchase orders query; key/value mapping comes from the base
+    /// class.
+    /// </summary>
+    public class TotalPurchaseOrdersExecuter : DashboardInfoBoxExecuter
+    {
+        public TotalPurchaseOrdersExecuter(IDashboardRepository DashboardRepository, OAuthItem oAuthItem) : base(DashboardRepository, oAuthItem)
+        {
+        }
+
+        protected override string GetQuery(DashboardPeriod pPrediod)
+        {
+            return _DashboardRepository.GetTotalPurchaseOrdersTable(pPrediod);
+        }
+
+        /// <summary>
+        /// The caption comes from GetLang with this key and module instead of a fixed string.
+        /// </summary>
+        protected override string GetCaption()
+        {
+            return _oAuthItem.GetLang(7497, TemelsetModule.nmDorlevel);
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace TalroVia.Models
+{
+    public class GetCompaniesResponse : BaseMobileERPResponse<Company>
+    {
+    }
+}

@@ -1,0 +1,7 @@
+using System.Text.Json.Serialization;
+
+namespace TalroVia.Models;
+
+public class StocksTransactionsResponse : BaseMobileERPResponse<StockTransaction>
+{
+}

@@ -1,0 +1,9 @@
+namespace TalroVia.Models
+{
+    /// <summary>
+    /// Response whose payload type is WorkFlow.
+    /// </summary>
+    public class WorkFlowsGetResponse : BaseMobileERPResponse<WorkFlow>
+    {
+    }
+}
