@@ -8,7 +8,7 @@ namespace Dorlevel.EFatura.DataObjects
     {
         public static string ConvertFromTurkish(this string s)
         {
-            if (BaseRepository.GetProviderType() != Dorlevel.EFatura.DataObjects.ProviderType.PR_SQLSERVER || BaseRepository.IsTurkishCollation())
+            if (BaseRepository.GetProviderType() != ProviderType.SystemDataSqlClient || BaseRepository.IsTurkishCollation())
                 return s;
 
             if (string.IsNullOrEmpty(s))
@@ -24,7 +24,7 @@ namespace Dorlevel.EFatura.DataObjects
 
         public static string ConvertToTurkish(this string s)
         {
-            if (BaseRepository.GetProviderType() != Dorlevel.EFatura.DataObjects.ProviderType.PR_SQLSERVER || BaseRepository.IsTurkishCollation())
+            if (BaseRepository.GetProviderType() != ProviderType.SystemDataSqlClient || BaseRepository.IsTurkishCollation())
                 return s;
 
             if (string.IsNullOrEmpty(s))

@@ -58,7 +58,7 @@ namespace Dorlevel.EFatura.DataObjects
         }
 
         [ComVisible(false)]
-        public DbParameter CreateParameters(DbCommand cmd, string identityColumnName, params string[] extraParams)
+        public DbParameter CreateParameters(DbCommand cmd, string identityColumnName = null, params string[] extraParams)
         {
             cmd.Parameters.Clear();
             DbParameter identityParameter = null;

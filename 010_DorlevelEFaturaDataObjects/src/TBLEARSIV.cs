@@ -4,7 +4,6 @@ namespace Dorlevel.EFatura.DataObjects {
     using System.Linq;
     using System.Xml;
     using Ionic.Zip;
-    using SqlNative;
     using System.Runtime.InteropServices;
     
     // tbl_EARSIV definition

@@ -1,6 +1,5 @@
 namespace Dorlevel.EFatura.DataObjects {
     using System;
-    using SqlNative;
     using System.Runtime.InteropServices;
 
     [Guid("D2F01132-D8E8-48BD-8CE2-621B124CE3E0"), ComVisible(true)]

@@ -1,5 +1,4 @@
 using System;
-using SqlNative;
 using System.Runtime.InteropServices;
 
 namespace Dorlevel.EFatura.DataObjects {

@@ -1,7 +1,6 @@
 namespace Dorlevel.EFatura.DataObjects {
     using System;
     using System.Runtime.InteropServices;
-    using SqlNative;
     
     // tbl_eIrsCari definition
     [Guid("7DFB2F37-DB6A-4D9D-81C9-C3FE06826293"), ComVisible(false)]

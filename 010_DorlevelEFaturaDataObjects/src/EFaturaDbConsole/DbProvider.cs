@@ -10,7 +10,7 @@ namespace EFaturaDbConsole
         public static List<SIRKETLER30> GetSirketler30(string connectionString)
         {
             DbConnectionStringBuilder connectionStringBuilder = new DbConnectionStringBuilder() { ConnectionString = connectionString };
-            BaseRepository.Configure(connectionString, "", connectionStringBuilder.ContainsKey("initial catalog") ? ProviderType.SqlClient : ProviderType.OleDb);
+            BaseRepository.Configure(connectionString, "", connectionStringBuilder.ContainsKey("initial catalog") ? ProviderType.SystemDataSqlClient : ProviderType.SystemDataOracleClient);
             CompanyRepository compRepo = new CompanyRepository();
             return compRepo.GetSirketler30();
         }
@@ -18,7 +18,7 @@ namespace EFaturaDbConsole
         public static List<TBLISLETMELER> GetTblIsletmeler(string connectionString, string catalog)
         {
             DbConnectionStringBuilder connectionStringBuilder = new DbConnectionStringBuilder() { ConnectionString = connectionString };
-            BaseRepository.Configure(connectionString, "", connectionStringBuilder.ContainsKey("initial catalog") ? ProviderType.SqlClient : ProviderType.OleDb);
+            BaseRepository.Configure(connectionString, "", connectionStringBuilder.ContainsKey("initial catalog") ? ProviderType.SystemDataSqlClient : ProviderType.SystemDataOracleClient);
             CompanyRepository companyRepository = new CompanyRepository();
             return companyRepository.GetIsletmeler(catalog);
         }
@@ -28,7 +28,7 @@ namespace EFaturaDbConsole
             DbConnectionStringBuilder connectionStringBuilder = new DbConnectionStringBuilder() { ConnectionString = connectionString };
             TestRepository testRepository;
             testRepository = new TestRepository();
-            testRepository.Configure(connectionString, "", connectionStringBuilder.ContainsKey("initial catalog") ? ProviderType.SqlClient : ProviderType.OleDb );
+            testRepository.Configure(connectionString, "", connectionStringBuilder.ContainsKey("initial catalog") ? ProviderType.SystemDataSqlClient : ProviderType.SystemDataOracleClient );
             try
             {
                 testRepository.TestConnection();
@@ -44,7 +44,7 @@ namespace EFaturaDbConsole
         public static List<TBLEIMZAREG> GetSignatureSettingsByComputer(string connectionString, string computerName)
         {
             DbConnectionStringBuilder connectionStringBuilder = new DbConnectionStringBuilder() { ConnectionString = connectionString };
-            BaseRepository.Configure(connectionString, "", connectionStringBuilder.ContainsKey("initial catalog") ? ProviderType.SqlClient : ProviderType.OleDb);
+            BaseRepository.Configure(connectionString, "", connectionStringBuilder.ContainsKey("initial catalog") ? ProviderType.SystemDataSqlClient : ProviderType.SystemDataOracleClient);
             EImzaRepository eImzaRepository = new EImzaRepository();
             return eImzaRepository.GetAllByComputer(computerName);
         }
@@ -52,7 +52,7 @@ namespace EFaturaDbConsole
         public static bool SaveEImzaReg(string connectionString, TBLEIMZAREG eImzaReg)
         {
             DbConnectionStringBuilder connectionStringBuilder = new DbConnectionStringBuilder() { ConnectionString = connectionString };
-            BaseRepository.Configure(connectionString, "", connectionStringBuilder.ContainsKey("initial catalog") ? ProviderType.SqlClient : ProviderType.OleDb);
+            BaseRepository.Configure(connectionString, "", connectionStringBuilder.ContainsKey("initial catalog") ? ProviderType.SystemDataSqlClient : ProviderType.SystemDataOracleClient);
             EImzaRepository eImzaRepository = new EImzaRepository();
             try
             {

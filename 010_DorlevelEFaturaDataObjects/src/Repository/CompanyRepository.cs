@@ -25,7 +25,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
                     if (!IsSafeCompanyName(company))
                         return new List<TBLISLETMELER>();
 
-                    command.CommandText = string.Format(SqlStrings.GetTblIsletmeler, GetProviderType() == ProviderType.MsSql ? company + ".." : company + ".");
+                    command.CommandText = string.Format(SqlStrings.GetTblIsletmeler, GetProviderType() == ProviderType.SystemDataSqlClient ? company + ".." : company + ".");
 
                     FixCommand(command);
 

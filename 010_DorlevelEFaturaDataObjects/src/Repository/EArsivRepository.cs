@@ -301,7 +301,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
 
                     #region MuhFisEk Update
                     command.Parameters.Clear();
-                    if (dataBaseType == ProviderType.MSSql)
+                    if (dataBaseType == ProviderType.SystemDataSqlClient)
                     {
                         command.CommandText = SqlStrings.UpdateMuhFisEkGIBFatirsNoMSSql;
                     }

@@ -76,7 +76,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
                 for (int i = 0; i < users.Length; i++)
                 {
                     FatIrsUser row = users[i];
-                    if (row.FatIrsUserType == IrsFatUserEnum.userEFat)
+                    if (row.FatIrsUserType == IrsFatUserEnum.userEfat)
                     {
                         AddToNewLine(sw_eFat, sbEfat, row);
                     }

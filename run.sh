@@ -1,0 +1,24 @@
+#!/usr/bin/env bash
+# Starts one program of the suite: ./run.sh <name>. Programs are laid out under out/ as the installer
+# lays them out (ServiceSettings beside TalroVia); without a DISPLAY the window opens under Xvfb.
+set -euo pipefail
+cd "$(dirname "$0")"
+export MONO_IOMAP=all
+gui() { if [ -n "${DISPLAY:-}" ]; then "$@"; else xvfb-run -a "$@"; fi; }
+
+case "${1:-}" in
+  ServiceSettings)
+    dotnet build 009_ServiceSettings/ServiceSettings.csproj -nologo -v q >&2
+    mkdir -p out/ServiceSettings out/TalroVia
+    cp -r 009_ServiceSettings/bin/Debug/net48/. out/ServiceSettings/
+    [ -f out/TalroVia/appsettings.json ] || cp 012_TalroVia/appsettings.json out/TalroVia/
+    cd out/ServiceSettings && gui mono ServiceSettings.exe
+    ;;
+  EFaturaDbConsole)
+    dotnet build 010_DorlevelEFaturaDataObjects/src/EFaturaDbConsole/EFaturaDbConsole.csproj -nologo -v q >&2
+    shift; mono 010_DorlevelEFaturaDataObjects/src/EFaturaDbConsole/bin/Debug/net48/EFaturaDbConsole.exe "$@"
+    ;;
+  *)
+    echo "usage: ./run.sh ServiceSettings | EFaturaDbConsole <verb> <args...>"; exit 2
+    ;;
+esac
