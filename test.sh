@@ -5,6 +5,9 @@ set -uo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
 ./build.sh || { echo "0 passed, 1 failed"; exit 1; }
+# The stand-ins the tests talk to, with fresh data; stopped when the tests end.
+stubs/SqlServer/start.sh || { echo "0 passed, 1 failed"; exit 1; }
+trap 'kill $(cat out/sqlserver.pid) 2>/dev/null' EXIT
 
 packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
 runner="$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"

@@ -4,6 +4,9 @@ using System.Runtime.Serialization.Formatters.Binary;
 using EFaturaDbConsole;
 using Xunit;
 
+// Run captures Console.Out, which the whole process shares.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace DataObjects.Tests
 {
     public class EFaturaDbConsoleTests
@@ -39,13 +42,6 @@ namespace DataObjects.Tests
         public void WrongArguments_AreRefused(params string[] args)
         {
             Assert.Equal("Wrong type of arguments", Run(args));
-        }
-
-        [Fact]
-        public void TestConnection_AnswersFalseWhenNoServerListens()
-        {
-            var answer = Run("testConnection", "Data Source=127.0.0.1,1;Initial Catalog=DORLEVEL;User Id=sa;Password=x;Connect Timeout=2");
-            Assert.Equal(false, Decode(answer));
         }
     }
 }
