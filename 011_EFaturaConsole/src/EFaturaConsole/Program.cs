@@ -3,7 +3,6 @@ using EFaturaContracts;
 using EFaturaContracts.Result;
 using Microsoft.Win32;
 using Dorlevel.EFatura.DataObjects.Utility;
-using Dorlevel.Framework.DataUtils;
 using Dorlevel.Framework.Service.Client;
 using Dorlevel.Framework.SsoService.SsoContracts.DTO;
 using Dorlevel.Framework.SsoService.SsoContracts.Interfaces;

@@ -44,5 +44,18 @@ namespace Dorlevel.Framework.SsoService.SsoContracts.Interfaces
 
         [OperationContract]
 		CheckLoginResponse CheckLogin(CheckLoginRequest request);
+
+		/// <summary>
+		/// The service's own settings, among them the proxy clients go out through.
+		/// </summary>
+		[OperationContract]
+		GetServiceSettingsResponse GetServiceConfiguration();
+
+		/// <summary>
+		/// Whether the licence holds the module for the company with tax number vno; Success when
+		/// it does.
+		/// </summary>
+		[OperationContract]
+		BaseResponse CheckModuleDetail(int appId, int moduleNo, string vno);
 	}
 }

@@ -1,0 +1,8 @@
+namespace Dorlevel.Framework.Service
+{
+    [System.Runtime.InteropServices.ComVisible(false)]
+    public enum NServiceCallStatus
+    {
+        OK
+    }
+}

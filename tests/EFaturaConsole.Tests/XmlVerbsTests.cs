@@ -1,0 +1,87 @@
+using System.IO;
+using System.Xml.Linq;
+using EFaturaContracts;
+using EFaturaContracts.Result;
+using Xunit;
+using static EFaturaConsole.Tests.ConsoleProcess;
+
+namespace EFaturaConsole.Tests
+{
+    /// <summary>
+    /// Rendering and Schematron validation of a UBL-TR invoice.
+    /// </summary>
+    public class XmlVerbsTests
+    {
+        [Fact]
+        public void Render_UsesTheDocumentsStylesheetWithItsExsltFunctions()
+        {
+            var html = Text(Run("render", Data("invoice.xml"), Data("invoice.xslt")));
+            Assert.Contains("<h1 id=\"number\">GIB-2024000000001</h1>", html);
+            Assert.Contains("<p id=\"largest-line\">150</p>", html);
+            Assert.Contains("<p id=\"customer\">Örnek Ticaret Ltd. Şti.</p>", html);
+            Assert.Contains("charset=windows-1254", html);
+        }
+
+        [Fact]
+        public void Render_FallsBackToTheGeneralViewWhenTheStylesheetFails()
+        {
+            var html = Text(Run("render", Data("invoice.xml"), Data("missing.xslt")));
+            Assert.Contains("<title>e-Fatura</title>", html);
+            Assert.Contains("<td>Dorlevel Yazılım A.Ş.</td>", html);
+            Assert.Contains("<td>236.00 TRY</td>", html);
+            Assert.Contains("Teslimat depodan yapılacaktır.<br>Ödeme 30 gün içindedir.<br>", html);
+        }
+
+        [Fact]
+        public void RenderXslt_WritesTheViewToTheGivenFile()
+        {
+            var html = Path.GetTempFileName();
+            Assert.Equal("1", Run("renderxslt", Data("invoice.xml"), Data("invoice.xslt"), html));
+            Assert.Contains("<p id=\"payable\">236.00</p>", File.ReadAllText(html));
+            Assert.Equal("0", Run("renderxslt", Data("invoice.xml"), Data("missing.xslt"), html));
+            File.Delete(html);
+        }
+
+        [Fact]
+        public void Validate_ReportsEachFailedAssertionOfAnInvalidDocument()
+        {
+            Assert.Equal("", Text(Run("Validate", Data("invoice.xml"), Data("schematron.xslt"))));
+
+            XNamespace cbc = "urn:oasis:names:specification:ubl:schema:xsd:CommonBasicComponents-2";
+            var invoice = XDocument.Load(Data("invoice.xml"));
+            invoice.Root.Element(cbc + "UUID").Remove();
+            invoice.Root.Element(cbc + "LineCountNumeric").Value = "3";
+            var invalid = Path.GetTempFileName();
+            invoice.Save(invalid);
+            Assert.Equal(new[] { "UUID (ETTN) 36 karakter olmalıdır.", "LineCountNumeric fatura satırı sayısına eşit olmalıdır." },
+                Text(Run("Validate", invalid, Data("schematron.xslt"))).Split('\n'));
+            File.Delete(invalid);
+        }
+
+        [Theory]
+        [InlineData()]
+        [InlineData("unknownVerb")]
+        [InlineData("getdeviceinfo")]
+        [InlineData("getdeviceinfobypassword")]
+        [InlineData("getslotInfo", "lib", "1234")]
+        [InlineData("getlibraryinfo")]
+        [InlineData("signdata", "data")]
+        [InlineData("render", "invoice.xml")]
+        [InlineData("renderxslt", "invoice.xml", "invoice.xslt")]
+        [InlineData("getProxy", "extra")]
+        [InlineData("hasModule")]
+        [InlineData("Validate", "invoice.xml")]
+        public void WrongArguments_AreRefused(params string[] args)
+        {
+            Assert.Equal("Wrong type of arguments", Run(args));
+        }
+
+        [Fact]
+        public void CheckModuleDetail_WithWrongArguments_AnswersAnErrorResult()
+        {
+            var result = (BaseResult)Decode(Run("checkModuleDetail", "89"));
+            Assert.Equal(ResultCodes.Error, result.ResultCode);
+            Assert.Equal("Wrong type of arguments", result.ResultMessage);
+        }
+    }
+}
