@@ -13,6 +13,9 @@ using AlvoDex.Shared.Enums;
 using AlvoDex.Tiger.Model;
 using Capifirm = AlvoDex.Tiger.Model.CapiFirm;
 using static AlvoDex.AppHelper;
+using Action = System.Action;
+using AppRight = AlvoDex.Shared.Enums.AppRight;
+using ConfigTypes = AlvoDex.Shared.Enums.ConfigTypes;
 
 namespace AlvoDex
 {
@@ -50,7 +53,7 @@ namespace AlvoDex
             var validExeNames = new[] { "LENGINE3", "LMAINENG2" };
             try
             {
-                var dorleVelProcess = Process.GetProcesses().FirstOrDefault(proc => validExeNames.Contains(proc.ProcessName));
+                var dorleVelProcess = validExeNames.SelectMany(Process.GetProcessesByName).FirstOrDefault();
             }
             catch (InvalidOperationException ex)
             {
@@ -66,7 +69,7 @@ namespace AlvoDex
         public string getDorlevelVersion()
         {
             dynamic KernelInstance;                   //NETOPENX50 nesnesine bağlanır
-            KernelInstance = Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("65EB3876-89FF-459F-BF24-02E8DD7F2DB2")));
+            KernelInstance = new NetOpenX50.Kernel();
             return KernelInstance.Version;
         }
 

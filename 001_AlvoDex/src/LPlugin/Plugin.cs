@@ -56,4 +56,6 @@ namespace LPlugin
         [return: MarshalAs(UnmanagedType.BStr)]
         string GetConfig([In, MarshalAs(UnmanagedType.BStr)] string request);
     }
+
+    public interface LogoPluginHost : ILogoPluginHost { }
 }

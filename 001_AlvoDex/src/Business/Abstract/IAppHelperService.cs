@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using AlvoDex.Enums;
 using AlvoDex.Model;
 using AlvoDex.Model.ClientModels;
 

@@ -1,6 +1,5 @@
 using AlvoDex.Model;
 using AlvoDex.Model.ClientModels;
-using AlvoDex.Model.Logo;
 using AlvoDex.Model.Results;
 
 namespace AlvoDex.Business.Abstract

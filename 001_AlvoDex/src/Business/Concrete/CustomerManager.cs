@@ -84,7 +84,7 @@ namespace AlvoDex.Business.Concrete
                 {
                     // The lookup value arrives URL-encoded and is decoded before its quotes are
                     // doubled. A null decode result matches an empty code.
-                    var code = RestSharp.Contrib.HttpUtility.UrlDecode(result.result_Data);
+                    var code = System.Net.WebUtility.UrlDecode(result.result_Data);
                     // The tax number falls back to TCKIMLIKNO when VERGI_NUMARASI is empty or
                     // NULL. The outer join keeps customers that have no TBLCASABITEK row.
                     query = "select cas.CARI_KOD as CODE,ISNULL(NULLIF(cas.VERGI_NUMARASI,''),EK.TCKIMLIKNO) as TAXNR ,cas.CARI_TEL as TELNRS1,cas.EMAIL as EMAILADDR,dbo.TRK(cas.CARI_ISIM) as DEFINITION_ from TBLCASABIT cas left outer join TBLCASABITEK EK ON cas.CARI_KOD = EK.CARI_KOD  where  dbo.TRK(cas.CARI_KOD) =N'" + (code ?? "").Replace("'", "''") + "'";
@@ -221,7 +221,7 @@ namespace AlvoDex.Business.Concrete
             List<string> filters = new List<string>();
             string tempFilters = "";
             string query = "";
-            var appName = Business.Concrete.Logic.GetAppName();
+            var appName = Logic.GetAppName();
             try
             {
                 int currencyType = 0;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using AlvoDex.Business.Abstract;
-using AlvoDex.Helpers.Services;
-using AlvoDex.Model.Helpers;
 using AlvoDex.Services;
 
 namespace AlvoDex.Business.Concrete
@@ -105,7 +103,7 @@ namespace AlvoDex.Business.Concrete
                     }
                     foreach (var parameter in Params)
                     {
-                        cmd.Parameters.AddWithValue("@" + parameter.Key, parameter.Value);
+                        cmd.Parameters.AddWithValue(parameter.Key, parameter.Value);
                     }
                    
                     

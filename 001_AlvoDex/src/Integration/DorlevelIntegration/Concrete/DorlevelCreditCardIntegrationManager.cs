@@ -24,6 +24,8 @@ namespace AlvoDex.Integration.DorlevelIntegration.Concrete
     /// </summary>
     public class DorlevelCreditCardIntegrationManager : IDorlevelCreditCardIntegrationService
     {
+        public IResult updateIntegrationFromApi(int orderId, string accessToken, string serviceUrl, bool isSuccess, string ReturnResult, string DBErrorDesc, string ErrorCode, string ErrorDesc, string ErpFisNo)
+            => CreditCardOperations.updateIntegrationFromApi(orderId, accessToken, serviceUrl, isSuccess, ReturnResult, DBErrorDesc, ErrorCode, ErrorDesc, ErpFisNo);
 
 
         /// <summary>
@@ -435,22 +437,23 @@ namespace AlvoDex.Integration.DorlevelIntegration.Concrete
             {
                 // These releases run on every exit path. The kernel is released last, after
                 // FreeDorlevelLibrary and after the objects created from it.
-                if (dekomas != null)
+                if (dekomas != null && Marshal.IsComObject(dekomas))
                 {
                     Marshal.ReleaseComObject(dekomas);
                 }
 
-                if (dekontLine != null)
+                if (dekontLine != null && Marshal.IsComObject(dekontLine))
                 {
                     Marshal.ReleaseComObject(dekontLine);
                 }
 
-                if (company != null)
+                if (company != null && Marshal.IsComObject(company))
                 {
                     Marshal.ReleaseComObject(company);
                 }
                 kernel.FreeDorlevelLibrary();
-                Marshal.ReleaseComObject(kernel);
+                if (Marshal.IsComObject(kernel))
+                    Marshal.ReleaseComObject(kernel);
             }
 
             return integrationResultModel;

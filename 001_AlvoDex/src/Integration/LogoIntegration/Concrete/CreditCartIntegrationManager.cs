@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text;
 using AlvoDex.Business.Abstract;
 using AlvoDex.Business.Concrete;
-using AlvoDex.DataAccess.Concrete;
 using AlvoDex.Helper;
 using AlvoDex.Integration.LogoIntegration.Abstract;
 using AlvoDex.LogoApp.Models;

@@ -1,0 +1,8 @@
+namespace AlvoDex
+{
+    public static class Constants
+    {
+        public const string TigerRestServiceFinalVersion = "v1";
+        public const string NetOpenXRestServiceFinalVersion = "v1";
+    }
+}
