@@ -18,7 +18,15 @@ case "${1:-}" in
     dotnet build 010_DorlevelEFaturaDataObjects/src/EFaturaDbConsole/EFaturaDbConsole.csproj -nologo -v q >&2
     shift; mono 010_DorlevelEFaturaDataObjects/src/EFaturaDbConsole/bin/Debug/net48/EFaturaDbConsole.exe "$@"
     ;;
+  EFaturaConsole)
+    dotnet build 011_EFaturaConsole/EFaturaConsole.csproj -nologo -v q >&2
+    export $(bash stubs/SoftHsm/make-token.sh | grep ^SOFTHSM2_CONF=)
+    shift; mono 011_EFaturaConsole/bin/Debug/net48/EFaturaConsole.exe "$@"
+    ;;
+  AlvoDex)
+    shift; exec stubs/LogoPluginHost/run-alvodex.sh "$@"
+    ;;
   *)
-    echo "usage: ./run.sh ServiceSettings | EFaturaDbConsole <verb> <args...>"; exit 2
+    echo "usage: ./run.sh ServiceSettings | EFaturaDbConsole <verb> <args...> | EFaturaConsole <verb> <args...> | AlvoDex tiger|dorlevel [port]"; exit 2
     ;;
 esac

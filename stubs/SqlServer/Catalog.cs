@@ -81,8 +81,12 @@ public static class Functions
 {
     static string Now() => Dates.Format(DateTime.Now);
 
-    public static void Register(SqliteConnection c, Dictionary<string, object> context)
+    public static void Register(SqliteConnection c, Dictionary<string, object> context, int spid)
     {
+        c.CreateFunction("SPID", () => (long)spid);
+        // dbo.TRK, the ERP database's Turkish-text function: the stand-in keeps text as Unicode,
+        // so it is the text itself.
+        c.CreateFunction("TRK", (string s) => s);
         c.CreateFunction("SQLTYPEID", (string d) => Catalog.TypeId(d));
         c.CreateFunction("SQLMAXLENGTH", (string d) => Catalog.MaxLength(d));
         c.CreateFunction("SQLBASETYPE", (string d) => Catalog.BaseType(d));

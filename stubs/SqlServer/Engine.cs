@@ -54,7 +54,8 @@ public class Server
         using var c = new SqliteConnection($"Data Source={PathOf(db)};Pooling=False");
         c.Open();
         using var cmd = c.CreateCommand();
-        cmd.CommandText = "PRAGMA journal_mode=WAL; CREATE TABLE IF NOT EXISTS __procedures(name TEXT PRIMARY KEY COLLATE NOCASE, definition TEXT)";
+        cmd.CommandText = "PRAGMA journal_mode=WAL; CREATE TABLE IF NOT EXISTS __procedures(name TEXT PRIMARY KEY COLLATE NOCASE, definition TEXT);" +
+            "CREATE TABLE IF NOT EXISTS __views(name TEXT PRIMARY KEY COLLATE NOCASE, definition TEXT)";
         cmd.ExecuteNonQuery();
     }
 }
@@ -74,6 +75,9 @@ public class Session : INameContext, IDisposable
     readonly Dictionary<string, object> _context = new(StringComparer.OrdinalIgnoreCase);
     readonly Dictionary<int, (string, string)> _prepared = new();
 
+    static int _sessions;
+    readonly int _spid = Interlocked.Increment(ref _sessions) + 50;
+
     public Session(Server server, string database)
     {
         _server = server;
@@ -88,7 +92,7 @@ public class Session : INameContext, IDisposable
         Database = _server.Databases().FirstOrDefault(d => d.Equals(database, StringComparison.OrdinalIgnoreCase)) ?? database.ToUpperInvariant();
         _conn = new SqliteConnection($"Data Source={_server.PathOf(Database)};Pooling=False;Default Timeout=30");
         _conn.Open();
-        Functions.Register(_conn, _context);
+        Functions.Register(_conn, _context, _spid);
         _attached.Clear();
         Run("PRAGMA busy_timeout=30000");
         Run("CREATE TEMP TABLE sys_databases_all(name TEXT, database_id INTEGER, collation_name TEXT)");
@@ -101,6 +105,22 @@ public class Session : INameContext, IDisposable
             _attached.Add(db);
         }
         foreach (var schema in _attached.Prepend("main")) Catalog.CreateViews(_conn, schema);
+        var views = new List<string>();
+        using (var cmd = Command("SELECT definition FROM main.__views", null))
+        using (var reader = cmd.ExecuteReader())
+            while (reader.Read()) views.Add(reader.GetString(0));
+        foreach (var view in views) CreateView(view);
+    }
+
+    /// <summary>A database's views are kept as their T-SQL and made TEMP views of each session that
+    /// uses the database: SQLite's own views may not reach other databases, and the session's
+    /// functions (@@SPID) must be its own.</summary>
+    void CreateView(string definition)
+    {
+        var sql = Rewriter.Translate(Lexer.Read(definition), this);
+        sql = System.Text.RegularExpressions.Regex.Replace(sql, @"^\s*CREATE\s+VIEW", "CREATE TEMP VIEW", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+        try { Run(sql); }
+        catch (SqliteException e) { throw Map(e, sql); }
     }
 
     void Run(string sql, params (string, object)[] ps)
@@ -291,6 +311,15 @@ public class Session : INameContext, IDisposable
         if (sig.Count == 0) return;
         string first = sig[0].Upper;
 
+        if (first == "CREATE" && sig.Count > 2 && sig[1].Is("VIEW"))
+        {
+            var definition = string.Concat(tokens.Select(t => t.Text));
+            CreateView(definition);
+            Run("INSERT OR REPLACE INTO main.__views(name, definition) VALUES ($n, $d)", ("$n", sig[2].Name.Split('.').Last()), ("$d", definition));
+            outcomes.Add(new CountOutcome(0, false));
+            return;
+        }
+
         if (first == "CREATE" && sig.Count > 2 && sig[1].Is("DATABASE"))
         {
             _server.CreateDatabase(sig[2].Name);
@@ -467,32 +496,32 @@ public class Session : INameContext, IDisposable
     static (List<(string Name, List<Token> Default)>, string) Procedure(string definition)
     {
         var tokens = Lexer.Read(definition);
-        var list = new List<(string, List<Token>)>();
         int k = 0, seen = 0;
         while (k < tokens.Count && seen < 3) { if (tokens[k].Kind != Tok.Space) seen++; k++; }
+        // Parameters run to the AS outside parentheses; a list in parentheses separates at depth 1.
+        int firstSig = k;
+        while (firstSig < tokens.Count && tokens[firstSig].Kind == Tok.Space) firstSig++;
+        int separatorDepth = firstSig < tokens.Count && tokens[firstSig].Is("(") ? 1 : 0;
+        var items = new List<List<Token>>();
+        var current = new List<Token>();
         int depth = 0;
-        string current = null;
-        List<Token> def = null;
         for (; k < tokens.Count; k++)
         {
             var t = tokens[k];
-            if (t.Is("(")) depth++;
-            if (t.Is(")")) depth--;
-            if (depth <= 0 && t.Is("AS")) break;
-            if (t.Kind == Tok.Var && (depth == 0 || depth == 1) && current == null) { current = t.Text; def = new List<Token>(); continue; }
-            if (current != null && (depth == 0 || (depth == 1 && !t.Is(")"))) && t.Is(","))
-            {
-                list.Add((current, Trim(def))); current = null; continue;
-            }
-            if (current != null && def != null)
-            {
-                if (t.Is("=") && depth <= 1) { def.Clear(); def.Add(new Token(Tok.Space, "")); continue; }
-                if (def.Count > 0 && def[0].Text == "" && !(t.Is("OUTPUT") || t.Is("OUT") || t.Is("READONLY"))) def.Add(t);
-            }
+            if (depth == 0 && t.Is("AS")) break;
+            if (t.Is("(")) { depth++; if (depth == separatorDepth) continue; }
+            if (t.Is(")")) { depth--; if (depth < separatorDepth) continue; }
+            if (depth == separatorDepth && t.Is(",")) { items.Add(current); current = new List<Token>(); continue; }
+            if (t.Kind != Tok.Space) current.Add(t);
         }
-        if (current != null) list.Add((current, Trim(def)));
+        items.Add(current);
+        var list = new List<(string, List<Token>)>();
+        foreach (var item in items.Where(i => i.Count > 0 && i[0].Kind == Tok.Var))
+        {
+            int eq = item.FindIndex(x => x.Is("="));
+            var def = eq < 0 ? new List<Token>() : item.Skip(eq + 1).Where(x => !(x.Is("OUTPUT") || x.Is("OUT") || x.Is("READONLY"))).ToList();
+            list.Add((item[0].Text, def));
+        }
         return (list, string.Concat(tokens.Skip(k + 1).Select(t => t.Text)));
-
-        static List<Token> Trim(List<Token> d) => d == null || d.Count == 0 || d[0].Text != "" ? new List<Token>() : d.Skip(1).Where(x => !x.Is(")")).ToList();
     }
 }

@@ -146,7 +146,7 @@ public static class Rewriter
                     "@@ROWCOUNT" => new Token(Tok.Ident, "changes()"),
                     "@@VERSION" => new Token(Tok.Str, "'SQL Server stand-in over SQLite'"),
                     "@@TRANCOUNT" => new Token(Tok.Num, ctx.TranCount.ToString()),
-                    "@@SPID" => new Token(Tok.Num, Environment.CurrentManagedThreadId.ToString()),
+                    "@@SPID" => new Token(Tok.Ident, "SPID()"),
                     "@@ERROR" => new Token(Tok.Num, "0"),
                     "@@SERVERNAME" => new Token(Tok.Str, "'" + Environment.MachineName + "'"),
                     _ => tok

@@ -13,9 +13,10 @@ namespace TalroVia.Attributes
         protected string[] searchColumns;
 
         /// <summary>
-        /// Search columns are optional, so SearchColumns is null when they are not given.
+        /// Search columns are optional, given as a list or one by one; SearchColumns is empty when
+        /// none are given.
         /// </summary>
-        public NtMblTableAttribute(string _TableName, string _UniqueColumn, string[] _SearchColumns = null) : base(_TableName)
+        public NtMblTableAttribute(string _TableName, string _UniqueColumn, params string[] _SearchColumns) : base(_TableName)
         {
             this.uniqueColumn = _UniqueColumn;
             this.searchColumns = _SearchColumns;

@@ -153,7 +153,7 @@ namespace TalroVia.Helpers
                 return builder.UserID;
 
             // On MS SQL, the registry user name takes precedence over the connection string.
-            var key = Registry.LocalMachine.OpenSubKey(@"Software\WOW6432Node\Dorlevel\9.0\Ticari");
+            var key = RegistryHelper.OpenSubKey(@"Software\WOW6432Node\Dorlevel\9.0\Ticari");
             if ( key.isAssigned() )
                 return key.GetValue("VeriTabaniKullanicisi", null).ToString();
             
@@ -165,7 +165,7 @@ namespace TalroVia.Helpers
         /// </summary>
         private bool VTGuvenlikEnabled()
         {
-            var key = Registry.LocalMachine.OpenSubKey(@"Software\WOW6432Node\Dorlevel\9.0\Ticari");
+            var key = RegistryHelper.OpenSubKey(@"Software\WOW6432Node\Dorlevel\9.0\Ticari");
             if (key.isAssigned())
                 return key.GetValue("VeriTabaniKullanicisi", null).ToString() == "TEMELSET";
 

@@ -269,7 +269,7 @@ namespace TalroVia.Helpers
         {
             // The path is built from the x64 service folder. The process gets no extra working
             // directory.
-            return StartProcess(UtilityExtentions.GetServiceX64FolderPath() + "\\" + cns_DorlevelRestServiceName, "") > 0;
+            return StartProcess(Path.Combine(UtilityExtentions.GetServiceX64FolderPath(), cns_DorlevelRestServiceName), "") > 0;
         }
 
         /// <summary>

@@ -33,16 +33,16 @@ namespace TalroVia.Helpers
             }
         }
 
-        public static Document PrepareTableAndColumns(List<PdfTableColumn> columnList, double pFontSize = 7)
+        public static Document PrepareTableAndColumns(List<PdfTableColumn> columnList, double fontSize = 7)
         {
             Document document = new Document();
             var rowStyle = document.Styles.AddStyle("rowStyle", "Normal");
             rowStyle.Font.Name = "Times New Roman";
-            rowStyle.Font.Size = pFontSize;
+            rowStyle.Font.Size = fontSize;
             rowStyle.ParagraphFormat.PageBreakBefore = false;
             var headerStyle = document.Styles.AddStyle("headerStyle", "Normal");
             headerStyle.Font.Name = "Times New Roman";
-            headerStyle.Font.Size = pFontSize;
+            headerStyle.Font.Size = fontSize;
             headerStyle.Font.Bold = false;
             headerStyle.ParagraphFormat.PageBreakBefore = false;
 

@@ -22,22 +22,22 @@ namespace TalroVia.Helpers
         private static SSOLicenseInfo _LicenceInfo = null;
         private static string ReadRegisterySsoTcpUri()
         {
-            RegistryKey rk = Registry.LocalMachine.OpenSubKey(@"Software\WOW6432Node\Dorlevel\10.0");
+            var rk = RegistryHelper.OpenSubKey(@"Software\WOW6432Node\Dorlevel\10.0");
 
             if (UtilityExtentions.isAssigned(rk))
                 return rk.GetValue("Sso", null).ToString();
 
-            rk = Registry.LocalMachine.OpenSubKey(@"Software\WOW6432Node\Dorlevel\9.0");
+            rk = RegistryHelper.OpenSubKey(@"Software\WOW6432Node\Dorlevel\9.0");
 
             if (UtilityExtentions.isAssigned(rk))
                 return rk.GetValue("Sso", null).ToString();
 
-            rk = Registry.LocalMachine.OpenSubKey(@"Software\WOW6432Node\Dorlevel\8.0");
+            rk = RegistryHelper.OpenSubKey(@"Software\WOW6432Node\Dorlevel\8.0");
 
             if (UtilityExtentions.isAssigned(rk))
                 return rk.GetValue("Sso", null).ToString();
 
-            rk = Registry.LocalMachine.OpenSubKey(@"Software\WOW6432Node\Dorlevel\7.0");
+            rk = RegistryHelper.OpenSubKey(@"Software\WOW6432Node\Dorlevel\7.0");
 
             if (UtilityExtentions.isAssigned(rk))
                 return rk.GetValue("Sso", null).ToString();

@@ -41,15 +41,15 @@ namespace TalroVia.Helpers
 
         /// <summary>
         /// Reads the install root from the 32-bit registry view under HKLM. A missing key, a
-        /// missing value or any error gives "", so the path helpers below return a bare suffix such
-        /// as "\Servis" instead of throwing.
+        /// missing value or any error gives "", so the path helpers below return a bare relative
+        /// path such as "Servis" instead of throwing.
         /// </summary>
         public static string GetDorlevelKokDizin()
         {
             string kokDizin = "";
             try
             {
-                using (RegistryKey netsus18Reg = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\WOW6432Node\Dorlevel\9.0"))
+                using (var netsus18Reg = RegistryHelper.OpenSubKey(@"SOFTWARE\WOW6432Node\Dorlevel\9.0"))
                 {
                     if (netsus18Reg != null)
                     {
@@ -75,19 +75,19 @@ namespace TalroVia.Helpers
         }
         public static string GetServiceFolderPath()
         {
-            return GetDorlevelKokDizin() + @"\Servis";
+            return Path.Combine(GetDorlevelKokDizin(), "Servis");
         }
         public static string GetTemelsetFolderPath()
         {
-            return GetDorlevelKokDizin() + @"\Temelset";
+            return Path.Combine(GetDorlevelKokDizin(), "Temelset");
         }
         public static string GetMobilNotificationFileFolderPath()
         {
-            return GetTemelsetFolderPath() + @"\MobilBildirim";
+            return Path.Combine(GetTemelsetFolderPath(), "MobilBildirim");
         }
         public static string GetServiceX64FolderPath()
         {
-            return GetServiceFolderPath() + @"\x64";
+            return Path.Combine(GetServiceFolderPath(), "x64");
         }
 
         /// <summary>
@@ -183,6 +183,11 @@ namespace TalroVia.Helpers
             return false;
         }
 
+        public static bool isFALSE(this bool value)
+        {
+            return !value;
+        }
+
         public static bool isEmptyList(this IList tmp)
         {
             if (tmp == null || tmp.Count == 0)
@@ -273,7 +278,7 @@ namespace TalroVia.Helpers
         /// Matches on the simple type name, not on type identity. Returns null when the attribute
         /// is absent.
         /// </summary>
-        public static NtMblTableAttribute GetTableAttribute(System.Type type)
+        public static NtMblTableAttribute GetTableAttribute(this System.Type type)
         {
             object[] attribs = type.GetCustomAttributes(false);
             foreach (var item in attribs)
@@ -291,7 +296,7 @@ namespace TalroVia.Helpers
         /// the given type, then City on Address's property type. A missing middle segment throws
         /// NtMblException 500. A missing last segment returns null.
         /// </summary>
-        public static PropertyInfo GetPropertyInfoOfClass(System.Type type, string propertyName)
+        public static PropertyInfo GetPropertyInfoOfClass(this System.Type type, string propertyName)
         {
             if (propertyName.Contains("."))
             {
@@ -390,7 +395,7 @@ namespace TalroVia.Helpers
         /// Last10, Today and unknown values return the input date unchanged. AddMonths clamps to
         /// the end of the month: Monthly from 31 March gives 28 or 29 February.
         /// </summary>
-        public static DateTime GetStartDateOfTransactionsPeriod(DateTime date, TransactionsPeriod periodType)
+        public static DateTime GetStartDateOfTransactionsPeriod(this DateTime date, TransactionsPeriod periodType)
         {
             switch (periodType)
             {
@@ -464,7 +469,7 @@ namespace TalroVia.Helpers
         /// <summary>
         /// Yearly from 29 February gives 28 February of the previous year.
         /// </summary>
-        public static DateTime GetStartDateOfDashboardPeriod(DateTime date, DashboardPeriod periodType)
+        public static DateTime GetStartDateOfDashboardPeriod(this DateTime date, DashboardPeriod periodType)
         {
             switch (periodType)
             {

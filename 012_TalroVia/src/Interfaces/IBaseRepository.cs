@@ -9,7 +9,7 @@ namespace TalroVia.Interfaces
     /// </summary>
     public interface IBaseRepository
     {
-        IEnumerable<Object> ExecuteCustomSQL(string _SQL);
+        IEnumerable<dynamic> ExecuteCustomSQL(string _SQL);
 
         void SetNetSession(NetContextInfo PDorlevelSessionInfo);
 

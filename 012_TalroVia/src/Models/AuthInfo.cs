@@ -1,4 +1,3 @@
-using TalroVia.Enums;
 using TalroVia.Helpers;
 using System.Text.Json.Nodes;
 using System.Text.Json.Serialization;

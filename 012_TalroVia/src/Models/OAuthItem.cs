@@ -1,7 +1,6 @@
 using NetOpenX.Rest.Core.Helper;
 using TalroVia.Helpers;
 using TalroVia.Repositories;
-using static TalroVia.Helpers.Localization;
 
 namespace TalroVia.Models
 {

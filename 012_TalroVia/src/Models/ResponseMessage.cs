@@ -1,4 +1,3 @@
-using TalroVia.Client.Base;
 
 namespace TalroVia.Models;
 

@@ -1,10 +1,10 @@
-using TalroVia.Base;
 using System.Reflection.Metadata;
 using Serilog;
 using System.Text.Json.Serialization;
 using System.Text.Json;
 using System.ComponentModel.DataAnnotations;
 using TalroVia.Helpers;
+using Microsoft.Extensions.Configuration;
 
 namespace TalroVia.Models
 {
@@ -19,10 +19,19 @@ namespace TalroVia.Models
         public int MaxThreadCount { get; set; }
         public int MinThreadCount { get; set; }
         public int QueueIdleTime { get; set; }
+        /// <summary>
+        /// appsettings.json names the two time-outs as ServiceSettings writes them.
+        /// </summary>
+        [ConfigurationKeyName("AccessTokenTimeOutAsMinutes")]
         public int AccessTokenTimeOut { get; set; }
+        [ConfigurationKeyName("RefreshTokenTimeOutAsMinutes")]
         public int RefreshTokenTimeOut { get; set; }
         public bool LogErrors { get; set; }
         public bool LogInfo { get; set; }
+        /// <summary>
+        /// ServiceSettings calls the verbose switch LogTrace.
+        /// </summary>
+        [ConfigurationKeyName("LogTrace")]
         public bool LogVerbose { get; set; }
         public bool LogDebug { get; set; }
         public bool LogWarning { get; set; }

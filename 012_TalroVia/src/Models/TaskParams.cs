@@ -15,7 +15,7 @@ public class TaskParams
     /// Keys are case-sensitive strings, and any key other than id and dto may hold null.
     /// </summary>
     Hashtable parameterList = new Hashtable();
-    public object Get(string key)
+    public dynamic Get(string key)
     {
         if (parameterList.ContainsKey(key))
             return parameterList[key];

@@ -23,7 +23,7 @@ namespace TalroVia.Repositories
             Id = Id?.Replace("'", "''");
 
             string SQL = "(SELECT ";
-            if (PeriodType == TransactionsPeriod.Last5)
+            if (PeriodType == TransactionsPeriod.Last10)
             {
                 SQL += "* FROM (SELECT " +
                     DBTopRows(10, TopRowPos.trpSelect);
@@ -89,7 +89,7 @@ namespace TalroVia.Repositories
             }
 
 
-            if (PeriodType == TransactionsPeriod.Last5)
+            if (PeriodType == TransactionsPeriod.Last10)
             {
                 SQL += "ORDER BY A.TARIH DESC\r\n" +
                     DBTopRows(10, TopRowPos.trpOrder) + ") A WHERE 1=1 " +

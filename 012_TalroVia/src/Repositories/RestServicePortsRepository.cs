@@ -1,7 +1,5 @@
 using Dapper;
 using Microsoft.Data.SqlClient;
-using TalroVia.Enums;
-using TalroVia.Exceptions;
 using TalroVia.Helpers;
 using TalroVia.Interfaces;
 using TalroVia.Models;

@@ -1,5 +1,4 @@
 using Dapper;
-using TalroVia.Enums;
 using TalroVia.Helpers;
 using TalroVia.Interfaces;
 using TalroVia.Models;

@@ -1,5 +1,4 @@
 using Dapper;
-using TalroVia.Enums;
 using TalroVia.Helpers;
 using TalroVia.Interfaces;
 using TalroVia.Models;
@@ -181,7 +180,7 @@ namespace TalroVia.Repositories
                     var documentId = long.TryParse(Id, out var docId) ? docId.ToString() : "NULL";
                     var query = $"SELECT PDF_FILENAME FROM {DBTableName("DORLEVEL", "TBLMOBILNOTIFICATION")} " +
                         $"WHERE SSOUSERID={pSSOUserId.ToString()} AND COMPANY='{company}' " +
-                        $"	AND NOTIF_TYPE = {((int)NotificationType.WorkFlow).ToString()} AND DOCUMENT_ID={documentId}";
+                        $"	AND NOTIF_TYPE = {((int)NotificationType.Workflow).ToString()} AND DOCUMENT_ID={documentId}";
                     var _readData = ExecuteCustomSQL(query);
                     if (_readData.isAssigned() && _readData.Count() > 0)
                     {

@@ -1,8 +1,6 @@
 using Asp.Versioning;
-using EdoksHelper.Helpers;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
-using TalroVia.CustomMiddlewares;
 using TalroVia.Helpers;
 using TalroVia.Interfaces;
 using TalroVia.Models;

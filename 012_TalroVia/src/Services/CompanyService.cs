@@ -107,7 +107,7 @@ namespace TalroVia.Services
         {
             InitService(taskParams);
 
-            DataTable _companyInfoTable = _companyRepository.GetCompanyInfoTable();
+            string _companyInfoTable = _companyRepository.GetCompanyInfoTable();
 
             CompanyInfoResponse _response = new CompanyInfoResponse() 
             { 

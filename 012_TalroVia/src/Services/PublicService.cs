@@ -2,13 +2,8 @@ using Microsoft.AspNetCore.Authorization;
 using TalroVia.Helpers;
 using TalroVia.Interfaces;
 using TalroVia.Models;
-using TalroVia.Models.Base;
-using TalroVia.Models.User;
-using TalroVia.WebService64BitDorlevelMobile;
 using static TalroVia.Services.GlobalValues;
-using static TalroVia.Interfaces.IBaseValidator;
 using Microsoft.Extensions.Primitives;
-using TalroVia.Interfaces.BusinessValidator;
 
 namespace TalroVia.Services
 {

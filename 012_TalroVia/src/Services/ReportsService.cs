@@ -3,10 +3,8 @@ using Microsoft.AspNetCore.Mvc;
 using TalroVia.Helpers;
 using TalroVia.Interfaces;
 using TalroVia.Models;
-using TalroVia.Models.Orders;
 using TalroVia.Models.Reports;
 using System.Linq.Dynamic.Core;
-using static TalroVia.Interfaces.IBaseValidator;
 using static TalroVia.Services.GlobalValues;
 
 namespace TalroVia.Services

@@ -1,5 +1,4 @@
 using Microsoft.AspNetCore.Mvc;
-using TalroVia.Exceptions;
 using TalroVia.Helpers;
 using TalroVia.Interfaces;
 using TalroVia.Models;

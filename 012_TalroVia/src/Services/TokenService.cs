@@ -1,7 +1,6 @@
 using Asp.Versioning;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.IdentityModel.Tokens;
-using TalroVia.Enums;
 using TalroVia.Helpers;
 using TalroVia.Interfaces;
 using TalroVia.Models;

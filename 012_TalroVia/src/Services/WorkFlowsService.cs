@@ -24,11 +24,11 @@ namespace TalroVia.Services
         public async Task<WorkFlowsGetResponse> Get(TaskParams taskParams)
         {
             InitService(taskParams);
-            string sql = Query.GenerateSelectQuery(typeof(WorkFlow), _WorkFlowsRepository.GetTableName(), validate: false);
+            string sql = Query.GenerateSelectQuery(typeof(WorkFlow), _WorkFlowsRepository.GetTableName(), false);
             var result = new WorkFlowsGetResponse() { Result = true, Data = _WorkFlowsRepository.GetWorkFlows(sql).ToArray() };
             if (Query.qpm.Count && result.Data.isAssigned())
             {
-                sql = Query.GenerateCountQuery(typeof(WorkFlow), _WorkFlowsRepository.GetTableName(), validate: true);
+                sql = Query.GenerateCountQuery(typeof(WorkFlow), _WorkFlowsRepository.GetTableName(), true);
                 var temp = _WorkFlowsRepository.ExecuteCustomSQL(sql);
                 if (temp.isAssigned() && temp.Count() > 0)
                     result.Count = temp.First()._COUNT;
