@@ -14,6 +14,19 @@ case "${1:-}" in
     [ -f out/TalroVia/appsettings.json ] || cp 012_TalroVia/appsettings.json out/TalroVia/
     cd out/ServiceSettings && gui mono ServiceSettings.exe
     ;;
+  TalroVia)
+    dotnet build 012_TalroVia/TalroVia.csproj -nologo -v q >&2
+    dotnet build stubs/RestService64/RestService64.csproj -nologo -v q >&2
+    (exec 3<>/dev/tcp/127.0.0.1/1433) 2>/dev/null || stubs/SqlServer/start.sh >&2
+    (exec 3<>/dev/tcp/127.0.0.1/8733) 2>/dev/null || stubs/SsoService/start.sh >&2
+    # The install folder: KokDizin (../Dorlevel from TalroVia's folder) holds the 64-bit helper.
+    mkdir -p out/TalroVia out/Dorlevel/Servis/x64 out/Dorlevel/Temelset/MobilBildirim
+    cp -r stubs/RestService64/bin/Debug/net10.0/. out/Dorlevel/Servis/x64/
+    [ -f out/TalroVia/appsettings.json ] && cp out/TalroVia/appsettings.json out/appsettings.kept
+    cp -r 012_TalroVia/bin/Debug/net10.0/. out/TalroVia/
+    [ -f out/appsettings.kept ] && mv out/appsettings.kept out/TalroVia/appsettings.json
+    cd out/TalroVia && exec dotnet TalroVia.dll
+    ;;
   EFaturaDbConsole)
     dotnet build 010_DorlevelEFaturaDataObjects/src/EFaturaDbConsole/EFaturaDbConsole.csproj -nologo -v q >&2
     shift; mono 010_DorlevelEFaturaDataObjects/src/EFaturaDbConsole/bin/Debug/net48/EFaturaDbConsole.exe "$@"
@@ -27,6 +40,6 @@ case "${1:-}" in
     shift; exec stubs/LogoPluginHost/run-alvodex.sh "$@"
     ;;
   *)
-    echo "usage: ./run.sh ServiceSettings | EFaturaDbConsole <verb> <args...> | EFaturaConsole <verb> <args...> | AlvoDex tiger|dorlevel [port]"; exit 2
+    echo "usage: ./run.sh TalroVia | ServiceSettings | EFaturaDbConsole <verb> <args...> | EFaturaConsole <verb> <args...> | AlvoDex tiger|dorlevel [port]"; exit 2
     ;;
 esac

@@ -34,6 +34,8 @@ builder.Services.AddApiVersioning(o =>
     o.AssumeDefaultVersionWhenUnspecified = true;
 }).AddMvc();
 
+string Bearer(HttpRequest request) => request.Headers.Authorization.ToString().Split(' ').LastOrDefault();
+
 builder.Services.AddAuthentication(JwtBearerDefaults.AuthenticationScheme).AddJwtBearer(o =>
 {
     o.TokenValidationParameters = new TokenValidationParameters
@@ -52,7 +54,7 @@ builder.Services.AddAuthentication(JwtBearerDefaults.AuthenticationScheme).AddJw
         // it, 101 when no session holds it.
         OnTokenValidated = context =>
         {
-            var token = ((JwtSecurityToken)context.SecurityToken).RawData;
+            var token = Bearer(context.Request);
             if (OAuthManager.Self.IsOldToken(token))
                 context.Fail("102");
             else if (OAuthManager.Self.CachedData(token) == null)
@@ -63,7 +65,7 @@ builder.Services.AddAuthentication(JwtBearerDefaults.AuthenticationScheme).AddJw
         // the language from the "lang" header and the reason from the body or WWW-Authenticate.
         OnChallenge = async context =>
         {
-            var bearer = context.Request.Headers.Authorization.ToString().Split(' ').LastOrDefault();
+            var bearer = Bearer(context.Request);
             var handler = new JwtSecurityTokenHandler();
             if (handler.CanReadToken(bearer))
                 context.Response.Headers["lang"] = handler.ReadJwtToken(bearer).Claims.FirstOrDefault(c => c.Type == "lang")?.Value;
