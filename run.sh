@@ -19,9 +19,12 @@ case "${1:-}" in
     dotnet build stubs/RestService64/RestService64.csproj -nologo -v q >&2
     (exec 3<>/dev/tcp/127.0.0.1/1433) 2>/dev/null || stubs/SqlServer/start.sh >&2
     (exec 3<>/dev/tcp/127.0.0.1/8733) 2>/dev/null || stubs/SsoService/start.sh >&2
-    # The install folder: KokDizin (../Dorlevel from TalroVia's folder) holds the 64-bit helper.
+    (exec 3<>/dev/tcp/127.0.0.1/5095) 2>/dev/null || stubs/PushNotification/start.sh >&2
+    # The install folder: KokDizin (../Dorlevel from TalroVia's folder) holds the 64-bit helper
+    # and the notification PDFs the ERP writes.
     mkdir -p out/TalroVia out/Dorlevel/Servis/x64 out/Dorlevel/Temelset/MobilBildirim
     cp -r stubs/RestService64/bin/Debug/net10.0/. out/Dorlevel/Servis/x64/
+    cp 012_TalroVia/sql/MobilBildirim/*.pdf out/Dorlevel/Temelset/MobilBildirim/
     [ -f out/TalroVia/appsettings.json ] && cp out/TalroVia/appsettings.json out/appsettings.kept
     cp -r 012_TalroVia/bin/Debug/net10.0/. out/TalroVia/
     [ -f out/appsettings.kept ] && mv out/appsettings.kept out/TalroVia/appsettings.json

@@ -20,6 +20,8 @@ LogMe.Logger = new LoggerConfiguration().MinimumLevel.Verbose()
 ConnectionHelper.Self.Init(configuration);
 LanguagesHelper.PrepareAndLoadLanguages();
 _ = OAuthManager.Self;
+// The PDF reports' fonts where the platform lacks them.
+PdfSharp.Fonts.GlobalFontSettings.FallbackFontResolver = new DebianFontResolver();
 
 // Every service and repository is registered under its interface (ICustomersService gives
 // CustomersService); repositories keep per-request session state, so one per request.

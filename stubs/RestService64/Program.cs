@@ -131,8 +131,9 @@ routes["ChangeWorkFlowStatus"] = request =>
     var body = Body(request);
     var session = JsonDocument.Parse(Text(body, "NetSessionInfoJson")).RootElement;
     var id = int.Parse(Text(body, "WorkFlowTraInckeyno"));
-    var processType = int.Parse(Text(body, "ProcessType"));
-    var state = processType switch { 1 => "O", 2 => "R", _ => null };
+    // The process type comes by name (wf64ProOnay, wf64ProRed) or by number (1, 2).
+    var processType = Text(body, "ProcessType");
+    var state = processType switch { "1" or "wf64ProOnay" => "O", "2" or "wf64ProRed" => "R", _ => null };
     if (state != null)
         Query(session.GetProperty("Company").GetString(),
             "UPDATE WORKFLOWTRA SET DURUMU = @DURUM, SONACIKLAMA = @ACIKLAMA, CIKISZAMANI = GETDATE() WHERE INCKEYNO = @ID AND KULLANICINO = @KULLANICI AND DURUMU = 'B'; SELECT @@ROWCOUNT N",

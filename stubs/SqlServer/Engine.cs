@@ -327,6 +327,8 @@ public class Session : INameContext, IDisposable
             return;
         }
 
+        tokens = ExpandApply(tokens, vars);
+
         // SELECT @a = x, @b = y FROM ...: the variables take the last row's values.
         var assigned = new List<string>();
         if (first == "SELECT" && sig.Count > 2 && sig[1].Kind == Tok.Var && sig[2].Is("="))
@@ -402,6 +404,120 @@ public class Session : INameContext, IDisposable
             Console.Error.WriteLine($"[sqlserver] {e.Message}\n    in: {sql.Trim()}");
             throw new SqlError(137, e.Message);
         }
+    }
+
+    int _applies;
+
+    /// <summary>
+    /// CROSS APPLY / OUTER APPLY of a table-valued function kept with CREATE FUNCTION: SQLite has
+    /// no lateral join, so the function is run for each distinct argument tuple of the sources
+    /// before it, its rows kept in a temp table with the arguments, and the APPLY becomes a join on
+    /// those arguments.
+    /// </summary>
+    List<Token> ExpandApply(List<Token> tokens, Dictionary<string, object> vars)
+    {
+        int Next(int i) { i++; while (i < tokens.Count && tokens[i].Kind == Tok.Space) i++; return i; }
+        for (int i = 0; i < tokens.Count; i++)
+        {
+            if (!(tokens[i].Is("CROSS") || tokens[i].Is("OUTER"))) continue;
+            int apply = Next(i);
+            if (apply >= tokens.Count || !tokens[apply].Is("APPLY")) continue;
+            // name[.name...](args) [AS] [alias]
+            int k = Next(apply);
+            string name = tokens[k].Name;
+            while (Next(k) < tokens.Count && tokens[Next(k)].Is(".")) { k = Next(Next(k)); name = tokens[k].Name; }
+            int open = Next(k);
+            if (open >= tokens.Count || !tokens[open].Is("(")) continue;
+            var definition = FunctionDefinition(name);
+            if (definition == null) continue;
+            var args = new List<List<Token>>();
+            var arg = new List<Token>();
+            int depth = 0, close = open;
+            for (int j = open + 1; j < tokens.Count; j++)
+            {
+                if (tokens[j].Is("(")) depth++;
+                if (tokens[j].Is(")") && depth-- == 0) { close = j; break; }
+                if (depth == 0 && tokens[j].Is(",")) { args.Add(arg); arg = new List<Token>(); continue; }
+                arg.Add(tokens[j]);
+            }
+            args.Add(arg);
+            int end = close;
+            string alias = name;
+            int after = Next(close);
+            if (after < tokens.Count && tokens[after].Is("AS")) after = Next(after);
+            if (after < tokens.Count && tokens[after].Kind is Tok.Ident or Tok.Quoted && !Parser.IsKeyword(tokens[after].Text)) { alias = tokens[after].Name; end = after; }
+
+            // The sources before the APPLY: from its FROM at the same depth.
+            int from = i - 1;
+            depth = 0;
+            for (; from >= 0; from--)
+            {
+                if (tokens[from].Is(")")) depth++;
+                if (tokens[from].Is("(")) { if (depth == 0) break; depth--; }
+                if (depth == 0 && tokens[from].Is("FROM")) break;
+            }
+            var sources = tokens.GetRange(from + 1, i - from - 1);
+            var argList = string.Join(", ", args.Select(a => string.Concat(a.Select(x => x.Text))));
+            var tuples = Rows(Lexer.Read("SELECT DISTINCT " + argList + " FROM ").Concat(sources).ToList(), vars);
+
+            var (parameters, body) = Procedure(definition);
+            body = System.Text.RegularExpressions.Regex.Replace(body.Trim(), @"^RETURN\s*", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase).Trim();
+            if (body.StartsWith("(") && body.EndsWith(")")) body = body[1..^1];
+            string table = $"__apply{++_applies}";
+            bool created = false;
+            foreach (var tuple in tuples)
+            {
+                var scope = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+                for (int p = 0; p < parameters.Count; p++) scope[parameters[p].Name] = p < tuple.Length ? tuple[p] : null;
+                using var cmd = Command(Rewriter.Translate(Lexer.Read(body), this), scope);
+                using var reader = cmd.ExecuteReader();
+                var columns = Enumerable.Range(0, reader.FieldCount).Select(reader.GetName).ToList();
+                if (!created)
+                {
+                    Run($"CREATE TEMP TABLE \"{table}\" ({string.Join(", ", Enumerable.Range(1, args.Count).Select(a => $"__a{a}").Concat(columns.Select(c => $"\"{c}\"")))})");
+                    created = true;
+                }
+                while (reader.Read())
+                {
+                    var values = tuple.Concat(Enumerable.Range(0, reader.FieldCount).Select(c => reader.IsDBNull(c) ? null : reader.GetValue(c))).ToArray();
+                    Run($"INSERT INTO \"{table}\" VALUES ({string.Join(", ", values.Select((_, v) => "$v" + v))})", values.Select((v, n) => ("$v" + n, v ?? DBNull.Value)).ToArray());
+                }
+            }
+            if (!created)
+            {
+                // No tuples: the function's columns come from a run with no arguments.
+                using var cmd = Command(Rewriter.Translate(Lexer.Read(body), this), parameters.ToDictionary(p => p.Name, p => (object)null, StringComparer.OrdinalIgnoreCase));
+                using var reader = cmd.ExecuteReader();
+                Run($"CREATE TEMP TABLE \"{table}\" ({string.Join(", ", Enumerable.Range(1, args.Count).Select(a => $"__a{a}").Concat(Enumerable.Range(0, reader.FieldCount).Select(c => $"\"{reader.GetName(c)}\"")))})");
+            }
+            var join = (tokens[i].Is("CROSS") ? "INNER JOIN" : "LEFT JOIN") + $" temp.\"{table}\" AS \"{alias}\" ON (" +
+                string.Join(" AND ", args.Select((a, n) => $"\"{alias}\".__a{n + 1} IS ({string.Concat(a.Select(x => x.Text))})")) + ") ";
+            tokens = tokens.Take(i).Concat(Lexer.Read(" " + join)).Concat(tokens.Skip(end + 1)).ToList();
+        }
+        return tokens;
+    }
+
+    string FunctionDefinition(string name)
+    {
+        using var cmd = Command("SELECT definition FROM main.__procedures WHERE name = $n", null);
+        cmd.Parameters.AddWithValue("$n", name);
+        return cmd.ExecuteScalar() as string;
+    }
+
+    /// <summary>Runs a T-SQL query and returns its rows.</summary>
+    List<object[]> Rows(List<Token> query, Dictionary<string, object> vars)
+    {
+        var sql = Rewriter.Translate(query, this);
+        using var cmd = Command(sql, vars);
+        try
+        {
+            using var reader = cmd.ExecuteReader();
+            var rows = new List<object[]>();
+            while (reader.Read())
+                rows.Add(Enumerable.Range(0, reader.FieldCount).Select(c => reader.IsDBNull(c) ? null : reader.GetValue(c)).ToArray());
+            return rows;
+        }
+        catch (SqliteException e) { throw Map(e, sql); }
     }
 
     /// <summary>The column's declared type; for expressions, the storage class of its first value

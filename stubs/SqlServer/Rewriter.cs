@@ -32,11 +32,13 @@ public static class Rewriter
         for (int i = 1; i + 1 < t.Count; i++)
             if (t[i].Is("MAX") && t[PrevSig(t, i)].Is("(") && NextSig(t, i) < t.Count && t[NextSig(t, i)].Is(")")) t[i] = new Token(Tok.Num, "-1");
         RemoveHints(t);
+        DateLiterals(t);
         Names(t, ctx);
         Functions(t, ctx);
         CreateTable(t);
         Top(t);
         OffsetFetch(t);
+        QualifiedColumns(t);
         Concat(t);
         var sb = new StringBuilder();
         foreach (var tok in t)
@@ -72,6 +74,17 @@ public static class Rewriter
     static void Blank(List<Token> t, int from, int to)
     {
         for (int i = from; i <= to && i < t.Count; i++) t[i] = new Token(Tok.Space, " ");
+    }
+
+    static readonly System.Text.RegularExpressions.Regex DateLiteral = new(@"^'(\d{4}-\d{2}-\d{2})( \d{2}:\d{2}(:\d{2}(\.\d{1,3})?)?)?'$");
+
+    /// <summary>Dates are kept as text in one form ('yyyy-MM-dd HH:mm:ss.fff'), so that they compare
+    /// in order; a date literal is written in that form too, as SQL Server would convert it.</summary>
+    static void DateLiterals(List<Token> t)
+    {
+        for (int i = 0; i < t.Count; i++)
+            if (t[i].Kind == Tok.Str && DateLiteral.IsMatch(t[i].Text))
+                t[i] = new Token(Tok.Str, "'" + Dates.Format(Dates.Parse(t[i].Text[1..^1])) + "'");
     }
 
     /// <summary>Table hints (WITH (NOLOCK), (NOLOCK)) and COLLATE clauses mean nothing to SQLite.</summary>
@@ -366,6 +379,26 @@ public static class Rewriter
             int only = NextSig(t, k);
             Blank(t, i, only);
             t[i] = new Token(Tok.Space, " LIMIT " + count + " OFFSET " + offset + " ");
+        }
+    }
+
+    /// <summary>A select-list item T.COL without alias is named COL: SQL Server then finds it by that
+    /// name in ORDER BY, SQLite only when it is written as an alias.</summary>
+    static void QualifiedColumns(List<Token> t)
+    {
+        for (int i = 0; i < t.Count; i++)
+        {
+            if (!t[i].Is("SELECT")) continue;
+            var item = new List<int>();
+            for (int k = NextSig(t, i); k < t.Count; k = NextSig(t, k))
+            {
+                if (t[k].Is("(")) { item.Add(k); k = Close(t, k); item.Add(k); continue; }
+                bool end = t[k].Is(",") || t[k].Is("FROM") || t[k].Is(")") || t[k].Is(";") || t[k].Is("INTO");
+                if (end && item.Count == 3 && t[item[1]].Is(".") && t[item[0]].Kind is Tok.Ident or Tok.Quoted && t[item[2]].Kind is Tok.Ident or Tok.Quoted)
+                    t[item[2]] = new Token(t[item[2]].Kind, t[item[2]].Text + " AS " + t[item[2]].Text);
+                if (!t[k].Is(",") && end) break;
+                if (t[k].Is(",")) item.Clear(); else item.Add(k);
+            }
         }
     }
 

@@ -141,6 +141,11 @@ public class Parser
         "RAISERROR", "THROW"
     };
 
+    static readonly HashSet<string> Keywords = new(StringComparer.OrdinalIgnoreCase)
+    { "WHERE", "JOIN", "INNER", "LEFT", "RIGHT", "FULL", "CROSS", "OUTER", "ON", "GROUP", "ORDER", "HAVING", "UNION", "EXCEPT", "INTERSECT", "WITH", "OPTION", "FOR" };
+
+    public static bool IsKeyword(string word) => Keywords.Contains(word) || Starters.Contains(word);
+
     readonly List<Token> _t;
     int _p;
     readonly string _text;
@@ -290,8 +295,14 @@ public class Parser
                     int start = _p;
                     _p = _t.Count;
                     var tokens = _t.GetRange(start, _t.Count - start);
-                    if (second.Is("PROC") || second.Is("PROCEDURE"))
-                        return new CreateProcStmt(tokens.Where(t => t.Kind != Tok.Space).Skip(2).First().Name, string.Concat(tokens.Select(t => t.Text)));
+                    if (second.Is("PROC") || second.Is("PROCEDURE") || second.Is("FUNCTION"))
+                    {
+                        // Procedures and functions are kept by name, without a schema (dbo.X is X).
+                        var sig = tokens.Where(t => t.Kind != Tok.Space).Skip(2).ToList();
+                        int n = 0;
+                        while (n + 2 < sig.Count && sig[n + 1].Is(".")) n += 2;
+                        return new CreateProcStmt(sig[n].Name, string.Concat(tokens.Select(t => t.Text)));
+                    }
                     return new SqlStmt(tokens);
                 }
                 return new SqlStmt(Collect());

@@ -20,14 +20,19 @@ public sealed class TalroViaHost
     public const string Url = "http://127.0.0.1:5091";
     public HttpClient Http { get; } = new() { BaseAddress = new Uri(Url) };
     public IConfiguration Configuration { get; }
+    /// <summary>The repository's root: test.sh's stand-ins keep their records under its out/.</summary>
+    public string Root { get; }
 
     public TalroViaHost()
     {
         var root = AppContext.BaseDirectory;
         while (!File.Exists(Path.Combine(root, "Dorlevel.sln"))) root = Path.GetDirectoryName(root);
+        Root = root;
         var kokDizin = Path.Combine(Path.GetTempPath(), "talrovia-tests", "Dorlevel");
         Directory.CreateDirectory(Path.Combine(kokDizin, "Servis"));
         Directory.CreateDirectory(Path.Combine(kokDizin, "Temelset", "MobilBildirim"));
+        foreach (var pdf in Directory.GetFiles(Path.Combine(root, "012_TalroVia", "sql", "MobilBildirim")))
+            File.Copy(pdf, Path.Combine(kokDizin, "Temelset", "MobilBildirim", Path.GetFileName(pdf)), true);
         var x64 = Path.Combine(kokDizin, "Servis", "x64");
         if (!Directory.Exists(x64))
             Directory.CreateSymbolicLink(x64, Path.Combine(root, "stubs", "RestService64", "bin", "Debug", "net10.0"));
@@ -36,7 +41,13 @@ public sealed class TalroViaHost
         // assembly is the test host's.
         var args = new[] { "--applicationName=TalroVia", $"--Kestrel:EndPoints:Https:Url={Url}", $@"--Registry:Software\WOW6432Node\Dorlevel\9.0:KokDizin={kokDizin}" };
         Configuration = new ConfigurationBuilder().AddJsonFile(Path.Combine(AppContext.BaseDirectory, "appsettings.json")).AddCommandLine(args).Build();
-        new Thread(() => typeof(TokenService).Assembly.EntryPoint.Invoke(null, new object[] { args })) { IsBackground = true }.Start();
+        new Thread(() =>
+        {
+            // TalroVia gives the 64-bit helper 200 ms to listen; a busy machine may need another start.
+            for (var attempt = 1; ; attempt++)
+                try { typeof(TokenService).Assembly.EntryPoint.Invoke(null, new object[] { args }); return; }
+                catch (System.Reflection.TargetInvocationException e) when (attempt < 5 && e.InnerException is NtMblException) { }
+        }) { IsBackground = true }.Start();
         for (var until = DateTime.Now.AddSeconds(60); ; Thread.Sleep(250))
         {
             try
@@ -101,6 +112,17 @@ public sealed class TalroViaHost
     }
 
     public static string Code(JsonNode answer) => answer["messages"]?[0]?["code"]?.ToString();
+
+    /// <summary>The text pdftotext reads from a report's base64 PDF.</summary>
+    public static string PdfText(JsonNode answer)
+    {
+        var file = Path.GetTempFileName();
+        File.WriteAllBytes(file, Convert.FromBase64String((string)answer["data"][0]["reportData"]));
+        var pdftotext = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("pdftotext", $"-layout {file} -") { RedirectStandardOutput = true });
+        var text = pdftotext.StandardOutput.ReadToEnd();
+        pdftotext.WaitForExit();
+        return text;
+    }
 }
 
 [CollectionDefinition("TalroVia")]

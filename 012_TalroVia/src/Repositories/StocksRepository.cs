@@ -122,8 +122,8 @@ public class StocksRepository : GenericRepository<Stock>, IStocksRepository
 									(A.ALIS_DOV_TIP = 0 AND A.SAT_DOV_TIP = 0) 
 									OR 
 									(A.ALIS_DOV_TIP > 0 AND (A.SAT_DOV_TIP = 0 OR A.SAT_DOV_TIP > 0))
-								) THEN H.DOVIZ_ISIM
-							WHEN (A.ALIS_DOV_TIP = 0 AND A.SAT_DOV_TIP > 0) THEN J.DOVIZ_ISIM
+								) THEN H.DOVIZ_ISOCODE
+							WHEN (A.ALIS_DOV_TIP = 0 AND A.SAT_DOV_TIP > 0) THEN J.DOVIZ_ISOCODE
 						END CURRENCY_TYPE,
 						CASE 
 							WHEN (

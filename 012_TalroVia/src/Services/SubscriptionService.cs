@@ -26,7 +26,7 @@ namespace TalroVia.Services
             InitService(taskParams);
             request.Device.SSOUSERID = Auth.SSOUserId;
 
-            SubscribeResponse response = new();
+            SubscribeResponse response = new() { Result = true };
 
             var subscription = _SubscriptionRepository.GetById(request.Device.ID);
 
@@ -123,7 +123,7 @@ namespace TalroVia.Services
             InitService(taskParams);
             request.Device.SSOUSERID = Auth.SSOUserId;
 
-            UnsubscribeResponse response = new();
+            UnsubscribeResponse response = new() { Result = true };
 
             response.Data = new[]
             {

@@ -1,0 +1,57 @@
+using Microsoft.AspNetCore.Http;
+using TalroVia.Helpers;
+using TalroVia.Models;
+using Xunit;
+
+namespace TalroVia.Tests;
+
+/// <summary>The rules the data jobs rest on: periods, paging links and the app's filter syntax.</summary>
+public class QueryRulesTests
+{
+    [Fact]
+    public void Periods_StartWhereTheirNamesSay()
+    {
+        var march31 = new DateTime(2024, 3, 31);
+        Assert.Equal(march31.AddDays(-7), march31.GetStartDateOfTransactionsPeriod(UtilityExtentions.GetTransactionsPeriodType("WEEKLY")));
+        Assert.Equal(march31.AddDays(-15), march31.GetStartDateOfTransactionsPeriod(TransactionsPeriod.HalfMonth));
+        Assert.Equal(new DateTime(2024, 2, 29), march31.GetStartDateOfTransactionsPeriod(TransactionsPeriod.Monthly));
+        Assert.Equal(march31, march31.GetStartDateOfTransactionsPeriod(TransactionsPeriod.Today));
+        Assert.Equal(TransactionsPeriod.Last10, UtilityExtentions.GetTransactionsPeriodType("fortnight"));
+
+        Assert.Equal(DashboardPeriod.Daily, UtilityExtentions.GetDashboardPeriodType("hourly"));
+        Assert.Equal(new DateTime(2023, 2, 28), new DateTime(2024, 2, 29).GetStartDateOfDashboardPeriod(UtilityExtentions.GetDashboardPeriodType("Yearly")));
+        Assert.Equal(march31, march31.GetStartDateOfDashboardPeriod(DashboardPeriod.Daily));
+    }
+
+    private static RequestParamManager Params(string query)
+    {
+        var context = new DefaultHttpContext();
+        context.Request.Scheme = "http";
+        context.Request.Host = new HostString("127.0.0.1:5080");
+        context.Request.Path = "/api/v1/Customers";
+        context.Request.QueryString = new QueryString(query);
+        return new RequestParamManager(context.Request);
+    }
+
+    [Fact]
+    public void Paging_ReadsTheQueryAndLinksToTheNeighbouringPages()
+    {
+        var first = Params("?orderby=title%20desc,code&flag=1");
+        Assert.Equal((10, 0), (first.Limit, first.Offset));
+        Assert.Equal(new[] { "title DESC", "code ASC" }, first.Sort.Select(s => s.ToString()));
+        Assert.Equal(string.Empty, first.GetNewFullUrl(isPrev: true));
+
+        var page = Params("?limit=2&offset=2");
+        Assert.Equal("http://127.0.0.1:5080/api/v1/Customers?limit=2&offset=4", page.GetNewFullUrl(isNext: true, totalCount: 5));
+        Assert.Equal(string.Empty, page.GetNewFullUrl(isNext: true, totalCount: 4));
+        Assert.Equal("http://127.0.0.1:5080/api/v1/Customers?limit=2&offset=0", page.GetNewFullUrl(isPrev: true));
+    }
+
+    [Fact]
+    public void Filter_TurnsTheAppsODataIntoSqlServerConditions()
+    {
+        Assert.Equal("TITLE LIKE '%Ege%' and DEBT > 0", OdataHelper.ConvertODataFilterToMSSQLWhereClause("contains(TITLE,'Ege') and DEBT gt 0"));
+        Assert.Equal("CODE LIKE '120%' or LOWER(CODE) <> 'x'", OdataHelper.ConvertODataFilterToMSSQLWhereClause("startswith(CODE,'120') or tolower(CODE) ne 'x'"));
+        Assert.Equal("WHERE ( CODE LIKE '%Ege%' OR NAME LIKE '%Ege%')", Params("?search=Ege").GetWhereQuery(typeof(Stock)));
+    }
+}
