@@ -76,7 +76,7 @@ public static class Rewriter
         for (int i = from; i <= to && i < t.Count; i++) t[i] = new Token(Tok.Space, " ");
     }
 
-    static readonly System.Text.RegularExpressions.Regex DateLiteral = new(@"^'(\d{4}-\d{2}-\d{2})( \d{2}:\d{2}(:\d{2}(\.\d{1,3})?)?)?'$");
+    static readonly System.Text.RegularExpressions.Regex DateLiteral = new(@"^'(\d{4}-\d{2}-\d{2})([ T]\d{2}:\d{2}(:\d{2}(\.\d{1,3})?)?)?'$");
 
     /// <summary>Dates are kept as text in one form ('yyyy-MM-dd HH:mm:ss.fff'), so that they compare
     /// in order; a date literal is written in that form too, as SQL Server would convert it.</summary>
@@ -164,6 +164,14 @@ public static class Rewriter
                     "@@SERVERNAME" => new Token(Tok.Str, "'" + Environment.MachineName + "'"),
                     _ => tok
                 };
+                continue;
+            }
+            if (tok.Kind is Tok.Ident or Tok.Quoted && tok.Name.Equals("NETPROCESSID", StringComparison.OrdinalIgnoreCase) && NextSig(t, i) < t.Count && t[NextSig(t, i)].Is("("))
+            {
+                // dbo.NETPROCESSID(): the net session that NSP_FRNETSESGUNCELLE registered for this connection.
+                var sessions = ctx.Database.Equals("DORLEVEL", StringComparison.OrdinalIgnoreCase) ? "\"NETSESSION\"" : "\"DORLEVEL\".\"NETSESSION\"";
+                Blank(t, i, Close(t, NextSig(t, i)));
+                t[i] = new Token(Tok.Space, $"(SELECT \"V$PROCESSID\" FROM {sessions} WHERE \"V$SPID\" = SPID() AND \"V$SIRKET\" = '{ctx.Database}')");
                 continue;
             }
             if (tok.Kind != Tok.Ident) continue;

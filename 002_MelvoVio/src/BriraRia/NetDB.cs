@@ -38,7 +38,7 @@ namespace BriraRia
             // (case-insensitive); any other connection string is treated as Oracle.
             bool isSqlProvider = oKeys.Any((t) => { return t.Equals("Initial Catalog", StringComparison.InvariantCultureIgnoreCase); });
             string factoryName = isSqlProvider ? "System.Data.SqlClient" : "System.Data.OracleClient";
-            DbProvider = isSqlProvider ? DorlevelDBProvider.SqlServer : DorlevelDBProvider.Oracle;
+            DbProvider = isSqlProvider ? DorlevelDBProvider.MsSql : DorlevelDBProvider.Oracle;
             _providerFactory = DbProviderFactories.GetFactory(factoryName);
 
             if (DbProvider == DorlevelDBProvider.Oracle)
@@ -126,7 +126,7 @@ namespace BriraRia
                                 dbParam.DbType = param.ParamType;
                                 // The name gets an "@" prefix for SQL Server and an "X" prefix for
                                 // Oracle, so callers pass bare names.
-                                if (DbProvider == DorlevelDBProvider.SqlServer) { dbParam.ParameterName = "@" + param.Name; } else { dbParam.ParameterName = "X" + param.Name; }
+                                if (DbProvider == DorlevelDBProvider.MsSql) { dbParam.ParameterName = "@" + param.Name; } else { dbParam.ParameterName = "X" + param.Name; }
                                 dbParam.Value = param.Value;
                                 cmd.Parameters.Add(dbParam);
                             }
@@ -339,7 +339,7 @@ namespace BriraRia
             var DbNull = "ISNULL";
             switch (DbProvider)
             {
-                case DorlevelDBProvider.SqlServer:
+                case DorlevelDBProvider.MsSql:
                     DbNull = "ISNULL";
                     break;
                 case DorlevelDBProvider.Oracle:
@@ -357,7 +357,7 @@ namespace BriraRia
             var val = "''";
             switch (DbProvider)
             {
-                case DorlevelDBProvider.SqlServer:
+                case DorlevelDBProvider.MsSql:
                     val = "''";
                     break;
                 case DorlevelDBProvider.Oracle:

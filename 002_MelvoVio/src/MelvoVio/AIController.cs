@@ -30,7 +30,7 @@ namespace MelvoVio
                     DBResult _Result;
                     // The two queries differ only in row-limiting syntax: MSSQL takes TOP 1, every
                     // other provider is sent the ROWNUM form.
-                    if (_NetDB.DbProvider == DBType.MSSQL)
+                    if (_NetDB.DbProvider == DorlevelDBProvider.MsSql)
                     {
                         _Result = _NetDB.QueryScalar("SELECT TOP 1 STOK_KODU FROM STSABIT");
                     }
@@ -63,43 +63,54 @@ namespace MelvoVio
         public string TestPython(string pCsvFileName)
         {
             Utils.Log(Utils.GetUserIP(Request.GetOwinContext().Request) + " > AIController > TestPython", LogType.MethodLog);
+            // Released after start-up and shut down at the end, as the engines do: a GIL left held
+            // here would block every later Python request on another thread.
             PythonEngine.Initialize();
+            IntPtr _State = PythonEngine.BeginAllowThreads();
 
-            using (Py.GIL())
+            try
             {
-                var _CsvInputs = File.ReadAllLines(GetBaseDirectoryFilePath(pCsvFileName));
-
-                var _Features = new PyList();
-                foreach (string _Str in _CsvInputs)
+                using (Py.GIL())
                 {
-                    double _Out;
-                    // A line that fails to parse leaves _Out at 0, so it enters the series as 0.0
-                    // instead of being skipped; the series length always equals the line count.
-                    double.TryParse(_Str, NumberStyles.Any, CultureInfo.InvariantCulture, out _Out);
-                    _Features.Append(new PyFloat(_Out));
+                    var _CsvInputs = File.ReadAllLines(GetBaseDirectoryFilePath(pCsvFileName));
+
+                    var _Features = new PyList();
+                    foreach (string _Str in _CsvInputs)
+                    {
+                        double _Out;
+                        // A line that fails to parse leaves _Out at 0, so it enters the series as 0.0
+                        // instead of being skipped; the series length always equals the line count.
+                        double.TryParse(_Str, NumberStyles.Any, CultureInfo.InvariantCulture, out _Out);
+                        _Features.Append(new PyFloat(_Out));
+                    }
+
+                    Py.Import("pandas");
+                    dynamic _Arima = Py.Import("statsmodels.tsa.arima.model");
+
+                    // ARIMA order (p, d, q) = (7, 0, 1): seven autoregressive lags, no differencing,
+                    // one moving-average term.
+                    dynamic _Past = _Arima.ARIMA(_Features, order: new List<int>() { 7, 0, 1 });
+                    dynamic _PastFit = _Past.fit();
+
+                    // Forecasts 100 steps past the end of the input series.
+                    dynamic _PreFit = _PastFit.forecast(steps: 100);
+
+                    string _Output = "";
+                    // Every value is followed by a comma, so the returned text always ends with one
+                    // unless the forecast is empty.
+                    foreach (var item in _PreFit)
+                    {
+                        double _ItemDouble = (double)item;
+                        _Output += Convert.ToString(_ItemDouble) + ",";
+                    }
+
+                    return _Output;
                 }
-
-                Py.Import("pandas");
-                dynamic _Arima = Py.Import("statsmodels.tsa.arima.model");
-
-                // ARIMA order (p, d, q) = (7, 0, 1): seven autoregressive lags, no differencing,
-                // one moving-average term.
-                dynamic _Past = _Arima.ARIMA(_Features, order: new List<int>() { 7, 0, 1 });
-                dynamic _PastFit = _Past.fit();
-
-                // Forecasts 100 steps past the end of the input series.
-                dynamic _PreFit = _PastFit.forecast(steps: 100);
-
-                string _Output = "";
-                // Every value is followed by a comma, so the returned text always ends with one
-                // unless the forecast is empty.
-                foreach (var item in _PreFit)
-                {
-                    double _ItemDouble = (double)item;
-                    _Output += Convert.ToString(_ItemDouble) + ",";
-                }
-
-                return _Output;
+            }
+            finally
+            {
+                PythonEngine.EndAllowThreads(_State);
+                PythonEngine.Shutdown();
             }
         }
 

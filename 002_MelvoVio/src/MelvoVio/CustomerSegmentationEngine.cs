@@ -4,7 +4,6 @@ using System.Linq;
 using Python.Runtime;
 using System.Data.OleDb;
 using System.Data.SqlClient;
-using Dorlevel.Framework.Common;
 
 
 namespace MelvoVio

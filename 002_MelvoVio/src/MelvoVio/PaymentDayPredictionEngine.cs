@@ -6,9 +6,8 @@ using System.Linq;
 using Python.Runtime;
 using System.Data.OracleClient;
 using RDotNet;
-using Utils;
+using static MelvoVio.Utils;
 using System.Web.Script.Serialization;
-using DorlevelEntities;
 
 namespace MelvoVio
 {
@@ -96,7 +95,7 @@ namespace MelvoVio
                             scope.Exec("pd.set_option('display.float_format', lambda x: '%.0f' % x)");
                             string lDateDiff = "";
                             string lSQLStr;
-                            if (lDb.DbProvider == DBProviders.MSSQL)
+                            if (lDb.DbProvider == DorlevelDBProvider.MsSql)
                             {
                                 lSQLStr = lDb.DbNullKey() + "(DATEDIFF(D,CH_B.TARIH,MAX(CH_A.TARIH)),0)";
                                 lDateDiff = "DATEDIFF(d, CH_B.TARIH, CH_B.VADE_TARIHI)";

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using Dorlevel.Framework.Common;
 using BriraRia;
 using Python.Runtime;
 
@@ -44,7 +43,7 @@ namespace MelvoVio
                     {
                         string[] lfAnalizYontemi;
 
-                        if ((DbProviderType)db.DbProvider == DbProviderType.MsSql)
+                        if (db.DbProvider == DorlevelDBProvider.MsSql)
                         {
                             lfAnalizYontemi = new string[] { @" STHAR.STOK_KODU + (CASE WHEN ISNULL(STHAR.YAPKOD,'')<>'' THEN '**__**' + ISNULL(STHAR.YAPKOD,'') ELSE '' END) ",
                                     @"STSABIT.GRUP_KODU ",
@@ -72,7 +71,7 @@ namespace MelvoVio
                         string lSelectQuery = string.Empty;
                         string fCalistirilacakQuery = @"BEGIN " ;
 
-                        if ((DbProviderType)db.DbProvider == DbProviderType.MsSql)
+                        if (db.DbProvider == DorlevelDBProvider.MsSql)
                         {
                             lSelectQuery = @"SELECT DISTINCT CONVERT(varchar(5),STHAR.SUBE_KODU)+'_'+FISNO FISNO, ";
                         }

@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using Python.Runtime;
+using RDotNet;
 using System;
 using System.Collections.Generic;
 using System.Dynamic;

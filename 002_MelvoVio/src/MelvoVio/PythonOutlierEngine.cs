@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using BriraRia;
 using Python.Runtime;
-using Utils;
+using static MelvoVio.Utils;
 
 namespace MelvoVio
 {

@@ -21,6 +21,16 @@ namespace MelvoVio
         public string SSOServiceURL { get; set; }
 
         public string ConnectionString { get; set; }
+
+        /// <summary>
+        /// Where the Python and R runtimes are. Left out, they are the Python64 (python38.dll) and
+        /// R64 folders that the setup unpacks beside the service.
+        /// </summary>
+        public string PythonHome { get; set; }
+
+        public string PythonDll { get; set; }
+
+        public string RHome { get; set; }
     }
 
     public class AppSettings<T> where T : new()

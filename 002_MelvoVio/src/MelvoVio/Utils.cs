@@ -125,19 +125,19 @@ namespace MelvoVio
 
         public static void SetPythonEnvironment()
         {
-            string pythonPath = AppDomain.CurrentDomain.BaseDirectory + "\\Python64";
+            string pythonPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Python64");
 
-            Environment.SetEnvironmentVariable("PYTHONNET_PYDLL", Path.Combine(pythonPath, "python38.dll"), EnvironmentVariableTarget.Process);
+            Environment.SetEnvironmentVariable("PYTHONNET_PYDLL", Settings.PythonDll ?? Path.Combine(pythonPath, "python38.dll"), EnvironmentVariableTarget.Process);
             // PATH is replaced, not extended, so later native lookups in this process search only
             // Python64.
             Environment.SetEnvironmentVariable("PATH", pythonPath, EnvironmentVariableTarget.Process);
-            Environment.SetEnvironmentVariable("PYTHONHOME", pythonPath, EnvironmentVariableTarget.Process);
+            Environment.SetEnvironmentVariable("PYTHONHOME", Settings.PythonHome ?? pythonPath, EnvironmentVariableTarget.Process);
             Environment.SetEnvironmentVariable("PYTHONPATH", Path.Combine(pythonPath, "Lib", "site-packages"), EnvironmentVariableTarget.Process);
         }
 
         public static void SetREnvironment()
         {
-            string rHome = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "R64");
+            string rHome = Settings.RHome ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "R64");
 
             REngine.SetEnvironmentVariables(Path.Combine(rHome, "bin", "x64"), rHome);
         }
