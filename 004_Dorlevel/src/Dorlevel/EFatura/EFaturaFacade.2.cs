@@ -1,13 +1,5 @@
 using Dorlevel.EFatura.Common;
-using Dorlevel.EFatura.Common.Allocations;
-using Dorlevel.EFatura.Common.EFatura;
-using Dorlevel.EFatura.Common.Pooling;
-using Dorlevel.EFatura.Common.Security;
 using Dorlevel.EFatura.Enums;
-using Dorlevel.EFatura.Loader;
-using Dorlevel.EFatura.Loader.PF;
-using Dorlevel.EFatura.Loader.PF.ALLOW;
-using Dorlevel.EFatura.Loader.PF.INV;
 using Dorlevel.EFatura.WebService;
 using NReco.PdfGenerator;
 using System;

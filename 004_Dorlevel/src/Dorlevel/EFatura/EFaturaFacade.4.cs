@@ -551,7 +551,7 @@ namespace Dorlevel.EFatura
                 List<TBLEFATURA> faturas = new List<TBLEFATURA>();
 
                 BaseRepository.Configure(connectionString, connectionBuilder.ContainsKey("initial catalog") ? string.Empty :
-                    connectionBuilder["user id"].ToString(), connectionBuilder.ContainsKey("initial catalog") ? ProviderType.MsSql : ProviderType.Oracle);
+                    connectionBuilder["user id"].ToString(), connectionBuilder.ContainsKey("initial catalog") ? ProviderType.SystemDataSqlClient : ProviderType.SystemDataOracleClient);
 
                 TBLEFATURALOG log = new TBLEFATURALOG() { INFOLOG = string.Format("{0} dosyası alindi.", filePath), TARIH = DateTime.Now };
                 EFaturaRepository.InsertLog(log);
@@ -655,7 +655,7 @@ namespace Dorlevel.EFatura
                 List<TBLEFATURA> faturas = new List<TBLEFATURA>();
 
                 BaseRepository.Configure(connectionString, connectionBuilder.ContainsKey("initial catalog") ? string.Empty :
-                    connectionBuilder["user id"].ToString(), connectionBuilder.ContainsKey("initial catalog") ? ProviderType.MsSql : ProviderType.Oracle);
+                    connectionBuilder["user id"].ToString(), connectionBuilder.ContainsKey("initial catalog") ? ProviderType.SystemDataSqlClient : ProviderType.SystemDataOracleClient);
 
                 TBLEFATURALOG log = new TBLEFATURALOG() { INFOLOG = string.Format("{0} dosyası alindi.", filePath), TARIH = DateTime.Now };
                 EFaturaRepository.InsertLog(log);

@@ -35,7 +35,7 @@ namespace Dorlevel.EFatura
                 var builder = new System.Data.Common.DbConnectionStringBuilder { ConnectionString = connectionString };
                 List<TBLEARSIV> invoicesToAdd = new List<TBLEARSIV>();
 
-                BaseRepository.Configure(connectionString, builder.ContainsKey("initial catalog") ? string.Empty : builder["user id"].ToString(), builder.ContainsKey("initial catalog") ? ProviderType.MsSql : ProviderType.Oracle);
+                BaseRepository.Configure(connectionString, builder.ContainsKey("initial catalog") ? string.Empty : builder["user id"].ToString(), builder.ContainsKey("initial catalog") ? ProviderType.SystemDataSqlClient : ProviderType.SystemDataOracleClient);
                 var logMessage = new TBLEFATURALOG();
                 logMessage.INFOLOG = string.Format("{0} dosyası veritabanına kayıt işlemi başladı.", filePath);
                 logMessage.TARIH = DateTime.Now;
@@ -658,7 +658,7 @@ namespace Dorlevel.EFatura
                     if (status == 40)
                     {
                         earsivrepo.UpdateGIBFatirsNo(arsivInckeyNo, newUuid, earsiv.FATIRS_NO, earsiv.FTIRSIP,
-                            EFaturaContracts.NRegistry.GetTemelsetInfo().RegistryInfo.DatabaseType.Equals("MSSQL", StringComparison.InvariantCultureIgnoreCase) ? ProviderType.MsSql : ProviderType.Oracle);
+                            EFaturaContracts.NRegistry.GetTemelsetInfo().RegistryInfo.DatabaseType.Equals("MSSQL", StringComparison.InvariantCultureIgnoreCase) ? ProviderType.SystemDataSqlClient : ProviderType.SystemDataOracleClient);
 
                         service.GetSignedDocument(earsiv.INCKEYNO, earsiv.UUID, status, earsiv.DURUM);
                     }

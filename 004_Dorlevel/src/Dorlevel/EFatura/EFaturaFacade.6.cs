@@ -60,7 +60,7 @@ namespace Dorlevel.EFatura
                             service.GetGIBDocumentStatus(eArsiv.UUID, out statusCode, out desc, out fatirsNo);
                             if (statusCode == 40)//belge onaylı
                             {
-                                eArsivRepository.UpdateGIBFatirsNo(eArsiv.INCKEYNO, fatirsNo, eArsiv.FATIRS_NO, eArsiv.FTIRSIP, NRegistry.GetTemelsetInfo().RegistryInfo.DatabaseType.Equals("MSSQL", StringComparison.InvariantCultureIgnoreCase) ? ProviderType.MSSQL : ProviderType.MSSQLCE);
+                                eArsivRepository.UpdateGIBFatirsNo(eArsiv.INCKEYNO, fatirsNo, eArsiv.FATIRS_NO, eArsiv.FTIRSIP, NRegistry.GetTemelsetInfo().RegistryInfo.DatabaseType.Equals("MSSQL", StringComparison.InvariantCultureIgnoreCase) ? ProviderType.SystemDataSqlClient : ProviderType.SystemDataOracleClient);
                                 service.GetSignedDocument(eArsiv.INCKEYNO, eArsiv.UUID, statusCode, eArsiv.DURUM);
                             }
                         }

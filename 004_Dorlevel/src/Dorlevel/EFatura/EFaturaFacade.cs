@@ -108,8 +108,8 @@ namespace Dorlevel.EFatura
                     x["initial catalog"] = _company;
                 BaseRepository.Configure(x.ConnectionString, _company,
                     data.RegistryInfo.DatabaseType.Equals("MSSQL", StringComparison.InvariantCultureIgnoreCase)
-                    ? ProviderType.MsSql
-                    : ProviderType.Oracle);
+                    ? ProviderType.SystemDataSqlClient
+                    : ProviderType.SystemDataOracleClient);
 
                 _signatureSettings = EnvelopeHelper.Instance.GetSignatureSettings(_company, _entityId,
                     data.RegistryInfo, BranchId);

@@ -17,7 +17,6 @@ using SignatureType = Dorlevel.EFatura.Enums.SignatureType;
 using EFatura.Base;
 using EFatura.EFaturaWebService;
 using EFatura.Enums;
-using Document = Dorlevel.EFatura.MainDoc.Document;
 using DespatchAdviceType = Dorlevel.EFatura.MainDoc.DespatchAdviceType;
 using EFatura.EFaturaCyberService;
 using documentType = EFatura.EFaturaCyberService.documentType;

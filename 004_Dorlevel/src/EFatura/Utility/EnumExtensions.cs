@@ -45,7 +45,7 @@ namespace EFatura.Utility
 			return byte.MaxValue;
 		}
 
-		public static T GetXmlEnumFromString<T>(string enumStringValue)
+		public static T GetXmlEnumFromString<T>(this string enumStringValue)
 		{
 			var values = Enum.GetValues(typeof(T));
 			foreach (var value in values)

@@ -3,8 +3,6 @@ using Dorlevel.EFatura;
 using Dorlevel.EFatura.Common;
 using Dorlevel.EFatura.DataObjects;
 using Dorlevel.EFatura.DataObjects.Entity;
-using Dorlevel.EFatura.Document;
-using Dorlevel.EFatura.Invoice.TypeCode;
 using Dorlevel.EFatura.MainDoc;
 using Dorlevel.EFatura.Utility;
 using Dorlevel.EFatura.WebService;
@@ -15,8 +13,7 @@ using System.Xml.Serialization;
 
 namespace EFatura.Utility
 {
-    [global::System.Runtime.InteropServices.ComVisible(false)]
-    public class EnvelopeHelper
+    public partial class EnvelopeHelper
     {
         private TBLEIRSMAS ParseEIrsMasForDespatch(DespatchAdviceType despatchType, TBLEFATURA efatura, string ioType)
         {

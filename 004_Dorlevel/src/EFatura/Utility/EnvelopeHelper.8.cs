@@ -14,7 +14,6 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 using EFaturaContracts;
-using EFatura.Common;
 
 #endregion
 
@@ -174,14 +173,14 @@ namespace EFatura.Utility
                 BaseRepository.Configure(
                     connectionStringBuilder.ConnectionString,
                     oldSchema,
-                    connectionStringBuilder.ContainsKey("initial catalog") ? ProviderType.SQLServer : ProviderType.OLEDB);
+                    connectionStringBuilder.ContainsKey("initial catalog") ? ProviderType.SystemDataSqlClient : ProviderType.SystemDataOracleClient);
             }
             else
             {
                 BaseRepository.Configure(
                     connectionStringBuilder.ConnectionString,
                     oldSchema,
-                    connectionStringBuilder.ContainsKey("initial catalog") ? ProviderType.SQLServer : ProviderType.OLEDB);
+                    connectionStringBuilder.ContainsKey("initial catalog") ? ProviderType.SystemDataSqlClient : ProviderType.SystemDataOracleClient);
             }        
         }
 
@@ -195,7 +194,7 @@ namespace EFatura.Utility
             BaseRepository.Configure(
                 connectionStringBuilder.ConnectionString,
                 schema,
-                connectionStringBuilder.ContainsKey("initial catalog") ? ProviderType.SQLServer : ProviderType.OLEDB);
+                connectionStringBuilder.ContainsKey("initial catalog") ? ProviderType.SystemDataSqlClient : ProviderType.SystemDataOracleClient);
         }
 
         public Dorlevel.EFatura.DataObjects.Entity.TBLEIMZAREG GetSignatureSettings(string company, int entity, NRegistryInfo registryInfo, int branch)

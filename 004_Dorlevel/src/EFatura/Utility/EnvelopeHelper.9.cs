@@ -7,15 +7,12 @@ using System.Xml;
 using EFatura.Enums;
 using Dorlevel.EFatura.DataObjects;
 using Dorlevel.EFatura.DataObjects.Entity;
-using Dorlevel.EFatura.DataObjects.File;
 using Dorlevel.EFatura.DataObjects.Repository;
-using Dorlevel.EFatura.DataObjects.SerialNumber;
 using Dorlevel.EFatura.Envelope;
 using Dorlevel.EFatura.MainDoc;
 using Dorlevel.EFatura.Utility;
 using Dorlevel.Framework.Utils.Extensions;
 using EFaturaContracts;
-using AppResponse = Dorlevel.EFatura.MainDoc.AppResponseDocument.ApplicationResponse;
 
 namespace EFatura.Utility
 {

@@ -6,6 +6,7 @@ using Dorlevel.EFatura.DataObjects.Entity;
 using Dorlevel.EFatura.DataObjects.Repository;
 using Dorlevel.EFatura.Service;
 using Dorlevel.Framework.Utils.Extensions;
+using Dorlevel.EFatura.WebService;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -3,7 +3,7 @@ namespace EFatura.Utility
     using Dorlevel.EFatura.DataObjects.Repository;
     using Dorlevel.EFatura.Utility;
     using Saxon.Api;
-    using SchematronOutput;
+    using static SchematronOutput;
     using System;
     using System.Collections.Generic;
     using System.Diagnostics;
@@ -14,6 +14,7 @@ namespace EFatura.Utility
     using System.Xml;
     using System.Xml.XPath;
     using System.Xml.Xsl;
+    using XsltTransformer = Saxon.Api.XsltTransformer;
 
     public class SchematronValidator
     {

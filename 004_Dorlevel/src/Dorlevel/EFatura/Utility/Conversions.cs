@@ -28,7 +28,7 @@ public static class Conversions
     /// </summary>
     /// <param name="pXmlString"></param>
     /// <returns></returns>
-    public static byte[] StringToUTF8ByteArray(string pXmlString)
+    public static byte[] StringToUTF8ByteArray(this string pXmlString)
     {
         UTF8Encoding encoding = new UTF8Encoding();
         return encoding.GetBytes(pXmlString);

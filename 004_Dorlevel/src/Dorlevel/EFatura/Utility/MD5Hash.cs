@@ -62,7 +62,7 @@ public static class MD5Hash
     /// <param name="buffer"></param>
     /// <param name="hash"></param>
     /// <returns></returns>
-    public static bool VerifyMD5Hash(byte[] buffer, string hash)
+    public static bool VerifyMD5Hash(this byte[] buffer, string hash)
     {
         var hashOfInput = GetMD5Hash(buffer);
 

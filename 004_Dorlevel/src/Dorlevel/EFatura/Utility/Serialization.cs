@@ -14,7 +14,7 @@ public static class Serialization
     /// </summary>
     /// <param name="obj"></param>
     /// <returns></returns>
-    public static string SerializeObject(object obj)
+    public static string SerializeObject(this object obj)
     {
         if (!(obj is IXmlSerializerNamespace))
             throw new Exception(obj.GetType() + "Object must implement IXmlSerializerNamespace interface.");
@@ -37,7 +37,7 @@ public static class Serialization
         return xtSer.Deserialize(xr);
     }
 
-    public static object DeSerializeObject(string xml, Type type)
+    public static object DeSerializeObject(this string xml, Type type)
     {
         xml = System.Text.RegularExpressions.Regex.Replace(xml, @"<ext:ExtensionContent\s*/>", "<ext:ExtensionContent></ext:ExtensionContent>",
                    System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Multiline | System.Text.RegularExpressions.RegexOptions.IgnorePatternWhitespace);

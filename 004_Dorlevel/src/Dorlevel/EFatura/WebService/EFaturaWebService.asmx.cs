@@ -185,7 +185,7 @@ namespace Dorlevel.EFatura.WebService
             var csb = new System.Data.Common.DbConnectionStringBuilder { ConnectionString = _connectionString };
             csb["password"] = TryDecryptPassword(csb["password"].ToString());
             _connectionString = csb.ConnectionString;
-            BaseRepository.Configure(_connectionString, _schema, csb.ContainsKey("initial catalog") ? ProviderType.SqlServer : ProviderType.OracleODP);
+            BaseRepository.Configure(_connectionString, _schema, csb.ContainsKey("initial catalog") ? ProviderType.SystemDataSqlClient : ProviderType.OracleDataAccessClient);
             _fSubeKodu = Convert.ToInt16(System.Configuration.ConfigurationManager.AppSettings.Get(SUBE));
             fUnvan = System.Configuration.ConfigurationManager.AppSettings.Get(UNVAN);
             fVNO = System.Configuration.ConfigurationManager.AppSettings.Get(VNO);

@@ -1,6 +1,5 @@
 #region
 
-using Dorlevel.EFatura.DataObjects.LogoObjects;
 
 #endregion
 

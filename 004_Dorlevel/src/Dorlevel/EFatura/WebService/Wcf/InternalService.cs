@@ -1,5 +1,4 @@
 using Dorlevel.EFatura.DataObjects;
-using Dorlevel.EFatura.WebService.Wcf.Entity;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -46,7 +45,7 @@ namespace Dorlevel.EFatura.WebService.Wcf
                     csb["password"] = TryDecryptPassword(csb["password"].ToString());
                     _connectionString = csb.ConnectionString;
 
-                    _providerType = csb.ContainsKey("initial catalog") ? ProviderType.SqlServer : ProviderType.OracleODP;
+                    _providerType = csb.ContainsKey("initial catalog") ? ProviderType.SystemDataSqlClient : ProviderType.OracleDataAccessClient;
                     ServiceRepository.Configure(_connectionString, _schema,
                          _providerType);
 

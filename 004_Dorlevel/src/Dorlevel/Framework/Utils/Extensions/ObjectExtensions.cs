@@ -21,6 +21,14 @@ namespace Dorlevel.Framework.Utils.Extensions
             return !value.Assigned();
         }
 
+        /// <summary>
+        /// True when the value equals one of the given values.
+        /// </summary>
+        public static bool isInList(this string value, params string[] list)
+        {
+            return Array.IndexOf(list, value) >= 0;
+        }
+
         public static int ToInt(this object value)
         {
             return Convert.ToInt32(value);

@@ -1,0 +1,11 @@
+namespace Dorlevel.EFatura.Enums
+{
+    /// <summary>
+    /// Belgedeki imzanın biçimi
+    /// </summary>
+    public enum SignatureType
+    {
+        XadEs,
+        Oasis
+    }
+}
