@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Xml;
-using SignatureVerifier.c14;
 using System.Collections.Generic;
 using System.Security.Cryptography.Xml;
 using System.Runtime.InteropServices;
@@ -109,19 +108,19 @@ namespace SignatureVerifier
             switch (canon)
             {
                 case canonType.XML_C14N_20010315:
-                    transform = new NXmlDsigC14NTransform();
+                    transform = new XmlDsigC14NTransform();
                     break;
 
                 case canonType.XML_EXCL_C14N_20010315:
-                    transform = new NXmlDsigExcC14NTransform();
+                    transform = new XmlDsigExcC14NTransform();
                     break;
 
                 case canonType.XML_COMM_C14N_20010315:
-                    transform = new NXmlDsigC14NWithCommentsTransform();
+                    transform = new XmlDsigC14NWithCommentsTransform();
                     break;
 
                 case canonType.XML_EXCL_COMM_C14N_20010315:
-                    transform = new NXmlDsigExcC14NWithCommentsTransform();
+                    transform = new XmlDsigExcC14NWithCommentsTransform();
                     break;
             }
         }

@@ -18,6 +18,7 @@ using Org.BouncyCastle.X509.Store;
 using Org.BouncyCastle.Crypto.Digests;
 
 using Attribute = Org.BouncyCastle.Asn1.Cms.Attribute;
+using AttributeTable = Org.BouncyCastle.Asn1.Cms.AttributeTable;
 using X509Certificate = Org.BouncyCastle.X509.X509Certificate;
 
 namespace SignatureVerifier

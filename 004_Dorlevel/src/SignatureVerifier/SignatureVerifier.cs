@@ -10,6 +10,7 @@ using Org.BouncyCastle.Crypto.Parameters;
 using Org.BouncyCastle.Security;
 using Org.BouncyCastle.X509;
 using InvalidOperationException = System.InvalidOperationException;
+using SignatureType = Dorlevel.EFatura.Enums.SignatureType;
 
 namespace SignatureVerifier
 {

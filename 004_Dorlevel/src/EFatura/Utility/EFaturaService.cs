@@ -1,6 +1,7 @@
 #region
 
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Runtime.InteropServices;
@@ -157,6 +158,123 @@ namespace EFatura.Utility
 
         public override void SendIntegratorApplicationResponse(string fileName)
         {
+        }
+
+        public override documentReturnType SendInvoice(string fileName, string alias)
+        {
+            return SendDocument(fileName);
+        }
+
+        public override documentReturnType SendInvoice(base64Binary binaryData, string fileName, string hash, string alias)
+        {
+            return SendDocument(binaryData, fileName, hash);
+        }
+
+        // GİB'in e-Fatura portu yalnızca belge gönderir ve uygulama yanıtı verir; entegratör işlemleri yoktur.
+
+        public override void GetApplicationResponseDespatch(string instanceIdentifier, int inckeyno, bool downloadEnvelopes, ref string responseCode, ref string responseDesc)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override void GetApplicationResponseDespatchByList(List<EnvelopeParams> envelopeParams, bool downloadEnvelopesDevir, bool onlyResponse)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override void GetApplicationResponseInvoiceByList(List<EnvelopeParams> envelopeParams, bool downloadEnvelopesDevir, bool onlyResponse)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override documentReturnType SendDespatch(string fileName, string alias, bool sealUsage, bool receipt)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override documentReturnType SendDespatchEnvelope(string fileName, bool receipt)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override int SendEMustahsilDocument(string fileName, byte[] bytes)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override int SendEMustahsilCancelDocument(string fileName, string UUID, string elementID, byte[] bytes)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override void GetMustahsilStatus(string uuID, out int responseCode, out string responseDesc)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override void GetDocumentList(DateTime startDate, DateTime endDate, int dateBy, int userId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override void GetIVDDocumentList(DateTime beginDate, DateTime endDate, int branch)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override void GetDownloadDocuments(int BelgeTip)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override bool RetractCanceledEArchiveBase(string fileName, byte[] bytes, string UUID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override bool ObjectionToEArchive(string gibFatirsNo, string UUID, string objectionMethod, string description)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override bool RetractCanceledEMustBase(string fileName, byte[] bytes, string UUID, string elementID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override long SendEArchiveDocument(string fileName, byte[] bytes)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override long SendGIBEArchiveDocument(string fileName, byte[] bytes, string TFACode)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override long CancelGIBEArchiveDocument(string UUID, string description)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override void GetCancelGIBEArchiveStatus(string UUID, out int responseCode, out string responseDesc)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override void Get2FACode(out int responseCode, out string responseDesc)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override void GetDocumentStatus(long id, string uuid, out string envelopeId, out int responseCode, out string responseDesc)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override void GetGIBDocumentStatus(string uuid, out int responseCode, out string responseDesc, out string GIBDocNo)
+        {
+            throw new NotImplementedException();
         }
 
         public void Dispose()

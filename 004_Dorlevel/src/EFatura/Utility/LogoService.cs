@@ -257,6 +257,14 @@ namespace EFatura.Utility
             }
         }
 
+        public override getAppRespResponseType GetApplicationResponse(string instanceIdentifier)
+        {
+            DocumentType doctype;
+            if (!_fClient.getApplicationResponse(out doctype, instanceIdentifier, _sessionId) || doctype == null)
+                return null;
+            return new getAppRespResponseType { applicationResponse = ZipOperations.Extract(doctype.binaryData.Value) };
+        }
+
         public sealed override void Login()
         {
             LoginType login = new LoginType

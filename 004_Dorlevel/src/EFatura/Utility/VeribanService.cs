@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Security.Cryptography;
 using System.Data.SqlClient;
@@ -313,6 +314,120 @@ namespace EFatura.Utility
         private void ReceiveDone(string fileId) => _fClient.receiveDone(fileId, _sessionId);
 
         #endregion  Private Request Actions
+
+        public override getAppRespResponseType GetApplicationResponse(string instanceIdentifier)
+        {
+            if (!_fClient.getApplicationResponse(out var documentType, instanceIdentifier, _sessionId) || documentType == null)
+                return null;
+            return new getAppRespResponseType { applicationResponse = ZipOperations.Extract(documentType.binaryData) };
+        }
+
+        // Veriban servisi bu işlemleri sunmaz.
+
+        public override void GetApplicationResponseDespatch(string instanceIdentifier, int inckeyno, bool downloadEnvelopes, ref string responseCode, ref string responseDesc)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override void GetApplicationResponseDespatchByList(List<EnvelopeParams> envelopeParams, bool downloadEnvelopesDevir, bool onlyResponse)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override void GetApplicationResponseInvoiceByList(List<EnvelopeParams> envelopeParams, bool downloadEnvelopesDevir, bool onlyResponse)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override documentReturnType SendDespatch(string fileName, string alias, bool sealUsage, bool receipt)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override documentReturnType SendDespatchEnvelope(string fileName, bool receipt)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override int SendEMustahsilDocument(string fileName, byte[] bytes)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override int SendEMustahsilCancelDocument(string fileName, string UUID, string elementID, byte[] bytes)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override void GetMustahsilStatus(string uuID, out int responseCode, out string responseDesc)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override void GetDocumentList(DateTime startDate, DateTime endDate, int dateBy, int userId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override void GetIVDDocumentList(DateTime beginDate, DateTime endDate, int branch)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override void GetDownloadDocuments(int BelgeTip)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override bool RetractCanceledEArchiveBase(string fileName, byte[] bytes, string UUID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override bool ObjectionToEArchive(string gibFatirsNo, string UUID, string objectionMethod, string description)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override bool RetractCanceledEMustBase(string fileName, byte[] bytes, string UUID, string elementID)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override long SendEArchiveDocument(string fileName, byte[] bytes)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override long SendGIBEArchiveDocument(string fileName, byte[] bytes, string TFACode)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override long CancelGIBEArchiveDocument(string UUID, string description)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override void GetCancelGIBEArchiveStatus(string UUID, out int responseCode, out string responseDesc)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override void Get2FACode(out int responseCode, out string responseDesc)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override void GetDocumentStatus(long id, string uuid, out string envelopeId, out int responseCode, out string responseDesc)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override void GetGIBDocumentStatus(string uuid, out int responseCode, out string responseDesc, out string GIBDocNo)
+        {
+            throw new NotImplementedException();
+        }
 
         public void Dispose()
         {
