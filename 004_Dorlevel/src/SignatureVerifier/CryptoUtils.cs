@@ -301,13 +301,13 @@ namespace SignatureVerifier
 			try
 			{
 				X509Name name = new X509Name(nameComplete);
-				ArrayList l = name.GetValues(X509Name.CN);
+				ArrayList l = new ArrayList(name.GetValueList(X509Name.CN));
 				if(l == null || l.Count <= 0)
 				{
-					l = name.GetValues(X509Name.OU);
+					l = new ArrayList(name.GetValueList(X509Name.OU));
 					if(l == null || l.Count <= 0)
 					{
-						l = name.GetValues(X509Name.O);
+						l = new ArrayList(name.GetValueList(X509Name.O));
 						if(l == null || l.Count <= 0)
 							return nameComplete;
 						else

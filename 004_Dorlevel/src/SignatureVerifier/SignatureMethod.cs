@@ -55,7 +55,7 @@ namespace SignatureVerifier
             if (SigAsoc.ContainsKey(algMethod))
             {
                 algorithm = SigAsoc[algMethod];
-                string c = new CmsSignedHelper().GetDigestAlgName(algorithm.Id);
+                string c = SignerUtilities.GetEncodingName(algorithm).Split(new[] { "WITH" }, System.StringSplitOptions.None)[0];
                 digest = DigestUtilities.GetObjectIdentifier(c);
             }
         }

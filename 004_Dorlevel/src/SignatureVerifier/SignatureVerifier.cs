@@ -529,7 +529,7 @@ namespace SignatureVerifier
 
                         _xadesSigner.SetMatch(result, lCalculatedDigestOfSignedInfo,
                                                            Digest.FromPrecalculatedData(lSignValDigestInfo.AlgorithmID.ObjectID, lSignValDigestInfo.GetDigest()));
-                        _xadesSigner.getXmlMatch().signatureCoincidence = result ? XadesMatch.state.True : XadesMatch.state.False;
+                        _xadesSigner.getXmlMatch().signatureCoincidence = result ? XadesMatch.state.Ok : XadesMatch.state.Error;
 
                     }
                 }
@@ -610,7 +610,7 @@ namespace SignatureVerifier
             bool[] lKeyUdages = _xmlSigner.Cert.GetKeyUsage();
             if (lKeyUdages != null && !lKeyUdages[0])
                 _verificationResults.Add(new VerificationResult { Status = VerificationStatus.Nok, Label = "İmza Sertifikası", Message = "İmza içeriğinde kullanılan sertifika dijital imza amacı taşımamaktadır" });
-            if (_xadesSigner.getMatch().error != XmlDigest.ErrorCode.NONE || !_xadesSigner.getMatch().matchAttributes)
+            if (_xadesSigner.getMatch().error != SignMatch.Error.NONE || !_xadesSigner.getMatch().matchAttributes)
                 _verificationResults.Add(new VerificationResult { Status = VerificationStatus.Nok, Label = "İmza Yapısı", Message = "Hatalı imza yapısı" });
             else
                 _verificationResults.Add(new VerificationResult { Status = VerificationStatus.Ok, Label = "İmza Yapısı", Message = "Geçerli imza yapısı" });

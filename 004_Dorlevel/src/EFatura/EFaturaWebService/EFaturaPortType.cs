@@ -54,8 +54,8 @@ namespace EFatura.EFaturaWebService
     [System.Xml.Serialization.XmlTypeAttribute(Namespace = "http://gib.gov.tr/vedop3/eFatura")]
     public partial class getAppRespResponseType
     {
-        [System.Xml.Serialization.XmlElementAttribute(Form = System.Xml.Schema.XmlSchemaForm.Unqualified, DataType = "base64Binary", Order = 0)]
-        public byte[] applicationResponse { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute(Form = System.Xml.Schema.XmlSchemaForm.Unqualified, Order = 0)]
+        public string applicationResponse { get; set; }
     }
 
     [System.ServiceModel.ServiceContractAttribute(Namespace = "http://gib.gov.tr/vedop3/eFatura", ConfigurationName = "EFaturaWebService.EFaturaPortType")]

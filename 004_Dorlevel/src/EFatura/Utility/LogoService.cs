@@ -262,7 +262,7 @@ namespace EFatura.Utility
             DocumentType doctype;
             if (!_fClient.getApplicationResponse(out doctype, instanceIdentifier, _sessionId) || doctype == null)
                 return null;
-            return new getAppRespResponseType { applicationResponse = ZipOperations.Extract(doctype.binaryData.Value) };
+            return new getAppRespResponseType { applicationResponse = System.Text.Encoding.UTF8.GetString(ZipOperations.Extract(doctype.binaryData.Value)) };
         }
 
         public sealed override void Login()

@@ -205,7 +205,7 @@ namespace EFatura.Utility
             return File.Exists(dllFile);
         }
 
-        private static string GetNetworkLocation(string rootFolder)
+        internal static string GetNetworkLocation(string rootFolder)
         {
             try
             {

@@ -319,7 +319,7 @@ namespace EFatura.Utility
         {
             if (!_fClient.getApplicationResponse(out var documentType, instanceIdentifier, _sessionId) || documentType == null)
                 return null;
-            return new getAppRespResponseType { applicationResponse = ZipOperations.Extract(documentType.binaryData) };
+            return new getAppRespResponseType { applicationResponse = System.Text.Encoding.UTF8.GetString(ZipOperations.Extract(documentType.binaryData)) };
         }
 
         // Veriban servisi bu işlemleri sunmaz.

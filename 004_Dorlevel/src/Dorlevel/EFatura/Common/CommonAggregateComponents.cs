@@ -357,8 +357,8 @@ namespace Dorlevel.EFatura.Common
         [System.Xml.Serialization.XmlElementAttribute(Namespace = "urn:oasis:names:specification:ubl:schema:xsd:CommonBasicComponents-2")]
         public Dorlevel.EFatura.Common.LineExtensionAmountType LineExtensionAmount { get; set; }
 
-        [System.Xml.Serialization.XmlElementAttribute(Namespace = "urn:oasis:names:specification:ubl:schema:xsd:CommonAggregateComponents-2")]
-        public Dorlevel.EFatura.Common.TaxTotalType TaxTotal { get; set; }
+        [System.Xml.Serialization.XmlElementAttribute("TaxTotal", Namespace = "urn:oasis:names:specification:ubl:schema:xsd:CommonAggregateComponents-2")]
+        public Dorlevel.EFatura.Common.TaxTotalType[] TaxTotal { get; set; }
 
         [System.Xml.Serialization.XmlElementAttribute(Namespace = "urn:oasis:names:specification:ubl:schema:xsd:CommonAggregateComponents-2")]
         public Dorlevel.EFatura.Common.ItemType Item { get; set; }
