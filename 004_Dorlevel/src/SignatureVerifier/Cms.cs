@@ -12,7 +12,6 @@ using Org.BouncyCastle.Asn1.Tsp;
 using Org.BouncyCastle.Cms;
 using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.X509;
-using Org.BouncyCastle.X509.X500;
 using Org.BouncyCastle.X509.Store;
 using Asn = Org.BouncyCastle.Asn1;
 using System.Runtime.InteropServices;

@@ -971,7 +971,7 @@ namespace EFatura.Utility
                                             FatIrsUser saveObj = new FatIrsUser
                                             {
                                                 Alias = returnList.Users[i].Documents.DocumentList[j].Aliases[k].Name,
-                                                FatIrsUserType = returnList.Users[i].Documents.DocumentList[j].Type == "Invoice" ? IrsFatUserEnum.EFat : IrsFatUserEnum.EIrs,
+                                                FatIrsUserType = returnList.Users[i].Documents.DocumentList[j].Type == "Invoice" ? IrsFatUserEnum.userEfat : IrsFatUserEnum.userEIrs,
                                                 Identifier = returnList.Users[i].Identifier,
                                                 RegisterTime = returnList.Users[i].FirstCreationTime,
                                                 Title = returnList.Users[i].Title,
