@@ -248,7 +248,7 @@ namespace Dorlevel.EFatura.Common
         public Dorlevel.EFatura.Common.DescriptionType Description { get; set; }
 
         [System.Xml.Serialization.XmlElementAttribute(Namespace = "urn:oasis:names:specification:ubl:schema:xsd:CommonBasicComponents-2")]
-        public Dorlevel.EFatura.Common.NameType Name { get; set; }
+        public Dorlevel.EFatura.Common.NameType1 Name { get; set; }
 
         [System.Xml.Serialization.XmlElementAttribute(Namespace = "urn:oasis:names:specification:ubl:schema:xsd:CommonBasicComponents-2")]
         public Dorlevel.EFatura.Common.BrandNameType BrandName { get; set; }
