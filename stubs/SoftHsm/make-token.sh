@@ -25,7 +25,7 @@ slot_of() { softhsm2-util --show-slots | awk -v want="$label" '/^Slot [0-9]+/ {s
 
 if [ -z "$(slot_of)" ]; then
   openssl genpkey -algorithm RSA -pkeyopt rsa_keygen_bits:2048 -out "$dir/key.pem" 2>/dev/null
-  openssl req -new -x509 -key "$dir/key.pem" -days 3650 -subj "/CN=Dorlevel Test Signer/O=Dorlevel/C=TR" \
+  openssl req -new -x509 -key "$dir/key.pem" -days 3650 -set_serial 522277 -subj "/CN=Dorlevel Test Signer/O=Dorlevel/C=TR" \
     -addext "keyUsage=critical,digitalSignature,nonRepudiation" -outform DER -out "$dir/cert.der"
   softhsm2-util --init-token --free --label "$label" --so-pin "$so_pin" --pin "$pin" >/dev/null
   softhsm2-util --import "$dir/key.pem" --token "$label" --label "$label Key" --id 01 --pin "$pin" >/dev/null
@@ -33,6 +33,10 @@ if [ -z "$(slot_of)" ]; then
     --write-object "$dir/cert.der" --type cert --id 01 --label "$label Certificate" >/dev/null
   rm -f "$dir/key.pem"
 fi
+
+# The card's certificate is trusted as its issuer's root is on a signing machine (Mono's store of this user),
+# so that the signers' X509Chain builds and puts the certificate into the signature.
+cp "$dir/cert.der" "$dir/cert.cer" && certmgr -add -c Trust "$dir/cert.cer" >/dev/null
 
 echo "SOFTHSM2_CONF=$SOFTHSM2_CONF"
 echo "LIBRARY=$library"

@@ -89,15 +89,10 @@ namespace Microsoft.Xades
             }
             SigningKey = publicKey;
 
-            var signedInfo = SignedInfo.GetXml();
-            var canonical = new XmlDocument { PreserveWhitespace = true };
-            canonical.AppendChild(canonical.ImportNode(signedInfo, true));
-            var transform = (Transform)CryptoConfig.CreateFromName(SignedInfo.CanonicalizationMethod);
-            transform.LoadInput(canonical);
+            // The SHA-256 of SignedInfo canonicalized in the document's namespace context, as SignedXml signed it.
             byte[] hash;
-            using (var stream = (Stream)transform.GetOutput(typeof(Stream)))
             using (var sha = SHA256.Create())
-                hash = sha.ComputeHash(stream);
+                hash = (byte[])typeof(SignedXml).GetMethod("GetC14NDigest", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(this, new object[] { sha });
 
             var signature = UseConsole ? SignByConsole(hash) : SignBySession(hash);
             Signature.SignatureValue = signature;

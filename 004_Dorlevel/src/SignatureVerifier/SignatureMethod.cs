@@ -55,7 +55,7 @@ namespace SignatureVerifier
             if (SigAsoc.ContainsKey(algMethod))
             {
                 algorithm = SigAsoc[algMethod];
-                string c = SignerUtilities.GetEncodingName(algorithm).Split(new[] { "WITH" }, System.StringSplitOptions.None)[0];
+                string c = SignerUtilities.GetEncodingName(algorithm).ToUpperInvariant().Split(new[] { "WITH" }, System.StringSplitOptions.None)[0];
                 digest = DigestUtilities.GetObjectIdentifier(c);
             }
         }

@@ -42,8 +42,7 @@ namespace EFatura.Utility
                     var certificateEntry = store.GetCertificate(keyEntryEnumerator.Current.ToString());
                     _asymmetricKeyEntry = (RsaPrivateCrtKeyParameters)store.GetKey(keyEntryEnumerator.Current.ToString()).Key;
                     var x509Certificate = certificateEntry.Certificate;
-                    _x509Certificate2 = new X509Certificate2();
-                    _x509Certificate2.Import(x509Certificate.GetEncoded());
+                    _x509Certificate2 = new X509Certificate2(x509Certificate.GetEncoded());
                 }
             }
             
