@@ -27,11 +27,6 @@ namespace Microsoft.Xades
         private const string RsaSha256 = "http://www.w3.org/2001/04/xmldsig-more#rsa-sha256";
         private readonly XmlDocument _document;
 
-        static XadesSignedXml()
-        {
-            CryptoConfig.AddAlgorithm(typeof(RsaPkcs1Sha256SignatureDescription), RsaSha256);
-        }
-
         public XadesSignedXml(XmlDocument document) : base(document)
         {
             _document = document;
@@ -156,32 +151,6 @@ namespace Microsoft.Xades
                 }
             }
             return null;
-        }
-    }
-
-    /// <summary>RSA PKCS#1 v1.5 with SHA-256 for SignedXml.</summary>
-    public class RsaPkcs1Sha256SignatureDescription : SignatureDescription
-    {
-        public RsaPkcs1Sha256SignatureDescription()
-        {
-            KeyAlgorithm = typeof(RSACryptoServiceProvider).FullName;
-            DigestAlgorithm = typeof(SHA256Managed).FullName;
-            FormatterAlgorithm = typeof(RSAPKCS1SignatureFormatter).FullName;
-            DeformatterAlgorithm = typeof(RSAPKCS1SignatureDeformatter).FullName;
-        }
-
-        public override AsymmetricSignatureDeformatter CreateDeformatter(AsymmetricAlgorithm key)
-        {
-            var deformatter = new RSAPKCS1SignatureDeformatter(key);
-            deformatter.SetHashAlgorithm("SHA256");
-            return deformatter;
-        }
-
-        public override AsymmetricSignatureFormatter CreateFormatter(AsymmetricAlgorithm key)
-        {
-            var formatter = new RSAPKCS1SignatureFormatter(key);
-            formatter.SetHashAlgorithm("SHA256");
-            return formatter;
         }
     }
 }
