@@ -26,7 +26,10 @@ case "${1:-}" in
   AlvoDex)
     shift; exec stubs/LogoPluginHost/run-alvodex.sh "$@"
     ;;
+  Gui)
+    shift; exec stubs/SharpSetup/run-gui.sh "$@"
+    ;;
   *)
-    echo "usage: ./run.sh ServiceSettings | EFaturaDbConsole <verb> <args...> | EFaturaConsole <verb> <args...> | AlvoDex tiger|dorlevel [port]"; exit 2
+    echo "usage: ./run.sh ServiceSettings | EFaturaDbConsole <verb> <args...> | EFaturaConsole <verb> <args...> | AlvoDex tiger|dorlevel [port] | Gui [NAME=value...]"; exit 2
     ;;
 esac

@@ -36,7 +36,7 @@ namespace Gui {
                     CreateBackgroundWorker(
                         () => NDevice.GetDeviceInfo(eFaturaRegistryInfo.LibraryPath, eFaturaRegistryInfo.Password),
                         (GetDeviceInfoResult response) => {
-                            if (response.ResultCode == ResultCodes.BasariliSonuc) {
+                            if (response.ResultCode == ResultCodes.Success) {
                                 var provider = new ProviderDll { Path = eFaturaRegistryInfo.LibraryPath, ProviderName = response.DeviceInfo.Library.Description, Password = eFaturaRegistryInfo.Password };
                                 dllList.Add(provider);
 
@@ -59,7 +59,7 @@ namespace Gui {
                 CreateBackgroundWorker(
                         () => NDevice.GetDeviceInfo(akisDllPath, txtPassword.Text),
                         (GetDeviceInfoResult response) => {
-                            if (response.ResultCode == ResultCodes.BasariliSonuc) {
+                            if (response.ResultCode == ResultCodes.Success) {
                                 var provider = new ProviderDll { Path = akisDllPath, ProviderName = response.DeviceInfo.Library.Description };
                                 dllList.Add(provider);
 
@@ -79,8 +79,8 @@ namespace Gui {
                         () => NDevice.GetDeviceInfo(lunaDllPath, txtPassword.Text),
                         (GetDeviceInfoResult response) => {
 
-                            if (response.ResultCode == ResultCodes.BasariliSonuc) {
-                                if (response.ResultCode == ResultCodes.BasariliSonuc) {
+                            if (response.ResultCode == ResultCodes.Success) {
+                                if (response.ResultCode == ResultCodes.Success) {
                                     var provider = new ProviderDll { Path = lunaDllPath, ProviderName = response.DeviceInfo.Library.Description };
                                     dllList.Add(provider);
 
@@ -95,6 +95,12 @@ namespace Gui {
                         }, Properties.Resources.WaitMsgGettingDeviceInfo
                     );
             }
+
+            // The installer property PKCS11LIBRARY names one more PKCS#11 library to offer.
+            var settingDllPath = MsiConnection.Instance.GetProperty("PKCS11LIBRARY");
+            var settingLibrary = string.IsNullOrEmpty(settingDllPath) ? null : NDevice.GetLibraryInfo(settingDllPath);
+            if (settingLibrary != null && !dllList.Any(t => t.Path.Equals(settingDllPath, StringComparison.InvariantCultureIgnoreCase)))
+                dllList.Add(new ProviderDll { Path = settingDllPath, ProviderName = settingLibrary.Description });
 
             cmbProviderDlls.DisplayMember = "DisplayValue";
             cmbProviderDlls.DataSource = dllList;
@@ -137,7 +143,7 @@ namespace Gui {
             eImzaReg.SEAL_PASSWORD = NCipherUtility.Encrypt<System.Security.Cryptography.AesManaged>(txtPassword.Text);
             eImzaReg.PRIVATEKEY_HANDLE = Convert.ToInt16(privateKey.HandleId);
             eImzaReg.PUBLICKEY_HANDLE = Convert.ToInt16(publicKey.HandleId);
-            eImzaReg.SLOTID = Convert.ToInt16(slot.SlotId);
+            eImzaReg.SLOTID = slot.SlotId;
 
             SharpSetup.Base.Globals.SetVariable<TBLEIMZAREG>("eImzaReg", eImzaReg);
         }
@@ -169,7 +175,7 @@ namespace Gui {
             if (!_deviceInfoList.ContainsKey(provider.Path) || _deviceInfoList[provider.Path] == null) {
                 var response = NDevice.GetDeviceInfo(provider.Path, txtPassword.Text);
 
-                if (response.ResultCode == ResultCodes.BasariliSonuc) {
+                if (response.ResultCode == ResultCodes.Success) {
                     _deviceInfoList[provider.Path] = response.DeviceInfo;
                 }
                 else {
@@ -189,7 +195,7 @@ namespace Gui {
 
             var response = NDevice.GetDeviceInfo(libraryPath, txtPassword.Text);
 
-            if (response.ResultCode == ResultCodes.BasarisizSonuc) {
+            if (response.ResultCode == ResultCodes.Error) {
                 MessageBox.Show(Properties.Resources.ErrorOnGettingDeviceInfo + Environment.NewLine + response.ResultMessage, Properties.Resources.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
@@ -290,7 +296,7 @@ namespace Gui {
             CreateBackgroundWorker(
                         () => NDevice.GetSlotInfo(provider.Path, txtPassword.Text, slot.SlotId),
                         (GetSlotInfoResult response) => {
-                            if (response.ResultCode == ResultCodes.BasarisizSonuc) {
+                            if (response.ResultCode == ResultCodes.Error) {
                                 lstCertificates.DataSource = null;
                                 lstPrivateKeys.DataSource = null;
                                 lstPublicKeys.DataSource = null;
@@ -347,7 +353,7 @@ namespace Gui {
             CreateBackgroundWorker(
                         () => NDevice.GetDeviceInfo(provider.Path, null),
                         (GetDeviceInfoResult response) => {
-                            if (response.ResultCode == ResultCodes.BasariliSonuc) {
+                            if (response.ResultCode == ResultCodes.Success) {
                                 if (response.DeviceInfo.Slots == null || response.DeviceInfo.Slots.Count == 0) {
                                     MessageBox.Show(Properties.Resources.CouldNotAccessToDevice, Properties.Resources.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
                                     return;

@@ -1,5 +1,6 @@
 using EFaturaContracts;
 using EFaturaContracts.Result;
+using EFaturaDbConsole;
 using SharpSetup.Base;
 using SharpSetup.UI.Forms.Modern;
 using System;
@@ -151,8 +152,7 @@ namespace Gui
                     MsiConnection.Instance.SetProperty("DBTYPE", "1");
                 }
 
-                DbProvider.ConnectionString = builder.ConnectionString;
-                if (!DbProvider.TestConnection())
+                if (!DbProvider.TestConnection(builder.ConnectionString))
                 {
                     MessageBox.Show(Properties.Resources.CouldNotConnectToDb, Properties.Resources.Error, MessageBoxButtons.OK);
                     e.Continue = false;

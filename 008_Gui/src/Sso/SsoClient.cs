@@ -51,7 +51,7 @@ namespace Gui.Sso
 
             // Remote server name or IP address
             object servername = null;
-            var registryKey = Registry.LocalMachine.OpenSubKey(@"Software\Dorlevel\8.0");
+            var registryKey = Registry.LocalMachine.OpenSubKey(@"Software\Dorlevel\9.0") ?? Registry.LocalMachine.OpenSubKey(@"Software\Dorlevel\8.0");
             if (registryKey != null)
                 servername = registryKey.GetValue("Sso", null);
             else
@@ -110,31 +110,25 @@ namespace Gui.Sso
                 var response = GetLicenseInfo();
 
                 if (response.LicenseSummaries == null || !response.LicenseSummaries.Any())
-                    return new EFModel() { EFIntegrator = EFIntegrator.Main, EFModule = EFModule.EFaturaJ560 };
+                    return new EFModel() { EFIntegrator = EFIntegrator.Gib, EFModule = EFModule.GibOffline };
 
                 var summary = response.LicenseSummaries.First();
 
-                if (summary.Modules.Any(t => t.ModuleId == EFModule.EFaturaJ562.ToInt()))
-                    return new EFModel() { EFIntegrator = EFIntegrator.Glib, EFModule = EFModule.EFaturaJ562 };
+                if (summary.Modules.Any(t => t.ModuleId == EFModule.GibOnline.ToInt()))
+                    return new EFModel() { EFIntegrator = EFIntegrator.Gib, EFModule = EFModule.GibOnline };
 
-                if (summary.Modules.Any(t => t.ModuleId == EFModule.EFaturaLogo.ToInt()))
-                    return new EFModel() { EFIntegrator = EFIntegrator.Logo, EFModule = EFModule.EFaturaLogo };
+                if (summary.Modules.Any(t => t.ModuleId == EFModule.Logo.ToInt()))
+                    return new EFModel() { EFIntegrator = EFIntegrator.Logo, EFModule = EFModule.Logo };
 
-                if (summary.Modules.Any(t => t.ModuleId == EFModule.EFaturaSAK560.ToInt()))
-                    return new EFModel() { EFIntegrator = EFIntegrator.SakarUYS, EFModule = EFModule.EFaturaSAK560 };
+                if (summary.Modules.Any(t => t.ModuleId == EFModule.GibOffline.ToInt()))
+                    return new EFModel() { EFIntegrator = EFIntegrator.Gib, EFModule = EFModule.GibOffline };
 
-                if (summary.Modules.Any(t => t.ModuleId == EFModule.EFaturaPoR.ToInt()))
-                    return new EFModel() { EFIntegrator = EFIntegrator.Parasut, EFModule = EFModule.EFaturaPoR };
-
-                if (summary.Modules.Any(t => t.ModuleId == EFModule.EFaturaJ560.ToInt()))
-                    return new EFModel() { EFIntegrator = EFIntegrator.Main, EFModule = EFModule.EFaturaJ560 };
-
-                return new EFModel() { EFIntegrator = EFIntegrator.Main, EFModule = EFModule.EFaturaV1 };
+                return new EFModel() { EFIntegrator = EFIntegrator.Gib, EFModule = EFModule.GibOffline };
             }
             catch (Exception)
             {
                 //lisans tablosu boş ve servis ulaşılamıyor (j560 ve sak560)
-                return new EFModel() { EFIntegrator = EFIntegrator.Main, EFModule = EFModule.EFaturaJ560 };
+                return new EFModel() { EFIntegrator = EFIntegrator.Gib, EFModule = EFModule.GibOffline };
             }
         }
 
