@@ -34,6 +34,7 @@ namespace SetupHost
             Console.WriteLine($"SSO proxy: {(proxy == null ? WebRequest.DefaultWebProxy?.GetType().Name : proxy.Address?.ToString() ?? "none")}");
             var model = sso.GetEfLicenseModel();
             Console.WriteLine($"SSO licence model: {model.EFIntegrator} {model.EFModule}");
+            sso.Dispose();
 
             Application.Run(new Wizard("e-Fatura Kurulumu", new ConfigInstallerStep(), new CertificateInstallerStep()));
 
