@@ -63,16 +63,18 @@ namespace EFatura.Utility
             if (test)
                 binding.GetType().GetProperty("SendTimeout").SetValue(binding, TimeSpan.FromMinutes(5), null);
 
-            ConfigureProxy(test ? "https://merkeztest.gib.gov.tr/EFaturaMerkez/services/EFatura/" : "https://merkez.efatura.gov.tr/EFaturaMerkez/services/EFatura");
+            // GibServiceUrl (appSettings of the host's config) points the client at another GİB address.
+            var url = System.Configuration.ConfigurationManager.AppSettings["GibServiceUrl"] ?? (test ? "https://merkeztest.gib.gov.tr/EFaturaMerkez/services/EFatura/" : "https://merkez.efatura.gov.tr/EFaturaMerkez/services/EFatura");
+            ConfigureProxy(url);
 
-            _fClient =
-                new EFaturaPortTypeClient(binding,
-                    new EndpointAddress(test
-                        ? "https://merkeztest.gib.gov.tr/EFaturaMerkez/services/EFatura/"
-                        : "https://merkez.efatura.gov.tr/EFaturaMerkez/services/EFatura"));
+            _fClient = new EFaturaPortTypeClient(binding, new EndpointAddress(url));
 
             if (_fClient.ClientCredentials != null)
+            {
                 _fClient.ClientCredentials.Windows.AllowedImpersonationLevel = TokenImpersonationLevel.Delegation;
+                // Mono's HTTP channel asks a user name for Windows (Negotiate) authentication; Windows takes the logged-on user's.
+                _fClient.ClientCredentials.UserName.UserName = Environment.UserName;
+            }
         }
 
         public override documentReturnType SendDocument(string fileName)
@@ -222,9 +224,9 @@ namespace EFatura.Utility
             throw new NotImplementedException();
         }
 
+        // GİB delivers received envelopes to the company's web service: there is nothing to download.
         public override void GetDownloadDocuments(int BelgeTip)
         {
-            throw new NotImplementedException();
         }
 
         public override bool RetractCanceledEArchiveBase(string fileName, byte[] bytes, string UUID)
