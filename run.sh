@@ -39,6 +39,12 @@ case "${1:-}" in
     export $(bash stubs/SoftHsm/make-token.sh | grep ^SOFTHSM2_CONF=)
     shift; mono 011_EFaturaConsole/bin/Debug/net48/EFaturaConsole.exe "$@"
     ;;
+  EFaturaWebService)
+    dotnet build 004_Dorlevel/Dorlevel.csproj -nologo -v q >&2
+    (exec 3<>/dev/tcp/127.0.0.1/1433) 2>/dev/null || stubs/SqlServer/start.sh >&2
+    (exec 3<>/dev/tcp/127.0.0.1/8446) 2>/dev/null || stubs/Gib/start.sh >&2
+    exec 004_Dorlevel/start-webservice.sh
+    ;;
   AlvoDex)
     shift; exec stubs/LogoPluginHost/run-alvodex.sh "$@"
     ;;
@@ -46,6 +52,6 @@ case "${1:-}" in
     shift; exec stubs/SharpSetup/run-gui.sh "$@"
     ;;
   *)
-    echo "usage: ./run.sh TalroVia | ServiceSettings | EFaturaDbConsole <verb> <args...> | EFaturaConsole <verb> <args...> | AlvoDex tiger|dorlevel [port] | Gui [NAME=value...]"; exit 2
+    echo "usage: ./run.sh TalroVia | ServiceSettings | EFaturaDbConsole <verb> <args...> | EFaturaConsole <verb> <args...> | EFaturaWebService | AlvoDex tiger|dorlevel [port] | Gui [NAME=value...]"; exit 2
     ;;
 esac

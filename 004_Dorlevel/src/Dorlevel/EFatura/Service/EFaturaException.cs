@@ -68,7 +68,7 @@ namespace Dorlevel.EFatura.Service
             {
                 var ex = e as EFaturaException;
                 return new global::System.Web.Services.Protocols.SoapException(ex.ErrorCode + ":" + ex.ErrorMessage, 
-                    new global::System.Xml.XmlQualifiedName("soap:Receiver"),
+                    new global::System.Xml.XmlQualifiedName("Receiver", "http://www.w3.org/2003/05/soap-envelope"),
                     "", 
                     "", 
                     "en-US", 

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="EFaturaWebService.asmx.cs" Class="Dorlevel.EFatura.WebService.EFaturaWebService" %>

@@ -1,0 +1,61 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Xml.Linq;
+using Dorlevel.EFatura.Utility;
+using Xunit;
+using static Dorlevel.Tests.GibJobs;
+
+namespace Dorlevel.Tests
+{
+    /// <summary>
+    /// The web service GİB delivers envelopes to (EFaturaWebService.asmx, hosted by nginx and fastcgi-mono-server4), called as GİB calls it.
+    /// </summary>
+    public class WebServiceTests
+    {
+        [Fact]
+        public void SendDocument_StoresTheEnvelopeAndAnswersGibWithASystemResponse()
+        {
+            var zip = EnvelopeZip(Partner, Company, out var invoice);
+            var id = Path.GetFileNameWithoutExtension(zip);
+            var data = File.ReadAllBytes(zip);
+
+            var answer = SendDocument(Path.GetFileName(zip), data, MD5Hash.GetMD5Hash(data));
+
+            Assert.Equal("ZARF BASARIYLA ALINDI", answer.Element("msg")?.Value);
+            Assert.Equal(2, Convert.ToInt32(Scalar("SELECT TIP FROM TBLEFATZARF WHERE ZARFID=@p0", id)));
+            Assert.Equal(invoice.ID.Value, Scalar("SELECT GIB_FATIRS_NO FROM TBLEFATURA WHERE ZARFID=@p0", id));
+            Assert.Equal(1, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM TBLEFATMAS WHERE UUID=@p0", invoice.UUID.Value)));
+            var received = Path.Combine(Root, "out", "EFaturaWebService", "ReceivedDocuments", DateTime.Now.ToString("yyyyMMdd"), Path.GetFileName(zip));
+            Assert.Equal(data, File.ReadAllBytes(received));
+            // The system response goes to GİB (the stand-in) and is recorded as sent (YEDEK3 = 1).
+            Assert.True(Eventually(() => Convert.ToInt32(Scalar("SELECT ISNULL(YEDEK3, 0) FROM TBLEFATZARF WHERE ZARFID=@p0", id)) == 1));
+
+            var response = Call("getApplicationResponse", new XElement(XName.Get("getAppRespRequest", "http://gib.gov.tr/vedop3/eFatura"),
+                new XElement("instanceIdentifier", id)));
+            var system = XDocument.Parse(response.Element("applicationResponse").Value);
+            Assert.Equal("SYSTEMENVELOPE", system.Descendants().First(e => e.Name.LocalName == "Type").Value);
+            Assert.Equal(id, system.Descendants().First(e => e.Name.LocalName == "DocumentReference").Elements().First().Value);
+            Assert.Equal(new[] { "S_APR", "1200" }, system.Descendants().Where(e => e.Name.LocalName == "ResponseCode").Select(e => e.Value));
+        }
+
+        [Fact]
+        public void SendDocument_RefusesAWrongHashANameThatIsNoZipAndAZipThatIsNoEnvelope()
+        {
+            var zip = EnvelopeZip(Partner, Company, out _);
+            var data = File.ReadAllBytes(zip);
+
+            Assert.Contains("2000:", SendDocument(Path.GetFileName(zip), data, MD5Hash.GetMD5Hash(new byte[] { 1 })).Element("faultstring").Value);
+            Assert.Contains("2006:", SendDocument(Path.ChangeExtension(Path.GetFileName(zip), ".xml"), data, MD5Hash.GetMD5Hash(data)).Element("faultstring").Value);
+
+            var notEnvelope = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".zip");
+            ZipOperations.ZipContent("<Invoice/>", notEnvelope);
+            var bytes = File.ReadAllBytes(notEnvelope);
+            var fault = SendDocument(Path.GetFileName(notEnvelope), bytes, MD5Hash.GetMD5Hash(bytes));
+            Assert.Equal("soap:Server", fault.Element("faultcode").Value);
+            Assert.Contains("Invoice", fault.Element("faultstring").Value);
+            Assert.Equal(0, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM TBLEFATZARF WHERE ZARFID=@p0", Path.GetFileNameWithoutExtension(notEnvelope))));
+        }
+    }
+}
