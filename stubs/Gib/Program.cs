@@ -199,7 +199,7 @@ class Envelope
         envelope.Receiver = header.Element(Sh + "Receiver")?.Element(Sh + "Identifier")?.Value;
         var response = doc.Descendants(Ar + "ApplicationResponse").FirstOrDefault();
         envelope.ReferenceId = response?.Descendants(Cac + "DocumentReference").FirstOrDefault()?.Element(Cbc + "ID")?.Value;
-        envelope.ResponseCode = response?.Descendants(Cbc + "ResponseCode").FirstOrDefault()?.Value;
+        envelope.ResponseCode = response?.Descendants(Cac + "LineResponse").Descendants(Cbc + "ResponseCode").FirstOrDefault()?.Value;
         return envelope;
     }
 

@@ -24,7 +24,7 @@ namespace Dorlevel.Tests
     internal static class GibJobs
     {
         public const string Company = "urn:mail:defaultpk@dorleveltest.example";
-        public const string Partner = "urn:mail:defaultpk@anadolugida.example";
+        public const string TradingPartner = "urn:mail:defaultpk@anadolugida.example";
         public const string ConnectionString = "Data Source=127.0.0.1;Initial Catalog=DORLEVELTEST;User ID=sa;Password=Dorlevel.2024";
         public const string WebService = "http://127.0.0.1:8085/EFaturaWebService.asmx";
         public static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", ".."));

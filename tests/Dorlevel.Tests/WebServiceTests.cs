@@ -17,7 +17,7 @@ namespace Dorlevel.Tests
         [Fact]
         public void SendDocument_StoresTheEnvelopeAndAnswersGibWithASystemResponse()
         {
-            var zip = EnvelopeZip(Partner, Company, out var invoice);
+            var zip = EnvelopeZip(TradingPartner, Company, out var invoice);
             var id = Path.GetFileNameWithoutExtension(zip);
             var data = File.ReadAllBytes(zip);
 
@@ -43,7 +43,7 @@ namespace Dorlevel.Tests
         [Fact]
         public void SendDocument_RefusesAWrongHashANameThatIsNoZipAndAZipThatIsNoEnvelope()
         {
-            var zip = EnvelopeZip(Partner, Company, out _);
+            var zip = EnvelopeZip(TradingPartner, Company, out _);
             var data = File.ReadAllBytes(zip);
 
             Assert.Contains("2000:", SendDocument(Path.GetFileName(zip), data, MD5Hash.GetMD5Hash(new byte[] { 1 })).Element("faultstring").Value);
