@@ -77,7 +77,8 @@ namespace EFaturaContracts {
         }
 
         public static bool IsRemoteSession() {
-            return NativeMethods.GetSystemMetrics(NativeMethods.SM_REMOTESESSION) != 0;
+            // Terminal Services (user32) are Windows': elsewhere (Mono on Linux) there is no remote session.
+            return Environment.OSVersion.Platform == PlatformID.Win32NT && NativeMethods.GetSystemMetrics(NativeMethods.SM_REMOTESESSION) != 0;
         }
 
         public static byte[] GetBytes(string str) {

@@ -68,11 +68,11 @@ namespace EFatura.Utility
 			quotas.MaxNameTableCharCount = Int32.MaxValue;
 			binding.GetType().GetProperty("ReaderQuotas").SetValue(binding, quotas, null);
 			binding.GetType().GetProperty("MaxReceivedMessageSize").SetValue(binding, Int32.MaxValue, null);
-			ConfigureProxy(test ? @"https://connectortest.efinans.com.tr/connector/ws/dorlevelLogoConnectorService" :
-				   @"https://connector.efinans.com.tr/connector/ws/dorlevelLogoConnectorService"); 
-			_fClient = new DorlevelLogoConnectorServiceClient(binding,
-				new EndpointAddress(new Uri(test ? @"https://connectortest.efinans.com.tr/connector/ws/dorlevelLogoConnectorService"
-				: @"https://connector.efinans.com.tr/connector/ws/dorlevelLogoConnectorService")));
+			// CybersoftServiceUrl (appSettings of the host's config) points the client at another Cybersoft address.
+			var url = System.Configuration.ConfigurationManager.AppSettings["CybersoftServiceUrl"] ?? (test ? @"https://connectortest.efinans.com.tr/connector/ws/dorlevelLogoConnectorService" :
+				   @"https://connector.efinans.com.tr/connector/ws/dorlevelLogoConnectorService");
+			ConfigureProxy(url);
+			_fClient = new DorlevelLogoConnectorServiceClient(binding, new EndpointAddress(new Uri(url)));
 
 
 
@@ -80,6 +80,8 @@ namespace EFatura.Utility
 			if (_fClient.ClientCredentials != null)
 			{
 				_fClient.ClientCredentials.Windows.AllowedImpersonationLevel = System.Security.Principal.TokenImpersonationLevel.Delegation;
+				// Mono's HTTP channel asks a user name for Windows (Negotiate) authentication; Windows takes the logged-on user's.
+				_fClient.ClientCredentials.UserName.UserName = Environment.UserName;
 			}
 		}
 		#endregion

@@ -50,11 +50,15 @@ namespace EFatura.Utility
 
 			prop2.SetValue(bindingHttps, int.MaxValue, null);
 
-			ConfigureProxy(test ? @"https://erptest.integrator.example/ErpService.svc" : @"https://erp.integrator.example/ErpService.svc");
-			_fClient = new PostBoxServiceClient(bindingHttps, new EndpointAddress(new Uri(test ? @"https://erptest.integrator.example/ErpService.svc" : @"https://erp.integrator.example/ErpService.svc")));
+			// IsisServiceUrl (appSettings of the host's config) points the client at another Isis address.
+			var url = System.Configuration.ConfigurationManager.AppSettings["IsisServiceUrl"] ?? (test ? @"https://erptest.integrator.example/ErpService.svc" : @"https://erp.integrator.example/ErpService.svc");
+			ConfigureProxy(url);
+			_fClient = new PostBoxServiceClient(bindingHttps, new EndpointAddress(new Uri(url)));
 			if (_fClient.ClientCredentials != null)
 			{
 				_fClient.ClientCredentials.Windows.AllowedImpersonationLevel = System.Security.Principal.TokenImpersonationLevel.Delegation;
+				// Mono's HTTP channel asks a user name for Windows (Negotiate) authentication; Windows takes the logged-on user's.
+				_fClient.ClientCredentials.UserName.UserName = Environment.UserName;
 			}
 		}
 

@@ -63,15 +63,20 @@ namespace EFatura.Utility
             failedDocList = new List<StandardBusinessDocument>();
 
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
-            ConfigureProxy(test ? "https://pb-demo.elogo.com.tr/PostBoxService.svc" : "https://pb.elogo.com.tr/PostBoxService.svc");
+            // ElogoServiceUrl and ElogoSignedDocumentUrl (appSettings of the host's config) point the client at other e-Logo addresses.
+            var url = System.Configuration.ConfigurationManager.AppSettings["ElogoServiceUrl"] ?? (test ? "https://pb-demo.elogo.com.tr/PostBoxService.svc" : "https://pb.elogo.com.tr/PostBoxService.svc");
+            ConfigureProxy(url);
 
-            _fClient = new PostBoxServiceClient(binding,
-                    new EndpointAddress(new Uri(test ? "https://pb-demo.elogo.com.tr/PostBoxService.svc" : "https://pb.elogo.com.tr/PostBoxService.svc")));
+            _fClient = new PostBoxServiceClient(binding, new EndpointAddress(new Uri(url)));
 
             if (_fClient.ClientCredentials != null)
+            {
                 _fClient.ClientCredentials.Windows.AllowedImpersonationLevel = TokenImpersonationLevel.Delegation;
+                // Mono's HTTP channel asks a user name for Windows (Negotiate) authentication; Windows takes the logged-on user's.
+                _fClient.ClientCredentials.UserName.UserName = Environment.UserName;
+            }
 
-            _signedDocUrl = test ? "https://mobile-demo.elogo.com.tr/earchive.svc/getbysession/{0}/{1}.zip/" : "https://mobile.elogo.com.tr/eArchive.svc/getbysession/{0}/{1}.zip/";
+            _signedDocUrl = System.Configuration.ConfigurationManager.AppSettings["ElogoSignedDocumentUrl"] ?? (test ? "https://mobile-demo.elogo.com.tr/earchive.svc/getbysession/{0}/{1}.zip/" : "https://mobile.elogo.com.tr/eArchive.svc/getbysession/{0}/{1}.zip/");
         }
 
         public TBLEIMZAREG SignatureSettings

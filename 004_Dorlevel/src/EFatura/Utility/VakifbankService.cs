@@ -50,13 +50,16 @@ namespace EFatura.Utility
             binding.GetType().GetProperty("ReaderQuotas").SetValue(binding, quotas, null);
             binding.GetType().GetProperty("MaxReceivedMessageSize")
                 .SetValue(binding, int.MaxValue, null);
-            ConfigureProxy("https://efatura.vakifbank.com.tr:8843/EIWSOIBProxy/PostBoxService?wsdl");
-            _fClient = new PostBoxServiceClient(binding,
-                new EndpointAddress(new Uri("https://efatura.vakifbank.com.tr:8843/EIWSOIBProxy/PostBoxService")));
+            // VakifbankServiceUrl (appSettings of the host's config) points the client at another Vakıfbank address.
+            var url = System.Configuration.ConfigurationManager.AppSettings["VakifbankServiceUrl"] ?? "https://efatura.vakifbank.com.tr:8843/EIWSOIBProxy/PostBoxService";
+            ConfigureProxy(url + "?wsdl");
+            _fClient = new PostBoxServiceClient(binding, new EndpointAddress(new Uri(url)));
             if (_fClient.ClientCredentials != null)
             {
                 _fClient.ClientCredentials.Windows.AllowedImpersonationLevel =
                     System.Security.Principal.TokenImpersonationLevel.Delegation;
+                // Mono's HTTP channel asks a user name for Windows (Negotiate) authentication; Windows takes the logged-on user's.
+                _fClient.ClientCredentials.UserName.UserName = Environment.UserName;
             }
         }
 

@@ -61,12 +61,17 @@ namespace EFatura.Utility
             binding.GetType().GetProperty("ReaderQuotas").SetValue(binding, qutS, null);
             binding.GetType().GetProperty("MaxReceivedMessageSize").SetValue(binding, int.MaxValue, null);
 
-            ConfigureProxy(test ? @"https://transfertest.veriban.com.tr/DorlevelService.svc" : @"https://transfer.veriban.com.tr/DorlevelService.svc");
+            // VeribanServiceUrl (appSettings of the host's config) points the client at another Veriban address.
+            var url = System.Configuration.ConfigurationManager.AppSettings["VeribanServiceUrl"] ?? (test ? @"https://transfertest.veriban.com.tr/DorlevelService.svc" : @"https://transfer.veriban.com.tr/DorlevelService.svc");
+            ConfigureProxy(url);
 
-            _fClient = new DorlevelServiceClient(binding,
-                new EndpointAddress(new Uri(test ? @"https://transfertest.veriban.com.tr/DorlevelService.svc" : @"https://transfer.veriban.com.tr/DorlevelService.svc")));
+            _fClient = new DorlevelServiceClient(binding, new EndpointAddress(new Uri(url)));
             if (_fClient.ClientCredentials != null)
+            {
                 _fClient.ClientCredentials.Windows.AllowedImpersonationLevel = System.Security.Principal.TokenImpersonationLevel.Delegation;
+                // Mono's HTTP channel asks a user name for Windows (Negotiate) authentication; Windows takes the logged-on user's.
+                _fClient.ClientCredentials.UserName.UserName = Environment.UserName;
+            }
         }
 
         #endregion Constructors

@@ -59,7 +59,8 @@ namespace EFatura.Utility
 			binding.ReaderQuotas = quotas;
 			binding.MaxReceivedMessageSize = int.MaxValue;
 
-			var url = test ? @"https://erptest.welveto.example/DorlevelClientInterfaceService.svc" : @"https://erp.welveto.example/DorlevelClientInterfaceService.svc";
+			// WelvetoServiceUrl (appSettings of the host's config) points the client at another Welveto address.
+			var url = System.Configuration.ConfigurationManager.AppSettings["WelvetoServiceUrl"] ?? (test ? @"https://erptest.welveto.example/DorlevelClientInterfaceService.svc" : @"https://erp.welveto.example/DorlevelClientInterfaceService.svc");
 			ConfigureProxy(url);
 			_fClient = new DorlevelClientInterfaceServiceClient(binding, new EndpointAddress(new Uri(url)));
 		}
