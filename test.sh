@@ -11,8 +11,9 @@ stubs/SsoService/start.sh || { echo "0 passed, 1 failed"; exit 1; }
 stubs/PushNotification/start.sh || { echo "0 passed, 1 failed"; exit 1; }
 stubs/Gib/start.sh || { echo "0 passed, 1 failed"; exit 1; }
 004_Dorlevel/start-webservice.sh || { echo "0 passed, 1 failed"; exit 1; }
+stubs/EInvoiceServices/start.sh || { echo "0 passed, 1 failed"; exit 1; }
 # TalroVia's 64-bit helpers outlive the tests that started them.
-trap 'kill $(cat out/sqlserver.pid) $(cat out/sso.pid) $(cat out/push.pid) $(cat out/gib.pid) $(cat out/efaturawebservice.pid) 2>/dev/null; pkill -f DorlevelRestService64.exe' EXIT
+trap 'kill $(cat out/sqlserver.pid) $(cat out/sso.pid) $(cat out/push.pid) $(cat out/gib.pid) $(cat out/efaturawebservice.pid) $(cat out/einvoice.pid) 2>/dev/null; pkill -f DorlevelRestService64.exe' EXIT
 
 packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
 runner="$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"

@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Starts the SQL Server stand-in on 127.0.0.1 (port in settings.json) with a fresh data folder
-# (out/sqlserver), loaded from the SQL files the parts ship: <part>/sql/<DATABASE>.sql. It also
+# (out/sqlserver), loaded from the SQL files the parts ship: <part>/sql/<DATABASE>[.<more>].sql. It also
 # registers FreeTDS under the ODBC driver name that 002's Python code asks for.
 set -euo pipefail
 here=$(cd "$(dirname "$0")" && pwd)
@@ -19,7 +19,8 @@ fi
 
 loads=()
 for f in "$root"/[0-9][0-9][0-9]_*/sql/*.sql; do
-  [ -e "$f" ] && loads+=(--load "$(basename "$f" .sql)=$f")
+  name=$(basename "$f" .sql)
+  [ -e "$f" ] && loads+=(--load "${name%%.*}=$f")
 done
 nohup dotnet "$here/bin/Debug/net10.0/SqlServer.dll" --settings "$here/settings.json" "${loads[@]}" > "$root/out/sqlserver.log" 2>&1 &
 echo $! > "$pidfile"

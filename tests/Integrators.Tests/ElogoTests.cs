@@ -1,9 +1,14 @@
+using System;
 using System.IO;
-using Dorlevel.EFatura.Envelope;
+using System.ServiceModel;
+using Dorlevel.EFatura.Common;
+using Dorlevel.EFatura.MainDoc;
 using Xunit;
+using EnvelopeType = Dorlevel.EFatura.Enums.EnvelopeType;
 
 namespace Integrators.Tests
 {
+    /// <summary>The facade's e-Fatura jobs through the e-Logo integrator (module 89), and GİB's user lists it gives.</summary>
     public class ElogoTests : IntegratorFixture
     {
         [Fact]
@@ -16,6 +21,56 @@ namespace Integrators.Tests
 
             var answer = facade.GetApplicationResponse(Path.GetFileNameWithoutExtension(zip)).applicationResponse;
             Assert.Contains("<cbc:ResponseCode>1300</cbc:ResponseCode>", answer);
+            Assert.Null(facade.GetApplicationResponse(Guid.NewGuid().ToString()));
+        }
+
+        [Fact]
+        public void WrongPassword_FailsTheLoginBeforeAnythingIsSent()
+        {
+            var facade = Facade(89, sealUsage: true, password: "yanlis");
+            var zip = EnvelopeZip(Invoice(Vkn, PartnerVkn), Alias, Vkn, PartnerAlias, PartnerVkn);
+
+            var fault = Assert.ThrowsAny<FaultException>(() => facade.SendDocument(zip));
+            Assert.Equal("Kullanıcı adı veya şifre hatalı", fault.Message);
+        }
+
+        [Fact]
+        public void SendIntegratorApplicationResponse_SendsTheAnswerAloneToTheInvoicesSender()
+        {
+            var facade = Facade(89, sealUsage: false);
+            var response = new ApplicationResponseType
+            {
+                ProfileID = new ProfileIDType("TICARIFATURA"),
+                ID = new IDType { Value = Guid.NewGuid().ToString() },
+                SenderParty = Party(Vkn, "Dorlevel Test A.Ş."),
+                ReceiverParty = Party(PartnerVkn, "Anadolu Gıda A.Ş."),
+                DocumentResponse = new[] { new DocumentResponseType { Response = new ResponseType { ResponseCode = new ResponseCodeType { Value = "KABUL" } } } }
+            };
+            var zip = EnvelopeZip(response, Alias, Vkn, PartnerAlias, PartnerVkn, EnvelopeType.etPostboxEnvelope);
+
+            facade.SendIntegratorApplicationResponse(zip);
+
+            // The integrator keeps the answer (sent without its envelope) under its own UUID.
+            Assert.Contains("<cbc:ResponseCode>1300</cbc:ResponseCode>", facade.GetApplicationResponse(response.UUID.Value).applicationResponse);
+        }
+
+        [Fact]
+        public void GetUserList_WritesGibsUsersForTheBulkInsert()
+        {
+            var file = Facade(89, sealUsage: true).GetUserList();
+
+            var users = File.ReadAllText(Path.Combine(file, "GIBUserList_EFat.txt"));
+            Assert.Contains(PartnerVkn, users);
+            Assert.Contains(PartnerAlias, users);
+        }
+
+        [Fact]
+        public void UpdateGIBUser_AddsTheRegisteredAliasesOfTheVkn()
+        {
+            Scalar("DELETE FROM DORLEVEL..TBLEFATCARI WHERE IDENTIFIER=@p0", Vkn);
+
+            Assert.True(Facade(89, sealUsage: true).UpdateGIBUser(true, Vkn, false, false));
+            Assert.Equal("E", Scalar("SELECT AKTIF FROM DORLEVEL..TBLEFATCARI WHERE IDENTIFIER=@p0 AND ALIAS=@p1", Vkn, Alias));
         }
     }
 }

@@ -30,7 +30,8 @@ namespace Integrators.Tests
     {
         protected const string Company = "DORLEVELTEST", Vkn = "9000000001", Alias = "urn:mail:defaultpk@dorleveltest.example";
         protected const string PartnerVkn = "1111111111", PartnerAlias = "urn:mail:defaultpk@anadolugida.example";
-        protected const string User = "dorleveltest", Password = "Entegrator.2024";
+        protected const string User = "dorleveltest", Password = "Entegrator.2024", PartnerUser = "anadolugida", PartnerPassword = "Anadolu.2024";
+        protected const string ConnectionString = "Data Source=127.0.0.1;Initial Catalog=DORLEVELTEST;User Id=sa;Password=Dorlevel.2024";
         protected static readonly string Work;
 
         static IntegratorFixture()
@@ -50,11 +51,14 @@ namespace Integrators.Tests
             ticari.SetValue("VeriTabaniKullanicisi", "sa");
             ticari.SetValue("VeriTabaniSifresi", "Dorlevel.2024");
             ticari.SetValue("ProgramDizini", Work);
-            BaseRepository.Configure($"Data Source=127.0.0.1;Initial Catalog={Company};User Id=sa;Password=Dorlevel.2024", Company, ProviderType.SystemDataSqlClient);
+            BaseRepository.Configure(ConnectionString, Company, ProviderType.SystemDataSqlClient);
+            // The e-Arşiv and e-Müstahsil settings, which stand under these names in place of a computer's.
+            Settings(false, computer: "EARSIVSETTINGS");
+            Settings(false, computer: "EMUSTSETTINGS");
         }
 
         /// <summary>The company's integrator settings for this computer (or the e-Arşiv/e-Müstahsil settings' computer name).</summary>
-        protected static void Settings(bool sealUsage, string password = Password, string computer = null)
+        protected static void Settings(bool sealUsage, string password = Password, string computer = null, string user = User)
         {
             var repository = new EImzaRepository();
             computer = computer ?? Environment.MachineName;
@@ -63,14 +67,14 @@ namespace Integrators.Tests
             repository.Save(new TBLEIMZAREG
             {
                 COMPUTERNAME = computer, SIRKET = Company, ISLETME_KODU = 1, TEST = true, SEAL_USAGE = sealUsage,
-                INTEGRATOR_USER = User, INTEGRATOR_PASSWORD = NCipherUtility.Encrypt<AesManaged>(password), INTEGRATOR_VERSION = "1.0", INTEGRATOR_BRANCH = 1
+                INTEGRATOR_USER = user, INTEGRATOR_PASSWORD = NCipherUtility.Encrypt<AesManaged>(password), INTEGRATOR_VERSION = "1.0", INTEGRATOR_BRANCH = 1
             });
         }
 
         /// <summary>The facade as the ERP client sets it up for the company's module.</summary>
-        protected static EFaturaFacade Facade(int moduleId, bool sealUsage, string password = Password)
+        protected static EFaturaFacade Facade(int moduleId, bool sealUsage, string password = Password, string user = User)
         {
-            Settings(sealUsage, password);
+            Settings(sealUsage, password, null, user);
             return new EFaturaFacade { ModuleId = moduleId, BranchId = 1, RegistryKey = Company + "_1" };
         }
 
@@ -125,6 +129,18 @@ namespace Integrators.Tests
             envelope.StandardBusinessDocumentHeader.AddReceiver(receiver);
             envelope.Package.AddElement(Serialization.SerializeObject(document), document.GetElementType());
             return Zip(new EFaturaFacade { Obj = envelope }.SerializeObject(), envelope.StandardBusinessDocumentHeader.DocumentIdentification.InstanceIdentifier);
+        }
+
+        public static object Scalar(string sql, params object[] values)
+        {
+            using (var connection = new System.Data.SqlClient.SqlConnection(ConnectionString))
+            {
+                connection.Open();
+                var command = new System.Data.SqlClient.SqlCommand(sql, connection);
+                for (var i = 0; i < values.Length; i++)
+                    command.Parameters.AddWithValue("@p" + i, values[i]);
+                return command.ExecuteScalar();
+            }
         }
 
         /// <summary>A document's XML zipped under the name; the zip's path.</summary>

@@ -1,0 +1,85 @@
+using System;
+using System.IO;
+using Dorlevel.EFatura;
+using Dorlevel.EFatura.DataObjects;
+using Dorlevel.EFatura.DataObjects.Repository;
+using Xunit;
+
+namespace Integrators.Tests
+{
+    /// <summary>
+    /// The facade's e-Arşiv jobs (EArsivHelper's service: e-Logo, with the EARSIVSETTINGS settings) on rows of
+    /// TBLEARSIV as the ERP client saves them; type 0 is the integrator's e-Arşiv, type 1 GİB's portal.
+    /// </summary>
+    public class EArsivTests : IntegratorFixture
+    {
+        static readonly EFaturaFacade Facade = Facade(89, sealUsage: true);
+
+        static int SavedInvoice(int earsivTip)
+        {
+            var invoice = Invoice(Vkn, PartnerVkn);
+            invoice.ProfileID.Value = "EARSIVFATURA";
+            var xml = new EFaturaFacade { Obj = invoice }.SerializeObject();
+            return new EArsivRepository().Save(new TBLEARSIV
+            {
+                UUID = invoice.UUID.Value, FATIRS_NO = invoice.ID.Value, FTIRSIP = "1", SUBE_KODU = 1, TIP = 0, DURUM = 0, EARSIVTIP = earsivTip,
+                CARI_KODU = "C001", TARIH = DateTime.Now, XMLVERI = xml, XMLBYTES = File.ReadAllBytes(Zip(xml, invoice.UUID.Value))
+            });
+        }
+
+        static object Column(string column, int inckeyno) => Scalar($"SELECT {column} FROM TBLEARSIV WHERE INCKEYNO=@p0", inckeyno);
+
+        [Fact]
+        public void SendToEArchive_KeepsTheIntegratorsIdAndTheStatusIsApprovedWithTheSignedDocument()
+        {
+            var id = SavedInvoice(0);
+
+            Facade.SendToEArchive(id);
+            Assert.NotEqual(DBNull.Value, Column("EARSIVID", id));
+
+            Facade.GetEArchiveDocumentStatus(id);
+            Assert.Equal(40, Convert.ToInt32(Column("RESPONSECODE", id)));
+            Assert.Equal("ONAYLANDI", Column("RESPONSEDESC", id));
+        }
+
+        [Fact]
+        public void GibPortalInvoice_IsNumberedByGibThenCancelledAndTheCancelRetracted()
+        {
+            var id = SavedInvoice(1);
+            Facade.SendToEArchive(id, "123456");
+            Facade.GetEArchiveDocumentStatus(id);
+            Assert.StartsWith("GIB", (string)Column("GIB_FATIRS_NO", id));
+
+            Facade.CancelEArchiveInvoice(id, "test");
+            var cancel = Convert.ToInt32(Scalar("SELECT MAX(INCKEYNO) FROM TBLEARSIV WHERE TIP=1"));
+            Assert.Equal((60, "IPTAL EDILDI"), (Convert.ToInt32(Column("RESPONSECODE", cancel)), (string)Column("RESPONSEDESC", cancel)));
+
+            Facade.RetractCanceledEArchive(cancel);
+            Assert.Null(Column("INCKEYNO", cancel));
+            Facade.GetEArchiveDocumentStatus(id);
+            Assert.Equal(40, Convert.ToInt32(Column("RESPONSECODE", id)));
+        }
+
+        [Fact]
+        public void DoObjectionToEArchive_SavesTheObjectionWithItsState()
+        {
+            var id = SavedInvoice(1);
+            Facade.SendToEArchive(id, "123456");
+            Facade.GetEArchiveDocumentStatus(id);
+
+            Facade.DoObjectionToEArchive(id, "KEP", "Hatalı tutar", "test");
+
+            var objection = Convert.ToInt32(Scalar("SELECT MAX(INCKEYNO) FROM TBLEARSIV WHERE TIP=2"));
+            Assert.Equal(Column("UUID", id), Column("UUID", objection));
+            Assert.Equal("ITIRAZ EDILDI", Column("RESPONSEDESC", objection));
+        }
+
+        [Fact]
+        public void Get2FACode_LogsWhatTheIntegratorAnswered()
+        {
+            Facade.Get2FACode();
+
+            Assert.Equal(1, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM TBLEFATURALOG WHERE INFOLOG LIKE @p0", "E-Arşiv SMS gönderimi sonucu: 1 - Doğrulama kodu%")));
+        }
+    }
+}
