@@ -27,8 +27,12 @@ namespace EFaturaContracts
             WTSClientName = 10
         }
 
-        [DllImport("user32.dll")]
-        internal static extern int GetSystemMetrics(int nIndex);
+        // Off Windows there is no user32 and no remote desktop session: every metric asked here is 0.
+        internal static int GetSystemMetrics(int nIndex) =>
+            Environment.OSVersion.Platform == PlatformID.Win32NT ? GetSystemMetricsUser32(nIndex) : 0;
+
+        [DllImport("user32.dll", EntryPoint = "GetSystemMetrics")]
+        private static extern int GetSystemMetricsUser32(int nIndex);
 
         [DllImport("wtsapi32.dll")]
         internal static extern bool WTSQuerySessionInformation(IntPtr hServer, int sessionId, WTS_INFO_CLASS wtsInfoClass, out IntPtr ppBuffer, out uint pBytesReturned);

@@ -1,5 +1,9 @@
 using System;
 using System.Data.SqlClient;
+using System.Security.Cryptography;
+using EFaturaConsole.Tests;
+using EFaturaContracts;
+using Microsoft.Win32;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -29,8 +33,45 @@ namespace Dorlevel.Tests
         public const string WebService = "http://127.0.0.1:8085/EFaturaWebService.asmx";
         public static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", ".."));
 
-        /// <summary>A zipped envelope (file named by its id) with one signed invoice; returns the zip's path.</summary>
-        public static string EnvelopeZip(string from, string to, out InvoiceType invoice)
+        /// <summary>
+        /// The ERP client's facade for the company's data DORLEVELTEST, business 0: the installation's registry keys (Mono's registry:
+        /// Software\Dorlevel\9.0 with its Ticari database key, and the e-invoice card key EFatura\DORLEVELTEST_0 of the SoftHSM2 token)
+        /// are written first, as the ERP's setup and settings window write them.
+        /// </summary>
+        public static EFaturaFacade ErpClient(int moduleId)
+        {
+            var token = Token.Instance;
+            Environment.SetEnvironmentVariable("SOFTHSM2_CONF", token.Conf);
+            var slot = new DeviceInfo(token.Library, token.Pin).Slots.Single(s => s.SlotId == token.Slot);
+            var erp = Path.Combine(Root, "out", "erp");
+            Directory.CreateDirectory(erp);
+            using (var dorlevel = Registry.LocalMachine.CreateSubKey(@"Software\Dorlevel"))
+            using (var version = dorlevel.CreateSubKey("9.0"))
+            using (var ticari = version.CreateSubKey("Ticari"))
+            using (var card = dorlevel.CreateSubKey(@"EFatura\DORLEVELTEST_0"))
+            {
+                version.SetValue("KokDizin", erp);
+                if (version.GetValue("Sso") == null) version.SetValue("Sso", "127.0.0.1:8733/SsoService");
+                ticari.SetValue("VeriTabaniTipi", "MSSQL");
+                ticari.SetValue("VeriTabaniSunucusu", "127.0.0.1");
+                ticari.SetValue("VeriTabaniAdi", "DORLEVEL");
+                ticari.SetValue("VeriTabaniKullanicisi", "sa");
+                ticari.SetValue("VeriTabaniSifresi", "Dorlevel.2024");
+                ticari.SetValue("ProgramDizini", erp);
+                card.SetValue("LibraryPath", token.Library);
+                card.SetValue("Password", NCipherUtility.Encrypt<AesManaged>(token.Pin));
+                card.SetValue("SlotId", slot.SlotId);
+                card.SetValue("CertificateHandle", slot.SignerCertificates[0].HandleId);
+                card.SetValue("PrivateKeyHandle", slot.SignerPrivateKeys[0].HandleId);
+                card.SetValue("PublicKeyHandle", slot.SignerPublicKeys[0].HandleId);
+                card.SetValue("Test", 0);
+                card.SetValue("SealUsage", 1);
+            }
+            return new EFaturaFacade { ModuleId = moduleId, RegistryKey = "DORLEVELTEST_0" };
+        }
+
+        /// <summary>The hand-written invoice (Data/invoice.xml) as a new one, with its line taxes, signed with the test certificate.</summary>
+        public static string SignedInvoice(out InvoiceType invoice)
         {
             invoice = (InvoiceType)Serialization.DeSerializeObject(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "invoice.xml")), typeof(InvoiceType));
             invoice.UBLExtensions = ModelTests.Invoice().UBLExtensions;
@@ -41,12 +82,18 @@ namespace Dorlevel.Tests
             var signed = new XmlDocument { PreserveWhitespace = true };
             signed.LoadXml(new EFaturaFacade { Obj = invoice }.SerializeObject());
             new TestPfxSigner(signed, "4242").SignDocument();
+            return signed.OuterXml;
+        }
 
+        /// <summary>A zipped envelope (file named by its id) with one signed invoice; returns the zip's path.</summary>
+        public static string EnvelopeZip(string from, string to, out InvoiceType invoice)
+        {
+            var signed = SignedInvoice(out invoice);
             var envelope = ModelTests.Envelope();
             var header = envelope.StandardBusinessDocumentHeader;
             header.Sender[0].Identifier.Value = from;
             header.Receiver[0].Identifier.Value = to;
-            envelope.Package.AddElement(signed.OuterXml, invoice.GetElementType());
+            envelope.Package.AddElement(signed, invoice.GetElementType());
             return Zip(envelope);
         }
 
