@@ -78,6 +78,7 @@ namespace Dorlevel.Tests
             foreach (var line in invoice.InvoiceLine)
                 line.TaxTotal = invoice.TaxTotal[0];
             invoice.UUID.Value = Guid.NewGuid().ToString().ToUpperInvariant();
+            invoice.IssueDate.Value = DateTime.Today;
             invoice.ID.Value = "GIB2024" + DateTime.Now.Ticks.ToString().Substring(9);
             var signed = new XmlDocument { PreserveWhitespace = true };
             signed.LoadXml(new EFaturaFacade { Obj = invoice }.SerializeObject());

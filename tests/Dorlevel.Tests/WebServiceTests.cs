@@ -3,7 +3,13 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Xml.Linq;
+using Dorlevel.EFatura;
+using Dorlevel.EFatura.Common;
+using Dorlevel.EFatura.DataObjects;
+using Dorlevel.EFatura.DataObjects.Repository;
+using Dorlevel.EFatura.MainDoc;
 using Dorlevel.EFatura.Utility;
+using EnvelopeType = Dorlevel.EFatura.Enums.EnvelopeType;
 using Xunit;
 using static Dorlevel.Tests.GibJobs;
 
@@ -56,6 +62,36 @@ namespace Dorlevel.Tests
             Assert.Equal("soap:Server", fault.Element("faultcode").Value);
             Assert.Contains("Invoice", fault.Element("faultstring").Value);
             Assert.Equal(0, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM TBLEFATZARF WHERE ZARFID=@p0", Path.GetFileNameWithoutExtension(notEnvelope))));
+        }
+
+        [Fact]
+        public void ARejectionOfAnInvoiceThisCompanySent_IsMailed()
+        {
+            // The invoice as this company sent it (its envelope kept as sent), and the partner's commercial answer: RED.
+            var zip = EnvelopeZip(Company, TradingPartner, out var invoice);
+            BaseRepository.Configure(ConnectionString, "", ProviderType.SystemDataSqlClient);
+            new EFaturaFacade().AddSelfEnvelope(zip, 0);
+            var rejection = new ApplicationResponseType { ProfileID = new ProfileIDType("TICARIFATURA") };
+            rejection.AddDocumentResponse(new DocumentResponseType
+            {
+                Response = new ResponseType { ReferenceID = new ReferenceIDType { Value = invoice.UUID.Value }, ResponseCode = new ResponseCodeType { Value = "RED" } },
+                DocumentReference = new DocumentReferenceType { ID = new IDType { Value = invoice.UUID.Value } }
+            });
+            var envelope = ModelTests.Envelope(rejection);
+            envelope.StandardBusinessDocumentHeader.DocumentIdentification.Type = EnvelopeType.etPostboxEnvelope;
+            envelope.StandardBusinessDocumentHeader.Sender[0].Identifier.Value = TradingPartner;
+            envelope.StandardBusinessDocumentHeader.Receiver[0].Identifier.Value = Company;
+            var data = File.ReadAllBytes(Zip(envelope));
+            var mails = Path.Combine(Root, "out", "gib", "mail");
+            var before = Directory.GetFiles(mails).Length;
+
+            var id = envelope.StandardBusinessDocumentHeader.DocumentIdentification.InstanceIdentifier;
+            Assert.Equal("ZARF BASARIYLA ALINDI", SendDocument(id + ".zip", data, MD5Hash.GetMD5Hash(data)).Element("msg")?.Value);
+
+            Assert.True(Eventually(() => Directory.GetFiles(mails).Length > before));
+            var mail = File.ReadAllText(Directory.GetFiles(mails).OrderBy(f => f).Last());
+            Assert.Contains("To: muhasebe@dorleveltest.example", mail);
+            Assert.Contains($"Subject: =?utf-8?Q?{invoice.ID.Value}=20numaral=C4=B1=20fatura=20red=20yan=C4=B1t=C4=B1?=", mail);
         }
     }
 }

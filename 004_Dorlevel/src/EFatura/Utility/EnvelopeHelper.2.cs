@@ -295,7 +295,7 @@ namespace EFatura.Utility
                             eFatZarfTbl.INCKEYNO != 0)
                             {
                                 if (eFatZarfTbl != null && request.CheckAppResonseDate && eFatZarfTbl.GUNCELLEMETARIHI != null &&
-                                eFatZarfTbl.GUNCELLEMETARIHI.Value.AddDays(8) < DateTime.Now)
+                                eFatZarfTbl.GUNCELLEMETARIHI != DateTime.MinValue && eFatZarfTbl.GUNCELLEMETARIHI.Value.AddDays(8) < DateTime.Now)
                                 {
                                     InsertLog($"{tblefZarf.ZARFID} zarfi icin 1195(Uygulama yanıtı 8 gün geciktiği için cevap kabul edilmedi)");
                                     tblefZarf.DURUM = 1195;
