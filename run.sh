@@ -45,6 +45,13 @@ case "${1:-}" in
     (exec 3<>/dev/tcp/127.0.0.1/8446) 2>/dev/null || stubs/Gib/start.sh >&2
     exec 004_Dorlevel/start-webservice.sh
     ;;
+  EFaturaExample)
+    ./run.sh EFaturaWebService >&2
+    dotnet build 004_Dorlevel/example/Example.csproj -nologo -v q >&2
+    token=$(bash stubs/SoftHsm/make-token.sh); export $(echo "$token" | grep ^SOFTHSM2_CONF=)
+    mono 004_Dorlevel/example/bin/Debug/net48/Example.exe tests/EFaturaConsole.Tests/Data/invoice.xml tests/EFaturaConsole.Tests/Data/invoice.xslt \
+      urn:mail:defaultpk@dorleveltest.example "$(echo "$token" | sed -n 's/^LIBRARY=//p')" "$(echo "$token" | sed -n 's/^PIN=//p')"
+    ;;
   AlvoDex)
     shift; exec stubs/LogoPluginHost/run-alvodex.sh "$@"
     ;;
@@ -52,6 +59,6 @@ case "${1:-}" in
     shift; exec stubs/SharpSetup/run-gui.sh "$@"
     ;;
   *)
-    echo "usage: ./run.sh TalroVia | ServiceSettings | EFaturaDbConsole <verb> <args...> | EFaturaConsole <verb> <args...> | EFaturaWebService | AlvoDex tiger|dorlevel [port] | Gui [NAME=value...]"; exit 2
+    echo "usage: ./run.sh TalroVia | ServiceSettings | EFaturaDbConsole <verb> <args...> | EFaturaConsole <verb> <args...> | EFaturaWebService | EFaturaExample | AlvoDex tiger|dorlevel [port] | Gui [NAME=value...]"; exit 2
     ;;
 esac

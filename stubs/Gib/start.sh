@@ -1,7 +1,8 @@
 #!/usr/bin/env bash
 # Starts the GİB stand-in (HTTPS address, SMTP port and routes in gib-data.json) with a fresh out/gib.
 # Its TLS certificate (self-signed for 127.0.0.1) is trusted in Mono's certificate store of this user,
-# as a real server's is through its issuer, so that the e-invoice library's client accepts it.
+# as a real server's is through its issuer, so that the e-invoice library's client accepts it; its subject names
+# this checkout, so that the stand-ins of other checkouts keep their own entry in that store.
 set -euo pipefail
 here=$(cd "$(dirname "$0")" && pwd)
 root=$(cd "$here/../.." && pwd)
@@ -12,7 +13,7 @@ rm -rf "$dir" && mkdir -p "$dir"
 dotnet build "$here/Gib.csproj" -nologo -v q > "$root/out/gib-build.log" || { cat "$root/out/gib-build.log" >&2; exit 1; }
 
 openssl req -x509 -newkey rsa:2048 -nodes -keyout "$dir/key.pem" -out "$dir/cert.pem" -days 3650 \
-  -subj "/CN=127.0.0.1/O=GIB stand-in" -addext "subjectAltName=IP:127.0.0.1" 2>/dev/null
+  -subj "/CN=127.0.0.1/O=GIB stand-in/OU=${root//\//_}" -addext "subjectAltName=IP:127.0.0.1" 2>/dev/null
 trust=$HOME/.config/.mono/new-certs/Trust
 mkdir -p "$trust" && cp "$dir/cert.pem" "$trust/$(openssl x509 -hash -noout -in "$dir/cert.pem").0"
 
