@@ -93,5 +93,33 @@ namespace Dorlevel.Tests
             Assert.Contains("To: muhasebe@dorleveltest.example", mail);
             Assert.Contains($"Subject: =?utf-8?Q?{invoice.ID.Value}=20numaral=C4=B1=20fatura=20red=20yan=C4=B1t=C4=B1?=", mail);
         }
+
+        [Fact]
+        public void ServiceInstaller_WritesTheDatabaseConnectionIntoTheSitesWebConfig()
+        {
+            // The site as setup lays it out; the installer runs in its ASP.NET application, as IIS gives it one.
+            var site = Path.Combine(Path.GetTempPath(), "efaturasite-" + Guid.NewGuid());
+            Directory.CreateDirectory(Path.Combine(site, "bin"));
+            File.Copy(Path.Combine(Root, "004_Dorlevel", "src", "Dorlevel", "EFatura", "WebService", "Web.config"), Path.Combine(site, "Web.config"));
+            foreach (var dll in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
+                File.Copy(dll, Path.Combine(site, "bin", Path.GetFileName(dll)));
+            var installer = (InstallerRunner)System.Web.Hosting.ApplicationHost.CreateApplicationHost(typeof(InstallerRunner), "/", site);
+
+            // (Mono's InstallContext lowercases what it is given.)
+            installer.Install("Server=db.example", "DBName=dorlevel2025", "User=efatura", "Password=gizli.1", "TargetSite=1", "TargetVDir=");
+
+            var added = XDocument.Load(Path.Combine(site, "Web.config")).Root.Element("connectionStrings").Elements("add").Single();
+            Assert.Equal("DBConnectionString", added.Attribute("name").Value);
+            Assert.Equal("Data Source=db.example;Initial Catalog=dorlevel2025;User ID=efatura;Password=gizli.1", added.Attribute("connectionString").Value);
+        }
+    }
+
+    public class InstallerRunner : MarshalByRefObject
+    {
+        public void Install(params string[] parameters)
+        {
+            var installer = new Dorlevel.EFatura.WebService.ServiceInstaller { Context = new System.Configuration.Install.InstallContext(null, parameters) };
+            installer.Install(new System.Collections.Hashtable());
+        }
     }
 }
