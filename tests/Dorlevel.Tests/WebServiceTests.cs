@@ -3,7 +3,13 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Xml.Linq;
+using Dorlevel.EFatura;
+using Dorlevel.EFatura.Common;
+using Dorlevel.EFatura.DataObjects;
+using Dorlevel.EFatura.DataObjects.Repository;
+using Dorlevel.EFatura.MainDoc;
 using Dorlevel.EFatura.Utility;
+using EnvelopeType = Dorlevel.EFatura.Enums.EnvelopeType;
 using Xunit;
 using static Dorlevel.Tests.GibJobs;
 
@@ -56,6 +62,64 @@ namespace Dorlevel.Tests
             Assert.Equal("soap:Server", fault.Element("faultcode").Value);
             Assert.Contains("Invoice", fault.Element("faultstring").Value);
             Assert.Equal(0, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM TBLEFATZARF WHERE ZARFID=@p0", Path.GetFileNameWithoutExtension(notEnvelope))));
+        }
+
+        [Fact]
+        public void ARejectionOfAnInvoiceThisCompanySent_IsMailed()
+        {
+            // The invoice as this company sent it (its envelope kept as sent), and the partner's commercial answer: RED.
+            var zip = EnvelopeZip(Company, TradingPartner, out var invoice);
+            BaseRepository.Configure(ConnectionString, "", ProviderType.SystemDataSqlClient);
+            new EFaturaFacade().AddSelfEnvelope(zip, 0);
+            var rejection = new ApplicationResponseType { ProfileID = new ProfileIDType("TICARIFATURA") };
+            rejection.AddDocumentResponse(new DocumentResponseType
+            {
+                Response = new ResponseType { ReferenceID = new ReferenceIDType { Value = invoice.UUID.Value }, ResponseCode = new ResponseCodeType { Value = "RED" } },
+                DocumentReference = new DocumentReferenceType { ID = new IDType { Value = invoice.UUID.Value } }
+            });
+            var envelope = ModelTests.Envelope(rejection);
+            envelope.StandardBusinessDocumentHeader.DocumentIdentification.Type = EnvelopeType.etPostboxEnvelope;
+            envelope.StandardBusinessDocumentHeader.Sender[0].Identifier.Value = TradingPartner;
+            envelope.StandardBusinessDocumentHeader.Receiver[0].Identifier.Value = Company;
+            var data = File.ReadAllBytes(Zip(envelope));
+            var mails = Path.Combine(Root, "out", "gib", "mail");
+            var before = Directory.GetFiles(mails).Length;
+
+            var id = envelope.StandardBusinessDocumentHeader.DocumentIdentification.InstanceIdentifier;
+            Assert.Equal("ZARF BASARIYLA ALINDI", SendDocument(id + ".zip", data, MD5Hash.GetMD5Hash(data)).Element("msg")?.Value);
+
+            Assert.True(Eventually(() => Directory.GetFiles(mails).Length > before));
+            var mail = File.ReadAllText(Directory.GetFiles(mails).OrderBy(f => f).Last());
+            Assert.Contains("To: muhasebe@dorleveltest.example", mail);
+            Assert.Contains($"Subject: =?utf-8?Q?{invoice.ID.Value}=20numaral=C4=B1=20fatura=20red=20yan=C4=B1t=C4=B1?=", mail);
+        }
+
+        [Fact]
+        public void ServiceInstaller_WritesTheDatabaseConnectionIntoTheSitesWebConfig()
+        {
+            // The site as setup lays it out; the installer runs in its ASP.NET application, as IIS gives it one.
+            var site = Path.Combine(Path.GetTempPath(), "efaturasite-" + Guid.NewGuid());
+            Directory.CreateDirectory(Path.Combine(site, "bin"));
+            File.Copy(Path.Combine(Root, "004_Dorlevel", "src", "Dorlevel", "EFatura", "WebService", "Web.config"), Path.Combine(site, "Web.config"));
+            foreach (var dll in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
+                File.Copy(dll, Path.Combine(site, "bin", Path.GetFileName(dll)));
+            var installer = (InstallerRunner)System.Web.Hosting.ApplicationHost.CreateApplicationHost(typeof(InstallerRunner), "/", site);
+
+            // (Mono's InstallContext lowercases what it is given.)
+            installer.Install("Server=db.example", "DBName=dorlevel2025", "User=efatura", "Password=gizli.1", "TargetSite=1", "TargetVDir=");
+
+            var added = XDocument.Load(Path.Combine(site, "Web.config")).Root.Element("connectionStrings").Elements("add").Single();
+            Assert.Equal("DBConnectionString", added.Attribute("name").Value);
+            Assert.Equal("Data Source=db.example;Initial Catalog=dorlevel2025;User ID=efatura;Password=gizli.1", added.Attribute("connectionString").Value);
+        }
+    }
+
+    public class InstallerRunner : MarshalByRefObject
+    {
+        public void Install(params string[] parameters)
+        {
+            var installer = new Dorlevel.EFatura.WebService.ServiceInstaller { Context = new System.Configuration.Install.InstallContext(null, parameters) };
+            installer.Install(new System.Collections.Hashtable());
         }
     }
 }

@@ -77,8 +77,7 @@ namespace EFaturaContracts {
         }
 
         public static bool IsRemoteSession() {
-            // Terminal Services (user32) are Windows': elsewhere (Mono on Linux) there is no remote session.
-            return Environment.OSVersion.Platform == PlatformID.Win32NT && NativeMethods.GetSystemMetrics(NativeMethods.SM_REMOTESESSION) != 0;
+            return NativeMethods.GetSystemMetrics(NativeMethods.SM_REMOTESESSION) != 0;
         }
 
         public static byte[] GetBytes(string str) {
