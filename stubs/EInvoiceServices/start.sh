@@ -16,7 +16,7 @@ port=$(python3 -c "import json,sys,urllib.parse; print(urllib.parse.urlparse(jso
 listener=$dir/config/.mono/httplistener
 mkdir -p "$listener"
 openssl req -x509 -newkey rsa:2048 -nodes -keyout "$dir/key.pem" -out "$dir/cert.pem" -days 3650 \
-  -subj "/CN=127.0.0.1/O=e-invoice integrators stand-in/OU=$root" -addext "subjectAltName=IP:127.0.0.1" 2>/dev/null
+  -subj "/CN=127.0.0.1/O=e-invoice integrators stand-in/OU=${root//\//:}" -addext "subjectAltName=IP:127.0.0.1" 2>/dev/null
 openssl x509 -in "$dir/cert.pem" -outform DER -out "$listener/$port.cer"
 openssl rsa -in "$dir/key.pem" -outform PVK -pvk-none -out "$listener/$port.pvk" 2>/dev/null
 trust=$HOME/.config/.mono/new-certs/Trust
