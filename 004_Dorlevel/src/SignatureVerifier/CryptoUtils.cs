@@ -18,6 +18,7 @@ using Org.BouncyCastle.X509.Store;
 using Org.BouncyCastle.Crypto.Digests;
 
 using Attribute = Org.BouncyCastle.Asn1.Cms.Attribute;
+using AttributeTable = Org.BouncyCastle.Asn1.Cms.AttributeTable;
 using X509Certificate = Org.BouncyCastle.X509.X509Certificate;
 
 namespace SignatureVerifier
@@ -300,13 +301,13 @@ namespace SignatureVerifier
 			try
 			{
 				X509Name name = new X509Name(nameComplete);
-				ArrayList l = name.GetValues(X509Name.CN);
+				ArrayList l = new ArrayList(name.GetValueList(X509Name.CN));
 				if(l == null || l.Count <= 0)
 				{
-					l = name.GetValues(X509Name.OU);
+					l = new ArrayList(name.GetValueList(X509Name.OU));
 					if(l == null || l.Count <= 0)
 					{
-						l = name.GetValues(X509Name.O);
+						l = new ArrayList(name.GetValueList(X509Name.O));
 						if(l == null || l.Count <= 0)
 							return nameComplete;
 						else
