@@ -52,6 +52,13 @@ case "${1:-}" in
     mono 004_Dorlevel/example/bin/Debug/net48/Example.exe tests/EFaturaConsole.Tests/Data/invoice.xml tests/EFaturaConsole.Tests/Data/invoice.xslt \
       urn:mail:defaultpk@dorleveltest.example "$(echo "$token" | sed -n 's/^LIBRARY=//p')" "$(echo "$token" | sed -n 's/^PIN=//p')"
     ;;
+  MelvoVio)
+    dotnet build 002_MelvoVio/MelvoVio.csproj -nologo -v q >&2
+    (exec 3<>/dev/tcp/127.0.0.1/1433) 2>/dev/null || stubs/SqlServer/start.sh >&2
+    (exec 3<>/dev/tcp/127.0.0.1/8733) 2>/dev/null || stubs/SsoService/start.sh >&2
+    mkdir -p out/MelvoVio && cp -r 002_MelvoVio/bin/Debug/net48/. out/MelvoVio/
+    cd out/MelvoVio && exec mono-service --no-daemon -l:MelvoVio.lock MelvoVio.exe
+    ;;
   AlvoDex)
     shift; exec stubs/LogoPluginHost/run-alvodex.sh "$@"
     ;;
@@ -59,6 +66,6 @@ case "${1:-}" in
     shift; exec stubs/SharpSetup/run-gui.sh "$@"
     ;;
   *)
-    echo "usage: ./run.sh TalroVia | ServiceSettings | EFaturaDbConsole <verb> <args...> | EFaturaConsole <verb> <args...> | EFaturaWebService | EFaturaExample | AlvoDex tiger|dorlevel [port] | Gui [NAME=value...]"; exit 2
+    echo "usage: ./run.sh TalroVia | ServiceSettings | EFaturaDbConsole <verb> <args...> | EFaturaConsole <verb> <args...> | EFaturaWebService | EFaturaExample | MelvoVio | AlvoDex tiger|dorlevel [port] | Gui [NAME=value...]"; exit 2
     ;;
 esac

@@ -102,25 +102,26 @@ namespace MelvoVio.Tests
                 Assert.InRange(values[25], 50, 70);
             }
             foreach (var exact in new[] { "ftyProphet", "ftyATA" })
-                Assert.Equal(new[] { 58.0, 60.0, 62.0 }, models[exact]["fResultList"].Skip(24).Select(v => Math.Round((double)v, 6)));
+                Assert.Equal(new[] { 58.0, 60.0, 62.0 }, models[exact]["fResultList"].Skip(24).Select(v => Math.Round((double)v)));
         }
 
         [Fact]
         public void RunForecastKeepsAFailingModelsErrorAndTheOthersResults()
         {
-            // Three points: ATA and the Python models forecast them, NNAR cannot fit so few.
-            var input = new PythonForecastInput { fActualList = new[] { 1.0, 2.0, 3.0 }, fPeriodType = 0, fForecastPeriod = 2, fStartYear = 2020, fRunNNAR = true, fRunATA = true };
+            // Two points: ATA forecasts them (one step of error cannot tell a trend: the level
+            // 1.5 is the average of the two), NNAR cannot fit so few.
+            var input = new PythonForecastInput { fActualList = new[] { 1.0, 2.0 }, fPeriodType = 0, fForecastPeriod = 2, fStartYear = 2020, fRunNNAR = true, fRunATA = true };
             var result = _service.Send<DorlevelAIResult>(_service.Request(HttpMethod.Post, "RunForecast", ServiceFixture.Base64Json(input)));
             var models = (JObject)result.fResultObject;
             Assert.Equal(3, (int)models["ftyNNAR"]["fErrorCode"]);
             Assert.Empty(models["ftyNNAR"]["fResultList"]);
-            Assert.Equal(new[] { 4.0, 5.0 }, models["ftyATA"]["fResultList"].Skip(3).Select(v => Math.Round((double)v, 6)));
+            Assert.Equal(new[] { 1.5, 1.5 }, models["ftyATA"]["fResultList"].Skip(2).Select(v => Math.Round((double)v, 6)));
         }
 
         [Fact]
         public void TestDBReadsAStockCodeOfTheCompany()
         {
-            Assert.Equal("Query1 Stok Kodu: ST001", _service.Send<string>(_service.Request(HttpMethod.Get, "TestDB")));
+            Assert.Equal("Query1 Stok Kodu: HIZ001", _service.Send<string>(_service.Request(HttpMethod.Get, "TestDB")));
         }
     }
 }

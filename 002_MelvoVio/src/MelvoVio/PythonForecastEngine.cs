@@ -51,19 +51,20 @@ namespace MelvoVio
                     PythonThreadState = PythonEngine.BeginAllowThreads();
                 }
 
-                mydata = new PyList();
                 this.ForecastInputData = BriraRia.JSonSerializer<PythonForecastInput>.DeSerialize(BriraRia.UtiliyExtentions.Base64Decode(pForecastInputData));
-
-                // The same values feed both engines: this PyList serves the Python models, and
-                // fActualList is copied again into R below.
-                foreach (double dd in ForecastInputData.fActualList)
-                    this.mydata.Append(new PyFloat(dd));
 
                 // This must run before RunNNAR_RPlatform and RunATA_RPlatform, because they read
                 // the R symbol ts that it defines.
                 this.PrepareTimeSeriesForRPlatform();
                 using (Py.GIL())
                 {
+                    // The list is a Python object too: it is made while the GIL is held.
+                    mydata = new PyList();
+                    // The same values feed both engines: this PyList serves the Python models, and
+                    // fActualList is copied again into R above.
+                    foreach (double dd in ForecastInputData.fActualList)
+                        this.mydata.Append(new PyFloat(dd));
+
                     this.RunArima_Python();
                     this.RunTBATS_Python();
                     this.RunProphet_Python();

@@ -22,7 +22,7 @@ class _Fitted:
 
 def _ndiffs(y, max_d):
     d = 0
-    while d < max_d and len(y) > 3:
+    while d < max_d and len(y) > 3 and np.ptp(y) > 0:
         with warnings.catch_warnings():
             warnings.simplefilter("ignore")
             if kpss(y, regression="c", nlags="auto")[1] >= 0.05:
