@@ -57,6 +57,7 @@ case "${1:-}" in
     (exec 3<>/dev/tcp/127.0.0.1/1433) 2>/dev/null || stubs/SqlServer/start.sh >&2
     (exec 3<>/dev/tcp/127.0.0.1/8733) 2>/dev/null || stubs/SsoService/start.sh >&2
     mkdir -p out/MelvoVio && cp -r 002_MelvoVio/bin/Debug/net48/. out/MelvoVio/
+    export TDSPORT=1433
     cd out/MelvoVio && exec mono-service --no-daemon -l:MelvoVio.lock MelvoVio.exe
     ;;
   AlvoDex)

@@ -3,7 +3,7 @@
 # runner under Xvfb, net10.0 ones with dotnet test) and ends with one line: "N passed, N failed".
 set -uo pipefail
 cd "$(dirname "$0")"
-export MONO_IOMAP=all
+export MONO_IOMAP=all TDSPORT=1433
 ./build.sh || { echo "0 passed, 1 failed"; exit 1; }
 # The stand-ins the tests talk to, with fresh data; stopped when the tests end.
 stubs/SqlServer/start.sh || { echo "0 passed, 1 failed"; exit 1; }

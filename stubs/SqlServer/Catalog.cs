@@ -92,6 +92,8 @@ public static class Functions
         c.CreateFunction("SQLBASETYPE", (string d) => Catalog.BaseType(d));
         c.CreateFunction("SQLCHARLENGTH", (string d) => Catalog.CharLength(d));
         c.CreateFunction("OBJNAME", (string n) => n?.Split('.').Last().Trim('[', ']', '"'));
+        // The default schema (SQLAlchemy asks it when it connects).
+        c.CreateFunction("SCHEMA_NAME", () => "dbo");
         c.CreateFunction("GETDATE", Now, isDeterministic: false);
         c.CreateFunction("SYSDATETIME", Now, isDeterministic: false);
         c.CreateFunction("GETUTCDATE", () => Dates.Format(DateTime.UtcNow), isDeterministic: false);

@@ -419,9 +419,18 @@ public static class Rewriter
             int a = PrevSig(t, i), b = NextSig(t, i);
             bool stringy = (a >= 0 && t[a].Kind == Tok.Str) || (b < t.Count && t[b].Kind == Tok.Str)
                            || (a >= 0 && t[a].Is(")") && OpensWithStringFunction(t, a))
-                           || (b < t.Count && StringFunctions.Contains(t[b].Text));
+                           || (b < t.Count && StringFunctions.Contains(t[b].Text))
+                           || (b < t.Count && t[b].Is("(") && CaseOfStrings(t, NextSig(t, b)));
             if (stringy) t[i] = new Token(Tok.Punct, "||");
         }
+    }
+
+    /// <summary>A CASE whose first THEN gives a string literal.</summary>
+    static bool CaseOfStrings(List<Token> t, int k)
+    {
+        if (k >= t.Count || !t[k].Is("CASE")) return false;
+        while (k < t.Count && !t[k].Is("THEN")) k++;
+        return k < t.Count && NextSig(t, k) < t.Count && t[NextSig(t, k)].Kind == Tok.Str;
     }
 
     static readonly HashSet<string> StringFunctions = new(StringComparer.OrdinalIgnoreCase)

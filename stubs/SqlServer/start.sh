@@ -1,7 +1,8 @@
 #!/usr/bin/env bash
 # Starts the SQL Server stand-in on 127.0.0.1 (port in settings.json) with a fresh data folder
 # (out/sqlserver), loaded from the SQL files the parts ship: <part>/sql/<DATABASE>[.<more>].sql. It also
-# registers FreeTDS under the ODBC driver name that 002's Python code asks for.
+# registers FreeTDS under the ODBC driver name that 002's Python code asks for; as that connection string
+# names no port, its callers export TDSPORT (FreeTDS's default port) with the stand-in's.
 set -euo pipefail
 here=$(cd "$(dirname "$0")" && pwd)
 root=$(cd "$here/../.." && pwd)

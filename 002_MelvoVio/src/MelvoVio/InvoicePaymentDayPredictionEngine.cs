@@ -114,8 +114,9 @@ namespace MelvoVio
                             // The columns are categorised later by position, so CARI_KOD,
                             // PLASIYER_KODU, PROJE_KODU and HAREKET_TURU must stay the only text
                             // columns and stay in this order. TAM_ODEME_VADEGUN is 0 unless the
-                            // balance is fully closed.
-                            string vSQL = "SELECT CH_B.CARI_KOD,CH_B.INC_KEY_NUMBER,CH_B.BORC, " + db.DbNullKey() + "(CH_B.PLASIYER_KODU,'BOS') PLASIYER_KODU, " + db.DbNullKey() + "(CH_B.PROJE_KODU,'BOS') PROJE_KODU, CH_B.DOVIZ_TURU, CH_B.HAREKET_TURU, " + vFieldBelgeVadeGun + " BELGE_VADEGUN,CH_B.BORC-CH_B.KAPATILMIS_TUTAR BAKIYE,(CASE WHEN CH_B.BORC-CH_B.KAPATILMIS_TUTAR=0 THEN " + vFieldBelgeVadeGun + " ELSE 0 END) TAM_ODEME_VADEGUN "; //--non cleared invoices are not used to train model
+                            // balance is fully closed. BELGE_VADEGUN is the days from the invoice to its due date,
+                            // as the input's fBelgeVadeGun.
+                            string vSQL = "SELECT CH_B.CARI_KOD,CH_B.INC_KEY_NUMBER,CH_B.BORC, " + db.DbNullKey() + "(CH_B.PLASIYER_KODU,'BOS') PLASIYER_KODU, " + db.DbNullKey() + "(CH_B.PROJE_KODU,'BOS') PROJE_KODU, CH_B.DOVIZ_TURU, CH_B.HAREKET_TURU, " + vFieldTamOdemeVadeGun + " BELGE_VADEGUN,CH_B.BORC-CH_B.KAPATILMIS_TUTAR BAKIYE,(CASE WHEN CH_B.BORC-CH_B.KAPATILMIS_TUTAR=0 THEN " + vFieldBelgeVadeGun + " ELSE 0 END) TAM_ODEME_VADEGUN "; //--non cleared invoices are not used to train model
                             vSQL += " FROM TBLCAHAR CH_B ";
                             vSQL += " LEFT OUTER JOIN TBLOZELHESAP OZ ON OZ.BORCNO=CH_B.INC_KEY_NUMBER";
                             vSQL += " LEFT OUTER JOIN TBLCAHAR CH_A ON OZ.ALACAKNO=CH_A.INC_KEY_NUMBER";

@@ -481,7 +481,8 @@ namespace MelvoVio
             }
             catch (Exception Ex)
             {
-                if (string.IsNullOrEmpty(fAIResult.fErrorMessage))
+                // A code set above (7221, no frequent itemsets, comes with an empty message) is kept.
+                if (fAIResult.fErrorCode == 0)
                 {
                     fAIResult.fErrorCode = 6635;
                     fAIResult.fErrorMessage = Ex.Message;
