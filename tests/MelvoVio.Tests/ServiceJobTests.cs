@@ -105,7 +105,7 @@ namespace MelvoVio.Tests
                 Assert.Equal(27, values.Count);
                 Assert.InRange(values[25], 50, 70);
             }
-            foreach (var exact in new[] { "ftyProphet", "ftyATA" })
+            foreach (var exact in new[] { "ftyARIMA", "ftyBATS", "ftyProphet", "ftyATA" })
                 Assert.Equal(new[] { 58.0, 60.0, 62.0 }, models[exact]["fResultList"].Skip(24).Select(v => Math.Round((double)v)));
         }
 

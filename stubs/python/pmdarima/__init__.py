@@ -1,6 +1,7 @@
 # Stand-in for pmdarima (see README), which Debian does not serve: auto_arima over statsmodels' ARIMA.
 # The order (p, d, q) is searched as pmdarima does without seasonality (m = 1): d from KPSS tests
-# of the differenced series, then p and q by the smallest AIC. Only what MelvoVio calls.
+# of the differenced series, then p and q by the smallest AIC, with an intercept (a drift once differenced)
+# as pmdarima adds when d < 2. Only what MelvoVio calls.
 import warnings
 
 import numpy as np
@@ -41,7 +42,7 @@ def auto_arima(y, start_p=0, start_q=0, max_p=5, max_d=2, max_q=5, maxiter=50, t
             with warnings.catch_warnings():
                 warnings.simplefilter("ignore")
                 try:
-                    result = ARIMA(series, order=(p, d, q)).fit(method_kwargs={"maxiter": maxiter})
+                    result = ARIMA(series, order=(p, d, q), trend="c" if d == 0 else "t" if d == 1 else "n").fit(method_kwargs={"maxiter": maxiter})
                 except Exception:
                     continue
             if trace:
