@@ -168,10 +168,10 @@ public static class Rewriter
             }
             if (tok.Kind is Tok.Ident or Tok.Quoted && tok.Name.Equals("NETPROCESSID", StringComparison.OrdinalIgnoreCase) && NextSig(t, i) < t.Count && t[NextSig(t, i)].Is("("))
             {
-                // dbo.NETPROCESSID(): the net session that NSP_FRNETSESGUNCELLE registered for this connection.
-                var sessions = ctx.Database.Equals("DORLEVEL", StringComparison.OrdinalIgnoreCase) ? "\"NETSESSION\"" : "\"DORLEVEL\".\"NETSESSION\"";
+                // dbo.NETPROCESSID(): the net session that NSP_FRNETSESGUNCELLE registered for this connection,
+                // as the company's NETCONTEXT view shows it.
                 Blank(t, i, Close(t, NextSig(t, i)));
-                t[i] = new Token(Tok.Space, $"(SELECT \"V$PROCESSID\" FROM {sessions} WHERE \"V$SPID\" = SPID() AND \"V$SIRKET\" = '{ctx.Database}')");
+                t[i] = new Token(Tok.Space, "(SELECT \"V$PROCESSID\" FROM \"NETCONTEXT\")");
                 continue;
             }
             if (tok.Kind != Tok.Ident) continue;
