@@ -58,7 +58,8 @@ case "${1:-}" in
     (exec 3<>/dev/tcp/127.0.0.1/8733) 2>/dev/null || stubs/SsoService/start.sh >&2
     mkdir -p out/MelvoVio && cp -r 002_MelvoVio/bin/Debug/net48/. out/MelvoVio/
     export TDSPORT=1433
-    cd out/MelvoVio && exec mono-service --no-daemon -l:MelvoVio.lock MelvoVio.exe
+    # A stop by Environment.Exit (the licence refusal) leaves mono-service's lock behind; clear it as the service manager would.
+    cd out/MelvoVio && rm -f MelvoVio.lock && exec mono-service --no-daemon -l:MelvoVio.lock MelvoVio.exe
     ;;
   AlvoDex)
     shift; exec stubs/LogoPluginHost/run-alvodex.sh "$@"

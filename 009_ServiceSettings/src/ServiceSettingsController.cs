@@ -33,9 +33,9 @@ namespace Service_Settings
         {
             using (ServiceController service = new ServiceController(serviceName))
             {
-                _serviceController.Refresh();
                 try
                 {
+                    _serviceController.Refresh();
                     if (service.Status != ServiceControllerStatus.Running)
                     {
                         service.Start();
@@ -62,9 +62,9 @@ namespace Service_Settings
         {
             using (ServiceController service = new ServiceController(serviceName))
             {
-                _serviceController.Refresh();
                 try
                 {
+                    _serviceController.Refresh();
                     if (service.Status != ServiceControllerStatus.Stopped)
                     {
                         service.Stop();

@@ -46,13 +46,15 @@ namespace EInvoiceServices
 
         public long sendEArchiveDocument(DocumentType document, EArchiveDocumentTypes docType, bool isSigned, string sessionID, string param)
         {
+            // The one sent before, looked up before this copy is stored.
+            var xml = Store.Read(document.binaryData.Value);
+            var uuid = xml?.Descendants(Store.Cbc + "UUID").FirstOrDefault()?.Value;
+            var earlier = uuid == null ? null : _store.Find(sessionID, uuid, "earchive");
             var doc = _store.Report(sessionID, "earchive", document.fileName, document.binaryData.Value);
-            var xml = Store.Read(doc.Data);
-            var earlier = doc.Uuid == null ? null : _store.Find(sessionID, doc.Uuid, "earchive");
             // An invoice sent again with its faturaIptal reference set to 1 cancels the one sent before.
             var cancel = xml?.Descendants(Store.Cac + "AdditionalDocumentReference")
                 .FirstOrDefault(r => (string)r.Element(Store.Cbc + "ID") == "faturaIptal")?.Element(Store.Cbc + "DocumentType")?.Value == "1";
-            if (cancel && earlier != null && earlier != doc)
+            if (cancel && earlier != null)
                 earlier.Status = doc.Status = Store.Cancelled;
             return doc.Id;
         }

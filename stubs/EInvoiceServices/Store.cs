@@ -80,8 +80,9 @@ namespace EInvoiceServices
             throw new FaultException(new FaultReason("Oturum bulunamadı, tekrar giriş yapınız"), new FaultCode("LoginExpired"));
         }
 
-        // Keeps a document that a user sends; one for another user of this integrator goes to that user's box.
-        public Doc Send(string session, string kind, string fileName, byte[] data, string alias = null)
+        // Keeps a document that a user sends; one for another user of this integrator goes to that user's box,
+        // unless it is only reported to GİB (deliver false).
+        public Doc Send(string session, string kind, string fileName, byte[] data, string alias = null, bool deliver = true)
         {
             var sender = Session(session);
             var doc = new Doc { Kind = kind, Sender = sender.UserName, FileName = fileName, Data = data, Status = Completed };
@@ -99,7 +100,7 @@ namespace EInvoiceServices
                 alias = alias ?? header?.Element(Sh + "Receiver")?.Element(Sh + "Identifier")?.Value;
                 var vkn = element?.Element(Cac + "AccountingCustomerParty")?.Descendants(Cbc + "ID").FirstOrDefault()?.Value
                           ?? element?.Element(Cac + "ReceiverParty")?.Descendants(Cbc + "ID").FirstOrDefault()?.Value;
-                var receiver = _users.FirstOrDefault(u => u != sender && (u.Aliases.Contains(alias) || u.Identifier == alias || u.Identifier == vkn));
+                var receiver = deliver ? _users.FirstOrDefault(u => u != sender && (u.Aliases.Contains(alias) || u.Identifier == alias || u.Identifier == vkn)) : null;
                 doc.Receiver = receiver?.UserName;
                 if (header == null && receiver != null)
                     doc.Data = Zip(doc.EnvelopeId + ".xml", Envelope(kind == "appresp" ? "POSTBOXENVELOPE" : "SENDERENVELOPE",
@@ -116,7 +117,7 @@ namespace EInvoiceServices
         // A document for the GİB portal (e-Arşiv, e-Müstahsil): approved at once, with GİB's number.
         public Doc Report(string session, string kind, string fileName, byte[] data)
         {
-            var doc = Send(session, kind, fileName, data);
+            var doc = Send(session, kind, fileName, data, deliver: false);
             if (doc.Status == Completed)
             {
                 doc.Status = Approved;
@@ -206,17 +207,27 @@ namespace EInvoiceServices
             return Zip(id + ".xml", envelope ? Envelope("SYSTEMENVELOPE", "APPLICATIONRESPONSE", answer, "urn:mail:defaultgb@integrator.example", sender, id) : answer);
         }
 
-        public static XElement Envelope(string type, string elementType, XElement element, string sender, string receiver, string id) =>
+        public XElement Envelope(string type, string elementType, XElement element, string sender, string receiver, string id) =>
             new XElement(Sh + "StandardBusinessDocument",
                 new XAttribute(XNamespace.Xmlns + "sh", Sh), new XAttribute(XNamespace.Xmlns + "ef", Ef),
                 new XElement(Sh + "StandardBusinessDocumentHeader", new XElement(Sh + "HeaderVersion", "1.0"),
-                    new XElement(Sh + "Sender", new XElement(Sh + "Identifier", sender)),
-                    new XElement(Sh + "Receiver", new XElement(Sh + "Identifier", receiver)),
+                    Party("Sender", sender), Party("Receiver", receiver),
                     new XElement(Sh + "DocumentIdentification", new XElement(Sh + "Standard", "UBL-TR"), new XElement(Sh + "TypeVersion", "1.2"),
                         new XElement(Sh + "InstanceIdentifier", id), new XElement(Sh + "Type", type),
                         new XElement(Sh + "CreationDateAndTime", DateTime.Now.ToString("s")))),
                 new XElement(Ef + "Package", new XElement("Elements", new XElement("ElementType", elementType),
                     new XElement("ElementCount", 1), new XElement("ElementList", element))));
+
+        // A party of the envelope: its alias and, for a user of this integrator, its title and VKN/TCKN as GİB gives them.
+        XElement Party(string name, string alias)
+        {
+            var user = _users.FirstOrDefault(u => u.Aliases.Contains(alias) || u.Identifier == alias);
+            return new XElement(Sh + name, new XElement(Sh + "Identifier", alias), user == null ? null : new[]
+            {
+                new XElement(Sh + "ContactInformation", new XElement(Sh + "Contact", user.Title), new XElement(Sh + "ContactTypeIdentifier", "UNVAN")),
+                new XElement(Sh + "ContactInformation", new XElement(Sh + "Contact", user.Identifier), new XElement(Sh + "ContactTypeIdentifier", "VKN_TCKN"))
+            });
+        }
 
         public static XDocument Read(byte[] zip)
         {

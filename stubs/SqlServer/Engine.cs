@@ -382,6 +382,8 @@ public class Session : INameContext, IDisposable
                     rows.Add(row);
                 }
                 for (int i = 0; i < declared.Length; i++) declared[i] ??= TypeName(reader, i, null);
+                if (declared.Any(d => d?.Trim().ToUpperInvariant() is "DECIMAL" or "NUMERIC"))
+                    DeclaredTypes(sql, declared);
                 if (assigned.Count > 0)
                 {
                     if (rows.Count > 0)
@@ -531,6 +533,17 @@ public class Session : INameContext, IDisposable
             return name;
         }
         catch (InvalidOperationException) { return null; }
+    }
+
+    /// <summary>The reader's type names lack "(p,s)": takes the columns' whole declared types from the
+    /// statement, so that DECIMAL(p,s) keeps its precision and scale.</summary>
+    void DeclaredTypes(string sql, string[] declared)
+    {
+        if (SQLitePCL.raw.sqlite3_prepare_v2(_conn.Handle, sql, out var stmt) != SQLitePCL.raw.SQLITE_OK) { stmt.Dispose(); return; }
+        using (stmt)
+            for (int i = 0; i < declared.Length && i < SQLitePCL.raw.sqlite3_column_count(stmt); i++)
+                if (SQLitePCL.raw.sqlite3_column_decltype(stmt, i).utf8_to_string() is { } full && full.Split('(')[0].Trim().Equals(declared[i]?.Trim(), StringComparison.OrdinalIgnoreCase))
+                    declared[i] = full;
     }
 
     static SqlError Map(SqliteException e, string sql)

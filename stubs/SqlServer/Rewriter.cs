@@ -318,7 +318,8 @@ public static class Rewriter
         for (int k = close + 1; k < t.Count; k++) t[k] = new Token(Tok.Space, " ");
     }
 
-    /// <summary>SELECT TOP n ... becomes SELECT ... LIMIT n, at the end of its query or subquery.</summary>
+    /// <summary>SELECT TOP n ... becomes SELECT ... LIMIT n, at the end of its query or subquery; TOP n PERCENT
+    /// limits to n percent of the query's rows, rounded up.</summary>
     static void Top(List<Token> t)
     {
         for (int i = 0; i < t.Count; i++)
@@ -335,6 +336,8 @@ public static class Rewriter
                 count = string.Concat(t.GetRange(n, last - n + 1).Select(x => x.Text));
             }
             else { count = t[n].Text; last = n; }
+            bool percent = NextSig(t, last) < t.Count && t[NextSig(t, last)].Is("PERCENT");
+            if (percent) last = NextSig(t, last);
             Blank(t, i, last);
             // End of this query: the close of the parenthesis it stands in, else the end.
             int depth = 0, end = t.Count;
@@ -343,7 +346,11 @@ public static class Rewriter
                 if (t[k].Is("(")) depth++;
                 else if (t[k].Is(")") && --depth < 0) { end = k; break; }
             }
-            t.Insert(end, new Token(Tok.Space, " LIMIT " + count + " "));
+            if (!percent) { t.Insert(end, new Token(Tok.Space, " LIMIT " + count + " ")); continue; }
+            var rows = t.GetRange(last + 1, end - last - 1);
+            rows.Insert(0, new Token(Tok.Space, " LIMIT (SELECT (COUNT(*) * " + count + " + 99) / 100 FROM (SELECT " + (t[before].Is("DISTINCT") ? "DISTINCT " : "")));
+            rows.Add(new Token(Tok.Space, ")) "));
+            t.InsertRange(end, rows);
         }
     }
 

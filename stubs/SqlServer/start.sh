@@ -14,7 +14,7 @@ rm -rf "$root/out/sqlserver"
 dotnet build "$here/SqlServer.csproj" -nologo -v q > "$root/out/sqlserver-build.log" || { cat "$root/out/sqlserver-build.log" >&2; exit 1; }
 
 if command -v odbcinst >/dev/null && ! odbcinst -q -d -n "SQL Server Native Client 11.0" >/dev/null 2>&1; then
-  printf '[SQL Server Native Client 11.0]\nDescription=FreeTDS, for the SQL Server stand-in\nDriver=/usr/lib/x86_64-linux-gnu/odbc/libtdsodbc.so\n' > "$root/out/odbcinst.tmpl"
+  printf '[SQL Server Native Client 11.0]\nDescription=FreeTDS, for the SQL Server stand-in\nDriver=%s\n' "$(dpkg -L tdsodbc | grep '/libtdsodbc\.so$')" > "$root/out/odbcinst.tmpl"
   odbcinst -i -d -f "$root/out/odbcinst.tmpl" >/dev/null
 fi
 

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -23,18 +24,27 @@ namespace AlvoDex.Tests
         }
 
         [Fact]
-        public void Tiger_customer_list_by_filter_gives_the_debtors_of_the_special_code()
+        public void Tiger_customer_list_gives_the_debtors_of_the_special_code_and_the_overdue_debts()
         {
             var rows = Rows(_fixture.Send(_fixture.Host("tiger"), 5, new { selectedAmountType = 1, code1 = "IST" }));
             Assert.NotEmpty(rows);
             Assert.All(rows, r => Assert.Equal(("120.01.001", 1000.0), ((string)r["customercode"], (double)r["toplam_borc"])));
+            // Any other amount type ages the overdue debts (TOP 100 PERCENT subquery): 1500 due 2024-02-10 less 500 paid.
+            var aging = Rows(_fixture.Send(_fixture.Host("tiger"), 5, new { selectedAmountType = 2, code1 = "" }));
+            Assert.Equal(new[] { ("120.01.001", 1000.0, (DateTime.Today - new DateTime(2024, 2, 10)).TotalDays), ("120.01.002", 3000.0, (DateTime.Today - new DateTime(2024, 3, 20)).TotalDays) },
+                aging.Select(r => ((string)r["customercode"], (double)r["amount"], (double)r["GUN"])).OrderBy(r => r.Item1));
         }
 
         [Fact]
-        public void Dorlevel_customer_list_by_filter_gives_balances_of_the_group()
+        public void Dorlevel_customer_list_by_filter_gives_balances_overdue_debts_and_invoices_of_the_group()
         {
             var rows = Rows(_fixture.Send(_fixture.Host("dorlevel"), 5, new { selectedAmountType = 1, dorlevelGroupCode = "TOPTAN", code1 = "", companyNr = "0", firmNumber = "1" }));
             Assert.Equal(new[] { ("M001", 1000.0), ("M003", 3200.0) }, rows.Select(r => ((string)r["customercode"], (double)r["amount"])).OrderBy(r => r.Item1));
+            var aging = Rows(_fixture.Send(_fixture.Host("dorlevel"), 5, new { selectedAmountType = 2, dorlevelGroupCode = "TOPTAN", code1 = "", companyNr = "0", firmNumber = "1" }));
+            Assert.Equal(new[] { ("M001", 1000.0, (DateTime.Today - new DateTime(2024, 2, 10)).TotalDays), ("M003", 3200.0, (DateTime.Today - new DateTime(2024, 3, 15)).TotalDays) },
+                aging.Select(r => ((string)r["customercode"], (double)r["amount"], (double)r["gun"])).OrderBy(r => r.Item1));
+            var invoices = Rows(_fixture.Send(_fixture.Host("dorlevel"), 5, new { selectedAmountType = 3, dorlevelGroupCode = "TOPTAN", code1 = "", companyNr = "0", firmNumber = "1", invoiceNumber = "0002" }));
+            Assert.Equal(("M003", "ORN2024000000002", 3200.0), invoices.Select(r => ((string)r["customercode"], (string)r["gibinvoicenumber"], (double)r["amount"])).Single());
         }
 
         [Fact]

@@ -46,7 +46,7 @@ namespace DataObjects.Tests
             var reg = new TBLEIMZAREG
             {
                 COMPUTERNAME = "KASA02", SIRKET = "DORLEVELTEST", ISLETME_KODU = 1, TEST = true, SEAL_USAGE = true,
-                SEAL_LIBRARY = "/usr/lib/softhsm/libsofthsm2.so", SLOTID = 7, CERTIFICATE_HANDLE = 11, INTEGRATOR_USER = "kasa"
+                SEAL_LIBRARY = "/usr/lib/softhsm/libsofthsm2.so", SLOTID = 7, CERTIFICATE_HANDLE = 11, INTEGRATOR_USER = "kasa", F_YEDEK1 = 12.5m
             };
             Assert.Equal(true, Decode(Run("saveEImzaReg", Central, Encode(reg))));
             reg.SLOTID = 8;
@@ -58,6 +58,7 @@ namespace DataObjects.Tests
             Assert.True(saved.SEAL_USAGE);
             Assert.Equal("kasa", saved.INTEGRATOR_USER);
             Assert.Equal((short)1, saved.ISLETME_KODU);
+            Assert.Equal(12.5m, saved.F_YEDEK1);
         }
 
         private static string Encode(object value)

@@ -70,13 +70,11 @@ namespace Dorlevel.Tests
             return new EFaturaFacade { ModuleId = moduleId, RegistryKey = "DORLEVELTEST_0" };
         }
 
-        /// <summary>The hand-written invoice (Data/invoice.xml) as a new one, with its line taxes, signed with the test certificate.</summary>
+        /// <summary>The hand-written invoice (Data/invoice.xml) as a new one, signed with the test certificate.</summary>
         public static string SignedInvoice(out InvoiceType invoice)
         {
             invoice = (InvoiceType)Serialization.DeSerializeObject(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "invoice.xml")), typeof(InvoiceType));
             invoice.UBLExtensions = ModelTests.Invoice().UBLExtensions;
-            foreach (var line in invoice.InvoiceLine)
-                line.TaxTotal = invoice.TaxTotal[0];
             invoice.UUID.Value = Guid.NewGuid().ToString().ToUpperInvariant();
             invoice.IssueDate.Value = DateTime.Today;
             invoice.ID.Value = "GIB2024" + DateTime.Now.Ticks.ToString().Substring(9);

@@ -33,6 +33,8 @@ namespace Dorlevel.Tests
             Assert.Equal(2, Convert.ToInt32(Scalar("SELECT TIP FROM TBLEFATZARF WHERE ZARFID=@p0", id)));
             Assert.Equal(invoice.ID.Value, Scalar("SELECT GIB_FATIRS_NO FROM TBLEFATURA WHERE ZARFID=@p0", id));
             Assert.Equal(1, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM TBLEFATMAS WHERE UUID=@p0", invoice.UUID.Value)));
+            // Its two lines, with the VAT rate of each line's TaxSubtotal.
+            Assert.Equal(2, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM TBLEFATKALEM K JOIN TBLEFATMAS M ON K.EFATMASINC=M.INCKEYNO WHERE M.UUID=@p0 AND K.KDV=18", invoice.UUID.Value)));
             var received = Path.Combine(Root, "out", "EFaturaWebService", "ReceivedDocuments", DateTime.Now.ToString("yyyyMMdd"), Path.GetFileName(zip));
             Assert.Equal(data, File.ReadAllBytes(received));
             // The system response goes to GİB (the stand-in) and is recorded as sent (YEDEK3 = 1).

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Dorlevel.EFatura;
+using Dorlevel.EFatura.Common;
 using Dorlevel.EFatura.DataObjects;
 using Dorlevel.EFatura.DataObjects.Repository;
 using Xunit;
@@ -19,6 +20,7 @@ namespace Integrators.Tests
         {
             var invoice = Invoice(Vkn, PartnerVkn);
             invoice.ProfileID.Value = "EARSIVFATURA";
+            invoice.AdditionalDocumentReference = new[] { new DocumentReferenceType { ID = new IDType { Value = "faturaIptal" }, IssueDate = new IssueDateType { Value = DateTime.Today }, DocumentType = new DocumentTypeType { Value = "0" } } };
             var xml = new EFaturaFacade { Obj = invoice }.SerializeObject();
             return new EArsivRepository().Save(new TBLEARSIV
             {
@@ -30,7 +32,7 @@ namespace Integrators.Tests
         static object Column(string column, int inckeyno) => Scalar($"SELECT {column} FROM TBLEARSIV WHERE INCKEYNO=@p0", inckeyno);
 
         [Fact]
-        public void SendToEArchive_KeepsTheIntegratorsIdAndTheStatusIsApprovedWithTheSignedDocument()
+        public void SendToEArchive_KeepsTheIntegratorsIdAndTheStatusIsApprovedWithTheSignedDocumentThenItIsCancelled()
         {
             var id = SavedInvoice(0);
 
@@ -40,6 +42,13 @@ namespace Integrators.Tests
             Facade.GetEArchiveDocumentStatus(id);
             Assert.Equal(40, Convert.ToInt32(Column("RESPONSECODE", id)));
             Assert.Equal("ONAYLANDI", Column("RESPONSEDESC", id));
+
+            // Sent again with its faturaIptal reference set to 1, it cancels the invoice.
+            Facade.CancelEArchiveInvoice(id, "test");
+            var cancel = Convert.ToInt32(Scalar("SELECT MAX(INCKEYNO) FROM TBLEARSIV WHERE TIP=1 AND EARSIVTIP=0"));
+            Assert.Equal((60, "IPTAL EDILDI"), (Convert.ToInt32(Column("RESPONSECODE", cancel)), (string)Column("RESPONSEDESC", cancel)));
+            Facade.GetEArchiveDocumentStatus(id);
+            Assert.Equal(60, Convert.ToInt32(Column("RESPONSECODE", id)));
         }
 
         [Fact]

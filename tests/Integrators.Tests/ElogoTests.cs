@@ -35,7 +35,7 @@ namespace Integrators.Tests
         }
 
         [Fact]
-        public void SendIntegratorApplicationResponse_SendsTheAnswerAloneToTheInvoicesSender()
+        public void SendIntegratorApplicationResponse_SendsTheAnswerAloneToTheInvoicesSenderWhoStoresIt()
         {
             var facade = Facade(89, sealUsage: false);
             var response = new ApplicationResponseType
@@ -52,6 +52,9 @@ namespace Integrators.Tests
 
             // The integrator keeps the answer (sent without its envelope) under its own UUID.
             Assert.Contains("<cbc:ResponseCode>1300</cbc:ResponseCode>", facade.GetApplicationResponse(response.UUID.Value).applicationResponse);
+            // The invoice's sender downloads it, in the integrator's envelope, into its answers.
+            Facade(89, sealUsage: false, PartnerPassword, PartnerUser).GetDownloadEnvelopes(0);
+            Assert.Equal(1, Convert.ToInt32(Scalar("SELECT COUNT(*) FROM TBLEFATYANIT WHERE YANITID=@p0", response.UUID.Value)));
         }
 
         [Fact]
