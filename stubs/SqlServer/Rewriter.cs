@@ -336,8 +336,9 @@ public static class Rewriter
                 count = string.Concat(t.GetRange(n, last - n + 1).Select(x => x.Text));
             }
             else { count = t[n].Text; last = n; }
-            bool percent = NextSig(t, last) < t.Count && t[NextSig(t, last)].Is("PERCENT");
-            if (percent) last = NextSig(t, last);
+            int after = NextSig(t, last);
+            bool percent = after < t.Count && t[after].Is("PERCENT");
+            if (percent) last = after;
             Blank(t, i, last);
             // End of this query: the close of the parenthesis it stands in, else the end.
             int depth = 0, end = t.Count;
