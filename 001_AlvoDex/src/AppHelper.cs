@@ -602,7 +602,7 @@ namespace AlvoDex
               
                 var res = _host.ExecuteAction(new HostExecutionReq()
                 {
-                    actType = HostActionType.downloadFile.ToString(),
+                    actType = HostActionType.showPDFFile.ToString(),
                     path  = filePath
                 }.Serialize());
 
@@ -622,7 +622,7 @@ namespace AlvoDex
 
             AppInit.SetWindowLong(targetForm.Handle, AppInit.GWL_HWNDPARENT, (IntPtr)0);
             AppInit.SetWindowLong(targetForm.Handle, AppInit.GWL_EXSTYLE,
-                (((uint)AppInit.GetWindowLong(mainFormHandle, AppInit.GWL_EXSTYLE)) & 0 & 128u));
+                (((uint)AppInit.GetWindowLong(mainFormHandle, AppInit.GWL_EXSTYLE)) & 128u));
             // GWL_HWNDPARENT sets the owner window, not a child parent. The owned form stays above
             // the host window and is hidden when the host is minimised. The owner is always
             // MainERPFormHandleId; mainFormHandle is used only for the style read.
@@ -642,7 +642,7 @@ namespace AlvoDex
 
             AppInit.SetWindowLong(targetForm.Handle, AppInit.GWL_HWNDPARENT, (IntPtr)0);
             AppInit.SetWindowLong(targetForm.Handle, AppInit.GWL_EXSTYLE,
-                (((uint)AppInit.GetWindowLong(mainForm.Handle, AppInit.GWL_EXSTYLE)) & 0 & 128u));
+                (((uint)AppInit.GetWindowLong(mainForm.Handle, AppInit.GWL_EXSTYLE)) & 128u));
             AppInit.SetWindowLong(targetForm.Handle, AppInit.GWL_HWNDPARENT, AppHelper.MainERPFormHandleId);
 
             ((Form) targetForm).ShowInTaskbar = false;
