@@ -16,7 +16,7 @@ namespace AlvoDex.Business.Concrete
             {
                 ConnectionString = AppOperationServices.getConnectionString();
             }
-            catch (Exception ex) { LoggerManager.ErrorLog(ex.ToString()); }
+            catch (Exception ex) { LoggerManager.ErrorLog(ex.ToString()); throw; }
 
         }
 
