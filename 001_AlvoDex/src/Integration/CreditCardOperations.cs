@@ -40,7 +40,7 @@ namespace AlvoDex.Integration
             request.AddParameter("application/json", body, ParameterType.RequestBody);
             IRestResponse response = client.Execute(request);
             string ResJson = response.Content;
-            // On a non-200 status the transport error message is returned. On 200 the body's
+            // On a non-200 status the transport error message, or else the status code and body, is returned. On 200 the body's
             // isSuccess flag decides the result.
             if (response.StatusCode == HttpStatusCode.OK)
             {
@@ -56,7 +56,7 @@ namespace AlvoDex.Integration
             }
             else
             {
-                string ResMess = response.ErrorMessage;
+                string ResMess = response.ErrorMessage ?? ((int)response.StatusCode + " " + response.Content);
                 return new ErrorResult(ResMess);
             }
 
