@@ -122,6 +122,7 @@ namespace AlvoDex.Integration.DorlevelIntegration.Concrete
                     string returnResult = "";
                     bool isSucces = false;
                     int documentId = 0;
+                    object fisLine = null;
                     // Anything thrown for this item is caught below, recorded in its result, and
                     // the loop continues.
                     try
@@ -245,7 +246,6 @@ namespace AlvoDex.Integration.DorlevelIntegration.Concrete
                             cashRegister.Yedek9 = item.orderId;
                             isSucces = cashRegister.Islem(NetOpenX50.TKasaIslem.tkCariOdeme);
                             returnResult = cashRegister.Sira + "";
-                            isSucces = true;
                         }
                         #endregion
                         #region Hızlı tahsilat
@@ -259,6 +259,7 @@ namespace AlvoDex.Integration.DorlevelIntegration.Concrete
                             hizliTahsilat.BelgeNo = item.Ordercode.Length > 15 ? item.Ordercode.Substring(item.Ordercode.Length - 15) : item.Ordercode;
                             hizliTahsilat.CariKod = customerCode;
                             var fis = hizliTahsilat.tahsilatYeni();
+                            fisLine = fis;
                             fis.SozKodu = item.erpcontractcode;
                             fis.Proje_Kodu = erpprojectcode;
                             fis.Tutar = (double)lastAmount;
@@ -307,6 +308,7 @@ namespace AlvoDex.Integration.DorlevelIntegration.Concrete
                                     // Valor days run 30, 60, 90… by installment number, so
                                     // Valordate is not used on split lines.
                                     valorday = (i + 1) * 30;
+                                    if (dekontLine != null && Marshal.IsComObject(dekontLine)) { Marshal.ReleaseComObject(dekontLine); }
                                     dekontLine = dekomas.KalemEkle(TDekontTip.dekCari);
                                     dekontLine.Dekont_No = documentId;
                                     dekontLine.Tutar = (double)installmentAmount;
@@ -375,6 +377,7 @@ namespace AlvoDex.Integration.DorlevelIntegration.Concrete
                             // account with C_M "B".
                             var typeoftransaction = (item.Isbanktoaccount.HasValue && item.Isbanktoaccount.GetValueOrDefault(false) == true) ? TDekontTip.dekMuhasebe : TDekontTip.dekBanka;
 
+                            if (dekontLine != null && Marshal.IsComObject(dekontLine)) { Marshal.ReleaseComObject(dekontLine); }
                             dekontLine = dekomas.KalemEkle(typeoftransaction);
                             dekontLine.Seri_No = item.Erpdocumentserialcode;
                             dekontLine.Tutar = (double)lastAmount;
@@ -416,6 +419,14 @@ namespace AlvoDex.Integration.DorlevelIntegration.Concrete
                         isSucces = false;
                         DBErrorDesc = exception.Message;
                         LoggerManager.ErrorLog(exception.ToString());
+                    }
+                    finally
+                    {
+                        if (fisLine != null && Marshal.IsComObject(fisLine)) { Marshal.ReleaseComObject(fisLine); }
+                        if (hizliTahsilat != null && Marshal.IsComObject(hizliTahsilat)) { Marshal.ReleaseComObject(hizliTahsilat); hizliTahsilat = null; }
+                        if (cashRegister != null && Marshal.IsComObject(cashRegister)) { Marshal.ReleaseComObject(cashRegister); cashRegister = null; }
+                        if (dekontLine != null && Marshal.IsComObject(dekontLine)) { Marshal.ReleaseComObject(dekontLine); dekontLine = null; }
+                        if (dekomas != null && Marshal.IsComObject(dekomas)) { Marshal.ReleaseComObject(dekomas); dekomas = null; }
                     }
 
                     // Every item is reported back to the service, whether it succeeded or failed.
