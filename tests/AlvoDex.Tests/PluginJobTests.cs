@@ -47,6 +47,7 @@ namespace AlvoDex.Tests
             Assert.Equal("120.01", (string)instalments.DataFields.FieldByName("GL_CODE").Value);
             var line = instalments.DataFields.FieldByName("TRANSACTIONS").Lines[0];
             Assert.Equal("3000.75", (string)line.FieldByName("CREDIT").Value);
+            Assert.Equal("3000.75", (string)JArray.Parse((string)line.FieldByName("PAYMENT_LIST").Value).Single()["TOTAL"]);
             Assert.Equal("102.01", (string)line.FieldByName("BANK_GL_CODE").Value);
 
             var reports = AfterIntegrationOrders(201, 202);

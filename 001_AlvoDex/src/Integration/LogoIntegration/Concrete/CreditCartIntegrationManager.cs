@@ -233,7 +233,7 @@ namespace AlvoDex.Integration.LogoIntegration.Concrete
                         {
                             transactions.AppendLine();
                             transactions[transactions.Count - 1].FieldByName("PAYMENT_LIST").Value =
-                                "[{" + paymentlist + "}]";
+                                "[" + paymentlist + "]";
                             if (!b2b)
                             {
                                 transactions[transactions.Count - 1].FieldByName("BANKACC_CODE").Value =
