@@ -90,6 +90,8 @@ namespace AlvoDex
                     }
                     catch (Exception)
                     {
+                        DbInfoCache = null;
+                        throw;
                     }
                 }
                 return DbInfoCache;
@@ -102,6 +104,7 @@ namespace AlvoDex
         private bool HaveFirmSpecialDb(HostToPluginConnectionConfigModel model, short firmNmbr)
         {
             string sqlFirmDb = "SELECT [DBNAME],[NR] FROM L_CAPIFIRM WHERE [NR]=@firmNmbr";
+            FirmDbName = string.Empty;
 
             try
             {
