@@ -626,7 +626,7 @@ namespace AlvoDex.LogoApp
         {
             try
             {
-                string rawResult = _host.ExecuteAction(new HostExecutionReq { actType = HostActionType.downloadFile.ToString() , path = filePath }.Serialize());
+                string rawResult = _host.ExecuteAction(new HostExecutionReq { actType = HostActionType.showPDFFile.ToString() , path = filePath }.Serialize());
 
                 if (string.IsNullOrEmpty(rawResult))
                     return null;
@@ -681,7 +681,7 @@ namespace AlvoDex.LogoApp
                 // the style is applied while the form has no owner.
                 AppInit.SetWindowLong(  targetForm.Handle  , GWL_HWNDPARENT, new IntPtr(0));
 
-                var windowLongRes = (AppInit.GetWindowLong(mainFormHandle, GWL_EXSTYLE) & 0u & 128u); 
+                var windowLongRes = (AppInit.GetWindowLong(mainFormHandle, GWL_EXSTYLE) & 128u); 
 
                 AppInit.SetWindowLong(targetForm.Handle, GWL_EXSTYLE, windowLongRes );
 
@@ -716,7 +716,7 @@ namespace AlvoDex.LogoApp
 
                 AppInit.SetWindowLong(targetForm.Handle, GWL_HWNDPARENT, new IntPtr(0));
 
-                var windowLongRes = (AppInit.GetWindowLong(mainForm.Handle, GWL_EXSTYLE) & 0u & 128u);
+                var windowLongRes = (AppInit.GetWindowLong(mainForm.Handle, GWL_EXSTYLE) & 128u);
 
                 AppInit.SetWindowLong(targetForm.Handle, GWL_EXSTYLE, windowLongRes);
                 AppInit.SetWindowLong(targetForm.Handle, GWL_HWNDPARENT, MainERPFormHandleId);
@@ -743,6 +743,8 @@ namespace AlvoDex.LogoApp
             DialogResult dlgResult = DialogResult.None;
 
             Widget settings = Instance().GetSettingsConfig(widgetTag);
+            if (settings == null)
+                return dlgResult;
             frmSettings.settings = settings.settings ;
             dlgResult = AppHelper.ShowNewFormAsDialog(frmSettings, mainForm, position);
 
