@@ -41,8 +41,8 @@ namespace AlvoDex.LogoApp.Common
 
                 foreach ((string Name, Type Type) aName in TMatchedList)
                 {
-                    object TSourceValue = aSource.GetType().GetProperty(aName.Name).GetValue(aSource, null);
-                    System.Reflection.PropertyInfo TTargetPropInfo = aTarget.GetType().GetProperty(aName.Name);
+                    object TSourceValue = aSource.GetType().GetProperty(aName.Name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).GetValue(aSource, null);
+                    System.Reflection.PropertyInfo TTargetPropInfo = aTarget.GetType().GetProperty(aName.Name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
                     TTargetPropInfo.SetValue(aTarget, TSourceValue, null);
                 }
             }
