@@ -12,7 +12,7 @@ namespace AlvoDex.Tiger.Model
         public byte LocalCType { get; set; }
         public bool AcceptEInvoice { get; set; }
         public bool UseEArchive { get; set; }
-        public bool IsVkn => Convert.ToBoolean(FirmType.Value);
+        public bool IsVkn => Convert.ToBoolean(FirmType.GetValueOrDefault());
         public int? FirmType { get; set; }
         public string UserEmail { get; set; }
         public string UserKeyMd5 { get; set; }
