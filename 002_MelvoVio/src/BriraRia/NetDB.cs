@@ -327,7 +327,18 @@ namespace BriraRia
                 return null;
             }
             result.ConnectionString = _connectionString;
+            if (DbProvider == DorlevelDBProvider.Oracle) { result.StateChange += SetOracleSchema; }
             return result;
+        }
+
+        private void SetOracleSchema(object sender, StateChangeEventArgs e)
+        {
+            if (e.CurrentState != ConnectionState.Open) { return; }
+            using (DbCommand cmd = ((DbConnection)sender).CreateCommand())
+            {
+                cmd.CommandText = "ALTER SESSION SET CURRENT_SCHEMA=" + DorlevelSessionInfo.DbName;
+                cmd.ExecuteNonQuery();
+            }
         }
 
         /// <summary>
@@ -468,8 +479,9 @@ namespace BriraRia
                             new NetDBParam {ParamType = DbType.String,  Name = "PESNEKYAPVARMI", Value= EH(DorlevelSessionInfo.EsnekYapVarMi) },
                             new NetDBParam {ParamType = DbType.String,  Name = "PNETKEY", Value= DorlevelSessionInfo.NetKey }
                         };
-                // The result is not checked; a failed call still goes on to read the process id.
-                QueryExecute(SQLCommand, CommandType.StoredProcedure, Parameters);
+                // A failed call stops registration instead of going on to read the process id.
+                DBResult spResult = QueryExecute(SQLCommand, CommandType.StoredProcedure, Parameters);
+                if (!spResult.IsSuccess) { throw new Exception(spResult.ErrorMessage); }
                 var Id = QueryScalar("SELECT DBO.NETPROCESSID()");
                 // A null process id, from a failed query or no row, makes Add throw
                 // ArgumentNullException, and a repeated id throws ArgumentException; either
