@@ -63,10 +63,13 @@ namespace MelvoVio
         public string TestPython(string pCsvFileName)
         {
             Utils.Log(Utils.GetUserIP(Request.GetOwinContext().Request) + " > AIController > TestPython", LogType.MethodLog);
-            // Released after start-up and shut down at the end, as the engines do: a GIL left held
-            // here would block every later Python request on another thread.
-            PythonEngine.Initialize();
-            IntPtr _State = PythonEngine.BeginAllowThreads();
+            // Released after start-up and left running, as the engines do: a GIL left held here
+            // would block every later Python request on another thread.
+            if (!PythonEngine.IsInitialized)
+            {
+                PythonEngine.Initialize();
+                PythonEngine.BeginAllowThreads();
+            }
 
             try
             {
@@ -101,7 +104,7 @@ namespace MelvoVio
                     foreach (var item in _PreFit)
                     {
                         double _ItemDouble = (double)item;
-                        _Output += Convert.ToString(_ItemDouble) + ",";
+                        _Output += Convert.ToString(_ItemDouble, CultureInfo.InvariantCulture) + ",";
                     }
 
                     return _Output;
@@ -109,8 +112,7 @@ namespace MelvoVio
             }
             finally
             {
-                PythonEngine.EndAllowThreads(_State);
-                PythonEngine.Shutdown();
+                // The engine is shared by other callers and stays initialized for later runs.
             }
         }
 
