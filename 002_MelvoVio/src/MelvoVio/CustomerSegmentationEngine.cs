@@ -79,7 +79,7 @@ namespace MelvoVio
                             }
 
                             dynamic db_engine = scope.Eval("engine");
-                            db_engine.execute("DELETE FROM TBLMUSTERISEGMENTASYONRESULT WHERE ISLETME_KODU=" + cx.IsletmeKodu.ToString() + " AND SUBE_KODU=" + cx.BranchId.ToString() + " AND KAYITYAPANKUL='" + (cx.UserName ?? "").Replace("'", "''") + "'");
+                            string lDeleteClause = "DELETE FROM TBLMUSTERISEGMENTASYONRESULT WHERE ISLETME_KODU=" + cx.IsletmeKodu.ToString() + " AND SUBE_KODU=" + cx.BranchId.ToString() + " AND KAYITYAPANKUL='" + (cx.UserName ?? "").Replace("'", "''") + "'";
 
                             scope.Exec("pd.set_option('display.float_format', lambda x: '%.0f' % x)");
 
@@ -149,8 +149,9 @@ namespace MelvoVio
 
                             dynamic rfm = scope.Eval("rfm"); // Result
 
-                            string lInsertClause="BEGIN ";
+                            string lInsertClause="SET XACT_ABORT ON; BEGIN TRANSACTION; BEGIN ";
                             lInsertClause += Environment.NewLine;
+                            lInsertClause += lDeleteClause + " ;";
 
                             foreach (dynamic col in rfm.iterrows())
                             {
@@ -160,7 +161,7 @@ namespace MelvoVio
                             }
 
                             lInsertClause += Environment.NewLine;
-                            lInsertClause +="END;";
+                            lInsertClause +="END; COMMIT TRANSACTION;";
 
                             db.QueryExecute(lInsertClause,CommandType.Text,null);
                         }
@@ -178,11 +179,7 @@ namespace MelvoVio
             }
             finally
             {
-                if (PythonEngine.IsInitialized)
-                {
-                    PythonEngine.EndAllowThreads(pythonState);
-                    PythonEngine.Shutdown();
-                }                
+                // The engine is shared by other callers and stays initialized for later runs.
             }
         }
 
