@@ -88,9 +88,9 @@ namespace MelvoVio
                             string lUserName = (cx.UserName ?? "").Replace("'", "''");
 
                             dynamic engine = scope.Eval("engine");
-                            // Earlier results for this company, branch and user are removed first,
-                            // so the inserts below replace them rather than add to them.
-                            engine.execute("DELETE FROM TBLVADETAHMINRESULT WHERE ISLETME_KODU=" + cx.IsletmeKodu.ToString() + " AND SUBE_KODU=" + cx.BranchId.ToString() + " AND KAYITYAPANKUL='" + lUserName + "'");
+                            // Earlier results for this company, branch and user are removed in the
+                            // same batch as the inserts below, so the new rows replace them rather than add to them.
+                            string lDeleteStmt = "DELETE FROM TBLVADETAHMINRESULT WHERE ISLETME_KODU=" + cx.IsletmeKodu.ToString() + " AND SUBE_KODU=" + cx.BranchId.ToString() + " AND KAYITYAPANKUL='" + lUserName + "'";
 
                             scope.Exec("pd.set_option('display.float_format', lambda x: '%.0f' % x)");
                             string lDateDiff = "";
@@ -153,16 +153,22 @@ namespace MelvoVio
                             // 0) invoices are modelled. A customer with only open invoices has
                             // nothing to learn from and gets no result row.
                             scope.Exec("CariList = TahminEdilecekler1.intersection(TahminEdilecekler2)");
+                            // The type columns are made categorical on the whole frame, so every
+                            // subset below shares the same codes.
+                            scope.Exec("df['HAREKET_TURU'] = df['HAREKET_TURU'].astype('category')");
+                            scope.Exec("df['DOVIZ_TURU'] = df['DOVIZ_TURU'].astype('category')");
                             scope.Exec("XFinalSonuc = pd.DataFrame()");
 
                             string lForDongu;
                             lForDongu = "for CariKod in CariList:" + Environment.NewLine;
                             lForDongu += "\tX_train = df.loc[(df['BAKIYE'] == 0) & (df['CARI_KOD'] == CariKod)]" + Environment.NewLine;
+                            lForDongu += "\tif len(X_train) < 2:" + Environment.NewLine;
+                            lForDongu += "\t\tcontinue" + Environment.NewLine;
                             lForDongu += "\tY_train = X_train.loc[:, ['TAM_ODEME_VADEGUN']]" + Environment.NewLine;
                             // This split only scores the two models against each other. Each
                             // customer needs at least two fully paid invoices, because with one
-                            // the training half is empty and train_test_split raises, which fails
-                            // the whole run. The fixed random_state makes the model choice
+                            // the training half is empty and train_test_split raises, so such
+                            // customers are skipped above. The fixed random_state makes the model choice
                             // repeatable.
                             lForDongu += "\tX_trainR2, X_testR2, Y_trainR2, Y_testR2 = train_test_split(X_train, Y_train, test_size = 0.5, random_state = 42)" + Environment.NewLine;
                             lForDongu += "\tX_testR2_init = df.loc[(df['BAKIYE'] > 0) & (df['CARI_KOD'] == CariKod)]" + Environment.NewLine;
@@ -268,14 +274,15 @@ namespace MelvoVio
 
                             scope.Exec(lForDongu);
                             // Negative predicted days are clipped to 0.
-                            scope.Exec("XFinalSonuc.loc[XFinalSonuc['Gun'] < 0, 'Gun'] = 0");
+                            scope.Exec("if 'Gun' in XFinalSonuc.columns: XFinalSonuc.loc[XFinalSonuc['Gun'] < 0, 'Gun'] = 0");
 
                             dynamic finalsonuc  = scope.Eval("XFinalSonuc");
 
-                            // All inserts go to the database as one BEGIN ... END batch in a
-                            // single call.
-                            string insertsqlstmt = "BEGIN ";
+                            // The delete and all inserts go to the database as one BEGIN ... END
+                            // batch in a single call.
+                            string insertsqlstmt = (lDb.DbProvider == DorlevelDBProvider.MsSql ? "SET XACT_ABORT ON; BEGIN TRAN; " : "") + "BEGIN ";
                             insertsqlstmt += Environment.NewLine;
+                            insertsqlstmt += lDeleteStmt + " ;";
                             // iterrows yields (index label, row). The label is the row's position
                             // in the frame read from SQL, which is ordered by INC_KEY_NUMBER, and
                             // it is stored as SATIR_NO.
@@ -286,10 +293,10 @@ namespace MelvoVio
                                 var incKeyNumber = rows[1]["INC_KEY_NUMBER"];
                                 insertsqlstmt += Environment.NewLine;
                                 insertsqlstmt += "INSERT INTO TBLVADETAHMINRESULT(ISLETME_KODU, SUBE_KODU, SATIR_NO, CARI_INCKEYNO, VADEGUN, KAYITYAPANKUL, KAYITTARIHI)";
-                                insertsqlstmt += " VALUES(" + cx.IsletmeKodu.ToString() + "," + cx.BranchId.ToString() + "," + satirNo + "," + incKeyNumber + "," + gun + ",'" + lUserName + "',GETDATE()) ;";
+                                insertsqlstmt += " VALUES(" + cx.IsletmeKodu.ToString() + "," + cx.BranchId.ToString() + "," + satirNo + "," + incKeyNumber + "," + gun + ",'" + lUserName + "'," + (lDb.DbProvider == DorlevelDBProvider.MsSql ? "GETDATE()" : "SYSDATE") + ") ;";
                             }
                             insertsqlstmt += Environment.NewLine;
-                            insertsqlstmt += "END;";
+                            insertsqlstmt += "END;" + (lDb.DbProvider == DorlevelDBProvider.MsSql ? " COMMIT TRAN;" : "");
 
                             lDb.QueryExecute(insertsqlstmt, CommandType.Text);
                         }
@@ -311,13 +318,8 @@ namespace MelvoVio
             finally
             {
 
-                // The Python engine is shut down at the end of every run, whether it succeeds or
-                // fails.
-                if (PythonEngine.IsInitialized)
-                {
-                    PythonEngine.EndAllowThreads(gil);
-                    PythonEngine.Shutdown();
-                }               
+                // The Python engine is left running at the end of every run, whether it succeeds or
+                // fails, so later runs in the same process can use it again.
             }
 
         }
