@@ -22,7 +22,7 @@ namespace SetupCustomAction
             string serviceName = "TalroVia";
 
             // Servisi durdur
-            ExecuteCommand($"sc stop {serviceName}");
+            ExecuteCommand($"net stop {serviceName}");
             // Servisi sil
             ExecuteCommand($"sc delete {serviceName}");
 
@@ -31,9 +31,15 @@ namespace SetupCustomAction
             {
                 // Matching on the path closes only the copy from the product folder and leaves
                 // same-named programs elsewhere running.
-                if (process.MainModule.FileName.Contains("TalroVia\\ServiceSettings"))
+                try
                 {
-                    process.Kill();
+                    if (process.MainModule.FileName.Contains("TalroVia\\ServiceSettings"))
+                    {
+                        process.Kill();
+                    }
+                }
+                catch (Exception)
+                {
                 }
             }
         }
