@@ -24,7 +24,7 @@ namespace Dorlevel.EFatura
                 var group = invoice.InvoiceLine.GroupBy(line => new
                 {
                     Name = line.Item.Name.Value,
-                    SellersItem = IsIhracat ? "" : line.Item.SellersItemIdentification.ID.Value,
+                    SellersItem = IsIhracat || line.Item.SellersItemIdentification == null ? "" : line.Item.SellersItemIdentification.ID.Value,
                     BuyersItem = IsIhracat ? "" : (line.Item.BuyersItemIdentification == null ? "" : line.Item.BuyersItemIdentification.ID.Value),
                     ManufacturerItem = IsIhracat ? "" : (line.Item.ManufacturersItemIdentification == null ? "" : line.Item.ManufacturersItemIdentification.ID.Value),
                     Amount = line.Price.PriceAmount.Value,
@@ -86,8 +86,11 @@ namespace Dorlevel.EFatura
                     if (l.First().TaxTotal != null)
                     {
                         l.First().TaxTotal.TaxAmount.Value = f;
-                        l.First().TaxTotal.TaxSubtotal.First().TaxableAmount.Value = a;
-                        l.First().TaxTotal.TaxSubtotal.First().TaxAmount.Value = o;
+                        for (int i = 0; i < l.First().TaxTotal.TaxSubtotal.Count(); i++)
+                        {
+                            l.First().TaxTotal.TaxSubtotal.ElementAt(i).TaxableAmount.Value = item.Sum(t => t.TaxTotal == null ? 0.0 : t.TaxTotal.TaxSubtotal.ElementAt(i).TaxableAmount.Value);
+                            l.First().TaxTotal.TaxSubtotal.ElementAt(i).TaxAmount.Value = item.Sum(t => t.TaxTotal == null ? 0.0 : t.TaxTotal.TaxSubtotal.ElementAt(i).TaxAmount.Value);
+                        }
 
                     }
 
@@ -103,13 +106,19 @@ namespace Dorlevel.EFatura
 
                     if (l.First().WithholdingTaxTotal != null)
                     {
-                        l.First().WithholdingTaxTotal.First().TaxAmount.Value = x;
-                        l.First().WithholdingTaxTotal.First().TaxSubtotal.First().TaxAmount.Value = y;
+                        for (int j = 0; j < l.First().WithholdingTaxTotal.Count(); j++)
+                        {
+                            l.First().WithholdingTaxTotal.ElementAt(j).TaxAmount.Value = item.Sum(t => t.WithholdingTaxTotal == null ? 0.0 : t.WithholdingTaxTotal.ElementAt(j).TaxAmount.Value);
+                            for (int i = 0; i < l.First().WithholdingTaxTotal.ElementAt(j).TaxSubtotal.Count(); i++)
+                            {
+                                l.First().WithholdingTaxTotal.ElementAt(j).TaxSubtotal.ElementAt(i).TaxAmount.Value = item.Sum(t => t.WithholdingTaxTotal == null ? 0.0 : t.WithholdingTaxTotal.ElementAt(j).TaxSubtotal.ElementAt(i).TaxAmount.Value);
+                            }
+                        }
                     }
-                    l.First().Item.SellersItemIdentification.ID.Value = Convert.ToString(r);
-                    l.First().Item.ModelName.Value = Convert.ToString(t2);
-                    l.First().Item.BrandName.Value = Convert.ToString(z);
-                    l.First().Item.Description.Value = Convert.ToString(k2);
+                    if (l.First().Item.SellersItemIdentification != null) l.First().Item.SellersItemIdentification.ID.Value = Convert.ToString(r);
+                    if (l.First().Item.ModelName != null) l.First().Item.ModelName.Value = Convert.ToString(t2);
+                    if (l.First().Item.BrandName != null) l.First().Item.BrandName.Value = Convert.ToString(z);
+                    if (l.First().Item.Description != null) l.First().Item.Description.Value = Convert.ToString(k2);
                     pay++;
                     //remaining items
                     foreach (var it in l.Skip(1))
@@ -123,9 +132,9 @@ namespace Dorlevel.EFatura
 
 
 
+                invoice.LegalMonetaryTotal.TaxInclusiveAmount.Value = totalAmount + invoice.LegalMonetaryTotal.TaxInclusiveAmount.Value - invoice.LegalMonetaryTotal.TaxExclusiveAmount.Value;
+                invoice.LegalMonetaryTotal.PayableAmount.Value = totalAmount + invoice.LegalMonetaryTotal.PayableAmount.Value - invoice.LegalMonetaryTotal.TaxExclusiveAmount.Value;
                 invoice.LegalMonetaryTotal.TaxExclusiveAmount.Value = totalAmount;
-                invoice.LegalMonetaryTotal.TaxInclusiveAmount.Value = totalAmount; ;
-                invoice.LegalMonetaryTotal.PayableAmount.Value = totalAmount; ;
 
                 invoice.InvoiceLine = invoice.InvoiceLine.Where(t => t.Item != null).ToArray();
 
