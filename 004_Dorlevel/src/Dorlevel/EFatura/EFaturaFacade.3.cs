@@ -30,7 +30,7 @@ namespace Dorlevel.EFatura
                 var invoicelines = invoice.InvoiceLine.GroupBy(line => new
                 {
                     Name = line.Item.Name.Value,
-                    SellersItem = line.Item.SellersItemIdentification.ID.Value,
+                    SellersItem = line.Item.SellersItemIdentification == null ? "" : line.Item.SellersItemIdentification.ID.Value,
                     BuyersItem = line.Item.BuyersItemIdentification == null ? "" : line.Item.BuyersItemIdentification.ID.Value,
                     ManufacturerItem = line.Item.ManufacturersItemIdentification == null ? "" : line.Item.ManufacturersItemIdentification.ID.Value,
                     Amount = line.Price.PriceAmount.Value,
@@ -96,16 +96,25 @@ namespace Dorlevel.EFatura
                     if (filteredLines.First().TaxTotal != null)
                     {
                         filteredLines.First().TaxTotal.TaxAmount.Value = sumInvoicedTaxAmount;
-                        filteredLines.First().TaxTotal.TaxSubtotal.First().TaxableAmount.Value = sumInvoicedTaxableAmount;
-                        filteredLines.First().TaxTotal.TaxSubtotal.First().TaxAmount.Value = sumInvoicedTaxAmounts;
+                        for (int i = 0; i < filteredLines.First().TaxTotal.TaxSubtotal.Count(); i++)
+                        {
+                            filteredLines.First().TaxTotal.TaxSubtotal.ElementAt(i).TaxableAmount.Value = cumline.Sum(t => t.TaxTotal == null ? 0 : t.TaxTotal.TaxSubtotal.ElementAt(i).TaxableAmount.Value);
+                            filteredLines.First().TaxTotal.TaxSubtotal.ElementAt(i).TaxAmount.Value = cumline.Sum(t => t.TaxTotal == null ? 0 : t.TaxTotal.TaxSubtotal.ElementAt(i).TaxAmount.Value);
+                        }
                     }
                     filteredLines.First().ID.Value = lineid.ToString();
                     filteredLines.First().LineExtensionAmount.Value = sumLineExtensionAmounts;
 
                     if (filteredLines.First().WithholdingTaxTotal != null)
                     {
-                        filteredLines.First().WithholdingTaxTotal.First().TaxAmount.Value = sumWithHoldAmounts;
-                        filteredLines.First().WithholdingTaxTotal.First().TaxSubtotal.First().TaxAmount.Value = sumWithHoldAmountsSubtotal;
+                        for (int j = 0; j < filteredLines.First().WithholdingTaxTotal.Count(); j++)
+                        {
+                            filteredLines.First().WithholdingTaxTotal.ElementAt(j).TaxAmount.Value = cumline.Sum(t => t.WithholdingTaxTotal == null ? 0 : t.WithholdingTaxTotal.ElementAt(j).TaxAmount.Value);
+                            for (int i = 0; i < filteredLines.First().WithholdingTaxTotal.ElementAt(j).TaxSubtotal.Count(); i++)
+                            {
+                                filteredLines.First().WithholdingTaxTotal.ElementAt(j).TaxSubtotal.ElementAt(i).TaxAmount.Value = cumline.Sum(t => t.WithholdingTaxTotal == null ? 0 : t.WithholdingTaxTotal.ElementAt(j).TaxSubtotal.ElementAt(i).TaxAmount.Value);
+                            }
+                        }
                     }
 
                     if (filteredLines.First().AllowanceCharge != null && filteredLines.First().AllowanceCharge[0].AllowanceChargeReason != null)
@@ -130,7 +139,7 @@ namespace Dorlevel.EFatura
                 var despatchlines = despatchAdvice.DespatchLine.GroupBy(line => new
                 {
                     Name = line.Item.Name.Value,
-                    SellersItem = line.Item.SellersItemIdentification.ID.Value,
+                    SellersItem = line.Item.SellersItemIdentification == null ? "" : line.Item.SellersItemIdentification.ID.Value,
                     BuyersItem = line.Item.BuyersItemIdentification == null ? "" : line.Item.BuyersItemIdentification.ID.Value,
                     ManufacturerItem = line.Item.ManufacturersItemIdentification == null ? "" : line.Item.ManufacturersItemIdentification.ID.Value,
                     Price = line.Shipment == null ? 0 : line.Shipment.First().GoodsItem.First().InvoiceLine.First().Price.PriceAmount.Value,
@@ -178,7 +187,7 @@ namespace Dorlevel.EFatura
                 {
                     Name = line.Item.Name.Value,
                     Price = line.Price == null ? 0 : line.Price.PriceAmount.Value,
-                    Currency = line.Price.PriceAmount.currencyID,
+                    Currency = line.Price?.PriceAmount.currencyID,
                     UnitCode = line.CreditedQuantity.unitCode,
                     TaxPercent = line.TaxTotal == null ? "" : string.Join(";", line.TaxTotal[0].TaxSubtotal.Where(x => x != null).Select(t => t.Percent.Value)),
                     TaxType = line.TaxTotal == null ? "" : string.Join(";", line.TaxTotal[0].TaxSubtotal.Where(x => x != null).Select(t => t.TaxCategory.TaxScheme.TaxTypeCode.Value)),
@@ -200,8 +209,8 @@ namespace Dorlevel.EFatura
                             .Equals(cumline.Key.TaxPercent) &&
                         (t.TaxTotal == null ? "" : string.Join(";", t.TaxTotal[0].TaxSubtotal.Where(x => x != null).Select(k => k.TaxCategory.TaxScheme.TaxTypeCode.Value)))
                             .Equals(cumline.Key.TaxType) &&
-                        t.Price.PriceAmount.currencyID.Equals(cumline.Key.Currency) &&
-                        t.Price.PriceAmount.Value.Equals(cumline.Key.Price) &&
+                        Equals(t.Price?.PriceAmount.currencyID, cumline.Key.Currency) &&
+                        (t.Price == null ? 0 : t.Price.PriceAmount.Value).Equals(cumline.Key.Price) &&
                         t.CreditedQuantity.unitCode.Equals(cumline.Key.UnitCode)
                     );
                     filteredLines.First().CreditedQuantity.Value = mult;
