@@ -269,17 +269,21 @@ namespace Dorlevel.EFatura
 
             global::EFatura.EFaturaWebService.documentReturnType d;
 
-            if (_sealUsage)
+            try
             {
-                d = client.SendDocument(fileName);
+                if (_sealUsage)
+                {
+                    d = client.SendDocument(fileName);
+                }
+                else
+                {
+                    d = client.SendInvoice(fileName, alias);
+                }
             }
-            else
+            finally
             {
-                d = client.SendInvoice(fileName, alias);
+                client.Logout();
             }
-
-
-            client.Logout();
 
             GC.Collect();
 
@@ -296,16 +300,21 @@ namespace Dorlevel.EFatura
             global::EFatura.Base.EFaturaServiceBase svc = GetService();
             global::EFatura.EFaturaWebService.documentReturnType d;
 
-            if (_sealUsage)
+            try
             {
-                d = svc.SendDespatchEnvelope(fileName, receipt);
+                if (_sealUsage)
+                {
+                    d = svc.SendDespatchEnvelope(fileName, receipt);
+                }
+                else
+                {
+                    d = svc.SendDespatch(fileName, alias, _sealUsage, receipt);
+                }
             }
-            else
+            finally
             {
-                d = svc.SendDespatch(fileName, alias, _sealUsage, receipt);
+                svc.Logout();
             }
-
-            svc.Logout();
 
             GC.Collect();
 
@@ -520,19 +529,20 @@ namespace Dorlevel.EFatura
             string output;
             using (var proc = Process.Start(psi))
             {
+                proc.BeginErrorReadLine();
                 output = proc.StandardOutput.ReadToEnd();
                 proc.Close();
             }
 
             if (string.IsNullOrEmpty(output))
             {
-                throw new Exception(string.Format("Could not execute {0} with args {1} line 1", args[0], args));
+                throw new Exception(string.Format("Could not execute {0} with args {1} line 1", path, args));
             }
 
             var lines = output.Split(new[] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
             if (lines.Length != 1)
             {
-                throw new Exception(string.Format("Could not execute {0} with args {1} line 2", args[0], args));
+                throw new Exception(string.Format("Could not execute {0} with args {1} line 2", path, args));
             }
 
             return lines[0];
