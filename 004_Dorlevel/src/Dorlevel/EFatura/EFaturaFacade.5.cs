@@ -56,6 +56,7 @@ namespace Dorlevel.EFatura
                     {
                         return false;
                     }
+                    return false;
                 }
                 var repository = new EArsivRepository();
                 if (repository.CheckDuplicateEArchive(binaryDocument.Invoice.UUID.Value, "2"))
@@ -127,6 +128,7 @@ namespace Dorlevel.EFatura
                 responseMessage = EnvelopeHelper.Instance.ProcessDocumentWithoutResponse(document, (short)branch, "", DateTime.MinValue, global::EFatura.Enums.StateCodeType.stEnvelopeHandledSuccessfully, 2);
             }
             #endregion
+            service.Logout();
 
             if (!string.IsNullOrEmpty(responseMessage))
                 throw new Exception(responseMessage);
@@ -294,10 +296,10 @@ namespace Dorlevel.EFatura
             if (resultBuffer == null)
                 return string.Empty;
 
-            DirectoryInfo dir = new DirectoryInfo(zarfPath);
             FileInfo fi = new FileInfo(zarfPath);
+            DirectoryInfo dir = fi.Directory;
             string extension = fi.Extension;
-            string fileName = zarfPath.Replace(extension, ".xslt");
+            string fileName = fi.Name.Replace(extension, ".xslt");
             string fullPath = Path.Combine(dir.FullName, fileName);
 
 
@@ -336,18 +338,24 @@ namespace Dorlevel.EFatura
         public string ReCreateMasAndKalem(int inckeyno)
         {
             var service = GetService();
-            return service.ReCreateMasAndKalem(inckeyno);
+            var result = service.ReCreateMasAndKalem(inckeyno);
+            service.Logout();
+            return result;
         }
         public string ReCreateMasAndKalemForInvoice(int invoiceInckeyno, int profileId)
         {
             var service = GetService();
-            return service.ReCreateMasAndKalemFromInvoice(invoiceInckeyno, (byte)profileId);
+            var result = service.ReCreateMasAndKalemFromInvoice(invoiceInckeyno, (byte)profileId);
+            service.Logout();
+            return result;
         }
 
         public string ReCreateMasAndKalemForDespatch(int invoiceInckeyno, int profileId)
         {
             var service = GetService();
-            return service.ReCreateMasAndKalemFromDespatch(invoiceInckeyno, (byte)profileId);
+            var result = service.ReCreateMasAndKalemFromDespatch(invoiceInckeyno, (byte)profileId);
+            service.Logout();
+            return result;
         }
 
         public bool GetSealUsage()
@@ -481,6 +489,9 @@ namespace Dorlevel.EFatura
                 if (binaryNode.Attributes == null || binaryNode.Attributes["filename"] == null || binaryNode.Attributes["filename"].Value.EndsWith(".xslt", StringComparison.InvariantCultureIgnoreCase) || string.IsNullOrEmpty(binaryNode.InnerText))
                     continue;
 
+                if (IsExecutableAttachment(Path.GetFileName(binaryNode.Attributes["filename"].Value)))
+                    continue;
+
                 string fileName = Path.Combine(Path.GetTempPath(), string.Format("{0}_{1}", Guid.NewGuid(), Path.GetFileName(binaryNode.Attributes["filename"].Value)));
                 File.WriteAllBytes(fileName, Convert.FromBase64String(binaryNode.InnerText));
                 System.Diagnostics.Process.Start(fileName);
@@ -550,10 +561,21 @@ namespace Dorlevel.EFatura
                 if (binaryNode.Attributes == null || binaryNode.Attributes["filename"] == null || binaryNode.Attributes["filename"].Value.EndsWith(".xslt", StringComparison.InvariantCultureIgnoreCase) || string.IsNullOrEmpty(binaryNode.InnerText))
                     continue;
 
+                if (IsExecutableAttachment(Path.GetFileName(binaryNode.Attributes["filename"].Value)))
+                    continue;
+
                 string fileName = Path.Combine(Path.GetTempPath(), string.Format("{0}_{1}", Guid.NewGuid(), Path.GetFileName(binaryNode.Attributes["filename"].Value)));
                 File.WriteAllBytes(fileName, Convert.FromBase64String(binaryNode.InnerText));
                 System.Diagnostics.Process.Start(fileName);
             }
+        }
+
+        private static bool IsExecutableAttachment(string fileName)
+        {
+            string extension = Path.GetExtension(fileName.TrimEnd('.', ' ')).ToLowerInvariant();
+            string[] blocked = { ".exe", ".com", ".bat", ".cmd", ".scr", ".pif", ".msi", ".msp", ".cpl", ".hta", ".js", ".jse", ".vbs", ".vbe", ".wsf", ".wsh", ".ps1", ".psm1", ".lnk", ".reg", ".jar", ".dll", ".msc", ".url", ".inf", ".scf", ".application", ".appref-ms", ".gadget" };
+            string pathExt = Environment.GetEnvironmentVariable("PATHEXT") ?? string.Empty;
+            return blocked.Contains(extension) || pathExt.Split(';').Any(e => e.Equals(extension, StringComparison.InvariantCultureIgnoreCase));
         }
 
         public void SendToEArchive(int arsivInckeyNo, string TFACode = "")
