@@ -33,6 +33,8 @@ namespace Dorlevel.EFatura
 
                 EArsivRepository eArsivRepository = new EArsivRepository();
 
+                try
+                {
                 foreach (EnvelopeParams item in envelopeParams)
                 {
                     var eArsiv = eArsivRepository.GetEArsivWithoutXmlText(item.Inckeyno);
@@ -40,7 +42,7 @@ namespace Dorlevel.EFatura
                     
                     if (!eArsiv.EARSIVID.HasValue)
                     {
-                        return;
+                        continue;
                     }
 
 
@@ -74,8 +76,11 @@ namespace Dorlevel.EFatura
 
                     eArsivRepository.UpdateResponseStatus(item.Inckeyno, statusCode, desc);
                 }
-
+                }
+                finally
+                {
                 eArsivService.Logout();
+                }
 
 
                 envelopeParams.Clear();
@@ -222,6 +227,8 @@ namespace Dorlevel.EFatura
                 var companyRepository = new CompanyRepository();
                 var tempZipFilePath = ZipOperations.GetTempZipFileName();
 
+                try
+                {
                 foreach (var docId in docArray)
                 {
                     if (int.TryParse(docId, out var docIdNumber))
@@ -258,6 +265,11 @@ namespace Dorlevel.EFatura
                     }
                 };
                 invoice.AddAdditionalDocumentReference(additionalDocumentReference);
+                }
+                finally
+                {
+                    File.Delete(tempZipFilePath);
+                }
             }
             catch (Exception ex)
             {
@@ -570,13 +582,13 @@ namespace Dorlevel.EFatura
                         var driverLetter = envelopePath[0];
                         if ((driverLetter >= 'a' && driverLetter <= 'z') || (driverLetter >= 'A' && driverLetter <= 'Z'))
                         {
-                            var subKeys = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Network");
+                            using (var subKeys = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Network"))
                             if (subKeys != null)
                             {
                                 var propertyNames = subKeys.GetSubKeyNames();
                                 foreach (var name in propertyNames)
                                 {
-                                    var key = subKeys.OpenSubKey(name);
+                                    using (var key = subKeys.OpenSubKey(name))
                                     if (key != null && driverLetter.ToString().Equals(name, StringComparison.InvariantCultureIgnoreCase))
                                     {
                                         var remotePath = key.GetValue("RemotePath", string.Empty);
