@@ -197,7 +197,7 @@ namespace Dorlevel.EFatura.MainDoc
             }
             set
             {
-                this.documentResponseField = new System.Collections.Generic.List<Dorlevel.EFatura.Common.DocumentResponseType>(value);
+                this.documentResponseField = value == null ? null : new System.Collections.Generic.List<Dorlevel.EFatura.Common.DocumentResponseType>(value);
             }
         }
 
