@@ -151,6 +151,10 @@ namespace Dorlevel.EFatura.Utility
             {
                 throw new Exception("Certificate cannot be found");
             }
+            finally
+            {
+                store.Close();
+            }
         }
 
         #endregion [ Public Methods ]
