@@ -48,6 +48,8 @@ namespace Dorlevel.EFatura.Utility
         {
             _sealUsage = sealUsage;
             _test = test;
+            ErrorMessage = "";
+            ErrorsCount = 0;
 
             using var xsd = XmlReader.Create(xsdPath);
 
@@ -61,6 +63,7 @@ namespace Dorlevel.EFatura.Utility
 
             var tempFilePath = EnvelopeHelper.Instance.GetTempFileName();
             System.IO.File.WriteAllText(tempFilePath, strXMLDoc, System.Text.Encoding.UTF8);
+            EDocFileHelper.Instance.AddTempFile(tempFilePath);
             GC.Collect();
             using (var fileStream = new FileStream(tempFilePath, FileMode.Open, FileAccess.Read))
             {
@@ -71,7 +74,6 @@ namespace Dorlevel.EFatura.Utility
                         ;
                 }
             }
-            EDocFileHelper.Instance.AddTempFile(tempFilePath);
             if (ErrorsCount > 0)
                 throw new Exception(ErrorMessage);
         }
