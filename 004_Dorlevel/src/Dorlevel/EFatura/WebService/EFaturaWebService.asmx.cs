@@ -183,7 +183,8 @@ namespace Dorlevel.EFatura.WebService
 
             _test = System.Configuration.ConfigurationManager.AppSettings["Test"].Equals("1");
             var csb = new System.Data.Common.DbConnectionStringBuilder { ConnectionString = _connectionString };
-            csb["password"] = TryDecryptPassword(csb["password"].ToString());
+            if (csb.ContainsKey("password"))
+                csb["password"] = TryDecryptPassword(csb["password"].ToString());
             _connectionString = csb.ConnectionString;
             BaseRepository.Configure(_connectionString, _schema, csb.ContainsKey("initial catalog") ? ProviderType.SystemDataSqlClient : ProviderType.OracleDataAccessClient);
             _fSubeKodu = Convert.ToInt16(System.Configuration.ConfigurationManager.AppSettings.Get(SUBE));
@@ -425,10 +426,17 @@ namespace Dorlevel.EFatura.WebService
                     var basicHttp = new System.ServiceModel.WSHttpBinding();
                     var endPoint = new System.ServiceModel.EndpointAddress(urlBuilder.ToString());
                     var factory = new System.ServiceModel.ChannelFactory<IInternalService>(basicHttp, endPoint);
-                    IInternalService proxy = factory.CreateChannel();
-                    var result = proxy.Ping();
-                    ((System.ServiceModel.ICommunicationObject)proxy).Close();
-                    InsertLog(string.Format("Internal Service Ping result:{0}", result));
+                    try
+                    {
+                        IInternalService proxy = factory.CreateChannel();
+                        var result = proxy.Ping();
+                        ((System.ServiceModel.ICommunicationObject)proxy).Close();
+                        InsertLog(string.Format("Internal Service Ping result:{0}", result));
+                    }
+                    finally
+                    {
+                        factory.Abort();
+                    }
                 }
                 catch (Exception ex)
                 {
