@@ -113,6 +113,11 @@ namespace Dorlevel.Tests
             var added = XDocument.Load(Path.Combine(site, "Web.config")).Root.Element("connectionStrings").Elements("add").Single();
             Assert.Equal("DBConnectionString", added.Attribute("name").Value);
             Assert.Equal("Data Source=db.example;Initial Catalog=dorlevel2025;User ID=efatura;Password=gizli.1", added.Attribute("connectionString").Value);
+
+            // A password with a semicolon stays one value.
+            installer.Install("Server=db.example", "DBName=dorlevel2025", "User=efatura", "Password=gizli;1", "TargetSite=1", "TargetVDir=");
+            added = XDocument.Load(Path.Combine(site, "Web.config")).Root.Element("connectionStrings").Elements("add").Single();
+            Assert.Equal("gizli;1", new System.Data.SqlClient.SqlConnectionStringBuilder(added.Attribute("connectionString").Value).Password);
         }
     }
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Configuration;
 using System.Configuration.Install;
+using System.Data.SqlClient;
 using System.DirectoryServices;
 using System.Web.Configuration;
 using ConnectionStringSettings = System.Configuration.ConnectionStringSettings;
@@ -50,10 +51,15 @@ namespace Dorlevel.EFatura.WebService
         {
             var siteToModify = new DirectoryEntry("IIS://LocalHost/" + targetSite);
             var config =
-                WebConfigurationManager.OpenWebConfiguration("/" + targetVDir);
+                WebConfigurationManager.OpenWebConfiguration("/" + targetVDir, targetSite);
             var connectionString = new ConnectionStringSettings();
             connectionString.Name = DATABASE_CONNECTION_KEY;
-            connectionString.ConnectionString = String.Format(CONNECTIONSTRING_FORMAT, server, dbName, user, password);
+            var builder = new SqlConnectionStringBuilder();
+            builder.DataSource = server;
+            builder.InitialCatalog = dbName;
+            builder.UserID = user;
+            builder.Password = password;
+            connectionString.ConnectionString = builder.ConnectionString;
             connectionString.ProviderName = "System.Data.SqlClient";
             config.ConnectionStrings.ConnectionStrings.Clear();
             config.ConnectionStrings.ConnectionStrings.Add(connectionString);
