@@ -42,7 +42,8 @@ namespace Dorlevel.EFatura.WebService.Wcf
 
                     _test = ConfigurationManager.AppSettings["Test"].Equals("1");
                     var csb = new DbConnectionStringBuilder { ConnectionString = _connectionString };
-                    csb["password"] = TryDecryptPassword(csb["password"].ToString());
+                    if (csb.ContainsKey("password"))
+                        csb["password"] = TryDecryptPassword(csb["password"].ToString());
                     _connectionString = csb.ConnectionString;
 
                     _providerType = csb.ContainsKey("initial catalog") ? ProviderType.SystemDataSqlClient : ProviderType.OracleDataAccessClient;
@@ -85,14 +86,19 @@ namespace Dorlevel.EFatura.WebService.Wcf
 
         private static void TimerElapsed(object sender, ElapsedEventArgs e)
         {
-            DoWork();
-            SendSystemResponseForNotSendEnvelopes();
-
-            if (!_requestStop)
+            try
             {
-                //interval for minutes
-                _timer.Interval = 1000 * 60 * _interval;
-                _timer.Start();
+                DoWork();
+                SendSystemResponseForNotSendEnvelopes();
+            }
+            finally
+            {
+                if (!_requestStop)
+                {
+                    //interval for minutes
+                    _timer.Interval = 1000 * 60 * _interval;
+                    _timer.Start();
+                }
             }
         }
 
