@@ -87,6 +87,8 @@ namespace Dorlevel.Framework.Diagnostics.Tracing
         private void DeleteOldFiles()
         {
             string tPath = Path.GetDirectoryName(FileLogPath);
+            if (tPath == string.Empty)
+                tPath = Directory.GetCurrentDirectory();
             string tFilename = Path.GetFileNameWithoutExtension(FileLogPath);
             string tFileExt = Path.GetExtension(FileLogPath);
 
