@@ -28,7 +28,7 @@ namespace Dorlevel.Framework.Diagnostics.Tracing
         /// <param name="filename"></param>
         /// <param name="maxFileSize"></param>
         public NTraceFileWriter(String filename, int maxFileSize)
-            : base(new FileStream(filename, FileMode.OpenOrCreate))
+            : base(new FileStream(filename, FileMode.Append))
         {
             fFileName = filename;
             fMaxFileSize = maxFileSize;
