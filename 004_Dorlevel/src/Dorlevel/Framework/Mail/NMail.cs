@@ -65,9 +65,11 @@ namespace Dorlevel.Framework.Mail
 
             public void SendMail(Common.MailInfo message)
             {
-                System.Net.Mail.SmtpClient client = CreateSmtpClient();
-                System.Net.Mail.MailMessage mail = MapToSmtpMailMessage(message);
-                client.Send(mail);
+                using (System.Net.Mail.SmtpClient client = CreateSmtpClient())
+                using (System.Net.Mail.MailMessage mail = MapToSmtpMailMessage(message))
+                {
+                    client.Send(mail);
+                }
             }
 
             System.Net.Mail.MailMessage MapToSmtpMailMessage(Common.MailInfo mailInfo)
@@ -211,6 +213,7 @@ namespace Dorlevel.Framework.Mail
 
             public void SendMail(Common.MailInfo message)
             {
+                ValidateEmailMessage(message);
                 Microsoft.Exchange.WebServices.Data.ExchangeService exchangeClient = GetExchangeClient();
                 Microsoft.Exchange.WebServices.Data.EmailMessage mail = MapToExchangeMessage(exchangeClient, message);
                 if (_instanceSettings.SaveCopyOfSentMails)
