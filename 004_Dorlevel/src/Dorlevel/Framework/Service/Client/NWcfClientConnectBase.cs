@@ -115,7 +115,13 @@ namespace Dorlevel.Framework.Service.Client
 
         ~NWcfClientConnectBase()
         {
-            Disconnect();
+            try
+            {
+                Disconnect();
+            }
+            catch (Exception)
+            {
+            }
         }
 
 //Internals
@@ -182,6 +188,7 @@ namespace Dorlevel.Framework.Service.Client
                     if (addr.NotAssigned()) return false;
 
                     var instanceUnloaded = new AutoResetEvent(false);
+                    var opened = false;
                     curAddress = addr;
 
                     wcfService = CreateChannel(addr, Debugger.IsAttached ? TimeSpan.MaxValue : (TimeSpan?)null);
@@ -190,22 +197,34 @@ namespace Dorlevel.Framework.Service.Client
                     ((ICommunicationObject)wcfService).Closed += (sender, e) =>
                     {
                         instanceUnloaded.Set();
+                        instanceUnloaded.Dispose();
                         NTrace.Instance().Warn(Msg_ServiceClosed());
                     };
                     ((ICommunicationObject)wcfService).Faulted += (sender, e) =>
                     {
                         instanceUnloaded.Set();
                         NTrace.Instance().Warn(Msg_ServiceFaulted());
+                        if (!opened) return;
                         var addr2 = curAddress;
-                        ConnectToService(addr2);
+                        try
+                        {
+                            TryCloseConnection();
+                            ConnectToService(addr2);
+                        }
+                        catch (Exception)
+                        {
+                        }
                     };
-                    ((ICommunicationObject)wcfService).Opened += (sender, e) => { instanceUnloaded.Set(); };
+                    ((ICommunicationObject)wcfService).Opened += (sender, e) => { opened = true; instanceUnloaded.Set(); };
 
                     ((ICommunicationObject)wcfService).Open();
                     instanceUnloaded.WaitOne();
                 }
                 catch (Exception error)
                 {
+                    (wcfService as ICommunicationObject)?.Abort();
+                    wcfService = default(T);
+                    curAddress = string.Empty;
                     NTrace.Instance().Error(error);
                     throw new Exception("Error on connecting to service", error);
                 }
@@ -242,9 +261,7 @@ namespace Dorlevel.Framework.Service.Client
 
         private bool IsCommunicationException(Exception ex)
         {
-            return ex.Assigned() && (ex.GetType() == typeof(CommunicationException)
-                                     || ex.GetType() == typeof(CommunicationObjectFaultedException)
-                                     || ex.GetType() == typeof(CommunicationException));
+            return ex is CommunicationException && !(ex is FaultException);
         }
 
 //alt sınıflar eğer Duplex kullanıyorsa CreateChannel metodunu override edip GetChannelForDuplex metodu ile öğeleri yaratıyor
