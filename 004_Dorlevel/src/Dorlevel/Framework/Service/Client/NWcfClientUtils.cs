@@ -140,7 +140,11 @@ namespace Dorlevel.Framework.Service.Client
 
         static void StoreTask(Task task)
         {
-            lock (taskListObj) taskList.Add(task);
+            lock (taskListObj)
+            {
+                taskList.RemoveAll(t => t.IsCompleted);
+                taskList.Add(task);
+            }
         }
 
         public delegate void NotificationDelegate();
@@ -187,7 +191,8 @@ namespace Dorlevel.Framework.Service.Client
                 try
                 {
                     ct.Cancel(false);
-                    Task.WaitAll(taskList.ToArray(), ct.Token);
+                    Task.WaitAll(taskList.ConvertAll(t => t.ContinueWith(_ => { }, TaskScheduler.Default)).ToArray());
+                    successHandler();
                 }
                 catch (Exception taskExc)
                 {
@@ -199,6 +204,7 @@ namespace Dorlevel.Framework.Service.Client
                 finally
                 {
                     taskList.Clear();
+                    ct = new CancellationTokenSource();
                 }
             }
         }
