@@ -33,7 +33,7 @@ namespace Dorlevel.Framework.Service
 
         protected override object CreateBehavior()
         {
-            return new NServiceErrorBehaviour();
+            return new NServiceErrorBehaviour { IncludeExceptionDetails = IncludeExceptionDetails };
         }
 
         #region IErrorHandler Members
