@@ -47,8 +47,18 @@ namespace Dorlevel.Framework.Service
 
         protected void Internal_Stop()
         {
-            if (Host.Assigned()) Host.Close();
-            StopService();
+            try
+            {
+                if (Host.Assigned())
+                {
+                    if (Host.State == CommunicationState.Faulted) Host.Abort();
+                    else Host.Close();
+                }
+            }
+            finally
+            {
+                StopService();
+            }
         }
 
         protected virtual string GetEndpointAddress()
