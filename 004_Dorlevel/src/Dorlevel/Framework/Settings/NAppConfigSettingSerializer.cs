@@ -29,7 +29,7 @@ namespace Dorlevel.Framework.Settings
                 appConfig.Items.Add(new AppConfigItem { Key = item.Key, Value = item.Value.ToString() });
             }
 
-            if (!System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(_fileName)))
+            if (!string.IsNullOrEmpty(System.IO.Path.GetDirectoryName(_fileName)) && !System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(_fileName)))
                 System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(_fileName));
 
             using (XmlWriter xmlWriter = XmlWriter.Create(_fileName))
