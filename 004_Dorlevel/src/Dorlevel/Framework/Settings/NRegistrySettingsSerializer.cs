@@ -22,33 +22,59 @@ namespace Dorlevel.Framework.Settings
             if (rKey.NotAssigned())
                 throw new Exception(string.Format("Could not find '{0}' registry key under HKLM", this._registryKey));
 
-            rKey.DeleteSubKey(this._settingKey, false);
-            rKey.Flush();
-            var rSettingKey = rKey.CreateSubKey(this._settingKey);
-            var values = GetValues(settings);
-            foreach (var setting in values)
-                rSettingKey.SetValue(setting.Key, setting.Value);
-            
-            rKey.Close();
+            try
+            {
+                rKey.DeleteSubKey(this._settingKey, false);
+                rKey.Flush();
+                var rSettingKey = rKey.CreateSubKey(this._settingKey);
+                try
+                {
+                    var values = GetValues(settings);
+                    foreach (var setting in values)
+                        rSettingKey.SetValue(setting.Key, setting.Value);
+                }
+                finally
+                {
+                    rSettingKey.Close();
+                }
+            }
+            finally
+            {
+                rKey.Close();
+            }
         }
 
         public override NSettingsBase Deserialize()
         {
-            var rKey = Registry.LocalMachine.OpenSubKey(this._registryKey, true);
+            var rKey = Registry.LocalMachine.OpenSubKey(this._registryKey, false);
             if (rKey.NotAssigned())
                 throw new Exception(string.Format("Could not find '{0}' registry key under HKLM", this._registryKey));
 
-                var rSettingKey = rKey.CreateSubKey(this._settingKey);
-            if (rSettingKey.NotAssigned())
-                return null;
-            NSettingsBase settings = (NSettingsBase)Activator.CreateInstance(this._settingType);
-            List<KeyValuePair<string, object>> vals = new List<KeyValuePair<string, object>>();
-            foreach (var valueName in rSettingKey.GetValueNames())
-                vals.Add(new KeyValuePair<string, object>(valueName, rSettingKey.GetValue(valueName)));
-            
-            this.SetValues(settings, vals);
+            try
+            {
+                var rSettingKey = rKey.OpenSubKey(this._settingKey);
+                if (rSettingKey.NotAssigned())
+                    return null;
+                try
+                {
+                    NSettingsBase settings = (NSettingsBase)Activator.CreateInstance(this._settingType);
+                    List<KeyValuePair<string, object>> vals = new List<KeyValuePair<string, object>>();
+                    foreach (var valueName in rSettingKey.GetValueNames())
+                        vals.Add(new KeyValuePair<string, object>(valueName, rSettingKey.GetValue(valueName)));
 
-            return settings;
+                    this.SetValues(settings, vals);
+
+                    return settings;
+                }
+                finally
+                {
+                    rSettingKey.Close();
+                }
+            }
+            finally
+            {
+                rKey.Close();
+            }
         }
     }
 }
