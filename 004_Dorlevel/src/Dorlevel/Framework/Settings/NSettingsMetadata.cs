@@ -89,7 +89,8 @@ namespace Dorlevel.Framework.Settings
                         SerializeName = string.IsNullOrEmpty(ndAttribute.SerializeName) ? property.Name : ndAttribute.SerializeName,
                         PropertyInfo = property
                     };
-                    md.Properties.Add(propertyMetadata.SerializeName, propertyMetadata);
+                    if (!md.Properties.ContainsKey(propertyMetadata.SerializeName))
+                        md.Properties.Add(propertyMetadata.SerializeName, propertyMetadata);
                 }
             }
             return md;
