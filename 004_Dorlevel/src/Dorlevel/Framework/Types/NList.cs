@@ -95,7 +95,8 @@ namespace Dorlevel.Framework.Types
 
         public virtual bool Remove(T item)
         {
-            fList.Remove(item);
+            if (!fList.Remove(item))
+                return false;
 
             if (CollectionModified.Assigned())
                 CollectionModified(item, ModificationType.Removed);
