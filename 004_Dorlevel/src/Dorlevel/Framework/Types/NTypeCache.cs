@@ -32,8 +32,8 @@ namespace Dorlevel.Framework.Types
             outerType = outerType.Replace(" ", "");
             foreach (var cached in cache)
             {
-                if (cached.BaseType.Replace(" ", "").StartsWith(outerType)
-                    && cached.MergedInnerTypes.Replace(" ", "").StartsWith(innerTypesKey))
+                if (cached.BaseType.Replace(" ", "") == outerType
+                    && cached.MergedInnerTypes.Replace(" ", "") == innerTypesKey)
                     return cached;
             }
             return null;
