@@ -41,7 +41,10 @@ namespace Dorlevel.Framework.Types
         }
         public bool ContainsKey(TKey key)
         {
-            return this._dictionary.ContainsKey(key);
+            lock (this.SyncRoot)
+            {
+                return this._dictionary.ContainsKey(key);
+            }
         }
         public void Add(TKey key, TValue value)
         {
@@ -81,7 +84,10 @@ namespace Dorlevel.Framework.Types
         }
         public bool TryGetValue(TKey key, out TValue value)
         {
-            return this._dictionary.TryGetValue(key, out value);
+            lock (this.SyncRoot)
+            {
+                return this._dictionary.TryGetValue(key, out value);
+            }
         }
         /// <summary>
         /// The setter adds or replaces under the lock. A missing key on get throws from the wrapped
@@ -91,7 +97,10 @@ namespace Dorlevel.Framework.Types
         {
             get
             {
-                return this._dictionary[key];
+                lock (this.SyncRoot)
+                {
+                    return this._dictionary[key];
+                }
             }
             set
             {
@@ -120,7 +129,7 @@ namespace Dorlevel.Framework.Types
                 try
                 {
                     Monitor.Enter(this.SyncRoot, ref lockTaken);
-                    return this._dictionary.Keys;
+                    return new List<TKey>(this._dictionary.Keys).AsReadOnly();
                 }
                 finally
                 {
@@ -140,7 +149,7 @@ namespace Dorlevel.Framework.Types
                 try
                 {
                     Monitor.Enter(this.SyncRoot, ref lockTaken);
-                    return this._dictionary.Values;
+                    return new List<TValue>(this._dictionary.Values).AsReadOnly();
                 }
                 finally
                 {
@@ -187,7 +196,10 @@ namespace Dorlevel.Framework.Types
         }
         public bool Contains(KeyValuePair<TKey, TValue> item)
         {
-            return this._dictionary.Contains(item);
+            lock (this.SyncRoot)
+            {
+                return this._dictionary.Contains(item);
+            }
         }
         public void CopyTo(KeyValuePair<TKey, TValue>[] array, int arrayIndex)
         {
