@@ -24,12 +24,12 @@ namespace Dorlevel.Framework.Utils.Extensions
             return (dict.NotAssigned() || dict.Keys.Count == 0);
         }
         /// <summary>
-        /// Overwrites through the indexer when Value reports an assigned entry for the key,
+        /// Overwrites through the indexer when the key is already present,
         /// otherwise calls Add. Returns the same instance for chaining.
         /// </summary>
         public static Dictionary<T, V> AddOrUpdate<T, V>(this Dictionary<T, V> dict, T key, V value)
         {
-            if (dict.Value(key).Assigned())
+            if (dict.ContainsKey(key))
             {
                 dict[key] = value;
             }
