@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text;
 
 namespace Dorlevel.Framework.Utils.Helpers
@@ -53,9 +54,9 @@ namespace Dorlevel.Framework.Utils.Helpers
         {
             StringBuilder result = new StringBuilder();
 
-            // The fraction is found only at a comma, as Convert.ToString writes it under the
-            // current culture.
-            int nnDot = nn.IndexOf(',');
+            // The fraction is found at the current culture's decimal separator, as
+            // Convert.ToString writes it under the current culture.
+            int nnDot = nn.IndexOf(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator, StringComparison.Ordinal);
 
             long longPart;
             long shortPart;
@@ -63,7 +64,7 @@ namespace Dorlevel.Framework.Utils.Helpers
 
             if (nnDot >= 0)
             {
-                longPart = int.Parse(nn.Substring(0, nnDot));
+                longPart = long.Parse(nn.Substring(0, nnDot));
                 string fraction = nn.Substring(nnDot + 1);
 
                 // A single fraction digit means tenths: "12,5" gives 50, i.e. fifty kuruş.
