@@ -223,6 +223,7 @@ namespace EFatura.Base {
             });
 
             using (var proc = p) {
+                proc.BeginErrorReadLine();
                 var output = proc.StandardOutput.ReadToEnd();
                 proc.Close();
                 return output;
