@@ -239,7 +239,7 @@ namespace EFatura.Utility
 			{
 				responseCode = "-1";
 				var faultMessage = ex.CreateMessageFault();
-				responseDesc = faultMessage.HasDetail ? faultMessage.GetDetail<FaultException>().Reason.ToString() : ex.Message;
+				responseDesc = faultMessage.HasDetail ? faultMessage.Reason.ToString() : ex.Message;
 			}
 			catch (Exception ex)
 			{
@@ -284,6 +284,7 @@ namespace EFatura.Utility
 			catch (Exception ex)
 			{
 				Dorlevel.EFatura.DataObjects.Repository.EFaturaRepository.InsertLog(string.Format("Exception on LogoService.ProcessDocument:{0}", ex));
+				if (!(ex is Dorlevel.EFatura.Service.ExistingEnvelopeIdException)) throw;
 			}
 		}
 
@@ -320,7 +321,7 @@ namespace EFatura.Utility
 					_fClient.sendApplicationResponse(new documentType
 					{
 						binaryData = bytes,
-						fileName = fileName,
+						fileName = Path.GetFileName(fileName),
 						hash = md5Hash
 					}, to,
 						_sessionId);
@@ -391,6 +392,7 @@ namespace EFatura.Utility
 				catch (Exception ex)
 				{
 					EFaturaRepository.InsertLog(string.Format("Exception on Receive First:{0}", ex));
+					break;
 				}
 			}
 		}
