@@ -18,6 +18,8 @@ namespace EFatura.Utility
         private TBLEIMZAREG _emustSettings;
 
         private EFaturaServiceBase _serviceBase;
+        private string _emustCompany;
+        private int _emustEntity;
 
 
         static EMustahsilHelper()
@@ -55,6 +57,7 @@ namespace EFatura.Utility
         {
             EMustahsilRepository _eMustahsilRepository = new EMustahsilRepository();
             var dataObj = _eMustahsilRepository.GetEMustahsil(mustInckeyNo);
+            if (dataObj == null || dataObj.XMLBYTES == null) { return string.Empty; }
             var constPath = $"{dataObj.UUID}.zip";
             if (zipFilePath.EndsWith(constPath, StringComparison.InvariantCultureIgnoreCase))
                 constPath = string.Empty;
@@ -75,8 +78,13 @@ namespace EFatura.Utility
 
         internal EFaturaServiceBase GetEMustService(string company, int entity)
         {
-            if (_emustSettings == null)
+            if (_emustSettings == null || _emustCompany != company || _emustEntity != entity)
+            {
                 GetEMustSettings(company, entity);
+                _emustCompany = company;
+                _emustEntity = entity;
+                _serviceBase = null;
+            }
 
             if (_serviceBase != null)
             {
