@@ -12,6 +12,8 @@ namespace EFatura.Utility
     {
         public static void SendMail(EmailParams emailParams, string body, string subject)
         {
+            SmtpClient client = null;
+            MailMessage message = null;
             try
             {
                 if (!emailParams.IsAssigned)
@@ -19,7 +21,7 @@ namespace EFatura.Utility
                     return;
                 }
 
-                var client = new SmtpClient(emailParams.HostName)
+                client = new SmtpClient(emailParams.HostName)
                 {
                     Port = emailParams.Port,
                     DeliveryMethod = SmtpDeliveryMethod.Network,
@@ -27,7 +29,7 @@ namespace EFatura.Utility
                     Credentials = new NetworkCredential(emailParams.UserName, EFaturaContracts.NCipherUtility.Decrypt<AesManaged>(emailParams.PassWord)),
                     EnableSsl = emailParams.EnableSsl
                 };
-                var message = new MailMessage();
+                message = new MailMessage();
                 var mailSplitted = emailParams.ToMail.Split(new [] { ";" }, StringSplitOptions.RemoveEmptyEntries);
                 foreach (var mail in mailSplitted)
                 {
@@ -44,6 +46,15 @@ namespace EFatura.Utility
             catch (Exception ex)
             {
                EnvelopeHelper.Instance.InsertLog("Eposta işlemleri sırasında hata oluştu:" + ex.ToString() + " ");
+               if (message != null)
+               {
+                   message.Dispose();
+               }
+
+               if (client != null)
+               {
+                   client.Dispose();
+               }
             }
         }
 
