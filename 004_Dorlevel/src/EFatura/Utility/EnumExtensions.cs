@@ -59,14 +59,15 @@ namespace EFatura.Utility
 				}
 				else
 				{
-					try
-					{
-						return (T)Enum.Parse(typeof(T), enumStringValue, true);
-					}
-					catch (Exception) { return (T)values.GetValue(0); }
+					if (value.ToString().Equals(enumStringValue, StringComparison.InvariantCultureIgnoreCase))
+						return (T)value;
 				}
 			}
-			return (T)values.GetValue(0);
+			try
+			{
+				return (T)Enum.Parse(typeof(T), enumStringValue, true);
+			}
+			catch (Exception) { return (T)values.GetValue(0); }
 		}
 	}
 }
