@@ -39,6 +39,8 @@ namespace EFatura.Utility
 
             var returnResponse = eFaturaFacade.SendDocument(fileNameResponseZip, "");
             InsertLog(string.Format("{0} send response result:{1}", request.StandardBusinessDocument.StandardBusinessDocumentHeader.DocumentIdentification.InstanceIdentifier, returnResponse.msg));
+            File.Delete(fileNameResponse);
+            File.Delete(fileNameResponseZip);
 
             if (!string.IsNullOrEmpty(returnResponse.hash))
             {
@@ -75,6 +77,8 @@ namespace EFatura.Utility
                 InsertLog(string.Format("{0} Trying to send response from {1}", cbObj.InsertEnvelopeRequest.StandardBusinessDocument.StandardBusinessDocumentHeader.DocumentIdentification.InstanceIdentifier, fileNameResponseZip));
                 var returnResponse = eFaturaFacade.SendDocument(fileNameResponseZip, "");
                 InsertLog(string.Format("{0} send response result:{1}", cbObj.InsertEnvelopeRequest.StandardBusinessDocument.StandardBusinessDocumentHeader.DocumentIdentification.InstanceIdentifier, returnResponse.msg));
+                File.Delete(fileNameResponse);
+                File.Delete(fileNameResponseZip);
 
                 if (!string.IsNullOrEmpty(returnResponse.hash))
                 {
