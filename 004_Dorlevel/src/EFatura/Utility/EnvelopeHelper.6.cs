@@ -99,6 +99,7 @@ namespace EFatura.Utility
             if (invoiceType.BuyerCustomerParty.Party.PostalAddress != null)
             {
                 efatMas.CARI_ADRES = invoiceType.BuyerCustomerParty.Party.PostalAddress.StreetName != null ? invoiceType.BuyerCustomerParty.Party.PostalAddress.StreetName.Value : string.Empty;
+                efatMas.CARI_ULKEKODU = invoiceType.BuyerCustomerParty.Party.PostalAddress.Country != null && invoiceType.BuyerCustomerParty.Party.PostalAddress.Country.IdentificationCode != null ? invoiceType.BuyerCustomerParty.Party.PostalAddress.Country.IdentificationCode.Value : string.Empty;
 
                 if ((efatMas.CARI_ULKEKODU != null) && efatMas.CARI_ULKEKODU.Length > 4)
                 {
@@ -109,7 +110,7 @@ namespace EFatura.Utility
                 efatMas.CARI_ILCE = invoiceType.BuyerCustomerParty.Party.PostalAddress.CitySubdivisionName != null ? invoiceType.BuyerCustomerParty.Party.PostalAddress.CitySubdivisionName.Value : string.Empty;
             }
 
-            efatMas.CARI_ISIM = invoiceType.BuyerCustomerParty.Party.PartyName != null && invoiceType.BuyerCustomerParty.Party.PartyName.Name != null ? invoiceType.BuyerCustomerParty.Party.PartyName.Name.Value.Length <= 100 ? invoiceType.BuyerCustomerParty.Party.PartyName.Name.Value : invoiceType.BuyerCustomerParty.Party.PartyName.Name.Value.Substring(0, 100) : string.Empty;
+            efatMas.CARI_ISIM = invoiceType.BuyerCustomerParty.Party.PartyName != null && invoiceType.BuyerCustomerParty.Party.PartyName.Name != null && invoiceType.BuyerCustomerParty.Party.PartyName.Name.Value != null ? invoiceType.BuyerCustomerParty.Party.PartyName.Name.Value.Length <= 100 ? invoiceType.BuyerCustomerParty.Party.PartyName.Name.Value : invoiceType.BuyerCustomerParty.Party.PartyName.Name.Value.Substring(0, 100) : string.Empty;
             efatMas.CARIKOD = !string.IsNullOrEmpty(efatMas.CARI_VERGINUMARASI) ? efatMas.CARI_VERGINUMARASI : efatMas.CARI_TCKIMLIKNO;
         }
 
