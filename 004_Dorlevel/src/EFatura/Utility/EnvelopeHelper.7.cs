@@ -29,7 +29,7 @@ namespace EFatura.Utility
             {
                 if (request.PackageElements.Any(t => t.GetType() == typeof(InvoiceType)))
                 {
-                    var invoices = request.PackageElements.Cast<InvoiceType>();
+                    var invoices = request.PackageElements.OfType<InvoiceType>();
 
                     if (invoices.Any())
                     {
