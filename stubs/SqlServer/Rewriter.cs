@@ -19,6 +19,9 @@ public static class Rewriter
     static readonly HashSet<string> Hints = new(StringComparer.OrdinalIgnoreCase)
     { "NOLOCK", "READUNCOMMITTED", "ROWLOCK", "UPDLOCK", "HOLDLOCK", "READPAST", "TABLOCK", "TABLOCKX", "XLOCK", "PAGLOCK", "NOWAIT", "READCOMMITTED", "SERIALIZABLE", "REPEATABLEREAD", "FORCESEEK", "INDEX" };
 
+    static readonly HashSet<string> TextTypes = new(StringComparer.OrdinalIgnoreCase)
+    { "CHAR", "VARCHAR", "NCHAR", "NVARCHAR", "TEXT", "NTEXT" };
+
     static readonly HashSet<string> DateTypes = new(StringComparer.OrdinalIgnoreCase)
     { "DATE", "DATETIME", "SMALLDATETIME", "DATETIME2", "DATETIMEOFFSET", "TIME" };
 
@@ -252,7 +255,8 @@ public static class Rewriter
     }
 
     /// <summary>CREATE TABLE: IDENTITY columns become SQLite's autoincrement keys, (MAX) lengths -1,
-    /// and table constraints move behind the columns as SQLite wants them.</summary>
+    /// text columns compare without case as under the server's CI collation, and table constraints
+    /// move behind the columns as SQLite wants them.</summary>
     static void CreateTable(List<Token> t)
     {
         int c = NextSig(t, -1);
@@ -304,7 +308,8 @@ public static class Rewriter
                 columns.Add($"\"{identityColumn}\" INTEGER PRIMARY KEY AUTOINCREMENT");
             }
             else if (constraint) constraints.Add(text.ToString());
-            else columns.Add(text.ToString().Replace("PRIMARY KEY", identityColumn == null ? "PRIMARY KEY" : "UNIQUE"));
+            else columns.Add(text.ToString().Replace("PRIMARY KEY", identityColumn == null ? "PRIMARY KEY" : "UNIQUE")
+                + (sig.Count > 1 && TextTypes.Contains(sig[1].Name) ? "COLLATE NOCASE" : ""));
         }
         if (identityColumn != null)
             for (int k = 0; k < constraints.Count; k++)

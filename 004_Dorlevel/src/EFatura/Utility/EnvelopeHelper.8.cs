@@ -230,8 +230,8 @@ namespace EFatura.Utility
                 if (spliterLog.Length >= 2)
                 {
                     int.TryParse(spliterLog[1], out kasa);
-                    company = spliterLog[0];
-                    Dorlevel.EFatura.DataObjects.Entity.TBLEIMZAREG result = this.MapRegistryToTable(nEFaturaReg, company, kasa);
+                    string registryCompany = spliterLog[0];
+                    Dorlevel.EFatura.DataObjects.Entity.TBLEIMZAREG result = this.MapRegistryToTable(nEFaturaReg, registryCompany, kasa);
                     imzaRepository.Save(result);
                 }
             }
