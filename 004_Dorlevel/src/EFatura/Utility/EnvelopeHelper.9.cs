@@ -104,7 +104,7 @@ namespace EFatura.Utility
             var yanitlar = yanitRepo.GetByRefZarfId(yanitId);
             foreach (var tblEFatYanit in yanitlar)
             {
-                if (tblEFatYanit == null || tblEFatYanit.YEDEK3 == null) return string.Empty;
+                if (tblEFatYanit == null || tblEFatYanit.YEDEK3 == null) continue;
 
                 string xXml = GetXmlByZarfInckeynoAndUuid(tblEFatYanit.YEDEK3.Value, tblEFatYanit.YANITID);
 
