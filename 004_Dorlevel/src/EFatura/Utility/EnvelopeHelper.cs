@@ -161,7 +161,10 @@ namespace EFatura.Utility
                         }
                     }
                 }
-                catch { }
+                catch
+                {
+                    throw;
+                }
 
                 requestEnvelope.StandardBusinessDocument = newEnvelope;
                 requestEnvelope.StateCode = stateCode;
