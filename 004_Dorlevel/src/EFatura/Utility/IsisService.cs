@@ -425,6 +425,7 @@ namespace EFatura.Utility
 				catch (System.Exception exc)
 				{
 					Dorlevel.EFatura.DataObjects.Repository.EFaturaRepository.InsertLog(string.Format("Exception on Receive First:{0}", exc));
+					break;
 				}
 			}
 		}
@@ -458,6 +459,7 @@ namespace EFatura.Utility
 			catch (System.Exception exc)
 			{
 				Dorlevel.EFatura.DataObjects.Repository.EFaturaRepository.InsertLog(string.Format("Exception on IsisService.ProcessDocument:{0}", exc));
+				if (!(exc is Dorlevel.EFatura.Service.ExistingEnvelopeIdException)) throw;
 			}
 		}
 
