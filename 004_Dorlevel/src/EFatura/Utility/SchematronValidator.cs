@@ -215,14 +215,14 @@ namespace EFatura.Utility
                     char firstChar = rootFolder[0];
                     if ((firstChar >= 'a' && firstChar <= 'z') || (firstChar >= 'A' && firstChar <= 'Z'))
                     {
-                        var regkey =
-                            Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Network");
+                        using (var regkey =
+                            Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Network"))
 
                         if (regkey != null)
                         {
                             foreach (var subKeyname in regkey.GetSubKeyNames())
                             {
-                                var subkey = regkey.OpenSubKey(subKeyname);
+                                using (var subkey = regkey.OpenSubKey(subKeyname))
                                 if (subkey != null && firstChar.ToString().Equals(subKeyname, StringComparison.InvariantCultureIgnoreCase))
                                 {
                                     var value = subkey.GetValue("RemotePath", string.Empty);
