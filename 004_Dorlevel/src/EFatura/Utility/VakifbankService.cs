@@ -301,6 +301,7 @@ namespace EFatura.Utility
             catch (Exception exc)
             {
                 EFaturaRepository.InsertLog($"Exception on Vakifbank.ProcessDocument:{exc}");
+                if (!(exc is Dorlevel.EFatura.Service.ExistingEnvelopeIdException)) throw;
             }
         }
 
@@ -336,6 +337,7 @@ namespace EFatura.Utility
                 catch (Exception exc)
                 {
                     EFaturaRepository.InsertLog($"Exception on Receive First:{exc}");
+                    break;
                 }
                 _fClient.receiveDocument(out documentRequest, _sessionId);
             }
