@@ -172,7 +172,7 @@ namespace EFatura.Utility
             {
                 responseCode = "-1";
                 var fault = ex.CreateMessageFault();
-                responseDesc = fault.HasDetail ? ex.CreateMessageFault().GetDetail<FaultException>().Reason.ToString() : ex.Message;
+                responseDesc = fault.HasDetail ? fault.Reason.ToString() : ex.Message;
             }
             catch (Exception ex)
             {
@@ -271,6 +271,7 @@ namespace EFatura.Utility
             catch (Exception ex)
             {
                 EFaturaRepository.InsertLog($@"Exception on LogoService.ProcessDocument:{ex}");
+                if (!(ex is Dorlevel.EFatura.Service.ExistingEnvelopeIdException)) throw;
             }
         }
 
@@ -312,6 +313,7 @@ namespace EFatura.Utility
                 catch (Exception exc)
                 {
                     EFaturaRepository.InsertLog($@"Exception on Receive First:{exc}");
+                    break;
                 }
             }
         }
