@@ -20,7 +20,7 @@ namespace EFaturaContracts {
             if (!File.Exists(libraryPath)) {
                 throw new ProviderDllNotFoundException();
             }
-            var pkcs11 = new NPkcs11(libraryPath);
+            using (var pkcs11 = new NPkcs11(libraryPath)) {
             var libraryInfo = pkcs11.GetInfo();
 
             var library = new NLibrary() {
@@ -55,15 +55,17 @@ namespace EFaturaContracts {
                 };
 
                 if (!string.IsNullOrEmpty(password)) {
-                    var session = slot.OpenSession(false);
-                    session.Login(EFaturaContracts.Native.CKU.CKU_USER, password);
+                    using (var session = slot.OpenSession(false)) {
+                        session.Login(EFaturaContracts.Native.CKU.CKU_USER, password);
 
-                    nSlot.FindSignatureObjects(session);
+                        nSlot.FindSignatureObjects(session);
 
-                    session.Logout();
+                        session.Logout();
+                    }
                 }
 
                 Slots.Add(nSlot);
+            }
             }
         }
 
@@ -105,7 +107,7 @@ namespace EFaturaContracts {
                 throw new ProviderDllNotFoundException();
             }
 
-            var pkcs11 = new NPkcs11(signatureSettings.LibraryPath);
+            using (var pkcs11 = new NPkcs11(signatureSettings.LibraryPath)) {
             Slot slot;
 
             slot = Helpers.GetUsableSlot(pkcs11, (uint) signatureSettings.SlotId);
@@ -126,6 +128,7 @@ namespace EFaturaContracts {
             }
 
             Slots.Add(nSlot);
+            }
         }
 
         public DeviceInfo() {
@@ -161,6 +164,9 @@ namespace EFaturaContracts {
             byte[] signedBytes;
             using (var pkcs11 = new NPkcs11(registryInfo.LibraryPath)) {
                 var usableSlot = Helpers.GetUsableSlot(pkcs11, (uint) registryInfo.SlotId);
+                if (usableSlot == null) {
+                    throw new DeviceNotFoundException();
+                }
                 using (var session = usableSlot.OpenSession(false)) {
                     session.Login(EFaturaContracts.Native.CKU.CKU_USER, registryInfo.Password);
 
@@ -176,8 +182,11 @@ namespace EFaturaContracts {
         }
 
         public static byte[] SignDataBytes(byte[] toBeSignedBytes, NSignatureSettings signatureSettings) {
-            var pkcs11 = new NPkcs11(signatureSettings.LibraryPath);
+            using (var pkcs11 = new NPkcs11(signatureSettings.LibraryPath)) {
             var usableSlot = Helpers.GetUsableSlot(pkcs11, (uint) signatureSettings.SlotId);
+            if (usableSlot == null) {
+                throw new DeviceNotFoundException();
+            }
             byte[] signedBytes;
             using (var session = usableSlot.OpenSession(false)) {
                 session.Login(EFaturaContracts.Native.CKU.CKU_USER, signatureSettings.Password);
@@ -195,10 +204,11 @@ namespace EFaturaContracts {
                 session.Logout();
             }
             return signedBytes;
+            }
         }
 
         public static NSlot GetSlotInfo(string path, string password, int slotId) {
-            var pkcs11 = new NPkcs11(path);
+            using (var pkcs11 = new NPkcs11(path)) {
             var slot = Helpers.GetUsableSlot(pkcs11, (uint) slotId);
             if (slot == null) {
                 throw new DeviceNotFoundException();
@@ -217,6 +227,7 @@ namespace EFaturaContracts {
             }
 
             return nSlot;
+            }
         }
 
         public NLibrary Library {
