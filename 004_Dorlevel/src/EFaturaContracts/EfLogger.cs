@@ -17,7 +17,7 @@ namespace EFaturaContracts {
         [System.Runtime.InteropServices.ComVisible(false)]
         public static void Log(string source, string message) {
             lock (Locker) {
-                using (var fs = new FileStream(Path.Combine(Path.GetTempPath(), string.Format("eflog{0}{1}{2}.txt", DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day)), FileMode.Append, FileAccess.Write, FileShare.None)) {
+                using (var fs = new FileStream(Path.Combine(Path.GetTempPath(), string.Format("eflog{0}{1:00}{2:00}.txt", DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day)), FileMode.Append, FileAccess.Write, FileShare.None)) {
                     var sw = new StreamWriter(fs);
                     sw.WriteLine("{0}: :" + source + ": : " + message, DateTime.Now);
                     sw.Flush();
