@@ -115,8 +115,8 @@ namespace EFaturaContracts {
         /// </summary>
         [ComVisible(false)]
         private static MachineType GetDllMachineType(string dllPath) {
-            var fs = new FileStream(dllPath, FileMode.Open, FileAccess.Read);
-            var br = new BinaryReader(fs);
+            using (var fs = new FileStream(dllPath, FileMode.Open, FileAccess.Read))
+            using (var br = new BinaryReader(fs)) {
             fs.Seek(0x3c, SeekOrigin.Begin);
             var peOffset = br.ReadInt32();
             fs.Seek(peOffset, SeekOrigin.Begin);
@@ -130,6 +130,7 @@ namespace EFaturaContracts {
             br.Close();
             fs.Close();
             return machineType;
+            }
         }
     }
 
