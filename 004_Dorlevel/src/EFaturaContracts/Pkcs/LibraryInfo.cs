@@ -24,6 +24,7 @@ namespace EFaturaContracts.Pkcs
             // CK_VERSION structs.
             _cryptokiVersion = ConvertUtils.CkVersionToString(ck_info.CryptokiVersion);
             _manufacturerId = ConvertUtils.BytesToUtf8String(ck_info.ManufacturerId, true);
+            _flags = ck_info.Flags;
             _libraryDescription = ConvertUtils.BytesToUtf8String(ck_info.LibraryDescription, true);
             _libraryVersion = ConvertUtils.CkVersionToString(ck_info.LibraryVersion);
         }
