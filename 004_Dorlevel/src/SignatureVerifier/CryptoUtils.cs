@@ -383,6 +383,7 @@ namespace SignatureVerifier
         si = s;
         break;
       }
+      if (si == null) return false;
       if (isSigned)
       {
         if (si.SignedAttributes == null) return false;
