@@ -78,7 +78,7 @@ namespace SignatureVerifier
         /// <param name="digest">Digest.</param>
         public void addDigest(DigestLinkType reference, BaseDigest digest)
         {
-            if (getDigest(digest.digestAlg) == null)
+            if (getDigest(digest.digestAlg) != digest && !listDigests.Contains(digest))
                 listDigests.Add(digest);
             addDigestFinale(reference, digest);
         }
@@ -121,6 +121,8 @@ namespace SignatureVerifier
         /// <returns>Enumerador de digests.</returns>
         public IEnumerator<KeyValuePair<DigestLinkType, BaseDigest>> GetEnumerator()
         {
+            if (dic == null)
+                yield break;
             foreach (KeyValuePair<DigestLinkType, BaseDigest> p in dic)
             {
                 yield return p;
