@@ -31,6 +31,8 @@ namespace SignatureVerifier
         public static void CopyBytes(String pdfPath, Stream s)
         {
             var fs = new FileStream(pdfPath, FileMode.Create, FileAccess.Write);
+            try
+            {
             var buffer = new byte[65536];
             var bytesRead = 0;
 
@@ -41,14 +43,20 @@ namespace SignatureVerifier
                 fs.Write(buffer, 0, bytesRead);
             }
 
+            }
+            finally
+            {
             s.Close();
             fs.Close();
             fs.Dispose();
             s.Dispose();
+            }
         }
         public static void CopyStream(string docPath, Stream inStream)
         {
             var fs = new FileStream(docPath, FileMode.Create, FileAccess.Write);
+            try
+            {
             var buffer = new byte[8192]; //use buffer to reduce memory footprint
             while (true)
             {
@@ -56,8 +64,12 @@ namespace SignatureVerifier
                 if (bytes == 0) break;
                 fs.Write(buffer, 0, bytes);
             }
+            }
+            finally
+            {
             inStream.Close();
             fs.Close();
+            }
         }
         public static string cortaCad(string cadena, int max_size, int point_size)
         {
