@@ -104,22 +104,18 @@ namespace SignatureVerifier
                 expr.SetContext(_nsm);
 
                 // Enumerate all nodes in the signature file and evaluate the xpath
-                foreach (XmlNode node in xml)
+                if (xml != null)
                 {
-                    XmlNodeList ancestorOrSelfAndHereList =
-                        node.SelectNodes("ancestor-or-self::ds:Signature | here()/ancestor::ds:Signature[1]", _nsm);
-                    if (ancestorOrSelfAndHereList == null) continue;
-
-                    int ancestorOrSelfAndHereCount = ancestorOrSelfAndHereList.Count;
-
-                    XmlNodeList ancestorOrSelfList =
-                        node.SelectNodes("ancestor-or-self::ds:Signature", _nsm);
-                    if (ancestorOrSelfList != null)
+                    foreach (XmlNode node in xml)
                     {
-                        int ancestorOrSelfCount = ancestorOrSelfList.Count;
-                        if (ancestorOrSelfAndHereCount > ancestorOrSelfCount)
+                        XPathNavigator nodeNav = node.CreateNavigator();
+                        if (nodeNav != null && (bool)nodeNav.Evaluate(expr))
                             newList.Add(node);
                     }
+                }
+                else
+                {
+                    EvaluateExpressionRecursive(_document, expr, newList);
                 }
             }
             return newList;
