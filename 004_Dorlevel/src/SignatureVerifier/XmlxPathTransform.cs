@@ -101,7 +101,7 @@ namespace SignatureVerifier
         {
             get
             {
-                int p = position;
+                int p = position + 1;
                 return p;
             }
         }
