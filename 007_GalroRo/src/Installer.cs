@@ -68,25 +68,48 @@ namespace GalroRo
     public override void Uninstall(IDictionary savedState)
     {
       base.Uninstall(savedState);
-      // Any exception skips the remaining steps silently; if PythonDir is already gone,
-      // Directory.Delete throws and the R, log and tmp cleanup never runs.
+      // A failure in one cleanup step is ignored so the remaining steps still run.
       try
       {
         string TargetDir = savedState["TargetDir"].ToString();
         string PythonDir = savedState["PythonDir"].ToString();
         string RDir = savedState["RDir"].ToString();
 
-        Directory.Delete(PythonDir, true);
-        Directory.Delete(RDir, true);
+        try
+        {
+          Directory.Delete(PythonDir, true);
+        }
+        catch (Exception)
+        {
+        }
+        try
+        {
+          Directory.Delete(RDir, true);
+        }
+        catch (Exception)
+        {
+        }
 
         foreach (var file in Directory.EnumerateFiles(TargetDir, "log*.txt", SearchOption.AllDirectories))
         {
-          File.Delete(file);
+          try
+          {
+            File.Delete(file);
+          }
+          catch (Exception)
+          {
+          }
         }
 
         foreach (var file in Directory.EnumerateFiles(TargetDir, "*.tmp", SearchOption.AllDirectories))
         {
-          File.Delete(file);
+          try
+          {
+            File.Delete(file);
+          }
+          catch (Exception)
+          {
+          }
         }
       }
       catch (Exception)

@@ -85,5 +85,19 @@ namespace GalroRo.Tests
             Assert.Empty(Directory.GetFiles(_targetDir, "*.tmp", SearchOption.AllDirectories));
             Assert.True(File.Exists(Path.Combine(_targetDir, "keep.txt")));
         }
+
+        [Fact]
+        public void Uninstall_WithThePythonFolderAlreadyGone_StillRemovesTheRest()
+        {
+            var state = new Hashtable();
+            Assert.ThrowsAny<Exception>(() => NewInstaller().Install(state));
+            Directory.Delete(Path.Combine(_targetDir, "Python64"), true);
+            File.WriteAllText(Path.Combine(_targetDir, "log1.txt"), "x");
+
+            NewInstaller().Uninstall(state);
+
+            Assert.False(Directory.Exists(Path.Combine(_targetDir, "R64")));
+            Assert.Empty(Directory.GetFiles(_targetDir, "log*.txt", SearchOption.AllDirectories));
+        }
     }
 }
