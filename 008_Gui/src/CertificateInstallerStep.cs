@@ -237,7 +237,7 @@ namespace Gui {
 
             if (response != null) {
                 _registryInfo = response.RegistryInfo;
-                _registryInfo.EFaturaRegistryInfos = new List<NEFaturaRegistryInfo>();
+                if (_registryInfo != null && _registryInfo.EFaturaRegistryInfos == null) _registryInfo.EFaturaRegistryInfos = new List<NEFaturaRegistryInfo>();
             }
 
             LoadProviderDlls();
@@ -288,7 +288,7 @@ namespace Gui {
                 }
             }
 
-            var res = ((List<NEFaturaRegistryInfo>)_registryInfo.EFaturaRegistryInfos).Where(t => t.SlotId == slot.SlotId && t.LibraryPath.Equals(provider.Path, StringComparison.InvariantCultureIgnoreCase)).DefaultIfEmpty(new NEFaturaRegistryInfo()).First();
+            var res = (_registryInfo == null || _registryInfo.EFaturaRegistryInfos == null ? new List<NEFaturaRegistryInfo>() : (List<NEFaturaRegistryInfo>)_registryInfo.EFaturaRegistryInfos).Where(t => t.SlotId == slot.SlotId && t.LibraryPath.Equals(provider.Path, StringComparison.InvariantCultureIgnoreCase)).DefaultIfEmpty(new NEFaturaRegistryInfo()).First();
             if (!string.IsNullOrEmpty(res.Password)) txtPassword.Text = res.Password;
 
             if (string.IsNullOrEmpty(txtPassword.Text)) return;
@@ -332,13 +332,18 @@ namespace Gui {
 
             var bw = new BackgroundWorker();
             bw.DoWork += (sender, args) => {
-                T result = dowork();
-                this.Invoke(callback, result);
-
-                dialog.DialogResult = DialogResult.OK;
+                try {
+                    T result = dowork();
+                    this.Invoke(callback, result);
+                }
+                finally {
+                    dialog.DialogResult = DialogResult.OK;
+                }
             };
             bw.RunWorkerAsync();
             dialog.ShowDialog(this);
+            dialog.Dispose();
+            bw.Dispose();
         }
 
         #endregion

@@ -37,6 +37,8 @@ namespace Gui.Tests
                 root = root.Parent;
             var work = Path.Combine(root.FullName, "out", "gui-tests");
 
+            // No card saved by another suite's runs (the certificate step offers saved cards).
+            Registry.LocalMachine.DeleteSubKeyTree(@"Software\Dorlevel\EFatura", false);
             var erp = Registry.LocalMachine.CreateSubKey(@"Software\Dorlevel\9.0");
             erp.SetValue("KokDizin", work);
             if (erp.GetValue("Sso") == null) erp.SetValue("Sso", "127.0.0.1:8733/SsoService");
