@@ -91,11 +91,11 @@ namespace Gui
                         e.Continue = false;
                         return;
                     }
-                    var semicolonSplit = txtTo.Text.Split(";".ToCharArray());
+                    var semicolonSplit = txtTo.Text.Split(";".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
                     foreach (var to in semicolonSplit)
                     {
                         //Regex match string dizisi tüm karakterleri bakarken, sadece ilk elemanına baktığı için, birden fazla adresli bir yazı set edilebiliyor.
-                        if (!Regex.IsMatch(to, @"\A(?:[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*@(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?)\Z",
+                        if (!Regex.IsMatch(to.Trim(), @"\A(?:[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*@(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?)\Z",
                                              RegexOptions.IgnoreCase))
                         {
                             MessageBox.Show(string.Format(Properties.Resources.SmtpEmailFormatError, to), Properties.Resources.Error, MessageBoxButtons.OK);
