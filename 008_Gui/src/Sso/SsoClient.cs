@@ -45,9 +45,12 @@ namespace Gui.Sso
 
         protected override string GetEndPointAddress()
         {
-            var nsoft32RegAsCurrentUser = Registry.CurrentUser.OpenSubKey(@"HKEY_CURRENT_USER\Software\Classes\VirtualStore\MACHINE\SOFTWARE\Wow6432Node\Dorlevel", true);
+            var nsoft32RegAsCurrentUser = Registry.CurrentUser.OpenSubKey(@"Software\Classes\VirtualStore\MACHINE\SOFTWARE\Wow6432Node\Dorlevel", true);
             if (nsoft32RegAsCurrentUser != null)
-                Registry.CurrentUser.DeleteSubKey(@"HKEY_CURRENT_USER\Software\Classes\VirtualStore\MACHINE\SOFTWARE\Wow6432Node\Dorlevel");
+            {
+                nsoft32RegAsCurrentUser.Close();
+                Registry.CurrentUser.DeleteSubKeyTree(@"Software\Classes\VirtualStore\MACHINE\SOFTWARE\Wow6432Node\Dorlevel");
+            }
 
             // Remote server name or IP address
             object servername = null;
