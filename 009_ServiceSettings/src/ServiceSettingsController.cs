@@ -86,7 +86,7 @@ namespace Service_Settings
         }
         public void ChangeAppSettings(ApplicationConfig settings, bool warn = true)
         {
-            if (string.IsNullOrEmpty(_currentConfigFilePath))
+            if (string.IsNullOrEmpty(_currentConfigFilePath) || !File.Exists(_currentConfigFilePath))
             {
                 return;
             }
@@ -97,7 +97,7 @@ namespace Service_Settings
                 return;
             }
             // AppSettings bölümü
-            var appSettingsNode = root["AppSettings"];
+            var appSettingsNode = root["AppSettings"] ?? new JsonObject();
             // Each non-null property overwrites its key. Null properties leave the file's value
             // alone, and keys the model lacks are kept.
             var propertiesInfo = typeof(AppSettings).GetProperties();
