@@ -175,7 +175,7 @@ namespace Service_Settings
             try
             {
                 X509Certificate2 x509 = null;
-                string certExt = Path.GetExtension(fileName);
+                string certExt = Path.GetExtension(fileName).ToLowerInvariant();
                 if (certExt == ".pem")
                 {
                     string text = File.ReadAllText(fileName);
@@ -236,8 +236,9 @@ namespace Service_Settings
         private bool CheckSslCertificateIsInStore(string pCertHash)
         {
             X509Store store = new X509Store(StoreName.My, StoreLocation.LocalMachine);
-            store.Open(OpenFlags.ReadWrite);
+            store.Open(OpenFlags.ReadOnly);
             X509Certificate2Collection searchResult = store.Certificates.Find(X509FindType.FindByThumbprint, pCertHash, false);
+            store.Close();
             //return  True = Sertifika store'un LocalMachine/Personal/Certificates alanında kurulmuş
             return searchResult.Count > 0 && searchResult[0].HasPrivateKey;
         }
