@@ -16,8 +16,7 @@ namespace Dorlevel.EFatura.DataObjects.Properties {
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.SpecialSetting(global::System.Configuration.SpecialSetting.ConnectionString)]
-        [global::System.Configuration.DefaultSettingValueAttribute("Data Source=dbhost1.example;Initial Catalog=YONGA;Persist Security Info=True;User ID=sa;Pas" +
-            "sword=<password>")]
+        [global::System.Configuration.DefaultSettingValueAttribute("Data Source=dbhost1.example;Initial Catalog=YONGA;Persist Security Info=True")]
         public string YONGAConnectionString {
             get {
                 return ((string)(this["YONGAConnectionString"]));
@@ -27,7 +26,7 @@ namespace Dorlevel.EFatura.DataObjects.Properties {
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.SpecialSetting(global::System.Configuration.SpecialSetting.ConnectionString)]
-        [global::System.Configuration.DefaultSettingValueAttribute("Data Source=testdb2.example\\sql2005;Initial Catalog=NBG2009;User ID=sa")]
+        [global::System.Configuration.DefaultSettingValueAttribute("Data Source=testdb2.example\\sql2005;Initial Catalog=NBG2009")]
         public string NBG2009ConnectionString {
             get {
                 return ((string)(this["NBG2009ConnectionString"]));
@@ -37,7 +36,7 @@ namespace Dorlevel.EFatura.DataObjects.Properties {
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.SpecialSetting(global::System.Configuration.SpecialSetting.ConnectionString)]
-        [global::System.Configuration.DefaultSettingValueAttribute("Data Source=dbhost2.example;Initial Catalog=BRC12;User ID=sa;Password=<password>")]
+        [global::System.Configuration.DefaultSettingValueAttribute("Data Source=dbhost2.example;Initial Catalog=BRC12")]
         public string NBG2009ConnectionString1 {
             get {
                 return ((string)(this["NBG2009ConnectionString1"]));
