@@ -65,7 +65,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
 
             try
             {
-                using (conn = CreateConnection())
+                conn = CreateConnection();
                 {
                     conn.Open();
 
@@ -118,7 +118,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
 
             try
             {
-                using (conn = CreateConnection())
+                conn = CreateConnection();
                 {
                     conn.Open();
 
@@ -461,7 +461,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
             DbConnection conn = null;
             try
             {
-                using (conn = CreateConnection())
+                conn = CreateConnection();
                 {
                     conn.Open();
                     DbCommand cmd = conn.CreateCommand();
