@@ -333,7 +333,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
             var teevrak = new TBLEVRAK();
             try
             {
-                using (connection = CreateConnection())
+                connection = CreateConnection();
                 {
                     connection.Open();
                     var command = connection.CreateCommand();
@@ -431,7 +431,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
 
             try
             {
-                using (connection = CreateConnection())
+                connection = CreateConnection();
                 {
                     connection.Open();
                     var command = connection.CreateCommand();
@@ -479,7 +479,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
 
             try
             {
-                using (connection = CreateConnection())
+                connection = CreateConnection();
                 {
                     connection.Open();
                     var command = connection.CreateCommand();
