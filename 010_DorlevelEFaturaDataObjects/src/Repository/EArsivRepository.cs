@@ -103,8 +103,8 @@ namespace Dorlevel.EFatura.DataObjects.Repository
                             YEDEK2 = reader["YEDEK2"] == DBNull.Value ? null : Extensions.ConvertToTurkish(reader["YEDEK2"].ToString()),
                             YEDEK3 = reader["YEDEK3"] == DBNull.Value ? optInt : Convert.ToInt32(reader["YEDEK3"]),
                             YEDEK4 = reader["YEDEK4"] == DBNull.Value ? optInt : Convert.ToInt32(reader["YEDEK4"]),
-                            YEDEK5 = reader["YEDEK5"] == DBNull.Value ? optFloat : (float?)Convert.ToInt32(reader["YEDEK5"]),
-                            YEDEK6 = reader["YEDEK6"] == DBNull.Value ? optFloat : (float?)Convert.ToInt32(reader["YEDEK6"]),
+                            YEDEK5 = reader["YEDEK5"] == DBNull.Value ? optFloat : (float?)Convert.ToSingle(reader["YEDEK5"]),
+                            YEDEK6 = reader["YEDEK6"] == DBNull.Value ? optFloat : (float?)Convert.ToSingle(reader["YEDEK6"]),
                             YEDEK7 = reader["YEDEK7"] == DBNull.Value ? optDateTime : (DateTime?)reader["YEDEK7"],
                             YEDEK8 = reader["YEDEK8"] == DBNull.Value ? optDateTime : (DateTime?)reader["YEDEK8"],
                             YEDEK9 = reader["YEDEK9"] == DBNull.Value ? null : Extensions.ConvertToTurkish(reader["YEDEK9"].ToString()),
@@ -334,7 +334,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
             DbConnection connection = null;
             try
             {
-                using (connection = CreateConnection())
+                connection = CreateConnection();
                 {
                     connection.Open();
                     var command = connection.CreateCommand();
@@ -467,7 +467,10 @@ namespace Dorlevel.EFatura.DataObjects.Repository
             {
                 string result;
                 using (providerProgram)
+                {
+                    providerProgram.BeginErrorReadLine();
                     result = providerProgram.StandardOutput.ReadToEnd();
+                }
 
                 if (!string.IsNullOrEmpty(result))
                 {
@@ -670,8 +673,8 @@ namespace Dorlevel.EFatura.DataObjects.Repository
                             YEDEK2 = reader["YEDEK2"] == DBNull.Value ? null : Extensions.ConvertToTurkish(reader["YEDEK2"].ToString()),
                             YEDEK3 = reader["YEDEK3"] == DBNull.Value ? optInt : Convert.ToInt32(reader["YEDEK3"]),
                             YEDEK4 = reader["YEDEK4"] == DBNull.Value ? optInt : Convert.ToInt32(reader["YEDEK4"]),
-                            YEDEK5 = reader["YEDEK5"] == DBNull.Value ? optFloat : (float?)Convert.ToInt32(reader["YEDEK5"]),
-                            YEDEK6 = reader["YEDEK6"] == DBNull.Value ? optFloat : (float?)Convert.ToInt32(reader["YEDEK6"]),
+                            YEDEK5 = reader["YEDEK5"] == DBNull.Value ? optFloat : (float?)Convert.ToSingle(reader["YEDEK5"]),
+                            YEDEK6 = reader["YEDEK6"] == DBNull.Value ? optFloat : (float?)Convert.ToSingle(reader["YEDEK6"]),
                             YEDEK7 = reader["YEDEK7"] == DBNull.Value ? optDateTime : (DateTime?)reader["YEDEK7"],
                             YEDEK8 = reader["YEDEK8"] == DBNull.Value ? optDateTime : (DateTime?)reader["YEDEK8"],
                             YEDEK9 = reader["YEDEK9"] == DBNull.Value ? null : Extensions.ConvertToTurkish(reader["YEDEK9"].ToString()),
@@ -755,7 +758,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
             var id = string.Empty;
             try
             {
-                using (connection = CreateConnection())
+                connection = CreateConnection();
                 {
                     connection.Open();
                     var command = connection.CreateCommand();
