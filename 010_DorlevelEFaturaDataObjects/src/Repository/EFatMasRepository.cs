@@ -160,6 +160,9 @@ namespace Dorlevel.EFatura.DataObjects.Repository
                     foreach (TBLEFATKALEM efatkul in efatmas.TblEfatKalems)
                     {
                         efatkul.EFATMASINC = efatmas.INCKEYNO;
+                        if (efatkul.ACIKLAMA != null && efatkul.ACIKLAMA.Length > 2000)
+                            if (!(cmd is System.Data.SqlClient.SqlCommand))
+                                efatkul.ACIKLAMA = efatkul.ACIKLAMA.Substring(0, 1999);
 
                         cmd.CommandText = SqlStrings.InserEFatKalem;
                         efatkul.CreateParameters(cmd);
@@ -187,6 +190,9 @@ namespace Dorlevel.EFatura.DataObjects.Repository
                                 foreach (TBLEFATKALEMNOTES n in efatkul.TblEfatKalemNotes)
                                 {
                                     n.EFATMASINC = efatmas.INCKEYNO;
+                                    if (n.NOTE != null && n.NOTE.Length > 2000)
+                                        if (!(cmd is System.Data.SqlClient.SqlCommand))
+                                            n.NOTE = n.NOTE.Substring(0, 1999);
                                     cmd.CommandText = SqlStrings.InserEfatKalemNote;
                                     n.CreateParameters(cmd, "INCKEYNO");
                                     FixCommand(cmd);
@@ -231,6 +237,8 @@ namespace Dorlevel.EFatura.DataObjects.Repository
                         cmd.ExecuteNonQuery();
                     }
                 }
+
+                ExecuteExternalSqls(cmd, efatmas);
             }
 
             _efatMasList.Clear();//clear out
