@@ -65,7 +65,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
             var result = new List<TBLEFATZARF>();
             try
             {
-                using (connection = CreateConnection())
+                connection = CreateConnection();
                 {
                     connection.Open();
                     var command = connection.CreateCommand();
@@ -121,7 +121,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
             var result = new TBLEFATZARF();
             try
             {
-                using (connection = CreateConnection())
+                connection = CreateConnection();
                 {
                     connection.Open();
                     var command = connection.CreateCommand();
@@ -170,7 +170,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
             var result = new TBLEFATZARF();
             try
             {
-                using (connection = CreateConnection())
+                connection = CreateConnection();
                 {
                     connection.Open();
                     var command = connection.CreateCommand();
@@ -218,7 +218,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
 
             try
             {
-                using (connection = CreateConnection())
+                connection = CreateConnection();
                 {
                     connection.Open();
                     var command = connection.CreateCommand();
@@ -261,7 +261,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
             saveDoc = true;
             try
             {
-                using (connection = CreateConnection())
+                connection = CreateConnection();
                 {
                     connection.Open();
                     var command = connection.CreateCommand();
@@ -277,7 +277,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
                     var reader = command.ExecuteReader(System.Data.CommandBehavior.CloseConnection);
                     while (reader.Read())
                     {
-                        saveDoc = ((string)reader["ZARFSAKLA"]) == "E";
+                        saveDoc = reader["ZARFSAKLA"] == DBNull.Value || (string)reader["ZARFSAKLA"] == "E";
                         result = reader["PATH"] != DBNull.Value ? reader["PATH"].ToString().ConvertToTurkish() : string.Empty;
                     }
                     reader.Close();
@@ -308,7 +308,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
             string path = string.Empty;
             try
             {
-                using (connection = CreateConnection())
+                connection = CreateConnection();
                 {
                     connection.Open();
                     var command = connection.CreateCommand();
@@ -392,8 +392,8 @@ namespace Dorlevel.EFatura.DataObjects.Repository
                             YEDEK2 = reader["YEDEK2"] == DBNull.Value ? null : reader["YEDEK2"].ToString().ConvertToTurkish(),
                             YEDEK3 = reader["YEDEK3"] == DBNull.Value ? nullInt : Convert.ToInt32(reader["YEDEK3"]),
                             YEDEK4 = reader["YEDEK4"] == DBNull.Value ? nullInt : Convert.ToInt32(reader["YEDEK4"]),
-                            YEDEK5 = reader["YEDEK5"] == DBNull.Value ? nullFloat : (float)Convert.ToInt32(reader["YEDEK5"]),
-                            YEDEK6 = reader["YEDEK6"] == DBNull.Value ? nullFloat : (float)Convert.ToInt32(reader["YEDEK6"]),
+                            YEDEK5 = reader["YEDEK5"] == DBNull.Value ? nullFloat : Convert.ToSingle(reader["YEDEK5"]),
+                            YEDEK6 = reader["YEDEK6"] == DBNull.Value ? nullFloat : Convert.ToSingle(reader["YEDEK6"]),
                             YEDEK7 = reader["YEDEK7"] == DBNull.Value ? nullDate : (DateTime)reader["YEDEK7"],
                             YEDEK8 = reader["YEDEK8"] == DBNull.Value ? nullDate : (DateTime)reader["YEDEK8"],
                             YEDEK9 = reader["YEDEK9"] == DBNull.Value ? null : reader["YEDEK9"].ToString().ConvertToTurkish(),
@@ -429,7 +429,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
             var result = new List<TBLEFATZARF>();
             try
             {
-                using (connection = CreateConnection())
+                connection = CreateConnection();
                 {
                     connection.Open();
                     var command = connection.CreateCommand();
@@ -496,7 +496,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
             
             try
             {
-                using (connection = CreateConnection())
+                connection = CreateConnection();
                 {
                     connection.Open();
                     var command = connection.CreateCommand();
@@ -680,7 +680,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
 
             var result = new TBLEFATZARF();
             try {
-                using (connection = CreateConnection()) {
+                connection = CreateConnection(); {
                     connection.Open();
                     var command = connection.CreateCommand();
                     command.CommandText = SqlStrings.GetEnvelopeInsertDateByUuid;
