@@ -59,6 +59,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
                     catch (Exception)
                     {
                         tr.Rollback();
+                        throw;
                     }
                     finally
                     {
@@ -509,8 +510,8 @@ namespace Dorlevel.EFatura.DataObjects.Repository
                             YEDEK2 = dr["YEDEK2"] == DBNull.Value ? null : dr["YEDEK2"].ToString().ConvertToTurkish(),
                             YEDEK3 = dr["YEDEK3"] == DBNull.Value ? YEDEK3 : Convert.ToInt32(dr["YEDEK3"]),
                             YEDEK4 = dr["YEDEK4"] == DBNull.Value ? YEDEK3 : Convert.ToInt32(dr["YEDEK4"]),
-                            YEDEK5 = dr["YEDEK5"] == DBNull.Value ? YEDEK5 : (float?)Convert.ToInt32(dr["YEDEK5"]),
-                            YEDEK6 = dr["YEDEK6"] == DBNull.Value ? YEDEK5 : (float?)Convert.ToInt32(dr["YEDEK6"]),
+                            YEDEK5 = dr["YEDEK5"] == DBNull.Value ? YEDEK5 : (float?)Convert.ToSingle(dr["YEDEK5"]),
+                            YEDEK6 = dr["YEDEK6"] == DBNull.Value ? YEDEK5 : (float?)Convert.ToSingle(dr["YEDEK6"]),
                             YEDEK7 = dr["YEDEK7"] == DBNull.Value ? dt : (DateTime?)dr["YEDEK7"],
                             YEDEK8 = dr["YEDEK8"] == DBNull.Value ? dt : (DateTime?)dr["YEDEK8"],
                             YEDEK9 = dr["YEDEK9"] == DBNull.Value ? null : dr["YEDEK9"].ToString().ConvertToTurkish(),
@@ -581,8 +582,8 @@ namespace Dorlevel.EFatura.DataObjects.Repository
                             YEDEK2 = dr["YEDEK2"] == DBNull.Value ? null : dr["YEDEK2"].ToString().ConvertToTurkish(),
                             YEDEK3 = dr["YEDEK3"] == DBNull.Value ? YEDEK3 : Convert.ToInt32(dr["YEDEK3"]),
                             YEDEK4 = dr["YEDEK4"] == DBNull.Value ? YEDEK3 : Convert.ToInt32(dr["YEDEK4"]),
-                            YEDEK5 = dr["YEDEK5"] == DBNull.Value ? YEDEK5 : (float?)Convert.ToInt32(dr["YEDEK5"]),
-                            YEDEK6 = dr["YEDEK6"] == DBNull.Value ? YEDEK5 : (float?)Convert.ToInt32(dr["YEDEK6"]),
+                            YEDEK5 = dr["YEDEK5"] == DBNull.Value ? YEDEK5 : (float?)Convert.ToSingle(dr["YEDEK5"]),
+                            YEDEK6 = dr["YEDEK6"] == DBNull.Value ? YEDEK5 : (float?)Convert.ToSingle(dr["YEDEK6"]),
                             YEDEK7 = dr["YEDEK7"] == DBNull.Value ? dt : (DateTime?)dr["YEDEK7"],
                             YEDEK8 = dr["YEDEK8"] == DBNull.Value ? dt : (DateTime?)dr["YEDEK8"],
                             YEDEK9 = dr["YEDEK9"] == DBNull.Value ? null : dr["YEDEK9"].ToString().ConvertToTurkish(),
@@ -824,7 +825,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
             string basAy = String.Empty;
             try
             {
-                using (cn = CreateConnection())
+                cn = CreateConnection();
                 {
                     cn.Open();
 
@@ -870,7 +871,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
             int year = 0;
             try
             {
-                using (cn = CreateConnection())
+                cn = CreateConnection();
                 {
                     cn.Open();
 
@@ -976,7 +977,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
             string stokAdi = String.Empty;
             try
             {
-                using (cn = CreateConnection())
+                cn = CreateConnection();
                 {
                     cn.Open();
 
