@@ -630,9 +630,9 @@ namespace Dorlevel.EFatura.DataObjects.Repository
                 if (!string.IsNullOrEmpty(item.S_YEDEK1))
                 {
                     detailBranches = JsonConvert.DeserializeObject<DetailBranches>(item.S_YEDEK1);
-                    for (int i = 0; i < detailBranches.DetailSettings.Count; i++)
+                    for (int i = 0; detailBranches != null && detailBranches.DetailSettings != null && i < detailBranches.DetailSettings.Count; i++)
                     {
-                        if (detailBranches.DetailSettings[i].User.StartsWith(integratorUser))
+                        if (string.Equals(detailBranches.DetailSettings[i].User, integratorUser))
                         {
                             detailBranches.DetailSettings[i].Password = newPassword;
                         }
