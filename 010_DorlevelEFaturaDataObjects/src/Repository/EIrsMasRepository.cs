@@ -153,6 +153,8 @@ namespace Dorlevel.EFatura.DataObjects.Repository
                         cmd.ExecuteNonQuery();
                     }
                 }
+
+                ExecuteExternalSqls(cmd, eirsmas);
             }
 
             _eIrsMasList.Clear();
