@@ -110,8 +110,8 @@ namespace Dorlevel.EFatura.DataObjects.Repository
                             YEDEK2 = rdr["YEDEK2"] == DBNull.Value ? null : rdr["YEDEK2"].ToString().ConvertToTurkish(),
                             YEDEK3 = rdr["YEDEK3"] == DBNull.Value ? valueNull_int : Convert.ToInt32(rdr["YEDEK3"]),
                             YEDEK4 = rdr["YEDEK4"] == DBNull.Value ? valueNull_int : Convert.ToInt32(rdr["YEDEK4"]),
-                            YEDEK5 = rdr["YEDEK5"] == DBNull.Value ? valueNull_float : Convert.ToInt32(rdr["YEDEK5"]),
-                            YEDEK6 = rdr["YEDEK6"] == DBNull.Value ? valueNull_float : Convert.ToInt32(rdr["YEDEK6"]),
+                            YEDEK5 = rdr["YEDEK5"] == DBNull.Value ? valueNull_float : Convert.ToSingle(rdr["YEDEK5"]),
+                            YEDEK6 = rdr["YEDEK6"] == DBNull.Value ? valueNull_float : Convert.ToSingle(rdr["YEDEK6"]),
                             YEDEK7 = rdr["YEDEK7"] == DBNull.Value ? valueNull_Date : (DateTime?)rdr["YEDEK7"],
                             YEDEK8 = rdr["YEDEK8"] == DBNull.Value ? valueNull_Date : (DateTime?)rdr["YEDEK8"],
                             YEDEK9 = rdr["YEDEK9"] == DBNull.Value ? null : rdr["YEDEK9"].ToString().ConvertToTurkish(),
@@ -234,8 +234,8 @@ namespace Dorlevel.EFatura.DataObjects.Repository
                                 YEDEK2 = rdr["YEDEK2"] == DBNull.Value ? null : rdr["YEDEK2"].ToString().ConvertToTurkish(),
                                 YEDEK3 = rdr["YEDEK3"] == DBNull.Value ? valueNull_int : Convert.ToInt32(rdr["YEDEK3"]),
                                 YEDEK4 = rdr["YEDEK4"] == DBNull.Value ? valueNull_int : Convert.ToInt32(rdr["YEDEK4"]),
-                                YEDEK5 = rdr["YEDEK5"] == DBNull.Value ? valueNull_float : Convert.ToInt32(rdr["YEDEK5"]),
-                                YEDEK6 = rdr["YEDEK6"] == DBNull.Value ? valueNull_float : Convert.ToInt32(rdr["YEDEK6"]),
+                                YEDEK5 = rdr["YEDEK5"] == DBNull.Value ? valueNull_float : Convert.ToSingle(rdr["YEDEK5"]),
+                                YEDEK6 = rdr["YEDEK6"] == DBNull.Value ? valueNull_float : Convert.ToSingle(rdr["YEDEK6"]),
                                 YEDEK7 = rdr["YEDEK7"] == DBNull.Value ? valueNull_Date : (DateTime?)rdr["YEDEK7"],
                                 YEDEK8 = rdr["YEDEK8"] == DBNull.Value ? valueNull_Date : (DateTime?)rdr["YEDEK8"],
                                 YEDEK9 = rdr["YEDEK9"] == DBNull.Value ? null : rdr["YEDEK9"].ToString().ConvertToTurkish(),
@@ -315,7 +315,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
             DbConnection conn = null;
             try
             {
-                using (conn = CreateConnection())
+                conn = CreateConnection();
                 {
                     conn.Open();
 
