@@ -83,7 +83,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
             try
             {
 
-                using (connection = CreateConnection())
+                connection = CreateConnection();
                 {
                     connection.Open();
                     var command = connection.CreateCommand();
@@ -108,7 +108,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
             catch (Exception ex)
             {
                 if (connection != null && connection.State == ConnectionState.Open)
-                    EFaturaRepository.InsertLog(string.Format("Error on GetEnvelopeXml:{0}", ex));
+                    InsertLog(string.Format("Error on GetEnvelopeXml:{0}", ex));
             }
             finally
             {
@@ -354,7 +354,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
             var envelopes = new List<TBLEFATZARF>();
             try
             {
-                using (connection = CreateConnection())
+                connection = CreateConnection();
                 {
                     connection.Open();
                     var command = connection.CreateCommand();
@@ -382,7 +382,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
             catch (Exception ex)
             {
                 if (connection != null && connection.State == ConnectionState.Open)
-                    EFaturaRepository.InsertLog(string.Format("Error on GetToBeQueriedEnvelopes:{0}", ex));
+                    InsertLog(string.Format("Error on GetToBeQueriedEnvelopes:{0}", ex));
             }
             finally
             {
@@ -398,7 +398,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
             DbConnection connection = null;
             try
             {
-                using (connection = CreateConnection())
+                connection = CreateConnection();
                 {
                     connection.Open();
                     var cmd = connection.CreateCommand();
@@ -435,7 +435,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
             catch (Exception ex)
             {
                 if (connection != null && connection.State == ConnectionState.Open)
-                    EFaturaRepository.InsertLog(string.Format("Error on UpdateZarfDurum:{0}", ex));
+                    InsertLog(string.Format("Error on UpdateZarfDurum:{0}", ex));
             }
             finally
             {
@@ -451,7 +451,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
             DbConnection connection = null;
             try
             {
-                using (connection = CreateConnection())
+                connection = CreateConnection();
                 {
                     connection.Open();
                     var command = connection.CreateCommand();
@@ -474,7 +474,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
             catch (Exception ex)
             {
                 if (connection != null && connection.State == ConnectionState.Open)
-                    EFaturaRepository.InsertLog(string.Format("Error on GetEnvelopesNotHaveSystemResponse:{0}", ex));
+                    InsertLog(string.Format("Error on GetEnvelopesNotHaveSystemResponse:{0}", ex));
             }
             finally
             {
