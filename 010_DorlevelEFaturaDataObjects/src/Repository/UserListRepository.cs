@@ -70,8 +70,9 @@ namespace Dorlevel.EFatura.DataObjects.Repository
                 var sbEfat = new StringBuilder();
                 var sbEirs = new StringBuilder();
 
-                var sw_eFat = new StreamWriter(efatPath, true);
-                var sw_eiRs = new StreamWriter(eirsPath, true);
+                using (var sw_eFat = new StreamWriter(efatPath, true))
+                using (var sw_eiRs = new StreamWriter(eirsPath, true))
+                {
 
                 for (int i = 0; i < users.Length; i++)
                 {
@@ -87,6 +88,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
                 }
                 sw_eFat.Close();
                 sw_eiRs.Close();
+                }
             }
             catch (Exception)
             {
