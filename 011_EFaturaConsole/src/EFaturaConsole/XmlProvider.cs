@@ -93,7 +93,11 @@ namespace EFaturaConsole
                 xslt.Load(xslDoc, sxp.Settings, (XmlResolver)args.XmlResolver);
 
 
-                var xpath = sxp.ItemFactory.CreateNodeReadOnly(new StreamReader(xmlPath));
+                IXPathNavigable xpath;
+                using (var xmlStream = new StreamReader(xmlPath))
+                {
+                    xpath = sxp.ItemFactory.CreateNodeReadOnly(xmlStream);
+                }
                 var tempFile = GetTempFileName();
 
                 using (var outStream = new StreamWriter(new FileStream(tempFile, FileMode.Create), Encoding.UTF8))
@@ -175,7 +179,11 @@ namespace EFaturaConsole
             var xslCompiledTransform = new XslCompiledTransform(Debugger.IsAttached);
             xslCompiledTransform.Load(xslDoc, sxp.Settings, (XmlResolver)args.XmlResolver);
 
-            var doc = sxp.ItemFactory.CreateNodeReadOnly(new StreamReader(xmlPath));
+            IXPathNavigable doc;
+            using (var xmlStream = new StreamReader(xmlPath))
+            {
+                doc = sxp.ItemFactory.CreateNodeReadOnly(xmlStream);
+            }
             var tempFile = GetTempFileName();
 
             using (var outStream = new StreamWriter(new FileStream(tempFile, FileMode.Create), Encoding.UTF8))
@@ -220,7 +228,10 @@ namespace EFaturaConsole
             var xmlPath2 = GetTempFileName();
 
             var doc = new XmlDocument();
-            doc.Load(new XmlTextReader(new StreamReader(xmlPath, Encoding.UTF8)) { XmlResolver = null });
+            using (var xmlTextReader = new XmlTextReader(new StreamReader(xmlPath, Encoding.UTF8)) { XmlResolver = null })
+            {
+                doc.Load(xmlTextReader);
+            }
 
             using (var nodeReader = new XmlNodeReader(doc))
             {
@@ -315,7 +326,11 @@ namespace EFaturaConsole
                 var xslt = new XslCompiledTransform(Debugger.IsAttached);
                 xslt.Load(xslDoc, sxp.Settings, (XmlResolver)args.XmlResolver);
 
-                var xpath = sxp.ItemFactory.CreateNodeReadOnly(new StreamReader(xmlPath));
+                IXPathNavigable xpath;
+                using (var xmlStream = new StreamReader(xmlPath))
+                {
+                    xpath = sxp.ItemFactory.CreateNodeReadOnly(xmlStream);
+                }
 
                 using (var outStream = new StreamWriter(new FileStream(savePath, FileMode.Create), Encoding.UTF8))
                 {
