@@ -166,6 +166,24 @@ namespace TalroVia.Helpers
         }
 
         /// <summary>
+        /// Checks if the process with given pid is DorlevelRestService64.exe
+        /// </summary>
+        /// <param name="pPid">Id of the process</param>
+        /// <returns>true if the process is the service</returns>
+        private bool IsServiceProcess(int pPid)
+        {
+            try
+            {
+                using (Process proc = Process.GetProcessById(pPid))
+                    return string.Equals(Path.GetFileNameWithoutExtension(proc.ProcessName), Path.GetFileNameWithoutExtension(cns_DorlevelRestServiceName), StringComparison.OrdinalIgnoreCase);
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
         /// Saves DorlevelRestService64.exe pid number to database with start date and port number
         /// </summary>
         /// 
@@ -232,7 +250,7 @@ namespace TalroVia.Helpers
                 // dynamic resolves PID, STARTDATE and USED_PORT at run time. A renamed column
                 // fails only when this line runs.
                 dynamic _Item = _PortList.ElementAt(0);
-                if (ProcessExists(_Item.PID))
+                if (ProcessExists(_Item.PID) && IsServiceProcess(_Item.PID))
                 {
                     // DateTime.Today is midnight, so this counts whole days from midnight, not
                     // from now. Started on day D at 10:00: on D+3 the gap is 2d14h (Days 2, kept);
@@ -344,7 +362,7 @@ namespace TalroVia.Helpers
 
         public NetContextInfo? GetNetContextInfo(OAuthItem authData)
         {
-            HttpClient httpClient = new HttpClient(new HttpClientHandler());
+            using HttpClient httpClient = new HttpClient(new HttpClientHandler());
             httpClient.BaseAddress = new Uri(GetServiceAddress() + "GetNetContextInfo");
             httpClient.DefaultRequestHeaders.Add("Accept-Encoding", "gzip, deflate");
             // A fresh key is generated for every request, the same way in all four calls.
@@ -387,7 +405,7 @@ namespace TalroVia.Helpers
 
         public ExecuteSqlResponse ExecuteSql(string pSql, string pNetSessionInfoJson)
         {
-            HttpClient httpClient = new HttpClient(new HttpClientHandler());
+            using HttpClient httpClient = new HttpClient(new HttpClientHandler());
             httpClient.BaseAddress = new Uri(GetServiceAddress() + "ExecuteSql");
             httpClient.DefaultRequestHeaders.Add("Accept-Encoding", "gzip, deflate");
             httpClient.DefaultRequestHeaders.Add("Trustedkey", LogoCrypt.GenerateKey("YOUR_TRUSTED_KEY"));
@@ -411,7 +429,7 @@ namespace TalroVia.Helpers
 
         public GetUserAuth64BitServiceResponse GetUserAuths(string pNetSessionInfoJson, int[][] pModuleProgramNoPairs)
         {
-            HttpClient httpClient = new HttpClient(new HttpClientHandler());
+            using HttpClient httpClient = new HttpClient(new HttpClientHandler());
             httpClient.BaseAddress = new Uri(GetServiceAddress() + "UserAuth");
             httpClient.DefaultRequestHeaders.Add("Accept-Encoding", "gzip, deflate");
             httpClient.DefaultRequestHeaders.Add("Trustedkey", LogoCrypt.GenerateKey("YOUR_TRUSTED_KEY"));
@@ -431,7 +449,7 @@ namespace TalroVia.Helpers
 
         public WorkFlowsChangeStatus64BitServiceResponse WorkflowsChangeStatus(string pNetSessionInfoJson, WorkFlowsChangeStatusRequest pChangeWorkFlowStatusParam)
         {
-            HttpClient httpClient = new HttpClient(new HttpClientHandler());
+            using HttpClient httpClient = new HttpClient(new HttpClientHandler());
             httpClient.BaseAddress = new Uri(GetServiceAddress() + "ChangeWorkFlowStatus");
             httpClient.DefaultRequestHeaders.Add("Accept-Encoding", "gzip, deflate");
             httpClient.DefaultRequestHeaders.Add("Trustedkey", LogoCrypt.GenerateKey("YOUR_TRUSTED_KEY"));
