@@ -14,8 +14,11 @@ namespace TalroVia.Helpers
 
             string? dateTimeString = reader.GetString();
 
-            if (dateTimeString != null)
-                DateTime.TryParse(dateTimeString, null, DateTimeStyles.RoundtripKind, out dateTimeValue);
+            if (dateTimeString != null
+                && !DateTime.TryParseExact(dateTimeString, UtilityExtentions.DateFormatString, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out dateTimeValue)
+                && !DateTime.TryParse(dateTimeString, null, DateTimeStyles.RoundtripKind, out dateTimeValue)
+                && !DateTime.TryParse(dateTimeString, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out dateTimeValue))
+                throw new JsonException($"Unable to convert \"{dateTimeString}\" to DateTime.");
 
             return dateTimeValue;
         }
