@@ -79,6 +79,8 @@ namespace TalroVia.Helpers
         /// </summary>
         public static string GetLang(this JsonNode pLangDic, int pLangId, TemelsetModule pDorlevelModule = TemelsetModule.nmDorlevel)
         {
+            if (pLangDic == null)
+                return "";
             var keyStr = $"{pLangId}#{(int)pDorlevelModule}";
             if (pLangDic[keyStr].isAssigned())
                 return pLangDic[keyStr].ToString();
@@ -106,8 +108,8 @@ namespace TalroVia.Helpers
             try
             {
                 LogMe.Add($"DorlevelRestService64.exe service started on {dorlevel64BitService.GetServiceAddress()} successfully", LogType.Debug);
-                var handler = new HttpClientHandler();
-                var client = new HttpClient(handler);
+                using var handler = new HttpClientHandler();
+                using var client = new HttpClient(handler);
                 // The endpoint name is appended directly, so the service address is expected to
                 // end with a separator.
                 client.BaseAddress = new Uri($"{dorlevel64BitService.GetServiceAddress()}GetLanguages");
