@@ -60,10 +60,17 @@ namespace TalroVia.Helpers
 
                 var responseString = string.Empty;
 
-                var response = client.GetAsync(url).Result;
-                if (response.IsSuccessStatusCode)
+                try
                 {
-                    result = true;
+                    var response = client.GetAsync(url).Result;
+                    if (response.IsSuccessStatusCode)
+                    {
+                        result = true;
+                    }
+                }
+                catch (Exception)
+                {
+                    result = false;
                 }
 
             }
@@ -77,7 +84,7 @@ namespace TalroVia.Helpers
             var clnSecret = _ClientSecret;
 
             HttpClientHandler handler = new HttpClientHandler();
-            var httpClient = new HttpClient(handler);
+            using var httpClient = new HttpClient(handler);
 
             httpClient.Timeout = TimeSpan.FromSeconds(3);
             httpClient.BaseAddress = new Uri(GetServiceAddress() + "/api/v1.0/subscription/subscribe/");
@@ -118,7 +125,7 @@ namespace TalroVia.Helpers
             var clnSecret = _ClientSecret;
 
             HttpClientHandler handler = new HttpClientHandler();
-            var httpClient = new HttpClient(handler);
+            using var httpClient = new HttpClient(handler);
             httpClient.Timeout = TimeSpan.FromSeconds(3);
             httpClient.BaseAddress = new Uri($"{GetServiceAddress()}/api/v1.0/subscription/unsubscribe/?appId={request.AppId}&userId={request.UserId}");
 
@@ -160,7 +167,7 @@ namespace TalroVia.Helpers
 
             HttpClientHandler handler = new HttpClientHandler();
 
-            var httpClient = new HttpClient(handler);
+            using var httpClient = new HttpClient(handler);
             httpClient.BaseAddress = new Uri(GetServiceAddress() + "/api/v1.0/notification/");
 
             httpClient.DefaultRequestHeaders.Add("clientId", clnId ?? "");
