@@ -21,6 +21,8 @@ namespace EFatura.Utility
         private TBLEIMZAREG _earsivSettings;
 
         private EFaturaServiceBase _serviceBase;
+        private string _earsivCompany;
+        private int _earsivEntity;
 
         static EArsivHelper()
         {
@@ -46,6 +48,7 @@ namespace EFatura.Utility
         public string SaveArsivZip(int arsivInckeyNo, string zipFilePath)
         {
             var dataObj = new EArsivRepository().GetEArsiv(arsivInckeyNo);
+            if (dataObj == null || dataObj.XMLBYTES == null) { return string.Empty; }
             var constPath = $"{dataObj.UUID}.zip";
             if (zipFilePath.EndsWith(constPath, StringComparison.InvariantCultureIgnoreCase))
                 constPath = string.Empty;
@@ -65,8 +68,13 @@ namespace EFatura.Utility
 
         internal EFaturaServiceBase GetEArchiveService(string company, int entity)
         {
-            if (_earsivSettings == null)
+            if (_earsivSettings == null || _earsivCompany != company || _earsivEntity != entity)
+            {
                 GetEArchiveSettings(company, entity);
+                _earsivCompany = company;
+                _earsivEntity = entity;
+                _serviceBase = null;
+            }
 
             if (_serviceBase != null)
             {
