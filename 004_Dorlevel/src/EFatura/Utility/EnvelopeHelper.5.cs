@@ -201,7 +201,7 @@ namespace EFatura.Utility
                             }
 
                             efatMas.CARI_ISIM = (invoiceType.AccountingCustomerParty.Party.PartyName != null &&
-                                invoiceType.AccountingCustomerParty.Party.PartyName.Name != null) ? invoiceType.AccountingCustomerParty.Party.PartyName.Name.Value.Length <= 100
+                                invoiceType.AccountingCustomerParty.Party.PartyName.Name != null && invoiceType.AccountingCustomerParty.Party.PartyName.Name.Value != null) ? invoiceType.AccountingCustomerParty.Party.PartyName.Name.Value.Length <= 100
                                 ? invoiceType.AccountingCustomerParty.Party.PartyName.Name.Value
                                 : invoiceType.AccountingCustomerParty.Party.PartyName.Name.Value.Substring(0, 100) : string.Empty;
                         }
