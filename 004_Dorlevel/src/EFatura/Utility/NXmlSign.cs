@@ -233,6 +233,7 @@ namespace EFatura.Utility
                 CreateNoWindow = true
             }))
             {
+                process.BeginErrorReadLine();
                 string output = process.StandardOutput.ReadToEnd();
                 process.Close();
 
