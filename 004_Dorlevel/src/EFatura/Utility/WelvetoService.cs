@@ -204,6 +204,7 @@ namespace EFatura.Utility
 			catch (Exception ex)
 			{
 				EFaturaRepository.InsertLog(string.Format("Exception on WelvetoService.ProcessDocument:{0}", ex));
+				if (!(ex is Dorlevel.EFatura.Service.ExistingEnvelopeIdException)) throw;
 			}
 		}
 
@@ -232,6 +233,7 @@ namespace EFatura.Utility
 				catch (Exception ex)
 				{
 					EFaturaRepository.InsertLog(string.Format("Exception on Receive First:{0}", ex));
+					break;
 				}
 			}
 		}
