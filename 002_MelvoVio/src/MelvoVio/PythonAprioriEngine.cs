@@ -69,7 +69,7 @@ namespace MelvoVio
                         }
 
                         string lSelectQuery = string.Empty;
-                        string fCalistirilacakQuery = @"BEGIN " ;
+                        string fCalistirilacakQuery = (db.DbProvider == DorlevelDBProvider.MsSql ? "SET XACT_ABORT ON; BEGIN TRAN; " : "") + @"BEGIN " ;
 
                         if (db.DbProvider == DorlevelDBProvider.MsSql)
                         {
@@ -155,7 +155,7 @@ namespace MelvoVio
 
                         itemSkipped = scope.Eval("engine");
 
-                        itemSkipped.execute(@"DELETE FROM TBLAPRIORIRESULT WHERE ISLETME_KODU=" + cx.IsletmeKodu + " AND SUBE_KODU=" + cx.BranchId + " AND KAYITYAPANKUL='" + cx.UserName?.Replace("'", "''") + "'");
+                        fCalistirilacakQuery += Environment.NewLine + @"DELETE FROM TBLAPRIORIRESULT WHERE ISLETME_KODU=" + cx.IsletmeKodu + " AND SUBE_KODU=" + cx.BranchId + " AND KAYITYAPANKUL='" + cx.UserName?.Replace("'", "''") + "' ;";
 
                         scope.Set("select_query", lSelectQuery);
                         scope.Exec(@"df=pd.read_sql(select_query, engine)");
@@ -467,7 +467,7 @@ namespace MelvoVio
                             }
 
                             fCalistirilacakQuery += Environment.NewLine;
-                            fCalistirilacakQuery += @"END;";
+                            fCalistirilacakQuery += @"END;" + (db.DbProvider == DorlevelDBProvider.MsSql ? " COMMIT TRAN;" : "");
                             db.QueryExecute(@fCalistirilacakQuery, System.Data.CommandType.Text);
                         }
                         else
@@ -492,11 +492,7 @@ namespace MelvoVio
             }
             finally
             {
-                if (PythonEngine.IsInitialized)
-                {
-                    PythonEngine.EndAllowThreads(state);
-                    PythonEngine.Shutdown();
-                }
+                // The engine is shared by other callers and stays initialized for later runs.
             }
         }
 
