@@ -128,11 +128,7 @@ namespace MelvoVio
       }      
       finally
       {
-        if (PythonEngine.IsInitialized)
-        {
-          PythonEngine.EndAllowThreads(state);
-          PythonEngine.Shutdown();
-        }
+        // The engine is shared by other callers and stays initialized for later runs.
       }      
     }
 
