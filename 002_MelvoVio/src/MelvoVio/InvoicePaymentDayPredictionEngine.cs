@@ -11,7 +11,7 @@ namespace MelvoVio
 
     /// <summary>
     /// Runs one payment-day prediction per call. It starts the embedded Python runtime if needed
-    /// and shuts it down in the finally block, so every call pays for a fresh start.
+    /// and leaves it running for later calls.
     /// </summary>
     public class InvoicePaymentDayPredictionEngine : IDisposable
     {
@@ -31,8 +31,7 @@ namespace MelvoVio
 
         public BriraRia.FaturaVadeResult RunInvoicePaymentDayPrediction(string pInvoicePaymentDayPredictionInput, BriraRia.NetContextInfo cx)
         {
-            // Stays zero unless this call initialized the engine. It is still passed to
-            // EndAllowThreads in the finally block.
+            // Stays zero unless this call initialized the engine.
             IntPtr ts = new IntPtr();
             try
             {
@@ -273,11 +272,7 @@ namespace MelvoVio
 
             finally
             {
-                if (PythonEngine.IsInitialized)
-                {
-                    PythonEngine.EndAllowThreads(ts);
-                    PythonEngine.Shutdown();
-                }
+                // The engine is shared by other callers and stays initialized for later runs.
             }
         }
 
