@@ -37,8 +37,7 @@ namespace MelvoVio
         /// </summary>
         public void RunForecast(string pForecastInputData)
         {
-            // This stays default when the engine was already initialized, and that default value
-            // is what EndAllowThreads receives in finally.
+            // This stays default when the engine was already initialized.
             IntPtr PythonThreadState = default;
             try
             {
@@ -80,15 +79,7 @@ namespace MelvoVio
             }
             finally
             {
-                // The Python engine is shut down at the end of every run whenever it is
-                // initialized, so the next call initializes it again.
-                if (PythonEngine.IsInitialized)
-                {
-
-                    PythonEngine.EndAllowThreads(PythonThreadState);
-                    PythonEngine.Shutdown();
-
-                }
+                // The engine is shared by other callers and stays initialized for later runs.
             }
         }
         private void RunArima_Python()
@@ -599,8 +590,7 @@ namespace MelvoVio
         }
 
         /// <summary>
-        /// This releases only the managed result dictionary. Python shutdown happens in
-        /// RunForecast, not here.
+        /// This releases only the managed result dictionary; the Python engine stays running.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
