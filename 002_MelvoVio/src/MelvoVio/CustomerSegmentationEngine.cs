@@ -26,15 +26,12 @@ namespace MelvoVio
         public void RunCustomerSegmentation_RFM(string pCustomerSegmentationInput, BriraRia.NetContextInfo cx)
         {
 
-            IntPtr pythonState = new IntPtr();
-            pythonState = IntPtr.Zero;
-
             try
             {
                 if (!PythonEngine.IsInitialized)
                 {
                     PythonEngine.Initialize();
-                    pythonState = PythonEngine.BeginAllowThreads();
+                    PythonEngine.BeginAllowThreads();
                 }
 
                 PythonMusteriSegmentasyonuInput pPythonMusteriSegmentasyonuInput = BriraRia.JSonSerializer<PythonMusteriSegmentasyonuInput>.DeSerialize(BriraRia.UtiliyExtentions.Base64Decode(pCustomerSegmentationInput));
@@ -78,7 +75,6 @@ namespace MelvoVio
                                 throw;
                             }
 
-                            dynamic db_engine = scope.Eval("engine");
                             string lDeleteClause = "DELETE FROM TBLMUSTERISEGMENTASYONRESULT WHERE ISLETME_KODU=" + cx.IsletmeKodu.ToString() + " AND SUBE_KODU=" + cx.BranchId.ToString() + " AND KAYITYAPANKUL='" + (cx.UserName ?? "").Replace("'", "''") + "'";
 
                             scope.Exec("pd.set_option('display.float_format', lambda x: '%.0f' % x)");
@@ -176,10 +172,6 @@ namespace MelvoVio
                     fAIResult.fErrorMessage = ex.Message;
                 }
                 throw;
-            }
-            finally
-            {
-                // The engine is shared by other callers and stays initialized for later runs.
             }
         }
 

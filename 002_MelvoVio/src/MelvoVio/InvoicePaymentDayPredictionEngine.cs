@@ -31,8 +31,6 @@ namespace MelvoVio
 
         public BriraRia.FaturaVadeResult RunInvoicePaymentDayPrediction(string pInvoicePaymentDayPredictionInput, BriraRia.NetContextInfo cx)
         {
-            // Stays zero unless this call initialized the engine.
-            IntPtr ts = new IntPtr();
             try
             {
                 if (!PythonEngine.IsInitialized)
@@ -40,7 +38,7 @@ namespace MelvoVio
                     PythonEngine.Initialize();
                     // Releases the GIL right after start-up so the Py.GIL() below can take it
                     // again.
-                    ts = PythonEngine.BeginAllowThreads();
+                    PythonEngine.BeginAllowThreads();
                 }
 
                 // The argument is Base64-encoded JSON. A malformed value throws here and reaches
@@ -268,11 +266,6 @@ namespace MelvoVio
                     fAIResult.fErrorMessage = E.Message;
                 }
                 throw;
-            }
-
-            finally
-            {
-                // The engine is shared by other callers and stays initialized for later runs.
             }
         }
 

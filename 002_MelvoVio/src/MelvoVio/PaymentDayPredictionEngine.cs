@@ -30,7 +30,6 @@ namespace MelvoVio
         }
         public void RunPaymentDayPrediction(string pPaymentDayPredictionInput, NetContextInfo cx)
         {
-            IntPtr gil = new IntPtr();
             try
             {
                 // The engine is initialized only when it is not already running. BeginAllowThreads
@@ -38,7 +37,7 @@ namespace MelvoVio
                 if (!PythonEngine.IsInitialized)
                 {
                     PythonEngine.Initialize();
-                    gil = PythonEngine.BeginAllowThreads();
+                    PythonEngine.BeginAllowThreads();
                 }
 
                 // The input arrives as Base64 text wrapping the JSON of the options.
@@ -87,7 +86,6 @@ namespace MelvoVio
                             // string literals below.
                             string lUserName = (cx.UserName ?? "").Replace("'", "''");
 
-                            dynamic engine = scope.Eval("engine");
                             // Earlier results for this company, branch and user are removed in the
                             // same batch as the inserts below, so the new rows replace them rather than add to them.
                             string lDeleteStmt = "DELETE FROM TBLVADETAHMINRESULT WHERE ISLETME_KODU=" + cx.IsletmeKodu.ToString() + " AND SUBE_KODU=" + cx.BranchId.ToString() + " AND KAYITYAPANKUL='" + lUserName + "'";
@@ -314,12 +312,6 @@ namespace MelvoVio
                     fAIResult.fErrorMessage = ex.Message;
                 }
                 throw;
-            }
-            finally
-            {
-
-                // The Python engine is left running at the end of every run, whether it succeeds or
-                // fails, so later runs in the same process can use it again.
             }
 
         }

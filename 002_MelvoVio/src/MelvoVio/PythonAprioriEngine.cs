@@ -24,14 +24,12 @@ namespace MelvoVio
 
         public void RunApriori(string pAprioriInputData, NetContextInfo cx)
         {
-            IntPtr state = new IntPtr();
-
             try
             {
                 if (!PythonEngine.IsInitialized)
                 {
                     PythonEngine.Initialize();
-                    state = PythonEngine.BeginAllowThreads();
+                    PythonEngine.BeginAllowThreads();
                 }
 
                 PythonAprioriInput loAprioriInput = JSonSerializer<PythonAprioriInput>.DeSerialize(pAprioriInputData.Base64Decode());
@@ -122,7 +120,6 @@ namespace MelvoVio
 
                         lSelectQuery += " ORDER BY FISNO";
 
-                        dynamic itemSkipped;
                         dynamic rowCount;
 
                         try
@@ -152,8 +149,6 @@ namespace MelvoVio
                             fAIResult.fErrorMessage = Ex.Message;
                             throw;
                         }
-
-                        itemSkipped = scope.Eval("engine");
 
                         fCalistirilacakQuery += Environment.NewLine + @"DELETE FROM TBLAPRIORIRESULT WHERE ISLETME_KODU=" + cx.IsletmeKodu + " AND SUBE_KODU=" + cx.BranchId + " AND KAYITYAPANKUL='" + cx.UserName?.Replace("'", "''") + "' ;";
 
@@ -489,10 +484,6 @@ namespace MelvoVio
                 }
 
                 throw;
-            }
-            finally
-            {
-                // The engine is shared by other callers and stays initialized for later runs.
             }
         }
 

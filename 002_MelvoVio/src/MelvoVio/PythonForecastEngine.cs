@@ -37,8 +37,6 @@ namespace MelvoVio
         /// </summary>
         public void RunForecast(string pForecastInputData)
         {
-            // This stays default when the engine was already initialized.
-            IntPtr PythonThreadState = default;
             try
             {
 
@@ -47,7 +45,7 @@ namespace MelvoVio
                     // BeginAllowThreads releases the GIL taken by Initialize, so that Py.GIL()
                     // below can acquire it.
                     PythonEngine.Initialize();
-                    PythonThreadState = PythonEngine.BeginAllowThreads();
+                    PythonEngine.BeginAllowThreads();
                 }
 
                 this.ForecastInputData = BriraRia.JSonSerializer<PythonForecastInput>.DeSerialize(BriraRia.UtiliyExtentions.Base64Decode(pForecastInputData));
@@ -76,10 +74,6 @@ namespace MelvoVio
             catch
             {
                 throw;
-            }
-            finally
-            {
-                // The engine is shared by other callers and stays initialized for later runs.
             }
         }
         private void RunArima_Python()

@@ -27,7 +27,6 @@ namespace MelvoVio
 
     public void RunOutlierDetection(string pOutlierInputData, NetContextInfo cx)
     {
-      System.IntPtr state = new System.IntPtr();
       string sqlStr = string.Empty;
 
       try
@@ -35,7 +34,7 @@ namespace MelvoVio
         if (!PythonEngine.IsInitialized)
         {
           PythonEngine.Initialize();
-          state = PythonEngine.BeginAllowThreads();
+          PythonEngine.BeginAllowThreads();
         }
 
         // Convert External Data
@@ -125,10 +124,6 @@ namespace MelvoVio
 
         this.fOutlierResult.fIsSuccess = false;
         throw;
-      }      
-      finally
-      {
-        // The engine is shared by other callers and stays initialized for later runs.
       }      
     }
 

@@ -250,7 +250,7 @@ namespace TalroVia.Helpers
                 // dynamic resolves PID, STARTDATE and USED_PORT at run time. A renamed column
                 // fails only when this line runs.
                 dynamic _Item = _PortList.ElementAt(0);
-                if (ProcessExists(_Item.PID) && IsServiceProcess(_Item.PID))
+                if (IsServiceProcess(_Item.PID))
                 {
                     // DateTime.Today is midnight, so this counts whole days from midnight, not
                     // from now. Started on day D at 10:00: on D+3 the gap is 2d14h (Days 2, kept);

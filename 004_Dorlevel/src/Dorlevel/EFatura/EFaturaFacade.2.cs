@@ -50,13 +50,9 @@ namespace Dorlevel.EFatura
                 {
                     var q = item.Sum(t => t.InvoicedQuantity.Value);
                     var f = item.Sum(t => t.TaxTotal == null ? 0.0 : t.TaxTotal.TaxAmount.Value);
-                    var a = item.Sum(t => t.TaxTotal == null ? 0.0 : t.TaxTotal.TaxSubtotal.Sum(k => k.TaxableAmount.Value));
-                    var o = item.Sum(t => t.TaxTotal == null ? 0.0 : t.TaxTotal.TaxSubtotal.Sum(k => k.TaxAmount.Value));
                     var e = Math.Round(item.Sum(t => t.LineExtensionAmount.Value), 2, MidpointRounding.AwayFromZero);
 
 
-                    var x = item.Sum(t => t.WithholdingTaxTotal == null ? 0.0 : t.WithholdingTaxTotal.Sum(k => k.TaxAmount.Value));
-                    var y = item.Sum(t => t.WithholdingTaxTotal == null ? 0.0 : t.WithholdingTaxTotal.Sum(k => k.TaxSubtotal.Sum(l => l.TaxAmount.Value)));
                     var z = item.Sum(t => t.Item.BrandName == null ? 0.0 : double.Parse(t.Item.BrandName.Value.Replace(",", "."), CultureInfo.InvariantCulture));
                     var t2 = item.Sum(t => t.Item.ModelName == null ? 0.0 : double.Parse(t.Item.ModelName.Value.Replace(",", "."), CultureInfo.InvariantCulture));
                     var k2 = item.Sum(t => t.Item.Description == null ? 0.0 : double.Parse(t.Item.Description.Value.Replace(",", "."), CultureInfo.InvariantCulture));

@@ -54,11 +54,7 @@ namespace Dorlevel.EFatura
                 {
                     double sumInvoicedQuantity = cumline.Sum(t => t.InvoicedQuantity.Value);
                     double sumInvoicedTaxAmount = cumline.Sum(t => t.TaxTotal == null ? 0 : t.TaxTotal.TaxAmount.Value);
-                    double sumInvoicedTaxableAmount = cumline.Sum(t => t.TaxTotal == null ? 0 : t.TaxTotal.TaxSubtotal.Sum(k => k.TaxableAmount.Value));
-                    double sumInvoicedTaxAmounts = cumline.Sum(t => t.TaxTotal == null ? 0 : t.TaxTotal.TaxSubtotal.Sum(k => k.TaxAmount.Value));
                     double sumLineExtensionAmounts = cumline.Sum(t => t.LineExtensionAmount.Value);
-                    double sumWithHoldAmounts = cumline.Sum(t => t.WithholdingTaxTotal == null ? 0 : t.WithholdingTaxTotal.Sum(k => k.TaxAmount.Value));
-                    double sumWithHoldAmountsSubtotal = cumline.Sum(t => t.WithholdingTaxTotal == null ? 0 : t.WithholdingTaxTotal.Sum(k => k.TaxSubtotal.Sum(l => l.TaxAmount.Value)));
                     double sumAllowanceAmount = cumline.Sum(t => (t.AllowanceCharge == null || t.AllowanceCharge[0].AllowanceChargeReason == null) ? 0 : t.AllowanceCharge.First().Amount.Value);
 
                     var filteredLines = invoice.InvoiceLine.Where(t =>

@@ -18,7 +18,6 @@ namespace Dorlevel.EFatura.WebService
     public class ServiceInstaller : Installer
     {
         private const string DATABASE_CONNECTION_KEY = "DBConnectionString";
-        private const string CONNECTIONSTRING_FORMAT = "Data Source={0};Initial Catalog={1};User ID={2};Password={3}";
 
         private IContainer components;
 
