@@ -140,8 +140,8 @@ namespace TalroVia.Helpers
             var where = qpm.GetWhereQuery(classType);
             qText = qText.Replace("#WHERE#", where);
             qText = qText.Replace("#COLUMNS#", qpm.GetColumn(classType));
-            qText = qText.Replace("#OFFSET#", ConnectionHelper.Self.IsMSSQLOldVersion ? (qpm.Offset + 1).ToString() : qpm.Offset.ToString());
-            qText = qText.Replace("#ENDOFFSET#", ConnectionHelper.Self.IsMSSQLOldVersion ? (qpm.Offset + qpm.Limit).ToString() : qpm.Limit.ToString());
+            qText = qText.Replace("#OFFSET#", (ConnectionHelper.Self.IsMSSQLOldVersion || ConnectionHelper.Self.DbProvider == DbProviderType.Oracle) ? (qpm.Offset + 1).ToString() : qpm.Offset.ToString());
+            qText = qText.Replace("#ENDOFFSET#", (ConnectionHelper.Self.IsMSSQLOldVersion || ConnectionHelper.Self.DbProvider == DbProviderType.Oracle) ? (qpm.Offset + qpm.Limit).ToString() : qpm.Limit.ToString());
             return qText;
         }
 
@@ -333,7 +333,7 @@ namespace TalroVia.Helpers
                     orderByPart += iSort.ToString();
                 }
 
-                partOfQuery += string.Format("&sort={0}", orderByPart);
+                partOfQuery += string.Format("&orderby={0}", orderByPart);
             }
 
             if (Fields.HasItems())
@@ -365,7 +365,7 @@ namespace TalroVia.Helpers
 
             if (Filter.isAssigned())
             {
-                partOfQuery += string.Format("&q={0}", Filter);
+                partOfQuery += string.Format("&filter={0}", Filter);
             }
 
             if (CustomParam.HasItems())
