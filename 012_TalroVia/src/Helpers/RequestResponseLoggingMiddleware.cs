@@ -19,19 +19,26 @@ namespace TalroVia.Helpers
             await using var responseBody = new MemoryStream();
             context.Response.Body = responseBody;
 
-            await _next(context);
-            if (context.Response.StatusCode == 401)
+            try
             {
-                context.Response.StatusCode = 200;
-                string info = await GetUnAutherizedReason(context.Response);
-                LogMe.Add("Invoke res : " + info, LogType.Debug);
-                await responseBody.CopyToAsync(originalBodyStream);
+                await _next(context);
+                if (context.Response.StatusCode == 401)
+                {
+                    context.Response.StatusCode = 200;
+                    string info = await GetUnAutherizedReason(context.Response);
+                    LogMe.Add("Invoke res : " + info, LogType.Debug);
+                    await responseBody.CopyToAsync(originalBodyStream);
+                }
+                else
+                {
+                    string responseAsText = await GetResponseAsTextAsync(context.Response);
+                    LogMe.Add("Invoke res : " + responseAsText, LogType.Debug);
+                    await responseBody.CopyToAsync(originalBodyStream);
+                }
             }
-            else
+            finally
             {
-                string responseAsText = await GetResponseAsTextAsync(context.Response);
-                LogMe.Add("Invoke res : " + responseAsText, LogType.Debug);
-                await responseBody.CopyToAsync(originalBodyStream);
+                context.Response.Body = originalBodyStream;
             }
         }
         private async Task<string> GetRequestAsTextAsync(HttpRequest request)
