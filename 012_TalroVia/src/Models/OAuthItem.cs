@@ -75,8 +75,11 @@ namespace TalroVia.Models
                     if (_BaseRepository == null)
                     {
                         // If every context attempt failed, NetContextInfo is null here, and the
-                        // repository is built and cached with that null.
-                        _BaseRepository = new BaseRepository(NetContextInfo, RestServiceManager);
+                        // repository is returned without caching so a later read retries.
+                        var netContext = NetContextInfo;
+                        if (netContext == null)
+                            return new BaseRepository(netContext, RestServiceManager);
+                        _BaseRepository = new BaseRepository(netContext, RestServiceManager);
                     }
                     return _BaseRepository;
                 }
@@ -185,7 +188,7 @@ namespace TalroVia.Models
         private void PrepareObjects()
         {
             _RestServiceManager = RestServiceManager;
-            _BaseRepository = BaseRepository;
+            _ = BaseRepository;
         }
 
         /// <summary>
