@@ -25,8 +25,8 @@ namespace TalroVia.Repositories
         protected NetContextInfo _DorlevelSessionInfo;
         protected Dorlevel64BitServiceHelper _RestServiceManager;
         /// <summary>
-        /// Maps each connection to the process ID registered for it. Filled by the SQL Server path
-        /// of NetSessionAyarla, and read and emptied by NetSessionSil.
+        /// Maps each connection to the process ID registered for it. Filled by NetSessionAyarla,
+        /// and read and emptied by NetSessionSil.
         /// </summary>
         Dictionary<IDbConnection, string> _DbConnectionSessiondDic;
         SqlConnectionStringBuilder Builder;
@@ -87,6 +87,7 @@ namespace TalroVia.Repositories
 
             if ((ConnectionHelper.Self.DbProvider == DbProviderType.Oracle))
             {
+                _connectionString = ConnectionHelper.Self.ConnectionString;
                 AlterOracleSession();
                 return;
             }
@@ -472,8 +473,8 @@ namespace TalroVia.Repositories
 
 
         /// <summary>
-        /// SQL Server receives the text as a quoted literal. Oracle and PostgreSQL wrap it in
-        /// TO_DATE with a fixed mask.
+        /// SQL Server receives the text as a quoted literal. Oracle reads it as a timestamp cast
+        /// to DATE, PostgreSQL wraps it in TO_DATE, both with a fixed mask.
         /// </summary>
         protected string DBToDate(string pDatetime, bool pWithTime = false)
         {
@@ -488,7 +489,7 @@ namespace TalroVia.Repositories
 
                 case DbProviderType.Oracle:
                     {
-                        Result = " TO_DATE('" + pDatetime + "','YYYY-MM-DD HH24:MI:SS.FF3') ";
+                        Result = " CAST(TO_TIMESTAMP('" + pDatetime + "','YYYY-MM-DD HH24:MI:SS.FF3') AS DATE) ";
                         break;
                     }
 
@@ -597,7 +598,7 @@ namespace TalroVia.Repositories
         /// <summary>
         /// Deletes the NETSESSION rows for every process ID in the map, then empties the map. Does
         /// nothing without a session. CreateConnection registers the cleanup connection first, so
-        /// on SQL Server its own row is among those deleted.
+        /// its own row is among those deleted.
         /// </summary>
         public void NetSessionSil()
         {
@@ -675,6 +676,8 @@ namespace TalroVia.Repositories
                 if ((ConnectionHelper.Self.DbProvider == DbProviderType.Oracle))
                 {
                     dbConnection.Open();
+                    try
+                    {
                     var orclcon = (OracleCommand)dbConnection.CreateCommand();
                     // 32767 is the largest VARCHAR2 a PL/SQL function can return, so the process
                     // ID is not cut short.
@@ -768,14 +771,19 @@ namespace TalroVia.Repositories
 
                     orclcon.ExecuteNonQuery();
 
+                    _DbConnectionSessiondDic.Add(dbConnection, NewProcessID);
+
                     orclcon.CommandText = "SET_NETCONTEXT";
                     orclcon.CommandType = CommandType.StoredProcedure;
                     orclcon.Parameters.Clear();
 
                     orclcon.ExecuteNonQuery();
 
-
-                    dbConnection.Close();
+                    }
+                    finally
+                    {
+                        dbConnection.Close();
+                    }
 
 
 
@@ -884,7 +892,7 @@ namespace TalroVia.Repositories
         }
 
         /// <summary>
-        /// Sets three session-context keys on the connection the query then uses, so SQL reading
+        /// On SQL Server, sets three session-context keys on the connection the query then uses, so SQL reading
         /// SESSION_CONTEXT sees this user, group and branch. The explicit Open matters: Dapper
         /// leaves an already open connection open, whereas a closed one is opened and closed around
         /// each call.
@@ -894,7 +902,7 @@ namespace TalroVia.Repositories
             using (IDbConnection Connection = CreateConnection())
             {
 
-                if (_DorlevelSessionInfo.isAssigned())
+                if (_DorlevelSessionInfo.isAssigned() && ConnectionHelper.Self.DbProvider == DbProviderType.MsSql)
                 {
                     Connection.Open();
 
