@@ -263,6 +263,7 @@ namespace TalroVia.Repositories
             }
             catch (Exception)
             {
+                throw;
             }
 
 
@@ -303,6 +304,7 @@ namespace TalroVia.Repositories
             }
             catch (Exception)
             {
+                throw;
             }
 
 
@@ -342,6 +344,7 @@ namespace TalroVia.Repositories
             }
             catch (Exception)
             {
+                throw;
             }
 
             return customerTransactions;
