@@ -213,7 +213,7 @@ namespace TalroVia.Repositories
             }
             result += $@" GROUP BY A.KSMAS_KOD, A.KSMAS_NAME, C.DOVIZ_SYMBOL
 	                    ) AA
-	                    WHERE ISNULL(AA.BAKIYE,0) > 0 
+	                    WHERE {DBNullValue("AA.BAKIYE", 0)} > 0 
                     ) BB
                     ORDER BY BB.VALUE DESC {DBTopRows(5, TopRowPos.trpOrder)}
                 ) A WHERE 1=1 {DBTopRows(5, TopRowPos.trpWhere)}
@@ -265,7 +265,7 @@ namespace TalroVia.Repositories
             // rows.
             result += $@" GROUP BY A.NETHESKODU, A.ACIKLAMA, A.TCMBBANKAADI, A.TCMBSUBEADI, C.DOVIZ_SYMBOL, A.IBANNO
 	                    ) AA
-	                    WHERE ISNULL(AA.BAKIYE,0) > 0 
+	                    WHERE {DBNullValue("AA.BAKIYE", 0)} > 0 
                     ) BB
                     ORDER BY BB.VALUE DESC {DBTopRows(5, TopRowPos.trpOrder)}
                 ) A WHERE 1=1 {DBTopRows(5, TopRowPos.trpWhere)}
