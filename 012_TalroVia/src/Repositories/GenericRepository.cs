@@ -63,6 +63,7 @@ namespace TalroVia.Repositories
             }
             catch (Exception)
             {
+                throw;
             }
             return result > 0;
         }
@@ -81,6 +82,7 @@ namespace TalroVia.Repositories
             }
             catch (Exception)
             {
+                throw;
             }
             return result;
         }
@@ -111,6 +113,7 @@ namespace TalroVia.Repositories
             }
             catch (Exception)
             {
+                throw;
             }
             return result;
         }
@@ -134,6 +137,7 @@ namespace TalroVia.Repositories
             }
             catch (Exception)
             {
+                throw;
             }
             return result?.FirstOrDefault();
         }
