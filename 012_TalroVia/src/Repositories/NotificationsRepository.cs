@@ -69,6 +69,7 @@ namespace TalroVia.Repositories
             }
             catch (Exception)
             {
+                throw;
             }
             return result;
         }
@@ -99,6 +100,7 @@ namespace TalroVia.Repositories
             }
             catch (Exception)
             {
+                throw;
             }
             return result;
         }
@@ -203,6 +205,7 @@ namespace TalroVia.Repositories
             }
             catch (Exception)
             {
+                throw;
             }
             return result;
         }
