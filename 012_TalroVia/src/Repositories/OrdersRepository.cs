@@ -217,6 +217,7 @@ namespace TalroVia.Repositories
 			} 
 			catch (Exception ex)
 			{
+				throw;
 			}
 			return result;
 		}
@@ -250,6 +251,7 @@ namespace TalroVia.Repositories
 			}
 			catch (Exception ex)
 			{
+				throw;
 			}
 			return result;
 		}
