@@ -96,7 +96,7 @@ namespace TalroVia.Repositories
             }
             // INC_KEY_NUMBER breaks ties between movements on the same customer and date, which
             // keeps row order stable.
-            Sqlstr += " ORDER BY CARI_KOD ASC, TARIH ASC, INC_KEY_NUMBER ASC";
+            Sqlstr += (conditionAssigned ? "" : "1 = 1") + " ORDER BY CARI_KOD ASC, TARIH ASC, INC_KEY_NUMBER ASC";
             return Sqlstr;
         }
         #endregion
