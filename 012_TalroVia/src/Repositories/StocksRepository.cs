@@ -78,7 +78,7 @@ public class StocksRepository : GenericRepository<Stock>, IStocksRepository
 
 		if (PeriodType == TransactionsPeriod.Last10)
 		{
-			query += " ORDER BY A.STHAR_TARIH DESC\r\n\t\t\t\t\t" + DBTopRows(1, TopRowPos.trpOrder) + ") A WHERE 1=1 \r\n\t\t\t\t" + DBTopRows(1, TopRowPos.trpWhere);
+			query += " ORDER BY A.STHAR_TARIH DESC\r\n\t\t\t\t\t" + DBTopRows(10, TopRowPos.trpOrder) + ") A WHERE 1=1 \r\n\t\t\t\t" + DBTopRows(10, TopRowPos.trpWhere);
 		}
 
 		#endregion
@@ -262,6 +262,7 @@ public class StocksRepository : GenericRepository<Stock>, IStocksRepository
 		}
 		catch (Exception ex)
 		{
+			throw;
 		}
 
 		return stocksDetail;
@@ -297,6 +298,7 @@ public class StocksRepository : GenericRepository<Stock>, IStocksRepository
 		}
 		catch (Exception ex)
 		{
+			throw;
 		}
 
 		return stocksDetail;
