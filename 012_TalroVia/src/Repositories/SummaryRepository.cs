@@ -107,8 +107,9 @@ namespace TalroVia.Repositories
             }
             catch (Exception)
             {
+                throw;
             }
-            // Any exception ends here, and the caller gets null.
+            // Any exception passes on to the caller.
             return tableData;
         }
     }
