@@ -96,7 +96,7 @@ namespace TalroVia.Repositories
 
         /// <summary>
         /// WorkFlow is mapped from ID and WorkFlowDocument from DOCUMENT_ID onward. Any failure
-        /// returns null.
+        /// passes on to the caller.
         /// </summary>
         public IEnumerable<WorkFlow> GetWorkFlows(string query)
         {
@@ -123,6 +123,7 @@ namespace TalroVia.Repositories
             }
             catch (Exception)
             {
+                throw;
             }
             return tableData;
         }
@@ -155,13 +156,14 @@ namespace TalroVia.Repositories
             }
             catch (Exception)
             {
+                throw;
             }
             return tableData;
         }
 
         /// <summary>
         /// Always returns a result carrying Id. reportData is set only when a notification row
-        /// exists and its file is on disk. Exceptions are rethrown here, unlike in the list
+        /// exists and its file is on disk. Exceptions are rethrown here, as in the list
         /// methods.
         /// </summary>
         public WorkFlowDetailReport GetWorkFlowsDetailReport(int pSSOUserId, string pCompany, string Id)
