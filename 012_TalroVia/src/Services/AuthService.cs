@@ -194,7 +194,7 @@ namespace TalroVia.Services
         public async Task<ActionResult<LoginResponse>> ChangeCompanyAsync(TaskParams taskParams,ChangeCompanyRequest request)
         {
             InitService(taskParams);
-            LogoutAsync(taskParams);
+            await LogoutAsync(taskParams);
 
             Auth.Company = request.Company;
             var result = await LoginAsyncInternal(Auth, request.Company);
