@@ -32,9 +32,9 @@ public class OAuthManager: System.Timers.Timer
     {
         if(_cache.isAssigned() && _cache.Keys.Count>0)
         {
-            foreach(var key in _cache.Keys)
+            foreach(var pair in _cache)
             {
-                CheckAndDisposeCahce(key, _cache[key]);
+                CheckAndDisposeCahce(pair.Key, pair.Value);
             }
         }
         if (_cacheOldTokens.isAssigned() && _cacheOldTokens.Keys.Count > 0)
@@ -159,6 +159,7 @@ public class OAuthManager: System.Timers.Timer
             {
                 // A timed-out entry is disposed and removed during this lookup.
                 CheckAndDisposeCahce(login.Key, item);
+                _cache.TryGetValue(login.Key, out item);
             }
         }
         return item;
