@@ -84,13 +84,14 @@ namespace TalroVia.Services
         }
 
         /// <summary>
-        /// The report id string is converted to the report type enum. Only negative numbers are
-        /// rejected here.
+        /// The report id string is converted to the report type enum. Only negative or non-numeric
+        /// values are rejected here.
         /// </summary>
         ReportDetailType GetReportDetailTypeFromId(string pReportId)
         {
             int id = -1;
-            int.TryParse(pReportId, out id);
+            if (!int.TryParse(pReportId, out id))
+                id = -1;
             if (id > -1)
             {
                 return (ReportDetailType)id;
