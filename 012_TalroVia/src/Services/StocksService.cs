@@ -82,7 +82,7 @@ namespace TalroVia.Services
 
       if (Query.qpm.Count && ret.Data.isAssigned())
       {
-        query = Query.GenerateCountQuery(typeof(Stock), _stockRepository.GetTransactionsTable(Params.Get("id"), UtilityExtentions.GetTransactionsPeriodType(Params.Get("StocksTransactionsPeriod"))));
+        query = Query.GenerateCountQuery(typeof(StockTransaction), _stockRepository.GetTransactionsTable(Params.Get("id"), UtilityExtentions.GetTransactionsPeriodType(Params.Get("StocksTransactionsPeriod"))));
 
         IEnumerable<dynamic> res = _stockRepository.ExecuteCustomSQL(query);
         if (res.isAssigned() && res.Count() > 0)
