@@ -37,7 +37,7 @@ namespace TalroVia.Services
                     this.UnsubscribeDevice(new()
                     {
                         ID = request.Device.ID,
-                        SSOUSERID = request.Device.SSOUSERID,
+                        SSOUSERID = subscription.SSOUSERID,
                         TOKEN = request.Device.TOKEN
                     });
 
