@@ -132,8 +132,7 @@ namespace TalroVia.Repositories
 
         /// <summary>
         /// Runs a query built by GetCompanyInfoTable and folds its per-account rows into one
-        /// CompanyInfo per company. Any exception is swallowed and null is returned, so callers
-        /// must handle null as well as an empty sequence.
+        /// CompanyInfo per company. Any exception passes on to the caller.
         /// </summary>
         public IEnumerable<CompanyInfo> GetCompanyInfo(string query)
         {
@@ -246,6 +245,7 @@ namespace TalroVia.Repositories
             }
             catch (Exception)
             {
+                throw;
             }
 
             return result;
