@@ -32,6 +32,7 @@ public class SubscriptionRepository : GenericRepository<Subscription>, ISubscrip
 		}
 		catch (Exception ex)
 		{
+			throw;
 		}
 
 		return result?.FirstOrDefault();
