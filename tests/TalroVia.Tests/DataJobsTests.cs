@@ -1,5 +1,6 @@
 using System.Text.Json.Nodes;
 using TalroVia.Models;
+using TalroVia.Repositories;
 using Xunit;
 using static TalroVia.Tests.TalroViaHost;
 
@@ -115,6 +116,14 @@ public class DataJobsTests
         Assert.Equal("tok-1", (string)pushed["Token"]);
         Assert.Equal("Fatura onayı bekliyor", (string)pushed["Content"]["body"]);
 
+        // A device another user had subscribed moves to this user, whose own device stays subscribed.
+        var owned = new Subscription { ID = "dev-9", TOKEN = "tok-9" };
+        typeof(Subscription).GetProperty(nameof(Subscription.SSOUSERID)).SetValue(owned, 2);
+        new SubscriptionRepository().Add(owned);
+        Assert.True((bool)Post("api/v1/subscribeDevice", new { device = new { id = "dev-9", model = "Pixel", version = "14", token = "tok-9", deviceOSType = "Android" } })["data"][0]);
+        var devices = JsonNode.Parse(File.ReadAllText(Path.Combine(_host.Root, "out", "push-record.json")), new JsonNodeOptions { PropertyNameCaseInsensitive = true })["Subscriptions"].AsArray();
+        Assert.Equal(new[] { "dev-1", "dev-9" }, devices.Select(d => (string)d["DeviceId"]).Order());
+
         Assert.True((bool)Post("api/v1/unsubscribeDevice", new { device = new { id = "dev-1", token = "tok-1" } })["data"][0]);
         var notSent = _host.Post("api/v1/Notifications/sendNotification", notification);
         Assert.Equal("500", Code(notSent));
@@ -150,7 +159,11 @@ public class DataJobsTests
         Assert.DoesNotContain("F000001", PdfText(Post("api/v1/Reports/1", new { startDate = today.AddDays(-15), endDate = today, id = "120.001" })));
         Assert.Contains("F000001", PdfText(Post("api/v1/Reports/1", new { startDate = DateTime.MinValue, id = "120.001" })));
 
+        // Without a customer or dates the report covers every customer.
+        Assert.Contains("Tahsilat", PdfText(Post("api/v1/Reports/1", new { })));
+
         Assert.Equal("Invalid ReportId", (string)Post("api/v1/Reports/-1", new { })["messages"][0]["message"]);
+        Assert.Equal("Invalid ReportId", (string)Post("api/v1/Reports/abc", new { })["messages"][0]["message"]);
     }
 
     [Fact]

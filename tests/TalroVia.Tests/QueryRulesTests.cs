@@ -45,6 +45,11 @@ public class QueryRulesTests
         Assert.Equal("http://127.0.0.1:5080/api/v1/Customers?limit=2&offset=4", page.GetNewFullUrl(isNext: true, totalCount: 5));
         Assert.Equal(string.Empty, page.GetNewFullUrl(isNext: true, totalCount: 4));
         Assert.Equal("http://127.0.0.1:5080/api/v1/Customers?limit=2&offset=0", page.GetNewFullUrl(isPrev: true));
+
+        // The next page keeps the order and the filter.
+        var next = Params(new Uri(Params("?orderby=code%20desc&filter=DEBT%20gt%200").GetNewFullUrl(isNext: true, totalCount: 20)).Query);
+        Assert.Equal(("code DESC", "DEBT gt 0"), (next.Sort.Single().ToString(), next.Filter));
+        Assert.Empty(next.CustomParam);
     }
 
     [Fact]
