@@ -50,12 +50,8 @@ namespace Dorlevel.EFatura
                         return false;
                     }
                 }
-                catch (Exception ex)
+                catch (Exception) // biri quotationın xml i hariç binaryInvoice.Invoice.ProfileID.Value İnvalidOperationException fırlattığı için
                 {
-                    if (ex.GetType() == typeof(InvalidOperationException)) // biri quotationın xml i hariç binaryInvoice.Invoice.ProfileID.Value İnvalidOperationException fırlattığı için
-                    {
-                        return false;
-                    }
                     return false;
                 }
                 var repository = new EArsivRepository();
