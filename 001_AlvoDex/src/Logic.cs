@@ -183,7 +183,7 @@ namespace AlvoDex
 
         internal bool useMockServices => false;
 
-        internal string DoSth2(string text)
+        internal string ExecuteHostAction(string text)
         {
             return host.ExecuteAction(text);
         }
@@ -295,15 +295,15 @@ namespace AlvoDex
         public string OpenErpAccountForm()
         {
             var result = string.Empty;
-            var laraConfig = JsonConvert.SerializeObject(new
+            var openFormRequest = JsonConvert.SerializeObject(new
             {
                 actType = "openform",
                 mode = "check",
                 formId = (short)531
             });
 
-            var returnObj = host.ExecuteAction(laraConfig);
-            var tobj = JsonConvert.DeserializeObject<ErpHostedResponse>(returnObj);
+            var returnObj = host.ExecuteAction(openFormRequest);
+            var hostResponse = JsonConvert.DeserializeObject<ErpHostedResponse>(returnObj);
             return result;
         }
 
