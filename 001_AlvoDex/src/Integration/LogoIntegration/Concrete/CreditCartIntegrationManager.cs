@@ -212,20 +212,20 @@ namespace AlvoDex.Integration.LogoIntegration.Concrete
                         voucher.DataFields.FieldByName("TOTAL_DEBIT").Value = (object)null;
                         // Only the type code, the dd.MM.yyyy date and the formatted amount are
                         // inserted here. None of them can contain a quote, so nothing is escaped.
-                        StringBuilder l5 = new StringBuilder();
-                        l5.Append("{");
-                        l5.Append("\"TRCODE\":\"" + trcode + "\",");
-                        l5.Append("\"DATE\":\"" + dateDay + "\",");
-                        l5.Append("\"MODULENR\":\"5\",");
-                        l5.Append("\"SIGN\":\"1\",");
-                        l5.Append("\"PROCDATE\":\"" + dateDay + "\",");
-                        l5.Append("\"TOTAL\":\"" + lastamountStr + "\",");
-                        l5.Append("\"TRRATE\":\"1\",");
-                        l5.Append("\"DATA_REFERENCE\":\"0\",");
-                        l5.Append("\"PAY_NO\":\"1\",");
-                        l5.Append("\"DISCTRDELLIST\":\"0\"");
-                        l5.Append("}");
-                        var paymentlist = l5.ToString();
+                        StringBuilder paymentEntry = new StringBuilder();
+                        paymentEntry.Append("{");
+                        paymentEntry.Append("\"TRCODE\":\"" + trcode + "\",");
+                        paymentEntry.Append("\"DATE\":\"" + dateDay + "\",");
+                        paymentEntry.Append("\"MODULENR\":\"5\",");
+                        paymentEntry.Append("\"SIGN\":\"1\",");
+                        paymentEntry.Append("\"PROCDATE\":\"" + dateDay + "\",");
+                        paymentEntry.Append("\"TOTAL\":\"" + lastamountStr + "\",");
+                        paymentEntry.Append("\"TRRATE\":\"1\",");
+                        paymentEntry.Append("\"DATA_REFERENCE\":\"0\",");
+                        paymentEntry.Append("\"PAY_NO\":\"1\",");
+                        paymentEntry.Append("\"DISCTRDELLIST\":\"0\"");
+                        paymentEntry.Append("}");
+                        var paymentlist = paymentEntry.ToString();
 
 
                         UnityObjects.Lines transactions = voucher.DataFields.FieldByName("TRANSACTIONS").Lines;
