@@ -92,9 +92,9 @@ namespace AlvoDex.Business.Concrete
             }
             else
             {
-                var moduleString = "531";
-                var filterName = "0";
-                var tigerLookup = appHelper.OpenForm(moduleString, AppHelper.ModeTypes.check, filterName);
+                var formId = "531";
+                var refId = "0";
+                var tigerLookup = appHelper.OpenForm(formId, AppHelper.ModeTypes.check, refId);
                 var tigerResult = Newtonsoft.Json.JsonConvert.DeserializeObject<ErpHostedResponse>(tigerLookup);
                 // Only the first checked id is used when several customers are checked.
                 if (tigerResult.checkedIds.Count > 0)
