@@ -11,6 +11,7 @@ using AlvoDex.Business.Abstract;
 using AlvoDex.LogoApp.Models;
 using AlvoDex.Model;
 using AlvoDex.Model.ClientModels;
+using AlvoDex.Model.Enums;
 using AlvoDex.Model.Results;
 using AlvoDex.Services;
 
@@ -259,11 +260,11 @@ namespace AlvoDex.Business.Concrete
                     // never receives it.
                     if (currencyType > 0)
                     {
-                        if (customerSelectModel.selectedAmountType == 1)
+                        if (customerSelectModel.selectedAmountType == AmountTypes.defaultAmount)
                         {
                             filters.Add("  CBAK.DOVIZ_TURU in(" + customerSelectModel.currencyType + ") ");
                         }
-                        else if (customerSelectModel.selectedAmountType == 3)
+                        else if (customerSelectModel.selectedAmountType == AmountTypes.invoiceAmount)
                         {
                             filters.Add("  F.DOVIZTIP in(" + customerSelectModel.currencyType + ") ");
                         }
@@ -274,7 +275,7 @@ namespace AlvoDex.Business.Concrete
                     }
                     // Substring match on both invoice numbers. '%' and '_' typed by the user act
                     // as LIKE wildcards.
-                    if (customerSelectModel.selectedAmountType == 3 && !string.IsNullOrEmpty(customerSelectModel.invoiceNumber))
+                    if (customerSelectModel.selectedAmountType == AmountTypes.invoiceAmount && !string.IsNullOrEmpty(customerSelectModel.invoiceNumber))
                     {
                         string invoiceNumber = customerSelectModel.invoiceNumber.Replace("'", "''");
                         filters.Add(" (F.FATIRS_NO like '%" + invoiceNumber + "%' or F.GIB_FATIRS_NO like '%" + invoiceNumber + "%') ");
@@ -297,7 +298,7 @@ namespace AlvoDex.Business.Concrete
                     // customer or lookup rows still appear with NULLs. foreigncurrencyname falls
                     // back to 'TL' when no KUR row matches. The filters are appended after the
                     // fixed WHERE, hence the leading AND.
-                    if (customerSelectModel.selectedAmountType == 3)
+                    if (customerSelectModel.selectedAmountType == AmountTypes.invoiceAmount)
                     {
                         query = @"SELECT
                                             NEWID() as erpCustomerId,
@@ -353,7 +354,7 @@ namespace AlvoDex.Business.Concrete
                                             AND F.SUBE_KODU=" + companyNr + @"
                                             AND F.ISLETME_KODU=" + firmNumber + " " + where_filter_str;
                     }
-                    else if (customerSelectModel.selectedAmountType == 1)
+                    else if (customerSelectModel.selectedAmountType == AmountTypes.defaultAmount)
                     {
                         // One row per customer and DOVIZ_TURU. BAKIYE is debits minus credits for
                         // the branch, and DOVBAK adds DOVIZ_TUTAR on debit rows and subtracts it
@@ -441,7 +442,7 @@ namespace AlvoDex.Business.Concrete
                     }
                     if (currencyType > 0)
                     {
-                        if (customerSelectModel.selectedAmountType == 1)
+                        if (customerSelectModel.selectedAmountType == AmountTypes.defaultAmount)
                         {
                             string trCur = customerSelectModel.currencyType;
                             // "53" and "0" are both matched whichever of the two is chosen.
@@ -484,7 +485,7 @@ namespace AlvoDex.Business.Concrete
                     // Grouping includes the ledger line columns, so a customer appears once per
                     // ledger line and TOTTYP. toplam_borc is NULL unless debits exceed credits,
                     // and HAVING drops those rows.
-                    if (customerSelectModel.selectedAmountType == 1)
+                    if (customerSelectModel.selectedAmountType == AmountTypes.defaultAmount)
                     {
                         query = "SELECT * FROM ( " +
                                         "SELECT CLTOT.TOTTYP as erpToType, " +
