@@ -7,6 +7,7 @@ using AlvoDex.Helper;
 using AlvoDex.Integration.DorlevelIntegration.Abstract;
 using AlvoDex.LogoApp.Models;
 using AlvoDex.Model;
+using AlvoDex.Model.Enums;
 using AlvoDex.Model.Results;
 using AlvoDex.Settings;
 using System.Data;
@@ -207,7 +208,7 @@ namespace AlvoDex.Integration.DorlevelIntegration.Concrete
 
                         #region Kasa
                         // Cash register posting for ErpSyncType 1.
-                        if (item.ErpSyncType == 1)
+                        if (item.ErpSyncType == ErpSyncTypes.cash)
                         {
                             cashRegister = kernel.yeniKasa(company);
                             // Fisno keeps the first 15 characters of Ordercode, while the quick
@@ -249,7 +250,7 @@ namespace AlvoDex.Integration.DorlevelIntegration.Concrete
                         }
                         #endregion
                         #region Hızlı tahsilat
-                        else if (item.ErpSyncType == 4)
+                        else if (item.ErpSyncType == ErpSyncTypes.fastPayment)
                         {
                             // Quick collection for ErpSyncType 4: a header, one collection line
                             // from tahsilatYeni, then kayitYeni saves it.
