@@ -10,6 +10,7 @@ using AlvoDex.Integration.DorlevelIntegration.Concrete;
 using AlvoDex.LogoApp.Models;
 using AlvoDex.Model;
 using AlvoDex.Model.ClientModels;
+using AlvoDex.Model.Enums;
 using AlvoDex.Model.Results;
 using AlvoDex.Settings;
 using NetOpenX50;
@@ -33,7 +34,7 @@ namespace AlvoDex.Integration
 
                 switch (request.requestDetailType)
                 {
-                    case 1:
+                    case IntegrationRequestTypes.creditCard:
                         {
 
                             // The request body must be a JSON array of CreditCardPostModel.
