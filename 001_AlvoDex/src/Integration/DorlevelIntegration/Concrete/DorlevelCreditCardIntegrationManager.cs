@@ -301,7 +301,7 @@ namespace AlvoDex.Integration.DorlevelIntegration.Concrete
                                 double installmentAmount = (double)lastAmount / installment;
                                 // exchangeAmount is 0 unless exchange is on, and the currency
                                 // share is written only in that case.
-                                double exchangeInstallmentAmount = (double)exchangeAmount / installment;
+                                double exchangeInstallmentAmount = exchangeAmount / installment;
 
                                 int valorday = item.Valordate.GetValueOrDefault(1);
                                 for (int i = 0; i < installment; i++)
@@ -312,7 +312,7 @@ namespace AlvoDex.Integration.DorlevelIntegration.Concrete
                                     if (dekontLine != null && Marshal.IsComObject(dekontLine)) { Marshal.ReleaseComObject(dekontLine); }
                                     dekontLine = dekomas.KalemEkle(TDekontTip.dekCari);
                                     dekontLine.Dekont_No = documentId;
-                                    dekontLine.Tutar = (double)installmentAmount;
+                                    dekontLine.Tutar = installmentAmount;
                                     dekontLine.DovTL = "T";
                                     if (item.Isexchangeon == true)
                                     {
