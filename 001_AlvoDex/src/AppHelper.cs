@@ -109,10 +109,9 @@ namespace AlvoDex
         {
             try
             {
-                var response = _host.GetConfig(
+                return _host.GetConfig(
                     new WidgetConfigReq() { type = ConfigTypes.userRights.ToString(), progid = _progId }
                         .Serialize());
-                return response;
             }
             catch
             {
@@ -125,10 +124,9 @@ namespace AlvoDex
         {
             try
             {
-                var response = _host.GetConfig(
+                return _host.GetConfig(
                     new WidgetConfigReq() { type = ConfigTypes.appCounter.ToString(), progid = _progId }
                         .Serialize());
-                return response;
             }
             catch
             {
@@ -141,10 +139,9 @@ namespace AlvoDex
         {
             try
             {
-                var response = _host.GetConfig(
+                return _host.GetConfig(
                     new WidgetConfigReq() { type = ConfigTypes.appActiveUserCount.ToString(), progid = _progId }
                         .Serialize());
-                return response;
             }
             catch
             {
@@ -161,10 +158,9 @@ namespace AlvoDex
         {
             try
             {
-                var response = AppInit._Host.GetConfig(
+                return AppInit._Host.GetConfig(
                     new WidgetConfigReq() { type = configType.ToString()}
                         .Serialize());
-                return response;
             }
             catch
             {
