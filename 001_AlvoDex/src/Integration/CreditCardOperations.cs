@@ -56,8 +56,7 @@ namespace AlvoDex.Integration
             }
             else
             {
-                string ResMess = response.ErrorMessage ?? ((int)response.StatusCode + " " + response.Content);
-                return new ErrorResult(ResMess);
+                return new ErrorResult(response.ErrorMessage ?? ((int)response.StatusCode + " " + response.Content));
             }
 
         }

@@ -198,8 +198,7 @@ namespace AlvoDex.Business.Concrete
             string separated = string.Join(",", words);
             // Stripping runs after quoting, so spaces, tabs, ';' and '&' are removed from inside
             // values as well: "New York" becomes 'NewYork'.
-            string tempFilters = Regex.Replace(separated, @"\t|\n|\r", "").Replace(";", "").Replace("&", "").Replace(" ", "");
-            return tempFilters;
+            return Regex.Replace(separated, @"\t|\n|\r", "").Replace(";", "").Replace("&", "").Replace(" ", "");
         }
 
         /// <summary>

@@ -75,9 +75,7 @@ namespace AlvoDex.LogoApp.Common
         public static string LoadImage(Icon icon)
         {
             var imageBytes = IconToBytes(icon);
-            var retVal = ImageToBase64(imageBytes);
-
-            return retVal;
+            return ImageToBase64(imageBytes);
         }
 
         public static string ImageToBase64(byte[] imageBytes)

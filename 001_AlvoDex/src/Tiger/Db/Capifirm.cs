@@ -78,8 +78,7 @@ WHERE L_CAPIPERIOD.NR = @periodNr AND L_CAPIFIRM.NR = @firmNr";
                                 road = road.Length > 0 ? road + " sokak" : "";
                                 street = street.Length > 0 ? street + " cadde" : "";
                                 doorNr = doorNr.Length > 0 ? "No:" + doorNr : "";
-                                var adress = $"{road} {street} {doorNr} {zipCode}";
-                                capiFirm.Address = adress;
+                                capiFirm.Address = $"{road} {street} {doorNr} {zipCode}";
 
                                 capiFirm.TaxNumber = capiFirm.FirmType == 0 ? (string)reader["EMPLOYERIDTCNO"] : (string)reader["TAXNR"];
                             }

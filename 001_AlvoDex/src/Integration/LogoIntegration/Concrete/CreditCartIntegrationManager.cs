@@ -408,8 +408,7 @@ namespace AlvoDex.Integration.LogoIntegration.Concrete
 
                 var query_result = sqlOperationService.ExecuteQuery(query, parameters);
                 // Only the first row is used. A null MUHCODE from the outer join becomes "".
-                string mUHCode = query_result.Rows.Count > 0 ? query_result.Rows[0]["MUHCODE"].ToNullableString() : string.Empty;
-                return mUHCode;
+                return query_result.Rows.Count > 0 ? query_result.Rows[0]["MUHCODE"].ToNullableString() : string.Empty;
             }
             catch (Exception ex)
             {
@@ -439,8 +438,7 @@ namespace AlvoDex.Integration.LogoIntegration.Concrete
                                WHERE (CRDACREF.TRCODE = 5)) AS EMUH ON CLCARD.LOGICALREF = EMUH.CARDREF where CODE=@code";
 
             var query_result = sqlOperationService.ExecuteQuery(query, parameters);
-            string mUHCode = query_result.Rows.Count > 0 ? query_result.Rows[0]["MUHCODE"].ToNullableString() : string.Empty;
-            return mUHCode;
+            return query_result.Rows.Count > 0 ? query_result.Rows[0]["MUHCODE"].ToNullableString() : string.Empty;
         }
 
     }
