@@ -17,8 +17,7 @@ namespace AlvoDex.Helper
             {
                 return 0f;
             }
-            string strapptonum = strnumber.Replace(',', decSeparatorChar).Replace('.', decSeparatorChar);
-            return float.Parse(strapptonum);
+            return float.Parse(strnumber.Replace(',', decSeparatorChar).Replace('.', decSeparatorChar));
         }
     }
 }
