@@ -93,19 +93,19 @@ namespace MelvoVio
                             //---------- END PYTHON CONNECTION ----------
                             scope.Exec("pd.set_option('display.float_format', lambda x: '%.0f' % x)");//float değerlerin küsüratlarını gideriyor.
 
-                            string vFieldBelgeVadeGun = "", vFieldTamOdemeVadeGun = "";
+                            string vFieldTamOdemeVadeGun = "", vFieldBelgeVadeGun = "";
                             if (db.DbProvider == BriraRia.DorlevelDBProvider.MsSql)
                             {
                                 // Days from the invoice date to its latest matched payment date,
                                 // or 0 when nothing is matched. Example: invoice on 1 March, last
                                 // payment on 31 March gives 30.
-                                vFieldBelgeVadeGun = db.DbNullKey() + "(DATEDIFF(D,CH_B.TARIH,MAX(CH_A.TARIH)),0)";
-                                vFieldTamOdemeVadeGun = "DATEDIFF(d, CH_B.TARIH, CH_B.VADE_TARIHI)";
+                                vFieldTamOdemeVadeGun = db.DbNullKey() + "(DATEDIFF(D,CH_B.TARIH,MAX(CH_A.TARIH)),0)";
+                                vFieldBelgeVadeGun = "DATEDIFF(d, CH_B.TARIH, CH_B.VADE_TARIHI)";
                             }
                             else
                             {
-                                vFieldBelgeVadeGun = db.DbNullKey() + "((TRUNC(MAX(CH_A.TARIH)) - TRUNC(CH_B.TARIH)),0)";
-                                vFieldTamOdemeVadeGun = "(TRUNC(CH_B.VADE_TARIHI) - TRUNC(CH_B.TARIH))";
+                                vFieldTamOdemeVadeGun = db.DbNullKey() + "((TRUNC(MAX(CH_A.TARIH)) - TRUNC(CH_B.TARIH)),0)";
+                                vFieldBelgeVadeGun = "(TRUNC(CH_B.VADE_TARIHI) - TRUNC(CH_B.TARIH))";
                             }
 
                             // The columns are categorised later by position, so CARI_KOD,
@@ -113,7 +113,7 @@ namespace MelvoVio
                             // columns and stay in this order. TAM_ODEME_VADEGUN is 0 unless the
                             // balance is fully closed. BELGE_VADEGUN is the days from the invoice to its due date,
                             // as the input's fBelgeVadeGun.
-                            string vSQL = "SELECT CH_B.CARI_KOD,CH_B.INC_KEY_NUMBER,CH_B.BORC, " + db.DbNullKey() + "(CH_B.PLASIYER_KODU,'BOS') PLASIYER_KODU, " + db.DbNullKey() + "(CH_B.PROJE_KODU,'BOS') PROJE_KODU, CH_B.DOVIZ_TURU, CH_B.HAREKET_TURU, " + vFieldTamOdemeVadeGun + " BELGE_VADEGUN,CH_B.BORC-CH_B.KAPATILMIS_TUTAR BAKIYE,(CASE WHEN CH_B.BORC-CH_B.KAPATILMIS_TUTAR=0 THEN " + vFieldBelgeVadeGun + " ELSE 0 END) TAM_ODEME_VADEGUN "; //--non cleared invoices are not used to train model
+                            string vSQL = "SELECT CH_B.CARI_KOD,CH_B.INC_KEY_NUMBER,CH_B.BORC, " + db.DbNullKey() + "(CH_B.PLASIYER_KODU,'BOS') PLASIYER_KODU, " + db.DbNullKey() + "(CH_B.PROJE_KODU,'BOS') PROJE_KODU, CH_B.DOVIZ_TURU, CH_B.HAREKET_TURU, " + vFieldBelgeVadeGun + " BELGE_VADEGUN,CH_B.BORC-CH_B.KAPATILMIS_TUTAR BAKIYE,(CASE WHEN CH_B.BORC-CH_B.KAPATILMIS_TUTAR=0 THEN " + vFieldTamOdemeVadeGun + " ELSE 0 END) TAM_ODEME_VADEGUN "; //--non cleared invoices are not used to train model
                             vSQL += " FROM TBLCAHAR CH_B ";
                             vSQL += " LEFT OUTER JOIN TBLOZELHESAP OZ ON OZ.BORCNO=CH_B.INC_KEY_NUMBER";
                             vSQL += " LEFT OUTER JOIN TBLCAHAR CH_A ON OZ.ALACAKNO=CH_A.INC_KEY_NUMBER";
@@ -136,7 +136,7 @@ namespace MelvoVio
                             }
                             // Every non-aggregated select expression must appear here because of
                             // MAX(CH_A.TARIH).
-                            vSQL += " GROUP BY CH_B.CARI_KOD,CH_B.INC_KEY_NUMBER,CH_B.TARIH,CH_B.BORC, " + db.DbNullKey() + "(CH_B.PLASIYER_KODU,'BOS'), " + db.DbNullKey() + "(CH_B.PROJE_KODU,'BOS'), CH_B.DOVIZ_TURU, CH_B.HAREKET_TURU," + vFieldTamOdemeVadeGun + ",CH_B.BORC-CH_B.KAPATILMIS_TUTAR ";
+                            vSQL += " GROUP BY CH_B.CARI_KOD,CH_B.INC_KEY_NUMBER,CH_B.TARIH,CH_B.BORC, " + db.DbNullKey() + "(CH_B.PLASIYER_KODU,'BOS'), " + db.DbNullKey() + "(CH_B.PROJE_KODU,'BOS'), CH_B.DOVIZ_TURU, CH_B.HAREKET_TURU," + vFieldBelgeVadeGun + ",CH_B.BORC-CH_B.KAPATILMIS_TUTAR ";
                             vSQL += " ORDER BY CH_B.INC_KEY_NUMBER";
 
                             // The SQL is placed inside a double-quoted Python string, so it may
