@@ -66,7 +66,6 @@ namespace MelvoVio
               try
               {
 
-                string sqlAlchemyConnectStr = "engine = create_engine(" + db.GetPythonConnectionString(DorlevelDetails.ConnectionString).Replace("DATABASE=DORLEVEL", "DATABASE=" + cx.DbName).Replace("DATABASE=master", "DATABASE=" + cx.DbName ) + ")";
                 scope.Exec("engine = create_engine(" + db.GetPythonConnectionString(DorlevelDetails.ConnectionString).Replace("DATABASE=DORLEVEL", "DATABASE=" + cx.DbName).Replace("DATABASE=master", "DATABASE=" + cx.DbName) + ")");
               }
               catch (Exception e)
