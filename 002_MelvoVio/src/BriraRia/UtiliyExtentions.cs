@@ -20,9 +20,9 @@ namespace BriraRia
         /// <summary>
         /// DBNull counts as unassigned, like null.
         /// </summary>
-        public static bool isAssigned(this object tmp)
+        public static bool isAssigned(this object value)
         {
-            return tmp != null && !(tmp is DBNull);
+            return value != null && !(value is DBNull);
         }
     }
 
