@@ -231,97 +231,97 @@ namespace MelvoVio
 
                                     if (fiscekno == loLastFiscekno)
                                     {
-                                        string rhstemp = antecedentlhs;
+                                        string lhstemp = antecedentlhs;
 
-                                        rhstemp = rhstemp.Replace(@"frozenset({", "").Replace(@"})", "").Replace(@"'", "");
+                                        lhstemp = lhstemp.Replace(@"frozenset({", "").Replace(@"})", "").Replace(@"'", "");
 
-                                        if (rhstemp.IndexOf(@"**__**") > 0)
+                                        if (lhstemp.IndexOf(@"**__**") > 0)
                                         {
-                                            string loYapKodRHS = rhstemp.Substring(0, rhstemp.IndexOf(@"**__**"));
-                                            string loYapkodRHS = rhstemp.Replace(loYapKodRHS + @"**__**", "");
+                                            string loKod = lhstemp.Substring(0, lhstemp.IndexOf(@"**__**"));
+                                            string loYapKod = lhstemp.Replace(loKod + @"**__**", "");
 
                                             if (loLHSVal.Length > 0)
                                             {
-                                                if (!loLHSVal.Contains(loYapKodRHS + " (" + loYapkodRHS + "), "))
+                                                if (!loLHSVal.Contains(loKod + " (" + loYapKod + "), "))
                                                 {
-                                                    loLHSVal = loLHSVal + loYapKodRHS + " (" + loYapkodRHS + "), ";
+                                                    loLHSVal = loLHSVal + loKod + " (" + loYapKod + "), ";
                                                 }
                                             }
                                             else
                                             {
-                                                loLHSVal = loYapKodRHS + " (" + loYapkodRHS + "), ";
+                                                loLHSVal = loKod + " (" + loYapKod + "), ";
                                             }
                                         }
                                         else
                                         {
-                                            string loYapKodRHS = rhstemp;
+                                            string loKod = lhstemp;
 
                                             if (loLHSVal.Length > 0)
                                             {
-                                                if (!loLHSVal.Contains(loYapKodRHS + ", "))
+                                                if (!loLHSVal.Contains(loKod + ", "))
                                                 {
-                                                    loLHSVal = loLHSVal + loYapKodRHS + ", ";
+                                                    loLHSVal = loLHSVal + loKod + ", ";
                                                 }
                                             }
                                             else
                                             {
-                                                loLHSVal = loYapKodRHS + ", ";
+                                                loLHSVal = loKod + ", ";
                                             }
                                         }
                                     }
                                     else
                                     {
                                         loLHSVal = string.Empty;
-                                        string rhstemp = antecedentlhs;
+                                        string lhstemp = antecedentlhs;
 
-                                        rhstemp = rhstemp.Replace(@"frozenset({", "").Replace(@"})", "").Replace(@"'", "");
+                                        lhstemp = lhstemp.Replace(@"frozenset({", "").Replace(@"})", "").Replace(@"'", "");
 
-                                        if (rhstemp.IndexOf(@"**__**") > 0)
+                                        if (lhstemp.IndexOf(@"**__**") > 0)
                                         {
-                                            string loYapKodRHS = rhstemp.Substring(0, rhstemp.IndexOf(@"**__**"));
-                                            string loYapkodRHS = rhstemp.Replace(loYapKodRHS + @"**__**", "");
+                                            string loKod = lhstemp.Substring(0, lhstemp.IndexOf(@"**__**"));
+                                            string loYapKod = lhstemp.Replace(loKod + @"**__**", "");
 
                                             if (loLHSVal.Length > 0)
                                             {
-                                                if (!loLHSVal.Contains(loYapKodRHS + " (" + loYapkodRHS + "), "))
+                                                if (!loLHSVal.Contains(loKod + " (" + loYapKod + "), "))
                                                 {
-                                                    loLHSVal = loLHSVal + loYapKodRHS + " (" + loYapkodRHS + "), ";
+                                                    loLHSVal = loLHSVal + loKod + " (" + loYapKod + "), ";
                                                 }
                                             }
                                             else
                                             {
-                                                loLHSVal = loYapKodRHS + " (" + loYapkodRHS + "), ";
+                                                loLHSVal = loKod + " (" + loYapKod + "), ";
                                             }
                                         }
                                         else
                                         {
-                                            string loYapKodRHS = rhstemp;
+                                            string loKod = lhstemp;
 
                                             if (loLHSVal.Length > 0)
                                             {
-                                                if (!loLHSVal.Contains(loYapKodRHS + ", "))
+                                                if (!loLHSVal.Contains(loKod + ", "))
                                                 {
-                                                    loLHSVal = loLHSVal + loYapKodRHS + ", ";
+                                                    loLHSVal = loLHSVal + loKod + ", ";
                                                 }
                                             }
                                             else
                                             {
-                                                loLHSVal = loYapKodRHS + ", ";
+                                                loLHSVal = loKod + ", ";
                                             }
                                         }
                                     }
 
-                                    string Loconsequenttemp = antecedent;
+                                    string antecedenttemp = antecedent;
 
-                                    if (!Loconsequenttemp.Contains(@"**__**"))
+                                    if (!antecedenttemp.Contains(@"**__**"))
                                     {
                                         LHStemp = antecedent;
                                         LHSYapkod = String.Empty;
                                     }
                                     else
                                     {
-                                        LHStemp = Loconsequenttemp.Substring(0, Loconsequenttemp.IndexOf(@"**__**"));
-                                        LHSYapkod = Loconsequenttemp.Replace(LHStemp + @"**__**", "");
+                                        LHStemp = antecedenttemp.Substring(0, antecedenttemp.IndexOf(@"**__**"));
+                                        LHSYapkod = antecedenttemp.Replace(LHStemp + @"**__**", "");
                                     }
 
                                     string RHStemp = String.Empty;
@@ -338,35 +338,35 @@ namespace MelvoVio
 
                                             if (consequentrhs.IndexOf(@"**__**") > 0)
                                             {
-                                                string loYapKodRHS = consequentrhs.Substring(0, consequentrhs.IndexOf(@"**__**"));
-                                                string loYapkodRHS = consequentrhs.Replace(loYapKodRHS + @"**__**", "");
+                                                string loKod = consequentrhs.Substring(0, consequentrhs.IndexOf(@"**__**"));
+                                                string loYapKod = consequentrhs.Replace(loKod + @"**__**", "");
 
                                                 if (loRHSVal.Length > 0)
                                                 {
-                                                    if (!loRHSVal.Contains(loYapKodRHS + " (" + loYapkodRHS + "), "))
+                                                    if (!loRHSVal.Contains(loKod + " (" + loYapKod + "), "))
                                                     {
-                                                        loRHSVal = loRHSVal + loYapKodRHS + " (" + loYapkodRHS + "), ";
+                                                        loRHSVal = loRHSVal + loKod + " (" + loYapKod + "), ";
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    loRHSVal = loYapKodRHS + " (" + loYapkodRHS + "), ";
+                                                    loRHSVal = loKod + " (" + loYapKod + "), ";
                                                 }
                                             }
                                             else
                                             {
-                                                string loYapKodRHS = consequentrhs;
+                                                string loKod = consequentrhs;
 
                                                 if (loRHSVal.Length > 0)
                                                 {
-                                                    if (!loRHSVal.Contains(loYapKodRHS + ", "))
+                                                    if (!loRHSVal.Contains(loKod + ", "))
                                                     {
-                                                        loRHSVal = loRHSVal + loYapKodRHS + ", ";
+                                                        loRHSVal = loRHSVal + loKod + ", ";
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    loRHSVal = loYapKodRHS + ", ";
+                                                    loRHSVal = loKod + ", ";
                                                 }
                                             }
                                         }
@@ -379,35 +379,35 @@ namespace MelvoVio
 
                                             if (consequentrhs.IndexOf(@"**__**") > 0)
                                             {
-                                                string loYapKodRHS = consequentrhs.Substring(0, consequentrhs.IndexOf(@"**__**"));
-                                                string loYapkodRHS = consequentrhs.Replace(loYapKodRHS + @"**__**", "");
+                                                string loKod = consequentrhs.Substring(0, consequentrhs.IndexOf(@"**__**"));
+                                                string loYapKod = consequentrhs.Replace(loKod + @"**__**", "");
 
                                                 if (loRHSVal.Length > 0)
                                                 {
-                                                    if (!loRHSVal.Contains(loYapKodRHS + " (" + loYapkodRHS + "), "))
+                                                    if (!loRHSVal.Contains(loKod + " (" + loYapKod + "), "))
                                                     {
-                                                        loRHSVal = loRHSVal + loYapKodRHS + " (" + loYapkodRHS + "), ";
+                                                        loRHSVal = loRHSVal + loKod + " (" + loYapKod + "), ";
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    loRHSVal = loYapKodRHS + " (" + loYapkodRHS + "), ";
+                                                    loRHSVal = loKod + " (" + loYapKod + "), ";
                                                 }
                                             }
                                             else
                                             {
-                                                string loYapKodRHS = consequentrhs;
+                                                string loKod = consequentrhs;
 
                                                 if (loRHSVal.Length > 0)
                                                 {
-                                                    if (!loRHSVal.Contains(loYapKodRHS + ", "))
+                                                    if (!loRHSVal.Contains(loKod + ", "))
                                                     {
-                                                        loRHSVal = loRHSVal + loYapKodRHS + ", ";
+                                                        loRHSVal = loRHSVal + loKod + ", ";
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    loRHSVal = loYapKodRHS + ", ";
+                                                    loRHSVal = loKod + ", ";
                                                 }
                                             }
                                         }
