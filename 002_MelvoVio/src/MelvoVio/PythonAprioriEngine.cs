@@ -429,7 +429,7 @@ namespace MelvoVio
 
                                         if (loAprioriInput.fKisit.Count > 0)
                                         {
-                                            if (((loAprioriInput.fKisit.Contains(LHStemp.ToString()) && ((loAprioriInput.fKisitYonu == 0) || (loAprioriInput.fKisitYonu == 2))) || (loAprioriInput.fKisit.Contains(RHStemp.ToString()) && ((loAprioriInput.fKisitYonu == 1) || (loAprioriInput.fKisitYonu == 2)))))
+                                            if (((loAprioriInput.fKisit.Contains(LHStemp) && ((loAprioriInput.fKisitYonu == 0) || (loAprioriInput.fKisitYonu == 2))) || (loAprioriInput.fKisit.Contains(RHStemp) && ((loAprioriInput.fKisitYonu == 1) || (loAprioriInput.fKisitYonu == 2)))))
                                             {
                                                 ilkDegKnt = true;
                                             }
@@ -443,8 +443,8 @@ namespace MelvoVio
 
                                         loQuery += Environment.NewLine;
                                         loQuery += @"INSERT INTO TBLAPRIORIRESULT(ISLETME_KODU,SUBE_KODU,ILISKI_NO,LHS,LHS_YAPKOD,RHS,RHS_YAPKOD,SUPPORT,CONFIDENCE,LIFT,LEVERAGE,ANALIZ_TIPI,KURAL_DETAY,KAYITYAPANKUL,KAYITTARIHI)";
-                                        loQuery += @" VALUES(" + cx.IsletmeKodu.ToString() + "," + cx.BranchId.ToString() + ",'" + fiscekno.ToString() + "','" + LHStemp.ToString().Replace("'", "''") + @"','" + LHSYapkod.ToString().Replace("'", "''") + @"','" + RHStemp.ToString().Replace("'", "''") +
-                                            @"','" + RHSYapkod.ToString().Replace("'", "''") + @"'," + support + @"," + confidence + "," + lift + "," + leverage + "," + loAprioriInput.fAnalizYontemi + ",'" + fKuralDetay.Replace("'", "''") + "','" + cx.UserName?.Replace("'", "''") + "',GETDATE()) ;";
+                                        loQuery += @" VALUES(" + cx.IsletmeKodu.ToString() + "," + cx.BranchId.ToString() + ",'" + fiscekno.ToString() + "','" + LHStemp.Replace("'", "''") + @"','" + LHSYapkod.Replace("'", "''") + @"','" + RHStemp.Replace("'", "''") +
+                                            @"','" + RHSYapkod.Replace("'", "''") + @"'," + support + @"," + confidence + "," + lift + "," + leverage + "," + loAprioriInput.fAnalizYontemi + ",'" + fKuralDetay.Replace("'", "''") + "','" + cx.UserName?.Replace("'", "''") + "',GETDATE()) ;";
                                         
                                         loTransList.Add(loQuery);
 
