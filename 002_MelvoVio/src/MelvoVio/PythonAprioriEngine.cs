@@ -456,14 +456,14 @@ namespace MelvoVio
                                 {
                                     foreach (string sqlLine in loTransList)
                                     {
-                                        fCalistirilacakQuery += @sqlLine;
+                                        fCalistirilacakQuery += sqlLine;
                                     }
                                 }
                             }
 
                             fCalistirilacakQuery += Environment.NewLine;
                             fCalistirilacakQuery += @"END;" + (db.DbProvider == DorlevelDBProvider.MsSql ? " COMMIT TRAN;" : "");
-                            db.QueryExecute(@fCalistirilacakQuery, System.Data.CommandType.Text);
+                            db.QueryExecute(fCalistirilacakQuery, System.Data.CommandType.Text);
                         }
                         else
                         {
