@@ -168,15 +168,15 @@ namespace MelvoVio
                             scope.Exec("te_ary = te.fit(sondf).transform(sondf)");
                             scope.Exec("df1 = pd.DataFrame(te_ary, columns = te.columns_)");
 
-                            double ldGuvenOranD;
+                            double ldOranD;
 
-                            string ldGuvenOran;
+                            string ldOran;
 
-                            ldGuvenOranD = loAprioriInput.fDestekOran / 100d;
+                            ldOranD = loAprioriInput.fDestekOran / 100d;
 
-                            ldGuvenOran = ldGuvenOranD.ToString(CultureInfo.InvariantCulture);
+                            ldOran = ldOranD.ToString(CultureInfo.InvariantCulture);
 
-                            scope.Exec(@"frequent_itemsets = apriori(df1, min_support =" + ldGuvenOran + ", use_colnames = True)");
+                            scope.Exec(@"frequent_itemsets = apriori(df1, min_support =" + ldOran + ", use_colnames = True)");
 
                             dynamic freqItems = scope.Eval("frequent_itemsets");
 
@@ -189,13 +189,13 @@ namespace MelvoVio
                                 throw new Exception();
                             }
 
-                            ldGuvenOranD = loAprioriInput.fGuvenOran / 100d;
+                            ldOranD = loAprioriInput.fGuvenOran / 100d;
 
-                            ldGuvenOran = ldGuvenOranD.ToString(CultureInfo.InvariantCulture);
+                            ldOran = ldOranD.ToString(CultureInfo.InvariantCulture);
 
                             string fKuralDetay = string.Empty;
 
-                            scope.Exec(@"rules1 = association_rules(frequent_itemsets, metric= 'confidence', min_threshold= " + ldGuvenOran + ")");
+                            scope.Exec(@"rules1 = association_rules(frequent_itemsets, metric= 'confidence', min_threshold= " + ldOran + ")");
 
                             dynamic rules1 = scope.Eval("rules1");
 
