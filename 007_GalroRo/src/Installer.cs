@@ -23,7 +23,7 @@ namespace GalroRo
     {
       base.Install(stateSaver);
 
-      string TargetDir = this.Context.Parameters["DP_TargetDir"].ToString().TrimEnd('\\');
+      string TargetDir = this.Context.Parameters["DP_TargetDir"].TrimEnd('\\');
 
       string PythonZip = Path.Combine(TargetDir, "Python64.zip");
       string PythonDir = Path.Combine(TargetDir, "Python64");
