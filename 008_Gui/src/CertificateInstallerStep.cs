@@ -107,7 +107,7 @@ namespace Gui {
         }
 
         private void CertificateInstallerStep_MoveNext(object sender, SharpSetup.Base.ChangeStepEventArgs e) {
-            var useSeal = Convert.ToBoolean(SharpSetup.Base.Globals.GetVariable<bool>("SealUsage"));
+            var useSeal = SharpSetup.Base.Globals.GetVariable<bool>("SealUsage");
 
             if (MsiConnection.Instance.Features["EFatura"].State == FeatureState.NotSelected || !useSeal) {
                 return;
@@ -288,7 +288,7 @@ namespace Gui {
                 }
             }
 
-            var res = (_registryInfo == null || _registryInfo.EFaturaRegistryInfos == null ? new List<NEFaturaRegistryInfo>() : (List<NEFaturaRegistryInfo>)_registryInfo.EFaturaRegistryInfos).Where(t => t.SlotId == slot.SlotId && t.LibraryPath.Equals(provider.Path, StringComparison.InvariantCultureIgnoreCase)).DefaultIfEmpty(new NEFaturaRegistryInfo()).First();
+            var res = (_registryInfo == null || _registryInfo.EFaturaRegistryInfos == null ? new List<NEFaturaRegistryInfo>() : _registryInfo.EFaturaRegistryInfos).Where(t => t.SlotId == slot.SlotId && t.LibraryPath.Equals(provider.Path, StringComparison.InvariantCultureIgnoreCase)).DefaultIfEmpty(new NEFaturaRegistryInfo()).First();
             if (!string.IsNullOrEmpty(res.Password)) txtPassword.Text = res.Password;
 
             if (string.IsNullOrEmpty(txtPassword.Text)) return;
