@@ -134,7 +134,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
                         DetailBranches detailBranches = JsonConvert.DeserializeObject<DetailBranches>(obj.S_YEDEK1);
                         if (detailBranches.DetailSettings != null)
                         {
-                            Func<DetailBranchDisplay, bool> predicate = (a) => ((int)branch) == (int?)a.SendBranch;
+                            Func<DetailBranchDisplay, bool> predicate = (a) => branch == (int?)a.SendBranch;
                             foreach (DetailBranchDisplay detailBranch in detailBranches.DetailSettings)
                             {
                                 if (predicate(detailBranch))
