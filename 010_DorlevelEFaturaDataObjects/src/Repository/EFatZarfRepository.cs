@@ -127,11 +127,11 @@ namespace Dorlevel.EFatura.DataObjects.Repository
                     var command = connection.CreateCommand();
                     command.CommandText = SqlStrings.GetEnvelopeXml;
 
-                    var branchParam = command.CreateParameter();
-                    branchParam.ParameterName = "INCKEYNO";
-                    branchParam.DbType = System.Data.DbType.Int32;
-                    branchParam.Value = inckeyno;
-                    command.Parameters.Add(branchParam);
+                    var incKeyNoParam = command.CreateParameter();
+                    incKeyNoParam.ParameterName = "INCKEYNO";
+                    incKeyNoParam.DbType = System.Data.DbType.Int32;
+                    incKeyNoParam.Value = inckeyno;
+                    command.Parameters.Add(incKeyNoParam);
 
                     FixCommand(command);
 
@@ -176,11 +176,11 @@ namespace Dorlevel.EFatura.DataObjects.Repository
                     var command = connection.CreateCommand();
                     command.CommandText = SqlStrings.GetEnvelopeXmlByZarfId;
 
-                    var branchParam = command.CreateParameter();
-                    branchParam.ParameterName = "ZARFID";
-                    branchParam.DbType = System.Data.DbType.String;
-                    branchParam.Value = zarfId;
-                    command.Parameters.Add(branchParam);
+                    var zarfIdParam = command.CreateParameter();
+                    zarfIdParam.ParameterName = "ZARFID";
+                    zarfIdParam.DbType = System.Data.DbType.String;
+                    zarfIdParam.Value = zarfId;
+                    command.Parameters.Add(zarfIdParam);
 
                     FixCommand(command);
 
@@ -224,11 +224,11 @@ namespace Dorlevel.EFatura.DataObjects.Repository
                     var command = connection.CreateCommand();
                     command.CommandText = SqlStrings.UpdateZarfAsDownloaded;
 
-                    var branchParam = command.CreateParameter();
-                    branchParam.ParameterName = "INCKEYNO";
-                    branchParam.DbType = System.Data.DbType.String;
-                    branchParam.Value = inckeyno;
-                    command.Parameters.Add(branchParam);
+                    var incKeyNoParam = command.CreateParameter();
+                    incKeyNoParam.ParameterName = "INCKEYNO";
+                    incKeyNoParam.DbType = System.Data.DbType.String;
+                    incKeyNoParam.Value = inckeyno;
+                    command.Parameters.Add(incKeyNoParam);
 
                     FixCommand(command);
 
@@ -685,11 +685,11 @@ namespace Dorlevel.EFatura.DataObjects.Repository
                     var command = connection.CreateCommand();
                     command.CommandText = SqlStrings.GetEnvelopeInsertDateByUuid;
 
-                    var branchParam = command.CreateParameter();
-                    branchParam.ParameterName = "UUID";
-                    branchParam.DbType = System.Data.DbType.String;
-                    branchParam.Value = refZarfId;
-                    command.Parameters.Add(branchParam);
+                    var uuidParam = command.CreateParameter();
+                    uuidParam.ParameterName = "UUID";
+                    uuidParam.DbType = System.Data.DbType.String;
+                    uuidParam.Value = refZarfId;
+                    command.Parameters.Add(uuidParam);
                     
                     var tipParam = command.CreateParameter();
                     tipParam.ParameterName = "TIP";
