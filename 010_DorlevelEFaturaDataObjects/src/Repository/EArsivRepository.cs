@@ -372,14 +372,14 @@ namespace Dorlevel.EFatura.DataObjects.Repository
             var schematronFile = "";
             var version = FileVersionInfo.GetVersionInfo(assembly.Location).FileVersion;
             var currentAssemblyDirectoryName = Path.GetDirectoryName(new Uri(assembly.CodeBase).LocalPath);
-            var efaturaConsoleDirectoryName = Path.Combine(Debugger.IsAttached ? Path.Combine(Directory.GetParent(currentAssemblyDirectoryName).ToString(), "EFaturaConsole") : Path.Combine(Directory.GetParent(currentAssemblyDirectoryName).ToString(), "Temelset"), "EFaturaConsole.exe");
-            if (!File.Exists(efaturaConsoleDirectoryName))
-                efaturaConsoleDirectoryName = Path.Combine(currentAssemblyDirectoryName, "EFaturaConsole.exe");
+            var efaturaConsolePath = Path.Combine(Debugger.IsAttached ? Path.Combine(Directory.GetParent(currentAssemblyDirectoryName).ToString(), "EFaturaConsole") : Path.Combine(Directory.GetParent(currentAssemblyDirectoryName).ToString(), "Temelset"), "EFaturaConsole.exe");
+            if (!File.Exists(efaturaConsolePath))
+                efaturaConsolePath = Path.Combine(currentAssemblyDirectoryName, "EFaturaConsole.exe");
 
-            if (!File.Exists(efaturaConsoleDirectoryName))
+            if (!File.Exists(efaturaConsolePath))
                 throw new Exception("EFaturaConsole.exe bulunamadi");
 
-            var versionEfaturaConsole = FileVersionInfo.GetVersionInfo(efaturaConsoleDirectoryName).FileVersion;
+            var versionEfaturaConsole = FileVersionInfo.GetVersionInfo(efaturaConsolePath).FileVersion;
 
             if (!version.Equals(versionEfaturaConsole))
                 throw new Exception("EFaturaConsole.exe ve EFatura.dll versiyonlari uyusmamaktadir. Lutfen setten guncelleyiniz");
@@ -451,7 +451,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
 
             var usernameSecure = domainUser;
             var passwordSecure = decPass2;
-            ProcessStartInfo startInfo = new ProcessStartInfo(efaturaConsoleDirectoryName, args)
+            ProcessStartInfo startInfo = new ProcessStartInfo(efaturaConsolePath, args)
             {
                 ErrorDialog = false,
                 UseShellExecute = false,
