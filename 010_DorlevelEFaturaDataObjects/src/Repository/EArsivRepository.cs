@@ -402,8 +402,8 @@ namespace Dorlevel.EFatura.DataObjects.Repository
             var decPass = EncryptionHelper.DecryptClear(pass);
             domainUser = domainUser.Remove(0, domainUser.IndexOf("\\") + 1);
 
-            var decPass2 = new SecureString();
-            Array.ForEach(decPass.ToArray(), decPass2.AppendChar);
+            var passwordSecure = new SecureString();
+            Array.ForEach(decPass.ToArray(), passwordSecure.AppendChar);
 
             try
             {
@@ -449,8 +449,6 @@ namespace Dorlevel.EFatura.DataObjects.Repository
             }
             var args = $@"Validate ""{inputFile}"" ""{schematronFile}""";
 
-            var usernameSecure = domainUser;
-            var passwordSecure = decPass2;
             ProcessStartInfo startInfo = new ProcessStartInfo(efaturaConsolePath, args)
             {
                 ErrorDialog = false,
@@ -459,7 +457,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,
                 CreateNoWindow = true,
-                UserName = usernameSecure,
+                UserName = domainUser,
                 Password = passwordSecure,
                 Domain = Environment.UserDomainName
             };
