@@ -99,22 +99,22 @@ namespace Dorlevel.EFatura.DataObjects.Repository
 
         private void AddToNewLine(StreamWriter pFileWriter, StringBuilder sb, FatIrsUser user)
         {
-            var speater = "-|@@|-";
+            var separator = "-|@@|-";
             sb.Clear();
             sb.Append(user.Identifier);
-            sb.Append(speater);
+            sb.Append(separator);
             sb.Append(user.Alias);
-            sb.Append(speater);
+            sb.Append(separator);
             var title = user.Title.Length > 190 ? user.Title.ConvertFromTurkish().Substring(0, 190) : user.Title.ConvertFromTurkish();
             title = title.Replace("\t", "").Replace("\n", "").Replace("\r", "");
             sb.Append(title);
-            sb.Append(speater);
+            sb.Append(separator);
             sb.Append(user.Type);
-            sb.Append(speater);
+            sb.Append(separator);
             sb.Append(Convert.ToDateTime(user.RegisterTime).ToString("yyyy-MM-dd"));
-            sb.Append(speater);
+            sb.Append(separator);
             sb.Append("0");
-            sb.Append(speater);
+            sb.Append(separator);
             sb.Append("E");
             WritoToFile(pFileWriter, sb.ToString());
         }
