@@ -455,10 +455,10 @@ namespace Dorlevel.EFatura.DataObjects.Repository
         public static TBLEFATZARF GetEnvelopeWithBranch(string instanceIdentifier, short branchCode, byte optype)
         {
             TBLEFATZARF result = null;
-            int? YEDEK3 = null;
-            float? YEDEK5 = null;
-            byte[] XSLTVERI = null;
-            DateTime? dt = null;
+            int? nullInt = null;
+            float? nullFloat = null;
+            byte[] nullBytes = null;
+            DateTime? nullDate = null;
             using (var cn = CreateConnection())
             {
                 cn.Open();
@@ -496,7 +496,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
                             ZARFID = dr["ZARFID"].ToString(),
                             CARI_KODU = dr["CARI_KODU"] == DBNull.Value ? null : dr["CARI_KODU"].ToString().ConvertToTurkish(),
                             TARIH = (DateTime)dr["TARIH"],
-                            GUNCELLEMETARIHI = dr["GUNCELLEMETARIHI"] == DBNull.Value ? dt : (DateTime?)dr["GUNCELLEMETARIHI"],
+                            GUNCELLEMETARIHI = dr["GUNCELLEMETARIHI"] == DBNull.Value ? nullDate : (DateTime?)dr["GUNCELLEMETARIHI"],
                             ZARFTIP = Convert.ToByte(dr["ZARFTIP"]),
                             TIP = Convert.ToByte(dr["TIP"]),
                             XMLVERI = dr["XMLVERI"].ToString().ConvertToTurkish().Trim(),
@@ -505,19 +505,19 @@ namespace Dorlevel.EFatura.DataObjects.Repository
                             KAYITYAPANKUL = dr["KAYITYAPANKUL"] == DBNull.Value ? null : dr["KAYITYAPANKUL"].ToString().ConvertToTurkish(),
                             KAYITTARIHI = dr["KAYITTARIHI"] == DBNull.Value ? DateTime.MinValue : (DateTime)dr["KAYITTARIHI"],
                             DUZELTMEYAPANKUL = dr["DUZELTMEYAPANKUL"] == DBNull.Value ? null : dr["DUZELTMEYAPANKUL"].ToString().ConvertToTurkish(),
-                            DUZELTMETARIHI = dr["DUZELTMETARIHI"] == DBNull.Value ? dt : (DateTime?)dr["DUZELTMETARIHI"],
+                            DUZELTMETARIHI = dr["DUZELTMETARIHI"] == DBNull.Value ? nullDate : (DateTime?)dr["DUZELTMETARIHI"],
                             YEDEK1 = dr["YEDEK1"] == DBNull.Value ? null : dr["YEDEK1"].ToString().ConvertToTurkish(),
                             YEDEK2 = dr["YEDEK2"] == DBNull.Value ? null : dr["YEDEK2"].ToString().ConvertToTurkish(),
-                            YEDEK3 = dr["YEDEK3"] == DBNull.Value ? YEDEK3 : Convert.ToInt32(dr["YEDEK3"]),
-                            YEDEK4 = dr["YEDEK4"] == DBNull.Value ? YEDEK3 : Convert.ToInt32(dr["YEDEK4"]),
-                            YEDEK5 = dr["YEDEK5"] == DBNull.Value ? YEDEK5 : (float?)Convert.ToSingle(dr["YEDEK5"]),
-                            YEDEK6 = dr["YEDEK6"] == DBNull.Value ? YEDEK5 : (float?)Convert.ToSingle(dr["YEDEK6"]),
-                            YEDEK7 = dr["YEDEK7"] == DBNull.Value ? dt : (DateTime?)dr["YEDEK7"],
-                            YEDEK8 = dr["YEDEK8"] == DBNull.Value ? dt : (DateTime?)dr["YEDEK8"],
+                            YEDEK3 = dr["YEDEK3"] == DBNull.Value ? nullInt : Convert.ToInt32(dr["YEDEK3"]),
+                            YEDEK4 = dr["YEDEK4"] == DBNull.Value ? nullInt : Convert.ToInt32(dr["YEDEK4"]),
+                            YEDEK5 = dr["YEDEK5"] == DBNull.Value ? nullFloat : (float?)Convert.ToSingle(dr["YEDEK5"]),
+                            YEDEK6 = dr["YEDEK6"] == DBNull.Value ? nullFloat : (float?)Convert.ToSingle(dr["YEDEK6"]),
+                            YEDEK7 = dr["YEDEK7"] == DBNull.Value ? nullDate : (DateTime?)dr["YEDEK7"],
+                            YEDEK8 = dr["YEDEK8"] == DBNull.Value ? nullDate : (DateTime?)dr["YEDEK8"],
                             YEDEK9 = dr["YEDEK9"] == DBNull.Value ? null : dr["YEDEK9"].ToString().ConvertToTurkish(),
                             YEDEK10 = dr["YEDEK10"] == DBNull.Value ? null : dr["YEDEK10"].ToString().ConvertToTurkish(),
                             PROFILEID = (byte?)(dr["PROFILEID"] == DBNull.Value ? 0 : Convert.ToByte(dr["PROFILEID"])),
-                            XSLTVERI = dr["XSLTVERI"] == DBNull.Value ? XSLTVERI : (byte[])dr["XSLTVERI"],
+                            XSLTVERI = dr["XSLTVERI"] == DBNull.Value ? nullBytes : (byte[])dr["XSLTVERI"],
                             XMLBYTES = dr["XMLBYTES"] == DBNull.Value ? null : (byte[])dr["XMLBYTES"],
                         };
                     }
@@ -541,10 +541,10 @@ namespace Dorlevel.EFatura.DataObjects.Repository
         public static TBLEFATZARF GetEnvelopeWithInckeyNo(int inckeyno)
         {
             TBLEFATZARF result = null;
-            int? YEDEK3 = null;
-            float? YEDEK5 = null;
-            byte[] XSLTVERI = null;
-            DateTime? dt = null;
+            int? nullInt = null;
+            float? nullFloat = null;
+            byte[] nullBytes = null;
+            DateTime? nullDate = null;
             using (var cn = CreateConnection())
             {
                 cn.Open();
@@ -568,7 +568,7 @@ namespace Dorlevel.EFatura.DataObjects.Repository
                             ZARFID = dr["ZARFID"].ToString(),
                             CARI_KODU = dr["CARI_KODU"] == DBNull.Value ? null : dr["CARI_KODU"].ToString().ConvertToTurkish(),
                             TARIH = (DateTime)dr["TARIH"],
-                            GUNCELLEMETARIHI = dr["GUNCELLEMETARIHI"] == DBNull.Value ? dt : (DateTime?)dr["GUNCELLEMETARIHI"],
+                            GUNCELLEMETARIHI = dr["GUNCELLEMETARIHI"] == DBNull.Value ? nullDate : (DateTime?)dr["GUNCELLEMETARIHI"],
                             ZARFTIP = Convert.ToByte(dr["ZARFTIP"]),
                             TIP = Convert.ToByte(dr["TIP"]),
                             XMLVERI = dr["XMLVERI"].ToString().ConvertToTurkish().Trim(),
@@ -577,19 +577,19 @@ namespace Dorlevel.EFatura.DataObjects.Repository
                             KAYITYAPANKUL = dr["KAYITYAPANKUL"] == DBNull.Value ? null : dr["KAYITYAPANKUL"].ToString().ConvertToTurkish(),
                             KAYITTARIHI = dr["KAYITTARIHI"] == DBNull.Value ? DateTime.MinValue : (DateTime)dr["KAYITTARIHI"],
                             DUZELTMEYAPANKUL = dr["DUZELTMEYAPANKUL"] == DBNull.Value ? null : dr["DUZELTMEYAPANKUL"].ToString().ConvertToTurkish(),
-                            DUZELTMETARIHI = dr["DUZELTMETARIHI"] == DBNull.Value ? dt : (DateTime?)dr["DUZELTMETARIHI"],
+                            DUZELTMETARIHI = dr["DUZELTMETARIHI"] == DBNull.Value ? nullDate : (DateTime?)dr["DUZELTMETARIHI"],
                             YEDEK1 = dr["YEDEK1"] == DBNull.Value ? null : dr["YEDEK1"].ToString().ConvertToTurkish(),
                             YEDEK2 = dr["YEDEK2"] == DBNull.Value ? null : dr["YEDEK2"].ToString().ConvertToTurkish(),
-                            YEDEK3 = dr["YEDEK3"] == DBNull.Value ? YEDEK3 : Convert.ToInt32(dr["YEDEK3"]),
-                            YEDEK4 = dr["YEDEK4"] == DBNull.Value ? YEDEK3 : Convert.ToInt32(dr["YEDEK4"]),
-                            YEDEK5 = dr["YEDEK5"] == DBNull.Value ? YEDEK5 : (float?)Convert.ToSingle(dr["YEDEK5"]),
-                            YEDEK6 = dr["YEDEK6"] == DBNull.Value ? YEDEK5 : (float?)Convert.ToSingle(dr["YEDEK6"]),
-                            YEDEK7 = dr["YEDEK7"] == DBNull.Value ? dt : (DateTime?)dr["YEDEK7"],
-                            YEDEK8 = dr["YEDEK8"] == DBNull.Value ? dt : (DateTime?)dr["YEDEK8"],
+                            YEDEK3 = dr["YEDEK3"] == DBNull.Value ? nullInt : Convert.ToInt32(dr["YEDEK3"]),
+                            YEDEK4 = dr["YEDEK4"] == DBNull.Value ? nullInt : Convert.ToInt32(dr["YEDEK4"]),
+                            YEDEK5 = dr["YEDEK5"] == DBNull.Value ? nullFloat : (float?)Convert.ToSingle(dr["YEDEK5"]),
+                            YEDEK6 = dr["YEDEK6"] == DBNull.Value ? nullFloat : (float?)Convert.ToSingle(dr["YEDEK6"]),
+                            YEDEK7 = dr["YEDEK7"] == DBNull.Value ? nullDate : (DateTime?)dr["YEDEK7"],
+                            YEDEK8 = dr["YEDEK8"] == DBNull.Value ? nullDate : (DateTime?)dr["YEDEK8"],
                             YEDEK9 = dr["YEDEK9"] == DBNull.Value ? null : dr["YEDEK9"].ToString().ConvertToTurkish(),
                             YEDEK10 = dr["YEDEK10"] == DBNull.Value ? null : dr["YEDEK10"].ToString().ConvertToTurkish(),
                             PROFILEID = (byte?)(dr["PROFILEID"] == DBNull.Value ? 0 : Convert.ToByte(dr["PROFILEID"])),
-                            XSLTVERI = dr["XSLTVERI"] == DBNull.Value ? XSLTVERI : (byte[])dr["XSLTVERI"],
+                            XSLTVERI = dr["XSLTVERI"] == DBNull.Value ? nullBytes : (byte[])dr["XSLTVERI"],
                             XMLBYTES = dr["XMLBYTES"] == DBNull.Value ? null : (byte[])dr["XMLBYTES"],
                         };
                     }
