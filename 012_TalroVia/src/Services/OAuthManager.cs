@@ -197,14 +197,13 @@ public class OAuthManager: System.Timers.Timer
         {
             if(_cache[login.Key].LoginResultInfo.isAssigned() && !IsOldToken(_cache[login.Key].LoginResultInfo.Token))
             {
-                var tmp=_cache[login.Key];
-                var tmp2 = tmp.LoginResultInfo;
+                var oldLoginResultInfo = _cache[login.Key].LoginResultInfo;
                 // A token without an expiry date is never recorded as old, because the timer could
                 // not purge it.
-                if (tmp2.expireDate.HasValue)
+                if (oldLoginResultInfo.expireDate.HasValue)
                 {
-                    var expireDate = tmp2.expireDate.Value;
-                    _cacheOldTokens.AddOrUpdate(tmp2.Token, expireDate, (key, value) => expireDate);
+                    var expireDate = oldLoginResultInfo.expireDate.Value;
+                    _cacheOldTokens.AddOrUpdate(oldLoginResultInfo.Token, expireDate, (key, value) => expireDate);
                 }
             }
             // A login that is not in the cache is ignored, so nothing is added here.
