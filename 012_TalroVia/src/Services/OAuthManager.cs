@@ -81,8 +81,7 @@ public class OAuthManager: System.Timers.Timer
         {
             var oauthItem = new OAuthItem(login);
             // A failed login becomes an exception, which the outer catch turns into code 101.
-            bool resutl = oauthItem.LogIn(false);
-            if (resutl)
+            if (oauthItem.LogIn(false))
             {
                 // A new login for the same key replaces the earlier cache entry.
                 _cache.AddOrUpdate(login.Key, oauthItem, (key, value) => oauthItem);
