@@ -29,9 +29,9 @@ namespace TalroVia.Services
             if (Query.qpm.Count && result.Data.isAssigned())
             {
                 sql = Query.GenerateCountQuery(typeof(WorkFlow), _WorkFlowsRepository.GetTableName(), true);
-                var temp = _WorkFlowsRepository.ExecuteCustomSQL(sql);
-                if (temp.isAssigned() && temp.Count() > 0)
-                    result.Count = temp.First()._COUNT;
+                var countResult = _WorkFlowsRepository.ExecuteCustomSQL(sql);
+                if (countResult.isAssigned() && countResult.Count() > 0)
+                    result.Count = countResult.First()._COUNT;
             }
             return result;
         }
