@@ -25,18 +25,18 @@ namespace TalroVia.Services
         {
             InitService(taskParams);            
 
-            SummaryDailyResponse request = new SummaryDailyResponse()
+            SummaryDailyResponse response = new SummaryDailyResponse()
             {
                 Result = true,
                 Data = _summaryRepository.SummaryDaily(_summaryRepository.GetDailyTable(Params.Get("id"))).ToArray()
             };
 
-            if (Query.qpm.Count && request.Data.isAssigned())
+            if (Query.qpm.Count && response.Data.isAssigned())
             {
-                request.Count = request.Data.Length;
+                response.Count = response.Data.Length;
             }
 
-            return request;
+            return response;
         }
     }
 }
