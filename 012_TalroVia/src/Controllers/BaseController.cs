@@ -28,10 +28,10 @@ namespace TalroVia.Controllers
                 {
                     // Only the second space-separated part is used; the scheme word is not
                     // checked.
-                    var tmpArr = authorization.Split(" ");
-                    if (tmpArr.Length > 1)
+                    var authorizationParts = authorization.Split(" ");
+                    if (authorizationParts.Length > 1)
                     {
-                        var accessToken = tmpArr[1];
+                        var accessToken = authorizationParts[1];
                         if (accessToken.isAssigned())
                         {
                             var auth = OAuthManager.Self.CachedData(accessToken);
