@@ -489,20 +489,20 @@ namespace TalroVia.Helpers
                         whereClause = "WHERE";
                     }
 
-                    string tempWhereClause2 = "";
+                    string searchClause = "";
                     var safeSearchText = this.SearchText.Replace("'", "''");
 
                     foreach (var sCol in ta.SearchColumns)
                     {
-                        if (tempWhereClause2.isAssigned())
+                        if (searchClause.isAssigned())
                         {
-                            tempWhereClause2 += " OR";
+                            searchClause += " OR";
                         }
 
-                        tempWhereClause2 += $" {sCol} LIKE '%{safeSearchText}%'";
+                        searchClause += $" {sCol} LIKE '%{safeSearchText}%'";
                     }
 
-                    whereClause = whereClause + " (" + tempWhereClause2 + ")";
+                    whereClause = whereClause + " (" + searchClause + ")";
                 }
 
             }
@@ -517,9 +517,9 @@ namespace TalroVia.Helpers
             {
                 List<string> columns = new List<string>();
 
-                foreach (var iTemp in Fields)
+                foreach (var iField in Fields)
                 {
-                    var tempProp = classType.GetPropertyInfoOfClass(iTemp);
+                    var tempProp = classType.GetPropertyInfoOfClass(iField);
                     if (tempProp.isAssigned())
                     {
                         columns.Add(tempProp.Name);
@@ -530,7 +530,7 @@ namespace TalroVia.Helpers
                 {
                     string returnColumn = "";
                     bool firstX = true;
-                    foreach (var iTemp2 in columns)
+                    foreach (var iColumn in columns)
                     {
                         if (firstX)
                         {
@@ -541,7 +541,7 @@ namespace TalroVia.Helpers
                             returnColumn += ",";
                         }
 
-                        returnColumn += iTemp2;
+                        returnColumn += iColumn;
                     }
 
                     return returnColumn;
