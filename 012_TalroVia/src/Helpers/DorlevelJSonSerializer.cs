@@ -38,8 +38,7 @@ namespace TalroVia.Helpers
 
         public override void Write(Utf8JsonWriter writer, string stringValue, JsonSerializerOptions options)
         {
-            string tmpString = DBExtentions.ConvertToTurkish(stringValue);
-            writer.WriteStringValue(Encoding.Default.GetBytes(tmpString));
+            writer.WriteStringValue(Encoding.Default.GetBytes(DBExtentions.ConvertToTurkish(stringValue)));
         }
     }
     
