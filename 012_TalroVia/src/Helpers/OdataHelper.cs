@@ -8,10 +8,10 @@ namespace TalroVia.Helpers
 
         private static string ConvertToLikeExpression(string funcName, string input, bool pStart, bool pEnd)
         {
-            string tmpStart = pStart ? "%" : "";
-            string tmpEnd = pEnd ? "%" : "";
+            string likePrefix = pStart ? "%" : "";
+            string likeSuffix = pEnd ? "%" : "";
             string pattern = funcName + @"\((?<str>.*?),\s*'(?<subStr>.+?)'\)";
-            var output = Regex.Replace(input, pattern, m => $"{m.Groups["str"].Value} LIKE '{tmpStart}{m.Groups["subStr"].Value}{tmpEnd}'");
+            var output = Regex.Replace(input, pattern, m => $"{m.Groups["str"].Value} LIKE '{likePrefix}{m.Groups["subStr"].Value}{likeSuffix}'");
             return output;
         }
 
