@@ -34,7 +34,7 @@ namespace TalroVia.Helpers
             AllLanguagesDic = new Dictionary<string, JsonNode>();
             foreach (var languageCode in SupportedLanguages)
             {
-                JsonNode langPack = GetLangPack2(languageCode);
+                JsonNode langPack = GetLangPackFromService(languageCode);
                 // A null pack from a failed fetch is stored too. ContainsKey then succeeds for
                 // that code, and GetLangDic will not reload it.
                 AllLanguagesDic.Add(languageCode, langPack);
@@ -100,7 +100,7 @@ namespace TalroVia.Helpers
         /// Fetches one language pack over HTTP. Returns null when the service reports failure; HTTP
         /// or parse exceptions reach the caller.
         /// </summary>
-        private static JsonNode GetLangPack2(string pLangCode)
+        private static JsonNode GetLangPackFromService(string pLangCode)
         {
             LogMe.Add($"Preparing language[{pLangCode}]", LogType.Debug);
             JsonNode langPack = null;
