@@ -177,10 +177,10 @@ namespace TalroVia.Helpers
         /// </summary>
         private static JsonNode GetLangPack(string pLangCode)
         {
-            string argsFileName = $@".\Resources\Languages\{pLangCode}.json";
+            string langFileName = $@".\Resources\Languages\{pLangCode}.json";
             try
             {
-                using (StreamReader r = File.OpenText(argsFileName))
+                using (StreamReader r = File.OpenText(langFileName))
                 {
                     string jsonText = r.ReadToEnd();
                     JsonNode langPack = JsonNode.Parse(jsonText);
