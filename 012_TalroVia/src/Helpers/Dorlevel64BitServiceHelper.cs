@@ -441,9 +441,7 @@ namespace TalroVia.Helpers
                 var responseString = response.Content.ReadAsStringAsync().Result;
                 // The response is deserialized directly into the result type and returned as is,
                 // without the IsSuccess check the two calls above do.
-                var resultStart64BitSerrvice = NtMblJSonSerializer<GetUserAuth64BitServiceResponse>.DeSerialize(responseString);
-
-                return resultStart64BitSerrvice;
+                return NtMblJSonSerializer<GetUserAuth64BitServiceResponse>.DeSerialize(responseString);
             }
         }
 
@@ -461,9 +459,7 @@ namespace TalroVia.Helpers
                 var responseString = response.Content.ReadAsStringAsync().Result;
                 // Like GetUserAuths, the whole response is returned unwrapped. The caller has to
                 // judge success from it.
-                var resultStart64BitSerrvice = NtMblJSonSerializer<WorkFlowsChangeStatus64BitServiceResponse>.DeSerialize(responseString);
-
-                return resultStart64BitSerrvice;
+                return NtMblJSonSerializer<WorkFlowsChangeStatus64BitServiceResponse>.DeSerialize(responseString);
             }
         }
 
