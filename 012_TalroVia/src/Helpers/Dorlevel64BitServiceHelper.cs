@@ -387,16 +387,16 @@ namespace TalroVia.Helpers
             using (HttpResponseMessage response = httpClient.PostAsync(httpClient.BaseAddress, content).Result)
             {
                 var responseString = response.Content.ReadAsStringAsync().Result;
-                var resultStart64BitSerrvice = NtMblJSonSerializer<Base64BitServiceResponse>.DeSerialize(responseString);
+                var serviceResponse = NtMblJSonSerializer<Base64BitServiceResponse>.DeSerialize(responseString);
                 NetContextInfo? netContextParam = null;
-                if (resultStart64BitSerrvice.IsSuccess)
+                if (serviceResponse.IsSuccess)
                 {
                     // DataJson holds the payload as a nested JSON string, so it is deserialized a
                     // second time.
-                    netContextParam = NtMblJSonSerializer<NetContextInfo>.DeSerialize(resultStart64BitSerrvice.DataJson);
+                    netContextParam = NtMblJSonSerializer<NetContextInfo>.DeSerialize(serviceResponse.DataJson);
                 }
                 else
-                    LogMe.Add($"Getting NetContextInfo unsuccessful : {resultStart64BitSerrvice.ErrorDescription}", LogType.Info);
+                    LogMe.Add($"Getting NetContextInfo unsuccessful : {serviceResponse.ErrorDescription}", LogType.Info);
 
                 return netContextParam;
             }
@@ -415,13 +415,13 @@ namespace TalroVia.Helpers
             using (HttpResponseMessage response = httpClient.PostAsync(httpClient.BaseAddress, new StringContent(NtMblJSonSerializer<ExecuteSqlRequest>.Serialize(_Data), Encoding.UTF8, "application/json")).Result)
             {
                 var responseString = response.Content.ReadAsStringAsync().Result;
-                var resultStart64BitSerrvice = NtMblJSonSerializer<Base64BitServiceResponse>.DeSerialize(responseString);
+                var serviceResponse = NtMblJSonSerializer<Base64BitServiceResponse>.DeSerialize(responseString);
                 // Returns null when the helper reports failure. Unlike GetNetContextInfo, nothing
                 // is logged.
                 ExecuteSqlResponse executeSqlResponse = null;
-                if (resultStart64BitSerrvice.IsSuccess)
+                if (serviceResponse.IsSuccess)
                 {
-                    executeSqlResponse = NtMblJSonSerializer<ExecuteSqlResponse>.DeSerialize(resultStart64BitSerrvice.DataJson);
+                    executeSqlResponse = NtMblJSonSerializer<ExecuteSqlResponse>.DeSerialize(serviceResponse.DataJson);
                 }
                 return executeSqlResponse;
             }
