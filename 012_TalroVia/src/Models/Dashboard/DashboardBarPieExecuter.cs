@@ -28,15 +28,13 @@ namespace TalroVia.Models.Dashboard
                 {
                     dynamic item = result.ElementAt(i);
 
-                    // The modulus 5 must equal the palette length; changing one without the other
-                    // breaks the wrap.
                     DashboardBar dashboardBar = new DashboardBar()
                     {
                         Name = item.NAME,
                         Value = item.VALUE,
                         Title = item.TITLE,
                         Description = item.DESCRIPTION,
-                        Color = ColorPalette[i % 5]
+                        Color = ColorPalette[i % ColorPalette.Length]
                     };
 
                     listBars.Add(dashboardBar);
