@@ -147,9 +147,9 @@ namespace TalroVia.Helpers
                 var binding = new NetTcpBinding(SecurityMode.None)
                 {
                     ReceiveTimeout = TimeSpan.MaxValue,
-                    MaxBufferPoolSize = 2147483647,
+                    MaxBufferPoolSize = Int32.MaxValue,
                     MaxBufferSize = Int32.MaxValue,
-                    MaxReceivedMessageSize = 2147483647,
+                    MaxReceivedMessageSize = Int32.MaxValue,
                 };
                 string endpoint = GetEndPointAddress();
                 var endpointAddress = new EndpointAddress(endpoint);
@@ -195,9 +195,9 @@ namespace TalroVia.Helpers
                 var binding = new NetTcpBinding(SecurityMode.None)
                 {
                     ReceiveTimeout = TimeSpan.MaxValue,
-                    MaxBufferPoolSize = 2147483647,
+                    MaxBufferPoolSize = Int32.MaxValue,
                     MaxBufferSize = Int32.MaxValue,
-                    MaxReceivedMessageSize = 2147483647,
+                    MaxReceivedMessageSize = Int32.MaxValue,
                 };
                 string endpoint = GetEndPointAddress();
                 var endpointAddress = new EndpointAddress(endpoint);
@@ -243,9 +243,9 @@ namespace TalroVia.Helpers
                 var binding = new NetTcpBinding(SecurityMode.None)
                 {
                     ReceiveTimeout = TimeSpan.MaxValue,
-                    MaxBufferPoolSize = 2147483647,
+                    MaxBufferPoolSize = Int32.MaxValue,
                     MaxBufferSize = Int32.MaxValue,
-                    MaxReceivedMessageSize = 2147483647,
+                    MaxReceivedMessageSize = Int32.MaxValue,
                 };
                 string endpoint = GetEndPointAddress();
                 var endpointAddress = new EndpointAddress(endpoint);
@@ -360,9 +360,9 @@ namespace TalroVia.Helpers
                 NetTcpBinding binding = new NetTcpBinding(SecurityMode.None)
                 {
                     ReceiveTimeout = TimeSpan.MaxValue,
-                    MaxBufferPoolSize = 2147483647,
+                    MaxBufferPoolSize = Int32.MaxValue,
                     MaxBufferSize = Int32.MaxValue,
-                    MaxReceivedMessageSize = 2147483647,
+                    MaxReceivedMessageSize = Int32.MaxValue,
                 };
                 string endpoint = GetEndPointAddress();
                 var endpointAddress = new EndpointAddress(endpoint);
@@ -469,9 +469,9 @@ namespace TalroVia.Helpers
                 var binding = new NetTcpBinding(SecurityMode.None)
                 {
                     ReceiveTimeout = TimeSpan.MaxValue,
-                    MaxBufferPoolSize = 2147483647,
+                    MaxBufferPoolSize = Int32.MaxValue,
                     MaxBufferSize = Int32.MaxValue,
-                    MaxReceivedMessageSize = 2147483647,
+                    MaxReceivedMessageSize = Int32.MaxValue,
                 };
                 string endpoint = GetEndPointAddress();
                 var endpointAddress = new EndpointAddress(endpoint);
@@ -528,9 +528,9 @@ namespace TalroVia.Helpers
                 var binding = new NetTcpBinding(SecurityMode.None)
                 {
                     ReceiveTimeout = TimeSpan.MaxValue,
-                    MaxBufferPoolSize = 2147483647,
+                    MaxBufferPoolSize = Int32.MaxValue,
                     MaxBufferSize = Int32.MaxValue,
-                    MaxReceivedMessageSize = 2147483647,
+                    MaxReceivedMessageSize = Int32.MaxValue,
                 };
                 string endpoint = GetEndPointAddress();
                 var endpointAddress = new EndpointAddress(endpoint);
