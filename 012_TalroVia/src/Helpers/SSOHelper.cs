@@ -207,7 +207,7 @@ namespace TalroVia.Helpers
                     try
                     {
                         instance = channelFactory.CreateChannel(endpointAddress);
-                        response = instance.GetAppSettings(new GetAppSettingsRequest { AppId = 0 });
+                        response = instance.GetAppSettings(new GetAppSettingsRequest { AppId = ConstantHelper.AppId });
                         (instance as ICommunicationObject).Close();
                         channelFactory.Close();
                     }
@@ -486,7 +486,7 @@ namespace TalroVia.Helpers
                         RemoveLoginRequest request = new RemoveLoginRequest
                         {
                             UId = uniqueId,
-                            AppId = 0,
+                            AppId = ConstantHelper.AppId,
                             Pid = pid,
                             SSOUserId = ssoUserId
                         };
@@ -541,7 +541,7 @@ namespace TalroVia.Helpers
                     {
                         instance = channelFactory.CreateChannel(endpointAddress);
                         Process currentProcess = Process.GetCurrentProcess();
-                        response = instance.CheckLogin(new CheckLoginRequest { AppId = 0, UId = token });
+                        response = instance.CheckLogin(new CheckLoginRequest { AppId = ConstantHelper.AppId, UId = token });
                         (instance as ICommunicationObject).Close();
                         channelFactory.Close();
                     }
