@@ -4,7 +4,8 @@ namespace TalroVia.Interfaces
 {
     /// <summary>
     /// The Get...Table members return query text for the matching Get... call.
-    /// GetNotificationsDetailReport instead takes the id itself and returns a single report.
+    /// GetNotificationsDetailReport takes the query built on GetDetailReportTable and returns a
+    /// single report.
     /// </summary>
     public interface INotificationsRepository : IGenericRepository<Notification>, IBaseRepository
     {
@@ -19,7 +20,7 @@ namespace TalroVia.Interfaces
         string GetGetRequestTableName();
 
 
-        NotificationDetailReport GetNotificationsDetailReport(string Id);
+        NotificationDetailReport GetNotificationsDetailReport(string query);
 
 
 
