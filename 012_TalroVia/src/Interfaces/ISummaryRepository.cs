@@ -7,7 +7,7 @@ namespace TalroVia.Interfaces
     /// </summary>
     public interface ISummaryRepository : IGenericRepository<SummaryInfo>, IBaseRepository
     {
-        string GetDailyTable(string Id);
+        string GetDailyTable(string Type);
 
         IEnumerable<SummaryInfo> SummaryDaily(string query);
     }
