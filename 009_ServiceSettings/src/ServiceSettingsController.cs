@@ -186,8 +186,7 @@ namespace Service_Settings
         /// </summary>
         public static string NetMobileRestServiceFolder()
         {
-            var es = new FileInfo(AppDomain.CurrentDomain.BaseDirectory);
-            var currentFolder = es.Directory.Parent.FullName;
+            var currentFolder = new FileInfo(AppDomain.CurrentDomain.BaseDirectory).Directory.Parent.FullName;
             return Path.Combine(currentFolder, "TalroVia");
         }
         public void InitializeConfigFilePath()
