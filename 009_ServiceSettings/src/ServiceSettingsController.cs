@@ -191,8 +191,8 @@ namespace Service_Settings
         }
         public void InitializeConfigFilePath()
         {
-            var restServiceName = "appsettings.json";
-            var configPath = Path.Combine(NetMobileRestServiceFolder(), restServiceName);
+            var configFileName = "appsettings.json";
+            var configPath = Path.Combine(NetMobileRestServiceFolder(), configFileName);
             var restServiceExeName = "TalroVia.exe";
             var restServiceEXEPath = Path.GetFullPath(Path.Combine(NetMobileRestServiceFolder(), restServiceExeName));
             // Must be set before LoadCurrentAppSettings, which reads it. The form is refreshed
