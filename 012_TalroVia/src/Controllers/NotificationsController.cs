@@ -22,8 +22,7 @@ namespace TalroVia.Controllers
 
             try
             {
-                var actionResult =  await _NotificationsService.Get(GetTaskParam); 
-               return actionResult;
+                return await _NotificationsService.Get(GetTaskParam);
             }
             catch (NtMblException ntex)
             {
@@ -50,8 +49,7 @@ namespace TalroVia.Controllers
             {
                 var param = GetTaskParam;
                 param.Add("id", notificationId);
-                var actionResult = await _NotificationsService.GetNotificationsDetail(param);
-                return actionResult;
+                return await _NotificationsService.GetNotificationsDetail(param);
             }
             catch (NtMblException ntex)
             {
@@ -77,9 +75,7 @@ namespace TalroVia.Controllers
             {
                 var param = GetTaskParam;
                 param.Add("id", Id);
-                var actionResult = await _NotificationsService.GetNotificationsDetailReport(param);
-
-                return actionResult;
+                return await _NotificationsService.GetNotificationsDetailReport(param);
             }
             catch (NtMblException ntex)
             {
@@ -107,8 +103,7 @@ namespace TalroVia.Controllers
         {
             try
             { 
-                var actionResult = await _NotificationsService.ChangeStatus(GetTaskParam, request);
-                return actionResult;
+                return await _NotificationsService.ChangeStatus(GetTaskParam, request);
             }
             catch (NtMblException ntex)
             {
@@ -133,8 +128,7 @@ namespace TalroVia.Controllers
         {
             try
             {
-                var actionResult = await _NotificationsService.SendNotification(request);
-                return actionResult;
+                return await _NotificationsService.SendNotification(request);
             }
             catch (NtMblException ntex)
             {

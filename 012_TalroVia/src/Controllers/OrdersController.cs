@@ -21,8 +21,7 @@ namespace TalroVia.Controllers
         {
             try
             {
-                var actionResult =  await _OrdersService.Get(GetTaskParam);
-                return actionResult;
+                return await _OrdersService.Get(GetTaskParam);
             }
             catch (NtMblException ntex)
             {
@@ -48,8 +47,7 @@ namespace TalroVia.Controllers
             {
                 var param = GetTaskParam;
                 param.Add("id", Id);
-                var actionResult = await _OrdersService.GetOrdersDetail(param);
-                return actionResult;
+                return await _OrdersService.GetOrdersDetail(param);
             }
             catch (NtMblException ntex)
             {
@@ -77,8 +75,7 @@ namespace TalroVia.Controllers
             {
                 var param = GetTaskParam;
                 param.Add("id", Id);
-                var actionResult = await _OrdersService.GetOrderDetailReport(param);
-                return actionResult;
+                return await _OrdersService.GetOrderDetailReport(param);
             }
             catch (NtMblException ntex)
             {

@@ -21,8 +21,7 @@ namespace TalroVia.Controllers
         {
             try
             {
-                var result = await _publicService.Version();
-                return result;
+                return await _publicService.Version();
             }
             catch (NtMblException nmex)
             {
@@ -46,8 +45,7 @@ namespace TalroVia.Controllers
         {
             try
             {
-                var result = await _publicService.UserAuth(AuthData);
-                return result;
+                return await _publicService.UserAuth(AuthData);
             }
             catch (NtMblException nmex)
             {

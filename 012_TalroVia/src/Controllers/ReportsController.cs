@@ -23,8 +23,7 @@ namespace TalroVia.Controllers
         {
             try
             {
-                var actionResult =  await _ReportsService.Get(GetTaskParam);
-                return actionResult;
+                return await _ReportsService.Get(GetTaskParam);
             }
             catch (NtMblException ntex)
             {
@@ -50,8 +49,7 @@ namespace TalroVia.Controllers
             {
                 var param = GetTaskParam;
                 param.Add("id", Id);
-                var actionResult = await _ReportsService.GetReportsDetail(param, request);
-                return actionResult;
+                return await _ReportsService.GetReportsDetail(param, request);
             }
             catch (NtMblException ntex)
             {

@@ -21,9 +21,7 @@ namespace TalroVia.Controllers
         {
             try
             {
-                var actionResult =  await _stocksService.Get(GetTaskParam);
-
-                return actionResult;
+                return await _stocksService.Get(GetTaskParam);
             }
             catch (NtMblException ntex)
             {
@@ -49,9 +47,7 @@ namespace TalroVia.Controllers
             {
                 var param = GetTaskParam;
                 param.Add("id", Id);
-                var actionResult = await _stocksService.GetStocksDetail(param);
-
-                return actionResult;
+                return await _stocksService.GetStocksDetail(param);
             }
             catch (NtMblException ntex)
             {
@@ -79,8 +75,7 @@ namespace TalroVia.Controllers
                 param.Add("id", Id);
                 param.Add("StocksTransactionsPeriod", Period);
 
-                var actionResult = await _stocksService.GetStocksTransactions(param);
-                return actionResult;  
+                return await _stocksService.GetStocksTransactions(param);
             }
             catch (NtMblException ntex)
             {

@@ -23,8 +23,7 @@ namespace TalroVia.Controllers
         {
             try
             {
-                var r = await _SubscriptionService.SubscribeDevice(GetTaskParam, request);
-                return r;
+                return await _SubscriptionService.SubscribeDevice(GetTaskParam, request);
             }
             catch (NtMblException ntex)
             {
@@ -47,8 +46,7 @@ namespace TalroVia.Controllers
         {
             try
             {
-                var r = await _SubscriptionService.UnsubscribeDevice(GetTaskParam, request);
-                return r;
+                return await _SubscriptionService.UnsubscribeDevice(GetTaskParam, request);
             }
             catch(NtMblException ntex)
             {

@@ -25,8 +25,7 @@ namespace TalroVia.Controllers
             {
                 var param = GetTaskParam; 
                 param.Add("id", type);
-                var actionResult = await _SummaryService.Daily(param);
-                return actionResult;
+                return await _SummaryService.Daily(param);
             }
             catch (NtMblException ntex)
             {

@@ -26,8 +26,7 @@ namespace TalroVia.Controllers
         {
             try
             {
-                var result = await _WorkFlowsService.Get(GetTaskParam);
-                return result;
+                return await _WorkFlowsService.Get(GetTaskParam);
             }
             catch (NtMblException ex)
             {
@@ -66,8 +65,7 @@ namespace TalroVia.Controllers
                 TaskParams taskParams = GetTaskParam;
                 taskParams.Add("id", workflowId);
 
-                var result = await _WorkFlowsService.GetWorkFlowsDetail(taskParams);
-                return result;
+                return await _WorkFlowsService.GetWorkFlowsDetail(taskParams);
             }
             catch (NtMblException ex)
             {
@@ -104,8 +102,7 @@ namespace TalroVia.Controllers
                 TaskParams taskParams = GetTaskParam;
                 taskParams.Add("id", Id);
 
-                var result = await _WorkFlowsService.GetWorkFlowsDetailReport(taskParams);
-                return result;
+                return await _WorkFlowsService.GetWorkFlowsDetailReport(taskParams);
             }
             catch (NtMblException ex)
             {
@@ -139,8 +136,7 @@ namespace TalroVia.Controllers
         {
             try
             {
-                var result = await _WorkFlowsService.ChangeStatus(GetTaskParam, request);
-                return result;
+                return await _WorkFlowsService.ChangeStatus(GetTaskParam, request);
             }
             catch (NtMblException ex)
             {
