@@ -28,8 +28,7 @@ namespace TalroVia.Services
             {
                 throw new ArgumentNullException("request");
             }
-            var result = await LoginAsyncInternal(authInfo, request.Company);
-            return result;
+            return await LoginAsyncInternal(authInfo, request.Company);
 
         }
         public async Task<LoginResponse> LoginAsyncInternal(AuthInfo authInfo, Company company)
@@ -197,9 +196,7 @@ namespace TalroVia.Services
             await LogoutAsync(taskParams);
 
             Auth.Company = request.Company;
-            var result = await LoginAsyncInternal(Auth, request.Company);
-
-            return result;
+            return await LoginAsyncInternal(Auth, request.Company);
         }
 
         #endregion private

@@ -39,8 +39,7 @@ namespace TalroVia.Services
         {
             InitService(taskParams);
             var sql = Query.GenerateSelectQuery(typeof(WorkFlow), _WorkFlowsRepository.GetDetailTable(Params.Get("id")), false);
-            var result = new WorkFlowsDetailResponse() { Result = true, Data = _WorkFlowsRepository.GetWorkFlowsDetail(sql).ToArray() };
-            return result;
+            return new WorkFlowsDetailResponse() { Result = true, Data = _WorkFlowsRepository.GetWorkFlowsDetail(sql).ToArray() };
         }
 
         public async Task<ActionResult<WorkFlowsDetailReportResponse>> GetWorkFlowsDetailReport(TaskParams taskParams)
@@ -48,16 +47,14 @@ namespace TalroVia.Services
             InitService(taskParams);
             string id = Params.Get("id");
             var reportData = _WorkFlowsRepository.GetWorkFlowsDetailReport(Auth.SSOUserId,Auth.Company.Id,id);
-            var result = new WorkFlowsDetailReportResponse() { Result = true, Data = new WorkFlowDetailReport[] { reportData } };
-            return result;
+            return new WorkFlowsDetailReportResponse() { Result = true, Data = new WorkFlowDetailReport[] { reportData } };
         }
 
         public async Task<ActionResult<WorkFlowsChangeStatusResponse>> ChangeStatus(TaskParams taskParams, WorkFlowsChangeStatusRequest request)
         {
             InitService(taskParams);
             var result_ = Auth.RestServiceManager.WorkflowsChangeStatus(Auth.NetContextInfo.NetSessionInfoJson, request);
-            var result = new WorkFlowsChangeStatusResponse() { Result = true, Data = new WorkFlowsChangeStatusRequest[] { request } } ;
-            return result;
+            return new WorkFlowsChangeStatusResponse() { Result = true, Data = new WorkFlowsChangeStatusRequest[] { request } };
         }
     }
 }
