@@ -68,14 +68,12 @@ namespace TalroVia.Repositories
 
         public string GetHighestSalesPriceTable(DashboardPeriod pPrediod)
         {
-            var data = GetHighestSalesPurchasePriceTable(pPrediod, "C", GetLang(1319, TemelsetModule.nmMaliyetM), GetLang(1752, TemelsetModule.nmMaliyetM));
-            return data;
+            return GetHighestSalesPurchasePriceTable(pPrediod, "C", GetLang(1319, TemelsetModule.nmMaliyetM), GetLang(1752, TemelsetModule.nmMaliyetM));
         }
 
         public string GetHighestPurchasePriceTable(DashboardPeriod pPrediod)
         {
-            var data = GetHighestSalesPurchasePriceTable(pPrediod, "G", GetLang(6499, TemelsetModule.nmRapor), GetLang(6500, TemelsetModule.nmRapor));
-            return data;
+            return GetHighestSalesPurchasePriceTable(pPrediod, "G", GetLang(6499, TemelsetModule.nmRapor), GetLang(6500, TemelsetModule.nmRapor));
         }
 
         #endregion
@@ -156,14 +154,12 @@ namespace TalroVia.Repositories
 
         public string GetCustomersMostSalesTable(DashboardPeriod pPrediod)
         {
-            var data = GetCustomersMostSalesSuppliersMostPurchasesTable(pPrediod, GetLang(1319, TemelsetModule.nmMaliyetM), true);
-            return data;
+            return GetCustomersMostSalesSuppliersMostPurchasesTable(pPrediod, GetLang(1319, TemelsetModule.nmMaliyetM), true);
         }
 
         public string GetSuppliersMostPurchasesTable(DashboardPeriod pPrediod)
         {
-            var data = GetCustomersMostSalesSuppliersMostPurchasesTable(pPrediod, GetLang(6499, TemelsetModule.nmRapor), false);
-            return data;
+            return GetCustomersMostSalesSuppliersMostPurchasesTable(pPrediod, GetLang(6499, TemelsetModule.nmRapor), false);
         }
 
         #endregion

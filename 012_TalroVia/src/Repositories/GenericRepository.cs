@@ -247,15 +247,11 @@ namespace TalroVia.Repositories
         {
             IEnumerable<PropertyInfo> props = typeof(T).GetProperties().Where(p => (!excludeKey || p.GetCustomAttribute<KeyAttribute>() == null) && !p.IsDefined(typeof(NotMappedAttribute)));
 
-            var properties = string.Join(", ", props.Select(p => "@" + p.Name));
-
-            return properties;
+            return string.Join(", ", props.Select(p => "@" + p.Name));
         }
         protected IEnumerable<PropertyInfo> GetProperties(bool excludeKey = false)
         {
-            IEnumerable<PropertyInfo> props = typeof(T).GetProperties().Where(p => (!excludeKey || p.GetCustomAttribute<KeyAttribute>() == null));
-
-            return props;
+            return typeof(T).GetProperties().Where(p => (!excludeKey || p.GetCustomAttribute<KeyAttribute>() == null));
         }
 
         protected string GetKeyPropertyName()

@@ -17,8 +17,7 @@ namespace TalroVia.Repositories
         }
         public string GetDetailReportTable(string Id)
         {
-			var table = GetTableNameBase("M.ID = " + FormatId(Id));
-            return table;
+			return GetTableNameBase("M.ID = " + FormatId(Id));
         }
         private static string FormatId(string Id)
         {
@@ -38,14 +37,12 @@ namespace TalroVia.Repositories
         }
         public string GetDetailTable(string Id)
         {
-            var result = GetTableNameBase("M.ID = " + FormatId(Id));
-            return result;
+            return GetTableNameBase("M.ID = " + FormatId(Id));
         }
 
         public string GetGetRequestTableName()
         {
-            var result = GetTableNameBase($"M.SSOUSERID = {_DorlevelSessionInfo.UserId} AND M.COMPANY = '{_DorlevelSessionInfo.DbName}'");
-            return result;
+            return GetTableNameBase($"M.SSOUSERID = {_DorlevelSessionInfo.UserId} AND M.COMPANY = '{_DorlevelSessionInfo.DbName}'");
         }
 
         public override string GetTableName()

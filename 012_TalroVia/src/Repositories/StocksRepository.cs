@@ -209,9 +209,7 @@ public class StocksRepository : GenericRepository<Stock>, IStocksRepository
 
 	public override string GetTableName()
 	{
-		string query = "(SELECT ID,CODE,NAME,TYPE,QUANTITY, UNIT\r\n\t\t\t\tFROM\r\n\t\t\t\t(\r\n\t\t\t\t\tSELECT \r\n\t\t\t\t\t\tA.STOK_KODU ID,\r\n\t\t\t\t\t\tA.STOK_KODU CODE,\r\n\t\t\t\t\t\tA.STOK_ADI NAME,\t\t\t\t\t\t\r\n\t\t\t\t\t\tCASE WHEN A.STOK_KODU LIKE 'HIZ%' THEN 1 ELSE 0 END TYPE,\r\n\t\t\t\t\t\t" + DBNullValue("SUM(B.TOP_GIRIS_MIK - B.TOP_CIKIS_MIK)", 0) + " QUANTITY,\r\n\t\t\t\t\t\tA.OLCU_BR1 UNIT\r\n\t\t\t\t\tFROM STSABIT A\r\n\t\t\t\t\tLEFT OUTER JOIN STOKPH B ON (A.STOK_KODU = B.STOK_KODU AND B.DEPO_KODU <> 0)\r\n\t\t\t\t\tGROUP BY A.STOK_KODU, A.STOK_KODU, A.STOK_ADI, A.OLCU_BR1, A.ALIS_DOV_TIP, A.SAT_DOV_TIP\r\n\t\t\t\t) AA) T";
-
-		return query;
+		return "(SELECT ID,CODE,NAME,TYPE,QUANTITY, UNIT\r\n\t\t\t\tFROM\r\n\t\t\t\t(\r\n\t\t\t\t\tSELECT \r\n\t\t\t\t\t\tA.STOK_KODU ID,\r\n\t\t\t\t\t\tA.STOK_KODU CODE,\r\n\t\t\t\t\t\tA.STOK_ADI NAME,\t\t\t\t\t\t\r\n\t\t\t\t\t\tCASE WHEN A.STOK_KODU LIKE 'HIZ%' THEN 1 ELSE 0 END TYPE,\r\n\t\t\t\t\t\t" + DBNullValue("SUM(B.TOP_GIRIS_MIK - B.TOP_CIKIS_MIK)", 0) + " QUANTITY,\r\n\t\t\t\t\t\tA.OLCU_BR1 UNIT\r\n\t\t\t\t\tFROM STSABIT A\r\n\t\t\t\t\tLEFT OUTER JOIN STOKPH B ON (A.STOK_KODU = B.STOK_KODU AND B.DEPO_KODU <> 0)\r\n\t\t\t\t\tGROUP BY A.STOK_KODU, A.STOK_KODU, A.STOK_ADI, A.OLCU_BR1, A.ALIS_DOV_TIP, A.SAT_DOV_TIP\r\n\t\t\t\t) AA) T";
 	}
 
 	public IEnumerable<StockDetail> GetStocksDetail(string query)
