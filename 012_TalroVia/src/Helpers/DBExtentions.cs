@@ -58,8 +58,7 @@ namespace TalroVia.Helpers
                 }
             });
 
-            var resultText = regexReplaceFromDorleVel.Replace(s, matchEvaluator);
-            return resultText;
+            return regexReplaceFromDorleVel.Replace(s, matchEvaluator);
         }
 
         /// <summary>

@@ -183,8 +183,7 @@ namespace TalroVia.Helpers
                 using (StreamReader r = File.OpenText(langFileName))
                 {
                     string jsonText = r.ReadToEnd();
-                    JsonNode langPack = JsonNode.Parse(jsonText);
-                    return langPack;
+                    return JsonNode.Parse(jsonText);
                 }
             }
             catch (Exception ex)

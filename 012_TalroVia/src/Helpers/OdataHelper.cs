@@ -11,8 +11,7 @@ namespace TalroVia.Helpers
             string likePrefix = pStart ? "%" : "";
             string likeSuffix = pEnd ? "%" : "";
             string pattern = funcName + @"\((?<str>.*?),\s*'(?<subStr>.+?)'\)";
-            var output = Regex.Replace(input, pattern, m => $"{m.Groups["str"].Value} LIKE '{likePrefix}{m.Groups["subStr"].Value}{likeSuffix}'");
-            return output;
+            return Regex.Replace(input, pattern, m => $"{m.Groups["str"].Value} LIKE '{likePrefix}{m.Groups["subStr"].Value}{likeSuffix}'");
         }
 
         private static string ConvertToSubstringExpression(string input)

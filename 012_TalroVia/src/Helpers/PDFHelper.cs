@@ -125,8 +125,7 @@ namespace TalroVia.Helpers
         public static string ConvertPdfToBase64(string pdfFilePath)
         {
             byte[] pdfBytes = System.IO.File.ReadAllBytes(pdfFilePath);
-            string base64 = Convert.ToBase64String(pdfBytes);
-            return base64;
+            return Convert.ToBase64String(pdfBytes);
         }
     }
 }

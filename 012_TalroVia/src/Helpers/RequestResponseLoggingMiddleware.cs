@@ -48,8 +48,7 @@ namespace TalroVia.Helpers
             string bodyText = await reader.ReadToEndAsync();
             bodyText = "body = " + bodyText;
             request.Body.Position = 0;
-            string body = $"{request.Scheme} {request.Host}{request.Path} {request.QueryString} {bodyText}";
-            return body;
+            return $"{request.Scheme} {request.Host}{request.Path} {request.QueryString} {bodyText}";
         }
         private async Task<string> GetResponseAsTextAsync(HttpResponse response)
         {
