@@ -32,23 +32,19 @@ namespace TalroVia.Controllers
             {
                 // An NtMblException keeps its own Code; any other exception is reported as code
                 // 500, both inside the body.
-                var Response = new WorkFlowsGetResponse
+                return new WorkFlowsGetResponse
                 {
                     Result = false,
                     Messages = new[] { new ResponseMessage { Code = ex.Code, Message = ex.Message } }
                 };
-
-                return Response;
             }
             catch (Exception ex)
             {
-                var Response = new WorkFlowsGetResponse
+                return new WorkFlowsGetResponse
                 {
                     Result = false,
                     Messages = new[] { new ResponseMessage { Code = 500, Message = ex.Message } }
                 };
-
-                return Response;
             }
         }
 
@@ -69,23 +65,19 @@ namespace TalroVia.Controllers
             }
             catch (NtMblException ex)
             {
-                var Response = new WorkFlowsDetailResponse
+                return new WorkFlowsDetailResponse
                 {
                     Result = false,
                     Messages = new[] { new ResponseMessage { Code = ex.Code, Message = ex.Message } }
                 };
-
-                return Response;
             }
             catch (Exception ex)
             {
-                var Response = new WorkFlowsDetailResponse
+                return new WorkFlowsDetailResponse
                 {
                     Result = false,
                     Messages = new[] { new ResponseMessage { Code = 500, Message = ex.Message } }
                 };
-
-                return Response;
             }
         }
 
@@ -106,23 +98,19 @@ namespace TalroVia.Controllers
             }
             catch (NtMblException ex)
             {
-                var Response = new WorkFlowsDetailReportResponse
+                return new WorkFlowsDetailReportResponse
                 {
                     Result = false,
                     Messages = new[] { new ResponseMessage { Code = ex.Code, Message = ex.Message } }
                 };
-
-                return Response;
             }
             catch (Exception ex)
             {
-                var Response = new WorkFlowsDetailReportResponse
+                return new WorkFlowsDetailReportResponse
                 {
                     Result = false,
                     Messages = new[] { new ResponseMessage { Code = 500, Message = ex.Message } }
                 };
-
-                return Response;
             }
         }
 
@@ -140,25 +128,21 @@ namespace TalroVia.Controllers
             }
             catch (NtMblException ex)
             {
-                var Response = new WorkFlowsChangeStatusResponse
+                return new WorkFlowsChangeStatusResponse
                 {
                     Result = false,
                     Messages = new[] { new ResponseMessage { Code = ex.Code, Message = ex.Message } }
                 };
-
-                return Response;
             }
             catch (Exception ex)
             {
                 // Unlike the read endpoints, this one builds its message text through
                 // GetExceptionMessage rather than ex.Message.
-                var Response = new WorkFlowsChangeStatusResponse
+                return new WorkFlowsChangeStatusResponse
                 {
                     Result = false,
                     Messages = new[] { new ResponseMessage { Code = 500, Message = GetExceptionMessage(ex) } }
                 };
-
-                return Response;
             }
         }
 
