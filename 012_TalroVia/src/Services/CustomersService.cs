@@ -58,12 +58,11 @@ namespace TalroVia.Services
         {
             InitService(taskParams);
             var query = Query.GenerateSelectQuery(typeof(Customer), _CustomerRepository.GetDetailTable(Params.Get("id")), false);
-            CustomersDetailResponse Result = new CustomersDetailResponse()
+            return new CustomersDetailResponse()
             {
                 Result = true,
                 Data = _CustomerRepository.GetCustomersDetail(query).ToArray()
             };
-            return Result;
         }
 
         public async Task<ActionResult<CustomersTransactionsResponse>> GetCustomersTransactions(TaskParams taskParams)

@@ -46,12 +46,11 @@ namespace TalroVia.Services
             var executer = DashboardFactory.GetDashboardExecuter(GetDashboardTypeByName(reportName), _DashboardRepository, Auth);
             var response = executer.Execute(period);
 
-            var result = new DashboardGetResponse
+            return new DashboardGetResponse
             {
                 Result = true,
                 Data = ((List<object>)response).ToArray()
             };
-            return result;
         }
 
         private DashboardType GetDashboardTypeByName(string pReportId)

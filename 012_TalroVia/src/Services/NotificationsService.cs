@@ -72,13 +72,11 @@ namespace TalroVia.Services
             var query = Query.GenerateSelectQuery(typeof(Notification), _NotificationsRepository.GetDetailTable(Params.Get("id")), false);
             var notificationDetail = _NotificationsRepository.GetNotificationsDetail(query);
 
-            var result = new NotificationsDetailResponse
+            return new NotificationsDetailResponse
             {
                 Result = true,
                 Data = notificationDetail.ToArray()
             };
-
-            return result;
         }
 
         /// <param name="taskParams"></param>
@@ -92,7 +90,7 @@ namespace TalroVia.Services
             var notificationDetailReport = _NotificationsRepository.GetNotificationsDetailReport(query);
             notificationDetailReport.id = reportId;
 
-            var result = new NotificationsDetailReportResponse
+            return new NotificationsDetailReportResponse
             {
                 Result = true,
                 Data = new NotificationDetailReport[]
@@ -100,8 +98,6 @@ namespace TalroVia.Services
                     notificationDetailReport,
                 }
             };
-
-            return result;
         }
 
         /// <summary>
@@ -123,12 +119,11 @@ namespace TalroVia.Services
                 returnList.Add(record);
             }
             
-            var result = new NotificationsChangeStatusResponse()
+            return new NotificationsChangeStatusResponse()
             {
                 Result = true,
                 Data = returnList.ToArray()
             };
-            return result;
         }
 
         /// <summary>
@@ -173,13 +168,11 @@ namespace TalroVia.Services
             }
 
 
-            var result = new NotificationsSendResponse
+            return new NotificationsSendResponse
             {
                 Result = true,
                 Data = new bool[] { bSend }
             };
-
-            return result;
         }
     }
 }

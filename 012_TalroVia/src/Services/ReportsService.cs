@@ -75,12 +75,11 @@ namespace TalroVia.Services
             // The id from the request parameters picks which report executer runs.
             var executer = ReportsDetailFactory.GetReportExecuter(GetReportDetailTypeFromId(detail.id), _ReportRepository, this.Auth);
             detail.reportData = executer.Execute(request);
-            ReportsDetailResponse response = new ReportsDetailResponse()
+            return new ReportsDetailResponse()
             {
                 Result = true,
                 Data = new ReportDetail[] { detail }
             };
-            return response;
         }
 
         /// <summary>

@@ -58,12 +58,11 @@ namespace TalroVia.Services
     {
       InitService(taskParams);
       var query = Query.GenerateSelectQuery(typeof(Stock), _stockRepository.GetDetailTable(Params.Get("id")), false);
-      StocksDetailResponse returnObj = new StocksDetailResponse()
+      return new StocksDetailResponse()
       {
         Result = true,
         Data = _stockRepository.GetStocksDetail(query).ToArray()
       };
-      return returnObj;
     }
 
     public async Task<ActionResult<StocksTransactionsResponse>> GetStocksTransactions(TaskParams taskParams)
