@@ -158,11 +158,11 @@ namespace TalroVia.Repositories
 
                     var _include_licence_table = session_gr_info.Read<string>(buffered: true).SingleOrDefault();
 
-                    var result_t = conn.Query<CompanyInfoDTO>(query);
+                    var rows = conn.Query<CompanyInfoDTO>(query);
 
                     // Company, period and contact fields repeat on every row of a group, so they
                     // are read from the first row only.
-                    var _lisq = result_t.GroupBy(p => new
+                    var companyInfos = rows.GroupBy(p => new
                     {
                         p.COMPANY_NAME
                     })
@@ -240,7 +240,7 @@ namespace TalroVia.Repositories
                     }
                     );
 
-                    result = _lisq.ToList();
+                    result = companyInfos.ToList();
                 }
             }
             catch (Exception)
