@@ -32,7 +32,7 @@ namespace TalroVia.Models.Dashboard
 
             if (result.isAssigned())
             {
-                List<object> List = new List<object>();
+                List<object> infoBoxes = new List<object>();
 
                 DashboardInfoBox dashboardInfoBox = new DashboardInfoBox();
                 dashboardInfoBox.Caption = GetCaption();
@@ -48,9 +48,9 @@ namespace TalroVia.Models.Dashboard
 
                 // Every row goes into this one box, so the returned list holds exactly one
                 // element.
-                List.Add(dashboardInfoBox);
+                infoBoxes.Add(dashboardInfoBox);
 
-                return List;
+                return infoBoxes;
             }
 
             return null;
