@@ -48,8 +48,7 @@ namespace SignatureVerifier
             if (!(value is XmlNode))
                 throw new ArgumentException("Type of input object is invalid.", "node");
 
-            int i = m_nodeArray.Add(value);
-            return i;
+            return m_nodeArray.Add(value);
         }
 
         /// <summary>

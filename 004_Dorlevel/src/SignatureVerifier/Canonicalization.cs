@@ -42,8 +42,7 @@ namespace SignatureVerifier
         }
         internal Digest DoCanonicalizationDigest(XmlNode xmlNode, DigestAlgorithm digestAlg)
         {
-            Digest t = DoCanonicalizationDigest(xmlNode.SelectNodes(XmlUtilities.CompletePath(".", true)), digestAlg);
-            return t;
+            return DoCanonicalizationDigest(xmlNode.SelectNodes(XmlUtilities.CompletePath(".", true)), digestAlg);
         }
 
 

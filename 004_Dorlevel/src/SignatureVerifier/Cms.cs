@@ -307,8 +307,7 @@ namespace SignatureVerifier
         }
         public List<FileDigestReference> getExternalFileReferences()
         {
-            List<FileDigestReference> l = externalFileReferences;
-            return l;
+            return externalFileReferences;
         }
         public string getFileReference()
         {
@@ -321,24 +320,19 @@ namespace SignatureVerifier
         }
         public string getFormat()
         {
-            string s = null;
-            
-            return s;
+            return null;
         }
         public BaseDigest getGlobalCmsDigest()
         {
-            BaseDigest b = GlobalCmsDigest;
-            return b;
+            return GlobalCmsDigest;
         }
         public BaseDigest getGlobalCmsDigestCMP()
         {
-            BaseDigest b = GlobalCmsDigestCMP;
-            return b;
+            return GlobalCmsDigestCMP;
         }
         public bool getGlobalMatch()
         {
-            bool b = globalMatch;
-            return b;
+            return globalMatch;
         }
         private int getSignedDataSize(SignerInformation si)
         {
@@ -366,13 +360,11 @@ namespace SignatureVerifier
         }
         public TstInfo getTinfo()
         {
-            TstInfo ti = tinfo;
-            return ti;
+            return tinfo;
         }
         public DateTime getTinfoTime()
         {
-            DateTime dt = tinfo.GenTime.ToDateTime();
-            return dt;
+            return tinfo.GenTime.ToDateTime();
         }
         public bool hasFileReference()
         {
@@ -444,8 +436,7 @@ namespace SignatureVerifier
         }
         public bool isTimeStamp()
         {
-            bool b = isTs;
-            return b;
+            return isTs;
         }
         private bool tryMatches(DigestsGroup<CmsSigner> dg)
         {

@@ -447,14 +447,12 @@ namespace SignatureVerifier
 
     public static System.Security.Cryptography.X509Certificates.X509Certificate2 X509_BC2MS(Org.BouncyCastle.X509.X509Certificate X509)
     {
-      System.Security.Cryptography.X509Certificates.X509Certificate2 cert2 = new System.Security.Cryptography.X509Certificates.X509Certificate2(X509.GetEncoded());
-      return cert2;
+      return new System.Security.Cryptography.X509Certificates.X509Certificate2(X509.GetEncoded());
     }
 
     public static Org.BouncyCastle.X509.X509Certificate X509_MS2BC(System.Security.Cryptography.X509Certificates.X509Certificate2 X509)
     {
-      Org.BouncyCastle.X509.X509Certificate cert2 = (new Org.BouncyCastle.X509.X509CertificateParser()).ReadCertificate(X509.GetRawCertData());
-      return cert2;
+      return (new Org.BouncyCastle.X509.X509CertificateParser()).ReadCertificate(X509.GetRawCertData());
     }
 
     public static class OID

@@ -25,9 +25,7 @@ namespace SignatureVerifier
         {
             get
             {
-                var result = _matchAttributes;
-
-                return result;
+                return _matchAttributes;
             }
             set
             {
@@ -38,9 +36,7 @@ namespace SignatureVerifier
         {
             get
             {
-                var result = _matchCounterSign;
-
-                return result;
+                return _matchCounterSign;
             }
             set
             {
@@ -51,9 +47,7 @@ namespace SignatureVerifier
         {
             get
             {
-                var result = _matchData;
-
-                return result;
+                return _matchData;
             }
             set
             {

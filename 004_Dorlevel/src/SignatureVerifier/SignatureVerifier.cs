@@ -74,9 +74,7 @@ namespace SignatureVerifier
             foreach (var nameSpaceInfo in _nameSpaceUtil.signatureNS)
             {
                 string prf = nameSpaceInfo.name + (nameSpaceInfo.name != "" ? ":" : "");
-                XmlNodeList lNodeList = _document.SelectNodes("//" + prf + "Signature", _xmlDsigContext);
-                XmlNodeList lList = lNodeList;
-                lList = lNodeList;
+                XmlNodeList lList = _document.SelectNodes("//" + prf + "Signature", _xmlDsigContext);
 
                 if (lList != null && lList.Count > 0)
                 {
@@ -396,9 +394,8 @@ namespace SignatureVerifier
                                 try
                                 {
                                     byte[] originalMessage = (byte[])signedData.SignedContent.GetContent();
-                                    TstInfo aux =
+                                    _tstInfo =
                                         TstInfo.GetInstance(Asn1Object.FromByteArray(originalMessage));
-                                    _tstInfo = aux;
                                 }
                                 catch (Exception)
                                 { }
@@ -457,8 +454,7 @@ namespace SignatureVerifier
 
                     if (lTimeNodes != null)
                     {
-                        var timeNode = lTimeNodes;
-                        string lSigTimeStr = timeNode.InnerText.Trim(new char[] {' ', '\t', '\n', '\r'});
+                        string lSigTimeStr = lTimeNodes.InnerText.Trim(new char[] {' ', '\t', '\n', '\r'});
 
                         DateTime? lDt = null;
 

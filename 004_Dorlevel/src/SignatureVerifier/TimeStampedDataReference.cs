@@ -19,8 +19,7 @@ namespace SignatureVerifier
         }
         public byte[] getData()
         {
-            var result = (info != null) ? info.GetSignature() : (data != null) ? data : null;
-            return result;
+            return (info != null) ? info.GetSignature() : (data != null) ? data : null;
         }
     }
 }

@@ -103,9 +103,7 @@ namespace SignatureVerifier
             {
                 sb.Append(item);
             }
-            var texto_salida = sb.ToString();
-
-            return texto_salida;
+            return sb.ToString();
         }
 
         public static string GetWithPathSeparator(string directory) => directory.Substring(directory.Length - 1) == @"\" ? directory : directory + @"\";
@@ -113,22 +111,18 @@ namespace SignatureVerifier
         public static bool IsBase64String(string s)
         {
             s = s.Trim();
-            var result = (s.Length % 4 != 0) ? false :
+            return (s.Length % 4 != 0) ? false :
                 System.Text.RegularExpressions.Regex.IsMatch(s, "^[a-zA-Z0-9\\+/]*={0,3}$", System.Text.RegularExpressions.RegexOptions.None);
-            return result;
         }
 
         public static bool IsHexString(string s)
         {
-            var result = System.Text.RegularExpressions.Regex.IsMatch(s, @"\A\b[0-9a-fA-F]+\b\Z");
-            return result;
+            return System.Text.RegularExpressions.Regex.IsMatch(s, @"\A\b[0-9a-fA-F]+\b\Z");
         }
 
         public static bool isEmpty(string cad)
         {
-            bool result = (cad == null) ? true : cad.Equals("") ? true : false;
-            
-            return result;
+            return (cad == null) ? true : cad.Equals("") ? true : false;
         }
 
         public static string makeValidName(string name)
@@ -147,8 +141,7 @@ namespace SignatureVerifier
                     sb.Append(name[cnt]);
                 }
             }
-            var dstName = sb.ToString();
-            return dstName;
+            return sb.ToString();
         }
 
         public static void tryClose(Stream f)
@@ -173,8 +166,7 @@ namespace SignatureVerifier
             {
                 chars.Append(bytes[i].ToString("X2"));
             }
-            var result = chars.ToString();
-            return result;
+            return chars.ToString();
         }
     }
 }

@@ -38,8 +38,7 @@ namespace SignatureVerifier
         {
             get
             {
-                bool result = false;
-                return result;
+                return false;
             }
             set
             {

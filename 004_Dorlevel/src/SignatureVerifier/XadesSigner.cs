@@ -34,8 +34,7 @@ namespace SignatureVerifier
             return match;
         }
         public bool IsAttachedRevocation() {
-            bool result = false;
-            return result;
+            return false;
         }
 
         internal void SetMatch(bool signatureOK, Digest digestData, Digest cmsDigest)

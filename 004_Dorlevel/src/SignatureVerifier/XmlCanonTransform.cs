@@ -15,9 +15,7 @@ namespace SignatureVerifier
 
         public override XmlOutputTransform getXmlTransform(XmlOutputTransform xnl)
         {
-            XmlOutputTransform ret = null;
-            return ret;
-            
+            return null;
         }
 
         protected override bool Initialize(XmlNode xmlNode, XmlReference xmlReference)

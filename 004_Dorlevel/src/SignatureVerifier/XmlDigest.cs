@@ -20,7 +20,7 @@ namespace SignatureVerifier
         static Dictionary<string, DerObjectIdentifier> SigAsoc;
         static XmlDigest()
         {
-            Dictionary<string, DerObjectIdentifier> d = new Dictionary<string, DerObjectIdentifier>()
+            SigAsoc = new Dictionary<string, DerObjectIdentifier>()
             { 
                 {"http://www.w3.org/2000/09/xmldsig#sha1"         ,OiwObjectIdentifiers.IdSha1},
                 {"http://www.w3.org/2001/04/xmlenc#sha256"      ,NistObjectIdentifiers.IdSha256},
@@ -30,7 +30,6 @@ namespace SignatureVerifier
                 {"http://www.w3.org/2001/04/xmldsig-more#sha224"     ,NistObjectIdentifiers.IdSha224},
                 {"http://www.w3.org/2001/04/xmldsig-more#sha384"     ,NistObjectIdentifiers.IdSha384}
             };
-            SigAsoc = d;
         }
 
         public XmlDigest(string algMethod, string value)

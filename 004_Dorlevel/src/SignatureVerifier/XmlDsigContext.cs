@@ -50,8 +50,7 @@ namespace SignatureVerifier
         }
         public override IXsltContextVariable ResolveVariable(string prefix, string name)
         {
-            IXsltContextVariable contextVariable = null;
-            return contextVariable;
+            return null;
         }
 
         internal void setDefaultList(XmlNodeList xmlNodeList)

@@ -14,32 +14,28 @@ namespace SignatureVerifier
         {
             get
             {
-                XPathResultType[] ResultTypex = new XPathResultType[0];
-                return ResultTypex;
+                return new XPathResultType[0];
             }
         }
         public int Maxargs
         {
             get
             {
-                int maxArgs = 0;
-                return maxArgs;
+                return 0;
             }
         }
         public int Minargs
         {
             get
             {
-                int minArgs = 0;
-                return minArgs;
+                return 0;
             }
         }
         public XPathResultType ReturnType
         {
             get
             {
-                XPathResultType ResultType = XPathResultType.NodeSet;
-                return ResultType;
+                return XPathResultType.NodeSet;
             }
         }
 
@@ -49,8 +45,7 @@ namespace SignatureVerifier
         }
         public object Invoke(XsltContext xsltContext, object[] args, XPathNavigator docContext)
         {
-            Object ret = new XPathNodeIteratorNodeList(xnl);
-            return ret;
+            return new XPathNodeIteratorNodeList(xnl);
         }
     }
 }

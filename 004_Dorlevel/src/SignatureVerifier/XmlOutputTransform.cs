@@ -32,20 +32,17 @@ namespace SignatureVerifier
         }
         public byte[] getBuffer()
         {
-            byte[] localBuffer = this.buffer;
-            return localBuffer;
+            return this.buffer;
         }
 
         public XmlNodeList getNodeList()
         {
-            XmlNodeList nodeList = xnl;
-            return nodeList;
+            return xnl;
         }
 
         public bool isBuffer()
         {
-            bool result = isBuf;
-            return result;
+            return isBuf;
         }
 
         public void SetBuffer(byte[] buffer)

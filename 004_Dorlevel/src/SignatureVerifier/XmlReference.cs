@@ -175,23 +175,19 @@ namespace SignatureVerifier
         }
         private byte[] getLastCanonicalization(XmlNodeList xnl, bool discardComments)
         {
-            byte[] result = new Canonicalization(Canonicalization.canonType.XML_C14N_20010315).DoCanonicalization(xnl);
-            return result;
+            return new Canonicalization(Canonicalization.canonType.XML_C14N_20010315).DoCanonicalization(xnl);
         }
         private byte[] getLastCanonicalization(XmlNodeList xnl, bool discardComments, string lastCanon)
         {
-            byte[] result = new Canonicalization(lastCanon).DoCanonicalization(xnl);
-            return result;
+            return new Canonicalization(lastCanon).DoCanonicalization(xnl);
         }
         private Digest getLastCanonicalizationDigest(XmlNodeList xnl, bool discardComments, Digest digest)
         {
-            Digest result = new Canonicalization(Canonicalization.canonType.XML_C14N_20010315).DoCanonicalizationDigest(xnl, digest.digestAlg);
-            return result;
+            return new Canonicalization(Canonicalization.canonType.XML_C14N_20010315).DoCanonicalizationDigest(xnl, digest.digestAlg);
         }
         private Digest getLastCanonicalizationDigest(XmlNodeList xnl, bool discardComments, Digest digest, string lastCanon)
         {
-            Digest result = new Canonicalization(lastCanon).DoCanonicalizationDigest(xnl, digest.digestAlg);
-            return result;
+            return new Canonicalization(lastCanon).DoCanonicalizationDigest(xnl, digest.digestAlg);
         }
 
         public String id;

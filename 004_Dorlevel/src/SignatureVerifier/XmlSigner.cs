@@ -51,9 +51,7 @@ namespace SignatureVerifier
         internal static X509Certificate ParseCertificate(XmlNode certNode)
         {
             X509CertificateParser parser = new X509CertificateParser();
-            X509Certificate cert = parser.ReadCertificate(Convert.FromBase64String(certNode.InnerText));
-
-            return cert;
+            return parser.ReadCertificate(Convert.FromBase64String(certNode.InnerText));
         }
 
         public void SetCertificate(String data)

@@ -93,16 +93,14 @@ namespace SignatureVerifier
         {
             get
             {
-                XPathNavigator xpn = xnl[position].CreateNavigator();
-                return xpn;
+                return xnl[position].CreateNavigator();
             }
         }
         public override int CurrentPosition
         {
             get
             {
-                int p = position + 1;
-                return p;
+                return position + 1;
             }
         }
 
@@ -120,8 +118,7 @@ namespace SignatureVerifier
         /// </summary>
         public override XPathNodeIterator Clone()
         {
-            XPathNodeIterator retVal = new XPathNodeIteratorNodeList(xnl) { position = position };
-            return retVal;
+            return new XPathNodeIteratorNodeList(xnl) { position = position };
         }
 
         public override bool MoveNext()
