@@ -348,8 +348,7 @@ namespace EFaturaContracts
                 infos.Add(info);
             }
 
-            var result = infos.Count == 0 ? null : infos.First();
-            return result;
+            return infos.Count == 0 ? null : infos.First();
         }
 
         /// <summary>

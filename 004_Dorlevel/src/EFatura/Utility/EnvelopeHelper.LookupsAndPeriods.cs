@@ -72,8 +72,7 @@ namespace EFatura.Utility
             var node = xXmlDoc.SelectSingleNode($"//cbc:UUID[translate(text(), 'ABCDEFGHIJKLMNOPQRSTUVWXYZ','abcdefghijklmnopqrstuvwxyz')='{uuid.ToLowerInvariant()}']", nsmgr);
             if (node == null || node.ParentNode == null) { return string.Empty; }
 
-            var xml = node.ParentNode.OuterXml;
-            return xml;
+            return node.ParentNode.OuterXml;
         }
 
         public string GetInvoiceXmlFromEnvelopeXml(string envelopeXml, string uuid)
@@ -118,9 +117,7 @@ namespace EFatura.Utility
                 if (profileIdNode != null && !string.IsNullOrEmpty(profileIdNode.InnerText) && profileIdNode.InnerText.Equals("TICARIFATURA", StringComparison.InvariantCultureIgnoreCase))
                 {
                     XmlNode xReasonNode = xXmlDoc.SelectSingleNode("//cac:LineResponse/cac:Response/cbc:Description", nsmgr);
-                    string strReason = xReasonNode != null ? xReasonNode.InnerText : string.Empty;
-
-                    return strReason;
+                    return xReasonNode != null ? xReasonNode.InnerText : string.Empty;
                 }
             }
             return string.Empty;
@@ -154,8 +151,7 @@ namespace EFatura.Utility
                     XmlNode responseUuidNode = xXmlDoc.SelectSingleNode($"//cbc:UUID[translate(text(), 'ABCDEFGHIJKLMNOPQRSTUVWXYZ','abcdefghijklmnopqrstuvwxyz')='{tblEFatYanit.YANITID.ToLowerInvariant()}']", nsmgr);
                     if (responseUuidNode?.ParentNode != null)
                     {
-                        string xml = responseUuidNode.ParentNode.OuterXml;
-                        return xml;
+                        return responseUuidNode.ParentNode.OuterXml;
                     }
                     errMessage = invoiceUuid + " UUID li E-Fatura ya ait İhracat yanıt xml içerisinde " + tblEFatYanit.YANITID + " UUID değerine sahip içerik bulunamadı";
                     return string.Empty;
@@ -203,8 +199,7 @@ namespace EFatura.Utility
         private string ReplaceLastOccurrence(string source, string find, string replace)
         {
             int place = source.LastIndexOf(find, StringComparison.InvariantCultureIgnoreCase);
-            string result = source.Remove(place, find.Length).Insert(place, replace);
-            return result;
+            return source.Remove(place, find.Length).Insert(place, replace);
         }
 
         //Bu fonksiyon istetip donemde gibdeki Master indeker guncelleme durumlarında
@@ -313,8 +308,7 @@ namespace EFatura.Utility
 
         public string CheckMuhaPrmOzelDonem(int entityId)
         {
-            string ozelDonem = EFaturaRepository.GetMuhaPrmBasAy(entityId);
-            return ozelDonem;
+            return EFaturaRepository.GetMuhaPrmBasAy(entityId);
         }
 
         private bool CheckOldDataYear(DateTime invoiceIssueDate, string oldSchema)

@@ -81,8 +81,7 @@ namespace EFatura.Utility
 		private static string ReplaceLastOccurrence(string source, string find, string replace)
 		{
 			var place = source.LastIndexOf(find, StringComparison.InvariantCultureIgnoreCase);
-			var result = source.Remove(place, find.Length).Insert(place, replace);
-			return result;
+			return source.Remove(place, find.Length).Insert(place, replace);
 		}
 
 	}

@@ -43,12 +43,9 @@ namespace EFatura.Utility
 			quotas.MaxDepth = int.MaxValue;
 			quotas.MaxNameTableCharCount = int.MaxValue;
 
-			var prop1 = bindingHttps.GetType().GetProperty("ReaderQuotas");
-			prop1.SetValue(bindingHttps, quotas, null);
+			bindingHttps.GetType().GetProperty("ReaderQuotas").SetValue(bindingHttps, quotas, null);
 
-			var prop2 = bindingHttps.GetType().GetProperty("MaxReceivedMessageSize");
-
-			prop2.SetValue(bindingHttps, int.MaxValue, null);
+			bindingHttps.GetType().GetProperty("MaxReceivedMessageSize").SetValue(bindingHttps, int.MaxValue, null);
 
 			// IsisServiceUrl (appSettings of the host's config) points the client at another Isis address.
 			var url = System.Configuration.ConfigurationManager.AppSettings["IsisServiceUrl"] ?? (test ? @"https://erptest.integrator.example/ErpService.svc" : @"https://erp.integrator.example/ErpService.svc");
