@@ -33,26 +33,24 @@ namespace EFatura.Utility
                         BASEUNITMEASURE = (taxSubtotali.BaseUnitMeasure != null ? new decimal?(taxSubtotali.BaseUnitMeasure.Value.ToDecimal()) : nullOne),
                         PERUNITAMOUNT = (taxSubtotali.PerUnitAmount != null ? new decimal?(taxSubtotali.PerUnitAmount.Value.ToDecimal()) : nullOne)
                     };
-                    int? iyedek1 = efatKalem.I_YEDEK1;
-                    tblefatkalemtax.INVOICELINEID = (iyedek1.HasValue ? efatKalem.I_YEDEK1.Value : 0);
-                    TBLEFATKALEMTAX tblefatkalemtax1 = tblefatkalemtax;
+                    tblefatkalemtax.INVOICELINEID = (efatKalem.I_YEDEK1.HasValue ? efatKalem.I_YEDEK1.Value : 0);
                     if (taxSubtotali.TaxCategory != null)
                     {
-                        tblefatkalemtax1.TAXEXEMPTIONREASON = (taxSubtotali.TaxCategory.TaxExemptionReason != null ? taxSubtotali.TaxCategory.TaxExemptionReason.Value : null);
+                        tblefatkalemtax.TAXEXEMPTIONREASON = (taxSubtotali.TaxCategory.TaxExemptionReason != null ? taxSubtotali.TaxCategory.TaxExemptionReason.Value : null);
                         try
                         {
-                            tblefatkalemtax1.TAXEXEMPTIONREASONCODE = (taxSubtotali.TaxCategory.TaxExemptionReasonCode != null ? new int?(Convert.ToInt32(taxSubtotali.TaxCategory.TaxExemptionReasonCode.Value)) : null);
+                            tblefatkalemtax.TAXEXEMPTIONREASONCODE = (taxSubtotali.TaxCategory.TaxExemptionReasonCode != null ? new int?(Convert.ToInt32(taxSubtotali.TaxCategory.TaxExemptionReasonCode.Value)) : null);
                         }
                         catch
                         {
                         }
                         if (taxSubtotali.TaxCategory.TaxScheme != null)
                         {
-                            tblefatkalemtax1.NAME = (taxSubtotali.TaxCategory.TaxScheme.Name != null ? taxSubtotali.TaxCategory.TaxScheme.Name.Value : null);
-                            tblefatkalemtax1.TAXTYPECODE = (taxSubtotali.TaxCategory.TaxScheme.TaxTypeCode != null ? taxSubtotali.TaxCategory.TaxScheme.TaxTypeCode.Value : null);
+                            tblefatkalemtax.NAME = (taxSubtotali.TaxCategory.TaxScheme.Name != null ? taxSubtotali.TaxCategory.TaxScheme.Name.Value : null);
+                            tblefatkalemtax.TAXTYPECODE = (taxSubtotali.TaxCategory.TaxScheme.TaxTypeCode != null ? taxSubtotali.TaxCategory.TaxScheme.TaxTypeCode.Value : null);
                         }
                     }
-                    efatKalem.AddTax(tblefatkalemtax1);
+                    efatKalem.AddTax(tblefatkalemtax);
                 }
             }
             if (invoiceLineType.WithholdingTaxTotal != null && invoiceLineType.WithholdingTaxTotal.Length != 0)
@@ -72,26 +70,24 @@ namespace EFatura.Utility
                             BASEUNITMEASURE = (taxSubtotali1.BaseUnitMeasure != null ? new decimal?(taxSubtotali1.BaseUnitMeasure.Value.ToDecimal()) : nullOne),
                             PERUNITAMOUNT = (taxSubtotali1.PerUnitAmount != null ? new decimal?(taxSubtotali1.PerUnitAmount.Value.ToDecimal()) : nullOne)
                         };
-                        int? nullable = efatKalem.I_YEDEK1;
-                        tblefatkalemtax2.INVOICELINEID = (nullable.HasValue ? efatKalem.I_YEDEK1.Value : 0);
-                        TBLEFATKALEMTAX tblefatkalemtax3 = tblefatkalemtax2;
+                        tblefatkalemtax2.INVOICELINEID = (efatKalem.I_YEDEK1.HasValue ? efatKalem.I_YEDEK1.Value : 0);
                         if (taxSubtotali1.TaxCategory != null)
                         {
-                            tblefatkalemtax3.TAXEXEMPTIONREASON = (taxSubtotali1.TaxCategory.TaxExemptionReason != null ? taxSubtotali1.TaxCategory.TaxExemptionReason.Value : null);
+                            tblefatkalemtax2.TAXEXEMPTIONREASON = (taxSubtotali1.TaxCategory.TaxExemptionReason != null ? taxSubtotali1.TaxCategory.TaxExemptionReason.Value : null);
                             try
                             {
-                                tblefatkalemtax3.TAXEXEMPTIONREASONCODE = (taxSubtotali1.TaxCategory.TaxExemptionReasonCode != null ? new int?(Convert.ToInt32(taxSubtotali1.TaxCategory.TaxExemptionReasonCode.Value)) : null);
+                                tblefatkalemtax2.TAXEXEMPTIONREASONCODE = (taxSubtotali1.TaxCategory.TaxExemptionReasonCode != null ? new int?(Convert.ToInt32(taxSubtotali1.TaxCategory.TaxExemptionReasonCode.Value)) : null);
                             }
                             catch
                             {
                             }
                             if (taxSubtotali1.TaxCategory.TaxScheme != null)
                             {
-                                tblefatkalemtax3.NAME = (taxSubtotali1.TaxCategory.TaxScheme.Name != null ? taxSubtotali1.TaxCategory.TaxScheme.Name.Value : null);
-                                tblefatkalemtax3.TAXTYPECODE = (taxSubtotali1.TaxCategory.TaxScheme.TaxTypeCode != null ? taxSubtotali1.TaxCategory.TaxScheme.TaxTypeCode.Value : null);
+                                tblefatkalemtax2.NAME = (taxSubtotali1.TaxCategory.TaxScheme.Name != null ? taxSubtotali1.TaxCategory.TaxScheme.Name.Value : null);
+                                tblefatkalemtax2.TAXTYPECODE = (taxSubtotali1.TaxCategory.TaxScheme.TaxTypeCode != null ? taxSubtotali1.TaxCategory.TaxScheme.TaxTypeCode.Value : null);
                             }
                         }
-                        efatKalem.AddTax(tblefatkalemtax3);
+                        efatKalem.AddTax(tblefatkalemtax2);
                     }
                 }
             }
