@@ -294,7 +294,7 @@ namespace EFatura.Utility
 			{
 				var doc = (StandardBusinessDocument)
 						Serialization.DeSerializeObject(ZipOperations.Extract(File.ReadAllBytes(fileName)), typeof(StandardBusinessDocument));
-				var to = System.Linq.Enumerable.DefaultIfEmpty<Partner>((IEnumerable<Partner>)doc.StandardBusinessDocumentHeader.Receiver, new Partner("defaultgb")).First().Identifier.Value;
+				var to = System.Linq.Enumerable.DefaultIfEmpty<Partner>(doc.StandardBusinessDocumentHeader.Receiver, new Partner("defaultgb")).First().Identifier.Value;
 				List<BaseElement> elements = doc.Package.ParseElements();
 				if (elements.Count > 0 && elements[0].GetType() == typeof(ApplicationResponseType))
 				{

@@ -206,9 +206,9 @@ namespace EFatura.Utility
                         switch (eYanit.DURUM)
                         {
 
-                            case (short)ResponseCodeType.REJECTED: eYanit.YEDEK1 = "R"; break;
-                            case (short)ResponseCodeType.ACCEPTED: eYanit.YEDEK1 = "K"; break;
-                            case (short)ResponseCodeType.PARTIALLY_ACCEPTED: eYanit.YEDEK1 = "P"; break;
+                            case ResponseCodeType.REJECTED: eYanit.YEDEK1 = "R"; break;
+                            case ResponseCodeType.ACCEPTED: eYanit.YEDEK1 = "K"; break;
+                            case ResponseCodeType.PARTIALLY_ACCEPTED: eYanit.YEDEK1 = "P"; break;
 
                         }
                         if (objectReceipt.ReceiptLine != null)
@@ -345,9 +345,9 @@ namespace EFatura.Utility
                         switch (eYanit.DURUM)
                         {
 
-                            case (short)ResponseCodeType.REJECTED: eYanit.YEDEK1 = "R"; break;
-                            case (short)ResponseCodeType.ACCEPTED: eYanit.YEDEK1 = "K"; break;
-                            case (short)ResponseCodeType.PARTIALLY_ACCEPTED: eYanit.YEDEK1 = "P"; break;
+                            case ResponseCodeType.REJECTED: eYanit.YEDEK1 = "R"; break;
+                            case ResponseCodeType.ACCEPTED: eYanit.YEDEK1 = "K"; break;
+                            case ResponseCodeType.PARTIALLY_ACCEPTED: eYanit.YEDEK1 = "P"; break;
 
                         }
                         if (objectApplicationResponse.SenderParty != null && objectApplicationResponse.SenderParty.PartyIdentification != null && objectApplicationResponse.SenderParty.PartyIdentification.Any())

@@ -119,7 +119,7 @@ namespace EFatura.Utility
 
         public TBLEFATZARF GetEnvelopeWithBranchCode(string instanceIdentifier, short branchCode, byte ioType)
         {
-            var envelope = EFaturaRepository.GetEnvelopeWithBranch(instanceIdentifier, branchCode, ioType) as TBLEFATZARF;
+            var envelope = EFaturaRepository.GetEnvelopeWithBranch(instanceIdentifier, branchCode, ioType);
             if (envelope == null)
             {
                 throw new EnvelopeNotFoundException();
@@ -130,7 +130,7 @@ namespace EFatura.Utility
 
         public TBLEFATZARF GetEnvelope(int inckeyno)
         {
-            var envelope = EFaturaRepository.GetEnvelopeWithInckeyNo(inckeyno) as TBLEFATZARF;
+            var envelope = EFaturaRepository.GetEnvelopeWithInckeyNo(inckeyno);
             if (envelope == null)
             {
                 throw new EnvelopeNotFoundException();

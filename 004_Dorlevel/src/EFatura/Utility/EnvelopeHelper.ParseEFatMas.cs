@@ -279,7 +279,7 @@ namespace EFatura.Utility
                             {
                                 if (kdvItem.Percent != null)
                                 {
-                                    kdvOran.SetValue(efatMas, (decimal)kdvItem.Percent.Value.ToDecimal(), null);
+                                    kdvOran.SetValue(efatMas, kdvItem.Percent.Value.ToDecimal(), null);
                                 }
                                 else if (kdvItem.TaxableAmount != null && Math.Abs(kdvItem.TaxableAmount.Value) > 1e-9)
                                 {

@@ -17,8 +17,7 @@ namespace EFatura.Utility
         {
             string uuid = request.StandardBusinessDocument.StandardBusinessDocumentHeader
                 .DocumentIdentification.InstanceIdentifier;
-            StateCodeType stateCodeType =
-                (StateCodeType) Enum.Parse(typeof(StateCodeType), ((int) request.StateCode).ToString());
+            StateCodeType stateCodeType = request.StateCode;
             string stateDesc = string.IsNullOrEmpty(request.StateDesc)
                 ? StateCodeValue.GetStateDescription(stateCodeType)
                 : request.StateDesc;
