@@ -91,7 +91,7 @@ namespace EFatura.Base {
         /// </summary>
         public virtual documentReturnType SendApplicationResponse(int inckeyno) {
             var data = EnvelopeHelper.Instance.GetEnvelope(inckeyno);
-            data.DURUM = 1200;
+            data.DURUM = (short)Enums.StateCodeType.stEnvelopeHandledSuccessfully;
             var request = new InsertEnvelopeRequest {
                 BranchCode = data.SUBE_KODU,
                 StandardBusinessDocument = (StandardBusinessDocument) Serialization.DeSerializeObject(data.ConvertXmlBytesToXmlVeri(), typeof(StandardBusinessDocument)),

@@ -159,7 +159,7 @@ namespace EFatura.Utility
                             eFatZarfTbl.GUNCELLEMETARIHI != DateTime.MinValue && eFatZarfTbl.GUNCELLEMETARIHI.Value.AddDays(8) < DateTime.Now)
                             {
                                 InsertLog($"{tblefZarf.ZARFID} zarfi icin 1195(Uygulama yanıtı 8 gün geciktiği için cevap kabul edilmedi)");
-                                tblefZarf.DURUM = 1195;
+                                tblefZarf.DURUM = (short)StateCodeType.stSystemError;
                                 tblefZarf.ACIKLAMA = "1195(Uygulama yanıtı 8 gün geciktiği için cevap kabul edilmedi)";
                                 isAppResponseCurrent = true;
                             }
@@ -167,7 +167,7 @@ namespace EFatura.Utility
                             if (eFatZarfTbl != null && request.CheckAppResonseDate && eFatZarfTbl.GUNCELLEMETARIHI == null && eFatZarfTbl.KAYITTARIHI.Value.AddDays(8) < DateTime.Now)
                             {
                                 InsertLog($"{tblefZarf.ZARFID} zarfi icin 1195(Uygulama yanıtı 8 gün geciktiği için cevap kabul edilmedi)");
-                                tblefZarf.DURUM = 1195;
+                                tblefZarf.DURUM = (short)StateCodeType.stSystemError;
                                 tblefZarf.ACIKLAMA = "1195(Uygulama yanıtı 8 gün geciktiği için cevap kabul edilmedi)";
                                 isAppResponseCurrent = true;
                             }
@@ -298,7 +298,7 @@ namespace EFatura.Utility
                                 eFatZarfTbl.GUNCELLEMETARIHI != DateTime.MinValue && eFatZarfTbl.GUNCELLEMETARIHI.Value.AddDays(8) < DateTime.Now)
                                 {
                                     InsertLog($"{tblefZarf.ZARFID} zarfi icin 1195(Uygulama yanıtı 8 gün geciktiği için cevap kabul edilmedi)");
-                                    tblefZarf.DURUM = 1195;
+                                    tblefZarf.DURUM = (short)StateCodeType.stSystemError;
                                     tblefZarf.ACIKLAMA = "1195(Uygulama yanıtı 8 gün geciktiği için cevap kabul edilmedi)";
                                     isAppResponseCurrent = true;
                                 }
@@ -306,7 +306,7 @@ namespace EFatura.Utility
                                 if (eFatZarfTbl != null && request.CheckAppResonseDate && eFatZarfTbl.GUNCELLEMETARIHI == null && eFatZarfTbl.KAYITTARIHI.Value.AddDays(8) < DateTime.Now)
                                 {
                                     InsertLog($"{tblefZarf.ZARFID} zarfi icin 1195(Uygulama yanıtı 8 gün geciktiği için cevap kabul edilmedi)");
-                                    tblefZarf.DURUM = 1195;
+                                    tblefZarf.DURUM = (short)StateCodeType.stSystemError;
                                     tblefZarf.ACIKLAMA = "1195(Uygulama yanıtı 8 gün geciktiği için cevap kabul edilmedi)";
                                     isAppResponseCurrent = true;
                                 }
@@ -380,7 +380,7 @@ namespace EFatura.Utility
                         var objectInvoice = (InvoiceType)obj;
                         if (objectInvoice == null || objectInvoice.ID == null)
                         {
-                            tblefZarf.DURUM = 1150;
+                            tblefZarf.DURUM = (short)StateCodeType.stSchematronError;
                             return new InsertEnvelopeResult { Zarf = tblefZarf };
                         }
 
@@ -438,7 +438,7 @@ namespace EFatura.Utility
                         var objectDespatchType = (DespatchAdviceType)obj;
                         if (objectDespatchType == null || objectDespatchType.ID == null)
                         {
-                            tblefZarf.DURUM = 1150;
+                            tblefZarf.DURUM = (short)StateCodeType.stSchematronError;
                             return new InsertEnvelopeResult { Zarf = tblefZarf };
                         }
 

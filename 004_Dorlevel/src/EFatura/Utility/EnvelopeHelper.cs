@@ -68,7 +68,7 @@ namespace EFatura.Utility
                 var result = InsertEnvelope(request, branchCode);
 
                 result.IoType = "2";
-                if (!_test && result.Zarf.DURUM != 1150 && result.Zarf.DURUM != 1195)
+                if (!_test && result.Zarf.DURUM != (short)StateCodeType.stSchematronError && result.Zarf.DURUM != (short)StateCodeType.stSystemError)
                 {
                     if (request.PackageElements.First().GetElementType() == ElementType.etDespatchAdvice)
                         CreateMasAndKalemForDespatch(result);
@@ -76,7 +76,7 @@ namespace EFatura.Utility
                         CreateMasAndKalem(result);
                 }
 
-                if (result.Zarf.DURUM != 1150 && result.Zarf.DURUM != 1195 && _emailParams != null &&
+                if (result.Zarf.DURUM != (short)StateCodeType.stSchematronError && result.Zarf.DURUM != (short)StateCodeType.stSystemError && _emailParams != null &&
                     _emailParams.IsAssigned && request.PackageElements != null && request.PackageElements.Count > 0
                     && request.PackageElements.First().GetElementType() == ElementType.etApplicationResponse)
                 {
