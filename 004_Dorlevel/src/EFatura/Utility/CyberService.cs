@@ -279,7 +279,7 @@ namespace EFatura.Utility
 		{
 			try
 			{
-				EnvelopeHelper.Instance.ProcessDocumentWithoutResponse(new EFatura.EFaturaWebService.documentType() { binaryData = new EFatura.EFaturaWebService.base64Binary() { Value = documentRequest.binaryData, contentType = Contenttype }, fileName = documentRequest.fileName, hash = documentRequest.hash }, branchCode, oldData, documentRequest.currentDate, EFatura.Enums.StateCodeType.stSuccessful, 2);
+				EnvelopeHelper.Instance.ProcessDocumentWithoutResponse(new EFatura.EFaturaWebService.documentType() { binaryData = new EFatura.EFaturaWebService.base64Binary() { Value = documentRequest.binaryData, contentType = Contenttype }, fileName = documentRequest.fileName, hash = documentRequest.hash }, branchCode, oldData, documentRequest.currentDate, EFatura.Enums.StateCodeType.stSuccessful, ManagerType.IntegratorB2B);
 			}
 			catch (Exception ex)
 			{

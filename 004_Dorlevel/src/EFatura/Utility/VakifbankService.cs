@@ -296,7 +296,7 @@ namespace EFatura.Utility
             {
                 var currentDateDt = System.DateTime.MinValue;
                 System.DateTime.TryParse(documentRequest.currentDate, out currentDateDt);
-                EnvelopeHelper.Instance.ProcessDocumentWithoutResponse(new documentType {binaryData = new base64Binary { Value = documentRequest.binaryData }, fileName = documentRequest.fileName, hash = documentRequest.hash}, branchCode, oldData, currentDateDt, StateCodeType.stEnvelopeHandledSuccessfully, 2);
+                EnvelopeHelper.Instance.ProcessDocumentWithoutResponse(new documentType {binaryData = new base64Binary { Value = documentRequest.binaryData }, fileName = documentRequest.fileName, hash = documentRequest.hash}, branchCode, oldData, currentDateDt, StateCodeType.stEnvelopeHandledSuccessfully, ManagerType.IntegratorB2B);
             }
             catch (Exception exc)
             {

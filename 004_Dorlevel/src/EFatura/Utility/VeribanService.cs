@@ -266,7 +266,7 @@ namespace EFatura.Utility
                     oldData,
                     documentRequest.currentDate,
                     StateCodeType.stEnvelopeHandledSuccessfully,
-                    2);
+                    ManagerType.IntegratorB2B);
             }
             catch (Exception ex)
             {

@@ -199,7 +199,7 @@ namespace EFatura.Utility
 					binaryData = new base64Binary { Value = documentRequest.binaryDataField.valueField, contentType = documentRequest.binaryDataField.contentTypeField },
 					fileName = documentRequest.fileNameField,
 					hash = documentRequest.hashField
-				}, branchCode, oldData, documentRequest.currentDateField, Enums.StateCodeType.stEnvelopeHandledSuccessfully, 2);
+				}, branchCode, oldData, documentRequest.currentDateField, Enums.StateCodeType.stEnvelopeHandledSuccessfully, Enums.ManagerType.IntegratorB2B);
 			}
 			catch (Exception ex)
 			{
