@@ -1019,7 +1019,7 @@ namespace EFatura.Utility
                 if (durum == 2)
                     return;
 
-                EMustahsilRepository earsivRepo = new EMustahsilRepository();
+                EMustahsilRepository mustahsilRepo = new EMustahsilRepository();
                 string[] tag = new string[3];
                 tag[0] = "DOCUMENTTYPE=PRODUCERRECEIPT";
                 tag[1] = "DATAFORMAT=UBL";
@@ -1034,7 +1034,7 @@ namespace EFatura.Utility
                         return;
                     }
                     byte[] content = outputList.binaryData.Value;
-                    earsivRepo.UpdateSignedXml(inckeyNo, content);
+                    mustahsilRepo.UpdateSignedXml(inckeyNo, content);
 
                 }
             }
@@ -1046,12 +1046,12 @@ namespace EFatura.Utility
 
         private string GetAppResponseUuid(int envelopeIncKeyno)
         {
-            string uuid = EnvelopeHelper.Instance.GetEnvelopeXmlByZarfInckeyno(envelopeIncKeyno);
-            if (String.IsNullOrEmpty(uuid))
+            string envelopeXml = EnvelopeHelper.Instance.GetEnvelopeXmlByZarfInckeyno(envelopeIncKeyno);
+            if (String.IsNullOrEmpty(envelopeXml))
                 return "0";
 
             XmlDocument document = new XmlDocument { PreserveWhitespace = true };
-            document.LoadXml(uuid);
+            document.LoadXml(envelopeXml);
             XmlNamespaceManager nsmgr = new XmlNamespaceManager(document.NameTable);
             nsmgr.AddNamespace("cbc", "urn:oasis:names:specification:ubl:schema:xsd:CommonBasicComponents-2");
             XmlNode result = document.SelectSingleNode("//cbc:UUID", nsmgr);
