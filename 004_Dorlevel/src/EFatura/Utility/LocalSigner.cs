@@ -259,7 +259,7 @@ namespace EFatura.Utility
         {
             if (PkcsInfo.RSAParams.Modulus == null)
             {
-                var priv = new ObjectHandle((uint)_signatureSettings.PUBLICKEY_HANDLE.Value);
+                var publicKeyHandle = new ObjectHandle((uint)_signatureSettings.PUBLICKEY_HANDLE.Value);
                 // here the id and label of key is already known
                 List<CKA> querylist = new List<CKA>();
                 querylist.Add(CKA.CKA_MODULUS);
@@ -267,7 +267,7 @@ namespace EFatura.Utility
                 querylist.Add(CKA.CKA_LABEL);
                 var rsaparameters = new List<ObjectAttribute>();
                 
-                rsaparameters = PkcsInfo.PkcsSession.GetAttributeValue(priv, querylist);
+                rsaparameters = PkcsInfo.PkcsSession.GetAttributeValue(publicKeyHandle, querylist);
                 if (rsaparameters == null)
                 {
                     throw new Exception("Özel anahtar bilgisine erişilemedi");
@@ -304,18 +304,18 @@ namespace EFatura.Utility
         /// <param name="session">The locked session that is created by NCIPHER device</param>
         private void GetCertificate(Session session)
         {
-            var priv = new ObjectHandle((uint)_signatureSettings.CERTIFICATE_HANDLE.Value);
+            var certificateHandle = new ObjectHandle((uint)_signatureSettings.CERTIFICATE_HANDLE.Value);
             List<CKA> querylist = new List<CKA>();
             querylist.Add(CKA.CKA_VALUE);
             querylist.Add(CKA.CKA_LABEL);
-            var prvtata = new List<ObjectAttribute>();
-            prvtata = session.GetAttributeValue(priv, querylist);
-            if (prvtata.Count == 0)
+            var certificateAttributes = new List<ObjectAttribute>();
+            certificateAttributes = session.GetAttributeValue(certificateHandle, querylist);
+            if (certificateAttributes.Count == 0)
             {
                 return;
             }
 
-            PkcsInfo.Certificate2 = new X509Certificate2(prvtata[0].GetValueAsByteArray());
+            PkcsInfo.Certificate2 = new X509Certificate2(certificateAttributes[0].GetValueAsByteArray());
         }
 
         private void UpdateXsltFileName()
