@@ -217,13 +217,13 @@ namespace EFatura.Utility
 
         private GetDeviceInfoResult GetDeviceInfoByConsole(NSignatureSettings nSignatureSettings)
         {
-            string jsonString = Convert.ToBase64String(Helpers.ObjectToByteArray(nSignatureSettings));
+            string serializedSettings = Convert.ToBase64String(Helpers.ObjectToByteArray(nSignatureSettings));
 
             using (var process = Process.Start(new ProcessStartInfo(Path.Combine(
                             Path.GetDirectoryName(
                                 new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath),
                             "EFaturaConsole.exe"),
-                        $"getdeviceinfo {jsonString}")
+                        $"getdeviceinfo {serializedSettings}")
             {
                 ErrorDialog = false,
                 UseShellExecute = false,
