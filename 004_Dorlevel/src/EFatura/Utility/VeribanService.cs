@@ -51,14 +51,14 @@ namespace EFatura.Utility
             binding.Security.Transport.ClientCredentialType = HttpClientCredentialType.Windows;
             binding.Security.Transport.ProxyCredentialType = HttpProxyCredentialType.None;
 
-            var qutS = new XmlDictionaryReaderQuotas();
-            qutS.MaxStringContentLength = int.MaxValue;
-            qutS.MaxArrayLength = int.MaxValue;
-            qutS.MaxBytesPerRead = int.MaxValue;
-            qutS.MaxDepth = int.MaxValue;
-            qutS.MaxNameTableCharCount = int.MaxValue;
+            var quotas = new XmlDictionaryReaderQuotas();
+            quotas.MaxStringContentLength = int.MaxValue;
+            quotas.MaxArrayLength = int.MaxValue;
+            quotas.MaxBytesPerRead = int.MaxValue;
+            quotas.MaxDepth = int.MaxValue;
+            quotas.MaxNameTableCharCount = int.MaxValue;
 
-            binding.GetType().GetProperty("ReaderQuotas").SetValue(binding, qutS, null);
+            binding.GetType().GetProperty("ReaderQuotas").SetValue(binding, quotas, null);
             binding.GetType().GetProperty("MaxReceivedMessageSize").SetValue(binding, int.MaxValue, null);
 
             // VeribanServiceUrl (appSettings of the host's config) points the client at another Veriban address.
