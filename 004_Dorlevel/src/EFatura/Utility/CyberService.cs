@@ -397,7 +397,7 @@ namespace EFatura.Utility
 			}
 		}
 
-		public override documentReturnType SendDespatch(string fileName, string alias, bool seasealUsage, bool receipt)
+		public override documentReturnType SendDespatch(string fileName, string alias, bool sealUsage, bool receipt)
 		{
 			throw new NotSupportedException();
 		}

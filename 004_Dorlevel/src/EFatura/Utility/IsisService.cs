@@ -460,7 +460,7 @@ namespace EFatura.Utility
 			}
 		}
 
-		public override EFaturaWebService.documentReturnType SendDespatch(string fileName, string alias, bool seasealUsage, bool receipt)
+		public override EFaturaWebService.documentReturnType SendDespatch(string fileName, string alias, bool sealUsage, bool receipt)
 		{
 			throw new NotImplementedException();
 		}

@@ -343,7 +343,7 @@ namespace EFatura.Utility
             }
         }
 
-        public override documentReturnType SendDespatch(string fileName, string alias, bool seasealUsage, bool receipt)
+        public override documentReturnType SendDespatch(string fileName, string alias, bool sealUsage, bool receipt)
         {
             throw new NotImplementedException();
         }
