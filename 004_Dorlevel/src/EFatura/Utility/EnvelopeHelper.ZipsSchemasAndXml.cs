@@ -115,20 +115,20 @@ namespace EFatura.Utility
             else if (request.PackageElements[0].GetType() == typeof(ApplicationResponseType))
             {
                 ApplicationResponseType applicationResponse = (ApplicationResponseType)request.PackageElements[0];
-                string customizationId = applicationResponse.GetReferenceId();
+                string referenceId = applicationResponse.GetReferenceId();
                 //Ticarifatura ve İhracat senaryolari için eski veritabanında bu envelope var mı kontrol edilir.
                 if (applicationResponse.ProfileID != null && !string.IsNullOrEmpty(applicationResponse.ProfileID.Value)
                     && (applicationResponse.ProfileID.Value.Equals("TICARIFATURA", StringComparison.InvariantCultureIgnoreCase) || applicationResponse.ProfileID.Value.Equals("IHRACAT", StringComparison.InvariantCultureIgnoreCase)))
                 {
                     EFatZarfRepository eFatZarfRepository = new EFatZarfRepository();
-                    var envelope = eFatZarfRepository.GetEnvelopeFromApplicationResponse(customizationId, branchCode, 1);
+                    var envelope = eFatZarfRepository.GetEnvelopeFromApplicationResponse(referenceId, branchCode, 1);
                     if (envelope != null && envelope.INCKEYNO > 0)
                     {
                         return;
                     }
 
                     ChangeConnectionForOldSchema(oldSchema, out connectionString, out oldGibSchema);
-                    envelope = eFatZarfRepository.GetEnvelopeFromApplicationResponse(customizationId, branchCode, 1);
+                    envelope = eFatZarfRepository.GetEnvelopeFromApplicationResponse(referenceId, branchCode, 1);
                     if (envelope == null)
                     {
                         RevertConnectionString(connectionString, oldGibSchema);
@@ -137,11 +137,11 @@ namespace EFatura.Utility
                 else
                 {
                     //Temelfatura ve EArsiv icin eski veritabanında bu envelope var mı kontrol edilir.
-                    var envelope = EFaturaRepository.GetEnvelopeWithBranch(customizationId, (short)branchCode, 1);
+                    var envelope = EFaturaRepository.GetEnvelopeWithBranch(referenceId, (short)branchCode, 1);
                     if (envelope == null)
                     {
                         ChangeConnectionForOldSchema(oldSchema, out connectionString, out oldGibSchema);
-                        envelope = EFaturaRepository.GetEnvelopeWithBranch(customizationId, (short)branchCode, 1);
+                        envelope = EFaturaRepository.GetEnvelopeWithBranch(referenceId, (short)branchCode, 1);
                         if (envelope == null)
                         {
                             RevertConnectionString(connectionString, oldGibSchema);
