@@ -39,10 +39,10 @@ namespace EFatura.Utility
                 {
                     using (MemoryStream xmlStrm = new MemoryStream(xmlBytes))
                     {
-                        Stream stream2 = TransformSchematronXsl(xmlStrm, stream);
-                        stream2.Position = 0L;
+                        Stream svrlStream = TransformSchematronXsl(xmlStrm, stream);
+                        svrlStream.Position = 0L;
                         XmlDocument doc = new XmlDocument();
-                        doc.Load(stream2);
+                        doc.Load(svrlStream);
                         XmlNodeList xmlNodeList = doc.ChildNodes[1].ChildNodes;
                         XmlNode apNode = null;
                         XmlNode firedNode = null;
@@ -71,12 +71,12 @@ namespace EFatura.Utility
                             }
                         }
                         schematronoutput result = null;
-                        using (MemoryStream stream4 = new MemoryStream())
+                        using (MemoryStream docStream = new MemoryStream())
                         {
-                            doc.Save(stream4);
-                            stream4.Flush();
-                            stream4.Position = 0L;
-                            result = (schematronoutput)Serialization.DeSerializeObject(stream4.ToArray(), typeof(schematronoutput));
+                            doc.Save(docStream);
+                            docStream.Flush();
+                            docStream.Position = 0L;
+                            result = (schematronoutput)Serialization.DeSerializeObject(docStream.ToArray(), typeof(schematronoutput));
                         }
                         if (result != null)
                         {
@@ -105,7 +105,7 @@ namespace EFatura.Utility
             }
         }
 
-        public List<string> Validate(string xmlBytes)
+        public List<string> Validate(string xml)
         {
             List<string> errorList = new List<string>();
             string schematronFileName = "Main_Schematron.xml";
@@ -115,7 +115,7 @@ namespace EFatura.Utility
             if (Process.GetCurrentProcess().ProcessName.StartsWith("EphesusWeb", StringComparison.InvariantCultureIgnoreCase))
             {
                 EArsivRepository repo = new EArsivRepository();
-                repo.ValidateFromConsole(xmlBytes, assembly, schematronFileName);
+                repo.ValidateFromConsole(xml, assembly, schematronFileName);
                 return errorList;
             }
 
@@ -135,7 +135,7 @@ namespace EFatura.Utility
                 {
                     using (StreamReader reader = new StreamReader(stream))
                     {
-                        using (StringReader strXMLReader = new StringReader(xmlBytes))
+                        using (StringReader strXMLReader = new StringReader(xml))
                         {
                             XPathDocument xpDoc = new XPathDocument(strXMLReader);
                             XslCompiledTransform xsl = new XslCompiledTransform();
