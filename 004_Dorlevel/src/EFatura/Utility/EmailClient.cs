@@ -60,10 +60,10 @@ namespace EFatura.Utility
 
         private static void Client_SendCompleted(object sender, AsyncCompletedEventArgs e)
         {
-            string envelopeId = (string)e.UserState;
+            string mailDescription = (string)e.UserState;
             if (e.Error != null)
             {
-                EnvelopeHelper.Instance.InsertLog(envelopeId + " başarısız hata:" + e.Error.ToString());
+                EnvelopeHelper.Instance.InsertLog(mailDescription + " başarısız hata:" + e.Error.ToString());
             }
         }
 
