@@ -136,14 +136,14 @@ namespace EFatura.Utility
         {
             responseCode = "";
 
-            var b = (StandardBusinessDocument)
+            var envelope = (StandardBusinessDocument)
                 Serialization.DeSerializeObject(GetApplicationResponse(instanceIdentifier).applicationResponse,
                     typeof(StandardBusinessDocument));
 
-            if (b.Package.Elements[0].ElementType.GetXmlEnumFromString<ElementType>() != ElementType.etApplicationResponse) return;
+            if (envelope.Package.Elements[0].ElementType.GetXmlEnumFromString<ElementType>() != ElementType.etApplicationResponse) return;
 
             var applicationResponseType = (ApplicationResponseType)
-                Serialization.DeSerializeObject(b.Package.Elements[0].ElementList.Any[0].OuterXml,
+                Serialization.DeSerializeObject(envelope.Package.Elements[0].ElementList.Any[0].OuterXml,
                     typeof(ApplicationResponseType));
 
             responseCode = applicationResponseType.GetResponseCode();

@@ -49,8 +49,8 @@ namespace EFatura.Utility
                 if (_invoice == null || _invoice.AccountingSupplierParty == null || _invoice.AccountingSupplierParty.Party == null ||
                     _invoice.AccountingSupplierParty.Party.PartyIdentification == null || !_invoice.AccountingSupplierParty.Party.PartyIdentification.Any())
                     return _supplierVno;
-                IEnumerable<PartyIdentificationType> a = _invoice.AccountingSupplierParty.Party.PartyIdentification.Where(t => t.ID.schemeID.Equals("VKN", StringComparison.InvariantCultureIgnoreCase) || t.ID.schemeID.Equals("TCKN", StringComparison.InvariantCultureIgnoreCase));
-                _supplierVno = a.Any() ? a.First().ID.Value : string.Empty;
+                IEnumerable<PartyIdentificationType> identifications = _invoice.AccountingSupplierParty.Party.PartyIdentification.Where(t => t.ID.schemeID.Equals("VKN", StringComparison.InvariantCultureIgnoreCase) || t.ID.schemeID.Equals("TCKN", StringComparison.InvariantCultureIgnoreCase));
+                _supplierVno = identifications.Any() ? identifications.First().ID.Value : string.Empty;
                 return _supplierVno;
             }
         }
@@ -65,8 +65,8 @@ namespace EFatura.Utility
                 if (_invoice == null || _invoice.AccountingCustomerParty == null || _invoice.AccountingCustomerParty.Party == null ||
                     _invoice.AccountingCustomerParty.Party.PartyIdentification == null || !_invoice.AccountingCustomerParty.Party.PartyIdentification.Any())
                     return _customerVno;
-                IEnumerable<PartyIdentificationType> a = _invoice.AccountingCustomerParty.Party.PartyIdentification.Where(t => t.ID.schemeID.Equals("VKN", StringComparison.InvariantCultureIgnoreCase) || t.ID.schemeID.Equals("TCKN", StringComparison.InvariantCultureIgnoreCase));
-                _customerVno = a.Any() ? a.First().ID.Value : string.Empty;
+                IEnumerable<PartyIdentificationType> identifications = _invoice.AccountingCustomerParty.Party.PartyIdentification.Where(t => t.ID.schemeID.Equals("VKN", StringComparison.InvariantCultureIgnoreCase) || t.ID.schemeID.Equals("TCKN", StringComparison.InvariantCultureIgnoreCase));
+                _customerVno = identifications.Any() ? identifications.First().ID.Value : string.Empty;
                 return _customerVno;
             }
         }
