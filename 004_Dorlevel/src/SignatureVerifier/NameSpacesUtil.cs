@@ -48,11 +48,11 @@ namespace SignatureVerifier
         {
             cleanNameSpaces();
             int n = 0;
-            List<string> setned = new List<string>();
+            List<string> addedPrefixes = new List<string>();
 
             foreach (NameSpaceInfo ns in nsList)
             {
-                if (setned.Contains(ns.name) || ns.name == "")
+                if (addedPrefixes.Contains(ns.name) || ns.name == "")
                 {
                     string prefixed = "xs_ns_virtual_" + n.ToString();
                     n++;
@@ -62,7 +62,7 @@ namespace SignatureVerifier
                 else
                 {
                     nsMgr.AddNamespace(ns.name, ns.URI);
-                    setned.Add(ns.name);
+                    addedPrefixes.Add(ns.name);
                 }
                 if (!isValidDSNameSpaceURI(ns.URI))
                     continue;
