@@ -339,7 +339,7 @@ namespace SignatureVerifier
             int size;
             try
             {
-                Asn.Cms.Attribute attr = si.SignedAttributes[CryptoUtils.OID.getDOI("melrotorSignedDataSize")];
+                Asn.Cms.Attribute attr = si.SignedAttributes[CryptoUtils.OID.getDOI("xolidoSignedDataSize")];
                 size = ((DerInteger)attr.AttrValues[0]).Value.IntValue;
             }
             catch (Exception)
