@@ -27,7 +27,7 @@ namespace SignatureVerifier
             transform.LoadInput(xnl);
             Digest resultDigest = new Digest(digestAlg);
             Stream stream = (Stream)transform.GetOutput(typeof(Stream));
-            byte[] resultOctets = new byte[System.Math.Min(stream.Length, 65536)];
+            byte[] resultOctets = new byte[System.Math.Min(stream.Length, MAX_BUFFER)];
             int count = 0;
             do
             {
