@@ -1357,13 +1357,13 @@ namespace EFatura.Utility
                         switch (document.GonderimSekli)
                         {
                             case "ELEKTRONIK":
-                                ivdEarchiveRecord.GONDERIMSEKLI = 1;
+                                ivdEarchiveRecord.GONDERIMSEKLI = (byte)IVDEArchiveDocument.SendTypes.Elektronik;
                                 break;
                             case "KAGIT":
-                                ivdEarchiveRecord.GONDERIMSEKLI = 2;
+                                ivdEarchiveRecord.GONDERIMSEKLI = (byte)IVDEArchiveDocument.SendTypes.Kagit;
                                 break;
                             default:
-                                ivdEarchiveRecord.GONDERIMSEKLI = 0;
+                                ivdEarchiveRecord.GONDERIMSEKLI = (byte)IVDEArchiveDocument.SendTypes.Diger;
                                 break;
                         }
                         var invalidInvoice = invalidInvoices.FirstOrDefault(x =>
