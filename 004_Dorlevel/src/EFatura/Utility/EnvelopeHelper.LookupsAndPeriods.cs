@@ -220,15 +220,15 @@ namespace EFatura.Utility
                 {
                     string ozelDonem = ConfigurationManager.AppSettings["OzelDonemAyYil"];
 
-                    string ay = GetLast(ozelDonem, 4);
-                    string yil = ozelDonem.Substring(0, (ozelDonem.Length - 4));
-                    int.TryParse(ay, out ozelDonemAy);
+                    string yil = GetLast(ozelDonem, 4);
+                    string ay = ozelDonem.Substring(0, (ozelDonem.Length - 4));
                     int.TryParse(yil, out ozelDonemYil);
+                    int.TryParse(ay, out ozelDonemAy);
                     if (ozelDonemYil == 0 || ozelDonemAy == 0)
                     {
                         return false;
                     }
-                    DateTime activeYearBeginDate = new DateTime(ozelDonemAy, ozelDonemYil, 1);
+                    DateTime activeYearBeginDate = new DateTime(ozelDonemYil, ozelDonemAy, 1);
 
                     if (invoiceDateTime >= activeYearBeginDate)
                     {
