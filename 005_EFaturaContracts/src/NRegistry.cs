@@ -140,9 +140,9 @@ namespace EFaturaContracts
         public static BaseResult SaveEFaturaInfo(NEFaturaRegistryInfo registryInfo)
         {
             var resultLocalMachine = SaveRegistry(registryInfo, RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, Environment.Is64BitOperatingSystem == true ? RegistryView.Registry64 : RegistryView.Default));
-            var resultCurrentMachine = SaveRegistry(registryInfo, Registry.CurrentUser);
+            var resultCurrentUser = SaveRegistry(registryInfo, Registry.CurrentUser);
 
-            if (resultLocalMachine.ResultCode == ResultCodes.Success || resultCurrentMachine.ResultCode == ResultCodes.Success)
+            if (resultLocalMachine.ResultCode == ResultCodes.Success || resultCurrentUser.ResultCode == ResultCodes.Success)
                 return new BaseResult { ResultCode = ResultCodes.Success };
 
             return resultLocalMachine;
