@@ -82,9 +82,9 @@ namespace SignatureVerifier
             else
             {
                 bool comm = true;
-                bool type = false;
-                uriOK = XmlUtilities.GetIdFromLocalUri(uri, out comm, out type);
-                if (type)
+                bool externalNode = false;
+                uriOK = XmlUtilities.GetIdFromLocalUri(uri, out comm, out externalNode);
+                if (externalNode)
                 {
                     internalType = Type.EXTERNAL_OBJECT;
                     detached = true;
