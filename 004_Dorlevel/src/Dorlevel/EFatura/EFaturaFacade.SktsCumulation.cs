@@ -45,21 +45,21 @@ namespace Dorlevel.EFatura
                 (k) => k).ToArray();
 
 
-                var pay = 1;
+                var lineid = 1;
                 foreach (var item in group)
                 {
-                    var q = item.Sum(t => t.InvoicedQuantity.Value);
-                    var f = item.Sum(t => t.TaxTotal == null ? 0.0 : t.TaxTotal.TaxAmount.Value);
-                    var e = Math.Round(item.Sum(t => t.LineExtensionAmount.Value), 2, MidpointRounding.AwayFromZero);
+                    var sumInvoicedQuantity = item.Sum(t => t.InvoicedQuantity.Value);
+                    var sumInvoicedTaxAmount = item.Sum(t => t.TaxTotal == null ? 0.0 : t.TaxTotal.TaxAmount.Value);
+                    var sumLineExtensionAmounts = Math.Round(item.Sum(t => t.LineExtensionAmount.Value), 2, MidpointRounding.AwayFromZero);
 
 
-                    var z = item.Sum(t => t.Item.BrandName == null ? 0.0 : double.Parse(t.Item.BrandName.Value.Replace(",", "."), CultureInfo.InvariantCulture));
-                    var t2 = item.Sum(t => t.Item.ModelName == null ? 0.0 : double.Parse(t.Item.ModelName.Value.Replace(",", "."), CultureInfo.InvariantCulture));
-                    var k2 = item.Sum(t => t.Item.Description == null ? 0.0 : double.Parse(t.Item.Description.Value.Replace(",", "."), CultureInfo.InvariantCulture));
-                    var r = item.Sum(t => t.Item.SellersItemIdentification == null ? 0.0 : double.Parse(t.Item.SellersItemIdentification.ID.Value.Replace(",", "."), CultureInfo.InvariantCulture));
+                    var sumBrandNames = item.Sum(t => t.Item.BrandName == null ? 0.0 : double.Parse(t.Item.BrandName.Value.Replace(",", "."), CultureInfo.InvariantCulture));
+                    var sumModelNames = item.Sum(t => t.Item.ModelName == null ? 0.0 : double.Parse(t.Item.ModelName.Value.Replace(",", "."), CultureInfo.InvariantCulture));
+                    var sumDescriptions = item.Sum(t => t.Item.Description == null ? 0.0 : double.Parse(t.Item.Description.Value.Replace(",", "."), CultureInfo.InvariantCulture));
+                    var sumSellersItemIds = item.Sum(t => t.Item.SellersItemIdentification == null ? 0.0 : double.Parse(t.Item.SellersItemIdentification.ID.Value.Replace(",", "."), CultureInfo.InvariantCulture));
 
 
-                    var l = invoice.InvoiceLine.Where(t => t.Item != null && t.Item.Name.Value.Equals(item.Key.Name) &&
+                    var filteredLines = invoice.InvoiceLine.Where(t => t.Item != null && t.Item.Name.Value.Equals(item.Key.Name) &&
                     t.Price.PriceAmount.Value.Equals(item.Key.Amount) &&
                     (t.Item.BuyersItemIdentification == null || IsIhracat ? "" : t.Item.BuyersItemIdentification.ID.Value).Equals(item.Key.BuyersItem) &&
                     (t.Item.ManufacturersItemIdentification == null || IsIhracat ? "" : t.Item.ManufacturersItemIdentification.ID.Value).Equals(item.Key.ManufacturerItem) &&
@@ -77,47 +77,47 @@ namespace Dorlevel.EFatura
                     ((t.WithholdingTaxTotal == null ? "" : string.Join(";", t.WithholdingTaxTotal.SelectMany(k => k.TaxSubtotal.Select(l => l.TaxCategory.TaxScheme.TaxTypeCode.Value)))).Equals(item.Key.WithHoldTaxTypeCode)) &&
                     ((t.Delivery == null ? "" : string.Join(";", t.Delivery.Select(k => k.Shipment == null ? "" : string.Join(";", k.Shipment.GoodsItem.Select(l => l.RequiredCustomsID.Value))))).Equals(item.Key.GTip))).ToList();
 
-                    l.First().InvoicedQuantity.Value = q;
+                    filteredLines.First().InvoicedQuantity.Value = sumInvoicedQuantity;
 
-                    if (l.First().TaxTotal != null)
+                    if (filteredLines.First().TaxTotal != null)
                     {
-                        l.First().TaxTotal.TaxAmount.Value = f;
-                        for (int i = 0; i < l.First().TaxTotal.TaxSubtotal.Count(); i++)
+                        filteredLines.First().TaxTotal.TaxAmount.Value = sumInvoicedTaxAmount;
+                        for (int i = 0; i < filteredLines.First().TaxTotal.TaxSubtotal.Count(); i++)
                         {
-                            l.First().TaxTotal.TaxSubtotal.ElementAt(i).TaxableAmount.Value = item.Sum(t => t.TaxTotal == null ? 0.0 : t.TaxTotal.TaxSubtotal.ElementAt(i).TaxableAmount.Value);
-                            l.First().TaxTotal.TaxSubtotal.ElementAt(i).TaxAmount.Value = item.Sum(t => t.TaxTotal == null ? 0.0 : t.TaxTotal.TaxSubtotal.ElementAt(i).TaxAmount.Value);
+                            filteredLines.First().TaxTotal.TaxSubtotal.ElementAt(i).TaxableAmount.Value = item.Sum(t => t.TaxTotal == null ? 0.0 : t.TaxTotal.TaxSubtotal.ElementAt(i).TaxableAmount.Value);
+                            filteredLines.First().TaxTotal.TaxSubtotal.ElementAt(i).TaxAmount.Value = item.Sum(t => t.TaxTotal == null ? 0.0 : t.TaxTotal.TaxSubtotal.ElementAt(i).TaxAmount.Value);
                         }
 
                     }
 
 
 
-                    l.First().ID.Value = pay.ToString();
-                    l.First().LineExtensionAmount.Value = e;
+                    filteredLines.First().ID.Value = lineid.ToString();
+                    filteredLines.First().LineExtensionAmount.Value = sumLineExtensionAmounts;
 
-                    totalAmount = totalAmount + e;
-
-
+                    totalAmount = totalAmount + sumLineExtensionAmounts;
 
 
-                    if (l.First().WithholdingTaxTotal != null)
+
+
+                    if (filteredLines.First().WithholdingTaxTotal != null)
                     {
-                        for (int j = 0; j < l.First().WithholdingTaxTotal.Count(); j++)
+                        for (int j = 0; j < filteredLines.First().WithholdingTaxTotal.Count(); j++)
                         {
-                            l.First().WithholdingTaxTotal.ElementAt(j).TaxAmount.Value = item.Sum(t => t.WithholdingTaxTotal == null ? 0.0 : t.WithholdingTaxTotal.ElementAt(j).TaxAmount.Value);
-                            for (int i = 0; i < l.First().WithholdingTaxTotal.ElementAt(j).TaxSubtotal.Count(); i++)
+                            filteredLines.First().WithholdingTaxTotal.ElementAt(j).TaxAmount.Value = item.Sum(t => t.WithholdingTaxTotal == null ? 0.0 : t.WithholdingTaxTotal.ElementAt(j).TaxAmount.Value);
+                            for (int i = 0; i < filteredLines.First().WithholdingTaxTotal.ElementAt(j).TaxSubtotal.Count(); i++)
                             {
-                                l.First().WithholdingTaxTotal.ElementAt(j).TaxSubtotal.ElementAt(i).TaxAmount.Value = item.Sum(t => t.WithholdingTaxTotal == null ? 0.0 : t.WithholdingTaxTotal.ElementAt(j).TaxSubtotal.ElementAt(i).TaxAmount.Value);
+                                filteredLines.First().WithholdingTaxTotal.ElementAt(j).TaxSubtotal.ElementAt(i).TaxAmount.Value = item.Sum(t => t.WithholdingTaxTotal == null ? 0.0 : t.WithholdingTaxTotal.ElementAt(j).TaxSubtotal.ElementAt(i).TaxAmount.Value);
                             }
                         }
                     }
-                    if (l.First().Item.SellersItemIdentification != null) l.First().Item.SellersItemIdentification.ID.Value = Convert.ToString(r);
-                    if (l.First().Item.ModelName != null) l.First().Item.ModelName.Value = Convert.ToString(t2);
-                    if (l.First().Item.BrandName != null) l.First().Item.BrandName.Value = Convert.ToString(z);
-                    if (l.First().Item.Description != null) l.First().Item.Description.Value = Convert.ToString(k2);
-                    pay++;
+                    if (filteredLines.First().Item.SellersItemIdentification != null) filteredLines.First().Item.SellersItemIdentification.ID.Value = Convert.ToString(sumSellersItemIds);
+                    if (filteredLines.First().Item.ModelName != null) filteredLines.First().Item.ModelName.Value = Convert.ToString(sumModelNames);
+                    if (filteredLines.First().Item.BrandName != null) filteredLines.First().Item.BrandName.Value = Convert.ToString(sumBrandNames);
+                    if (filteredLines.First().Item.Description != null) filteredLines.First().Item.Description.Value = Convert.ToString(sumDescriptions);
+                    lineid++;
                     //remaining items
-                    foreach (var it in l.Skip(1))
+                    foreach (var it in filteredLines.Skip(1))
                         it.Item = null;
 
 
