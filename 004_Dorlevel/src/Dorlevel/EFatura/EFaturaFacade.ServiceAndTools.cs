@@ -227,7 +227,7 @@ public partial class EFaturaFacade
             using (var inputStream = new MemoryStream(xsltText))
             {
                 var executable = xsltCompiler.Compile(inputStream);
-                var qrCounter = xsltCompiler.ErrorList.Count;
+                var errorCount = xsltCompiler.ErrorList.Count;
                 var transformer = executable.Load();
 
                 transformer.InitialContextNode = input;

@@ -437,8 +437,8 @@ namespace Dorlevel.EFatura
 
         public string Render(string xml, string xsltPath)
         {
-            string myDocumentsPath = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
-            string tuikPath = ConsoleUtility.GetNetworkLocation(Path.Combine(Path.Combine(Directory.GetParent(myDocumentsPath).ToString(), "Temelset", "TUIK")));
+            string appPath = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
+            string tuikPath = ConsoleUtility.GetNetworkLocation(Path.Combine(Path.Combine(Directory.GetParent(appPath).ToString(), "Temelset", "TUIK")));
 
             if (Directory.Exists(tuikPath))
             {

@@ -423,9 +423,9 @@ namespace Dorlevel.EFatura.WebService
                 try
                 {
                     System.Threading.Thread.Sleep(2000);
-                    var basicHttp = new System.ServiceModel.WSHttpBinding();
+                    var wsHttpBinding = new System.ServiceModel.WSHttpBinding();
                     var endPoint = new System.ServiceModel.EndpointAddress(urlBuilder.ToString());
-                    var factory = new System.ServiceModel.ChannelFactory<IInternalService>(basicHttp, endPoint);
+                    var factory = new System.ServiceModel.ChannelFactory<IInternalService>(wsHttpBinding, endPoint);
                     try
                     {
                         IInternalService proxy = factory.CreateChannel();
