@@ -362,8 +362,7 @@ namespace Dorlevel.EFatura
                 throw new Exception("Registry Key Not Set");
             }
             #endregion
-            var value = _sealUsage;
-            return value;
+            return _sealUsage;
         }
 
         public void OpenMigrater(int branchCode)

@@ -203,7 +203,6 @@ public partial class EFaturaFacade
                         "saxon9he-api.dll"))))
                 return null;
 
-            var data = xml;
             var xsltText = File.ReadAllBytes(xsltPath);
 
             var codeBase = AppDomain.CurrentDomain.BaseDirectory;
@@ -211,7 +210,7 @@ public partial class EFaturaFacade
             var proc = new Processor();
 
             var doc = new XmlDocument();
-            doc.LoadXml(data);
+            doc.LoadXml(xml);
 
             var docBuilder = proc.NewDocumentBuilder();
             docBuilder.BaseUri = new Uri(codeBase);

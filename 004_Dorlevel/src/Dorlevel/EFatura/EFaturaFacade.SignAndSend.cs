@@ -330,9 +330,7 @@ namespace Dorlevel.EFatura
 
             global::EFatura.Utility.EFaturaService client = new global::EFatura.Utility.EFaturaService(Test);
 
-            global::EFatura.EFaturaWebService.documentReturnType d = client.SendDocumentWithInvalidHash(fileName);
-
-            return d;
+            return client.SendDocumentWithInvalidHash(fileName);
         }
 
         public global::EFatura.EFaturaWebService.getAppRespResponseType GetApplicationResponse(string instanceIdentifier)

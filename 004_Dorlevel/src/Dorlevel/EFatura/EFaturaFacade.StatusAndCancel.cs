@@ -281,8 +281,7 @@ namespace Dorlevel.EFatura
 
         public string CurrencyCodeContentTypeToStr(CurrencyCodeContentType currencyCodeContentType)
         {
-            var res = currencyCodeContentType.GetXmlEnumDescription();
-            return res;
+            return currencyCodeContentType.GetXmlEnumDescription();
         }
         public string UnitCodeContentTypeToStr(UnitCodeContentType unitCodeContentType)
         {
