@@ -36,8 +36,7 @@ namespace Dorlevel.Framework.Settings
 
         public override NSettingsBase Deserialize()
         {
-            NSettingsBase obj = (NSettingsBase)JsonConvert.DeserializeObject(JsonData, _settingType);
-            return obj;
+            return (NSettingsBase)JsonConvert.DeserializeObject(JsonData, _settingType);
         }
     }
 

@@ -25,16 +25,12 @@ namespace Dorlevel.Framework.Settings
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
-            var retVal = (object)null;
-            
-            return retVal;
+            return (object)null;
         }
 
         public override bool CanConvert(Type objectType)
         {
-            var retVal = typeof(NSettingsBase).IsAssignableFrom(objectType);
-
-            return retVal;
+            return typeof(NSettingsBase).IsAssignableFrom(objectType);
 
         }
 

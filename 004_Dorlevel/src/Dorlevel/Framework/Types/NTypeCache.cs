@@ -60,32 +60,27 @@ namespace Dorlevel.Framework.Types
         private static object Internal_CreateInstance(Type objType, params object[] args)
         {
             var argTypes = (args.NotAssigned()) ? Type.EmptyTypes : args.Select(a => a.GetType()).ToArray();
-            var retVal = CreateMethod(objType.GetConstructor(argTypes))();
-            return retVal;
+            return CreateMethod(objType.GetConstructor(argTypes))();
         }
 
         // Gets type from type cache or adds it
         public static Type GetFromCache(string assemblyQualifiedTypeName)
         {
-            var retVal = Internal_GetFromCache(assemblyQualifiedTypeName, new string[] { }, true);
-            return retVal;
+            return Internal_GetFromCache(assemblyQualifiedTypeName, new string[] { }, true);
         }
         public static Type GetFromCache(string assemblyQualifiedTypeName, string[] innerTypes)
         {
-            var retVal = Internal_GetFromCache(assemblyQualifiedTypeName, innerTypes, true);
-            return retVal;
+            return Internal_GetFromCache(assemblyQualifiedTypeName, innerTypes, true);
         }
 
         // Creates an instance using the given full type name.
         public static object CreateInstance(string assemblyQualifiedTypeName)
         {
-            var retVal = Internal_CreateInstance(Internal_GetFromCache(assemblyQualifiedTypeName, new string[] { }, true), null);
-            return retVal;
+            return Internal_CreateInstance(Internal_GetFromCache(assemblyQualifiedTypeName, new string[] { }, true), null);
         }
         public static object CreateInstance(string assemblyQualifiedTypeName, string[] innerTypes)
         {
-            var retVal = Internal_CreateInstance(Internal_GetFromCache(assemblyQualifiedTypeName, innerTypes, true), null);
-            return retVal;
+            return Internal_CreateInstance(Internal_GetFromCache(assemblyQualifiedTypeName, innerTypes, true), null);
         }
     }
 }

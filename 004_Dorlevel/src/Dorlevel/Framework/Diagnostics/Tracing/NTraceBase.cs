@@ -115,8 +115,7 @@ namespace Dorlevel.Framework.Diagnostics.Tracing
             string tFileExt = Path.GetExtension(FileLogPath);
             string tPath = Path.GetDirectoryName(FileLogPath);
             string tFilename = Path.GetFileNameWithoutExtension(FileLogPath);
-            NTraceFileWriter<TMsgPack> rtn = new NTraceFileWriter<TMsgPack>(Path.Combine(tPath, tFilename + "_" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + "_" + Process.GetCurrentProcess().Id) + tFileExt);
-            return rtn;
+            return new NTraceFileWriter<TMsgPack>(Path.Combine(tPath, tFilename + "_" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + "_" + Process.GetCurrentProcess().Id) + tFileExt);
         }
 
         /// <summary>

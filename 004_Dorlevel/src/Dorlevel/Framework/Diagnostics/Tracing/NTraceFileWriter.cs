@@ -49,8 +49,7 @@ namespace Dorlevel.Framework.Diagnostics.Tracing
         /// <returns></returns>
         protected virtual int GetChunkSize()
         {
-            int rtn = fMaxFileSize*1024*1024;
-            return rtn;
+            return fMaxFileSize*1024*1024;
         }
         /// <summary>
         /// Gets whether current file has to be flipped.
@@ -58,8 +57,7 @@ namespace Dorlevel.Framework.Diagnostics.Tracing
         /// <returns></returns>
         public override bool RequiresRecreate()
         {
-            bool rtn = File.Exists(fFileName) && fMaxFileSize > 0 && new FileInfo(fFileName).Length >= GetChunkSize();
-            return rtn;
+            return File.Exists(fFileName) && fMaxFileSize > 0 && new FileInfo(fFileName).Length >= GetChunkSize();
         }
     }
 }

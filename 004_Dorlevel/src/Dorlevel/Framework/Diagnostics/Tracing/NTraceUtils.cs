@@ -45,7 +45,6 @@ namespace Dorlevel.Framework.Diagnostics.Tracing
 
         internal static void NTraceWriteLine<TMsgPack>(BaseWriteLineCtg writelineCtgDlg, BaseWriteLine writelineDlg, TMsgPack content) where TMsgPack : NTraceMsgPack
         {
-            TMsgPack tF = content;
             String ctgStr = content.GetCategoryString();
 
             if (ctgStr.Assigned())
@@ -53,12 +52,12 @@ namespace Dorlevel.Framework.Diagnostics.Tracing
             else
                 writelineDlg(content.ToString());
 
-            if (tF.Ex.Assigned())
+            if (content.Ex.Assigned())
             {
                 if (ctgStr.Assigned())
-                    writelineCtgDlg(GetBaseExceptionMessage(tF.Ex), ctgStr);
+                    writelineCtgDlg(GetBaseExceptionMessage(content.Ex), ctgStr);
                 else
-                    writelineDlg(GetBaseExceptionMessage(tF.Ex));
+                    writelineDlg(GetBaseExceptionMessage(content.Ex));
             }
         }
 
@@ -69,8 +68,7 @@ namespace Dorlevel.Framework.Diagnostics.Tracing
         /// <returns></returns>
         public static string GetBaseExceptionMessage(Exception e)
         {
-            string rtn = FetchDetailsAndReturnRealMsg(e, new StringBuilder());
-            return rtn;
+            return FetchDetailsAndReturnRealMsg(e, new StringBuilder());
         }
     }
 }

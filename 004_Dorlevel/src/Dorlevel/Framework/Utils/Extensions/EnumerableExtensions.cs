@@ -43,10 +43,7 @@ namespace Dorlevel.Framework.Utils.Extensions
         {
             // OrderBy uses the default comparer of V and is stable, so equal values keep their
             // insertion order; values that cannot be compared throw here.
-            Dictionary<T, V> finalSorted =
-                dict.OrderBy(kvp => kvp.Value).ToDictionary(pair => pair.Key, pair => pair.Value);
-
-            return finalSorted;
+            return dict.OrderBy(kvp => kvp.Value).ToDictionary(pair => pair.Key, pair => pair.Value);
         }
         /// <summary>
         /// Columns come from the public properties of the static type T, not of each item's runtime

@@ -112,8 +112,7 @@ namespace Dorlevel.Framework.Utils.Helpers
         {
             // Structure is checked first so null and wrong lengths are rejected before the
             // Substring calls.
-            bool isValid = ValidateStructure(iban) && ValidateAlphaChars(iban) && ValidateControlDigit(iban);
-            return isValid;
+            return ValidateStructure(iban) && ValidateAlphaChars(iban) && ValidateControlDigit(iban);
         }
     }
 }

@@ -47,8 +47,7 @@ namespace Dorlevel.Framework.Utils.Serialization
 
 		string ItemKey()
 		{
-			var key = $"NSerialization_{typeof(instanceType).Name}";
-			return key;
+			return $"NSerialization_{typeof(instanceType).Name}";
 		}
 
 		protected serializerType GetSerializer()
@@ -74,14 +73,12 @@ namespace Dorlevel.Framework.Utils.Serialization
 	{
 		protected override BinaryFormatter CreateSerializer()
 		{
-			var binaryFormatter = new BinaryFormatter();
-			return binaryFormatter;
+			return new BinaryFormatter();
 		}
 
 		public override string Serialize<TObjectType>(TObjectType objToSerialize)
 		{
-			var result = Serialize(objToSerialize as object);
-			return result;
+			return Serialize(objToSerialize as object);
 		}
 
 		public override string Serialize(object objToSerialize)
@@ -95,8 +92,7 @@ namespace Dorlevel.Framework.Utils.Serialization
 
 		public override ReturnType Deserialize<ReturnType>(string streamedObj)
 		{
-			var result = (ReturnType)Deserialize(streamedObj);
-			return result;
+			return (ReturnType)Deserialize(streamedObj);
 		}
 
 		public override object Deserialize(string streamedObj)
@@ -122,8 +118,7 @@ namespace Dorlevel.Framework.Utils.Serialization
 
 		public override string Serialize<TObjectType>(TObjectType objToSerialize)
 		{
-			var result = Serialize(objToSerialize as object);
-			return result;
+			return Serialize(objToSerialize as object);
 		}
 
 		public override string Serialize(object objToSerialize)
@@ -141,8 +136,7 @@ namespace Dorlevel.Framework.Utils.Serialization
 
 		public override ReturnType Deserialize<ReturnType>(string streamedObj)
 		{
-			var result = (ReturnType)Deserialize(streamedObj);
-			return result;
+			return (ReturnType)Deserialize(streamedObj);
 		}
 
 		public override object Deserialize(string streamedObj)
@@ -152,9 +146,7 @@ namespace Dorlevel.Framework.Utils.Serialization
 				stream.Seek(0, SeekOrigin.Begin);
 
 				var ser = GetSerializer();
-				var result = ser.Deserialize(new BsonReader(stream));
-
-				return result;
+				return ser.Deserialize(new BsonReader(stream));
 			}
 		}
 	}
@@ -257,26 +249,22 @@ namespace Dorlevel.Framework.Utils.Serialization
 
 		public override string Serialize<TObjectType>(TObjectType objToSerialize)
 		{
-			var result = Serialize(objToSerialize as object);
-			return result;
+			return Serialize(objToSerialize as object);
 		}
 
 		public override string Serialize(object objToSerialize)
 		{
-			var serialized = JsonConvert.SerializeObject(objToSerialize, jss);
-			return serialized;
+			return JsonConvert.SerializeObject(objToSerialize, jss);
 		}
 
 		public override ReturnType Deserialize<ReturnType>(string streamedObj)
 		{
-			var result = JsonConvert.DeserializeObject<ReturnType>(streamedObj, jss);
-			return result;
+			return JsonConvert.DeserializeObject<ReturnType>(streamedObj, jss);
 		}
 
 		public override object Deserialize(string streamedObj)
 		{
-			var result = JsonConvert.DeserializeObject(streamedObj, jss);
-			return result;
+			return JsonConvert.DeserializeObject(streamedObj, jss);
 		}
 	}
 
@@ -403,9 +391,7 @@ namespace Dorlevel.Framework.Utils.Serialization
 		}
 		public override Type BindToType(string assemblyName, string typeName)
 		{
-			var typeelector = Type.GetType(string.Format("{0}, {1}", typeName, assemblyName));
-
-			return typeelector;
+			return Type.GetType(string.Format("{0}, {1}", typeName, assemblyName));
 		}
 	}
 

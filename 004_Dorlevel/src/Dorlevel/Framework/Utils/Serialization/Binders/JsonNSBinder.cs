@@ -23,17 +23,14 @@ namespace Dorlevel.Framework.Utils.Serialization.Binders
 		{
 			var types = fBindings.Select(b =>
 			{
-				var t = b.GetNewType(assemblyName, typeName);
-				return t;
+				return b.GetNewType(assemblyName, typeName);
 			})
 			.ToList();
 			types.RemoveAll(t => t.NotAssigned());
 
-			var type = types.IsEmpty() ?
+			return types.IsEmpty() ?
 				base.BindToType(assemblyName, typeName)
 				: types.LastOrDefault();
-
-			return type;
 		}
 	}
 }

@@ -11,8 +11,7 @@ namespace Dorlevel.Framework.Utils.Serialization.Converters
 
 		public override bool CanConvert(Type objectType)
 		{
-			var result = objectType.ToString() == "System.RuntimeType" || objectType.ToString() == "System.Type";
-			return result;
+			return objectType.ToString() == "System.RuntimeType" || objectType.ToString() == "System.Type";
 		}
 
 		public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
