@@ -25,7 +25,7 @@ namespace Dorlevel.Framework.Settings
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
-            return (object)null;
+            return null;
         }
 
         public override bool CanConvert(Type objectType)

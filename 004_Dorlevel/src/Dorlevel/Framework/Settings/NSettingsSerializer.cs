@@ -63,7 +63,7 @@ namespace Dorlevel.Framework.Settings
                 if (attrs != null && attrs.Length > 0 && ((NSettingAttribute)attrs[0]).Serialize)
                 {
                     var attAttr = (NSettingAttribute)attrs[0];
-                    ret.Add(new KeyValuePair<string, object>(item.Name, (NSettingAttribute)attAttr));
+                    ret.Add(new KeyValuePair<string, object>(item.Name, attAttr));
                 }
             }
             return ret;
