@@ -48,10 +48,10 @@ namespace Dorlevel.Framework.Service
         public static NetTcpBinding InitNetTCPBinding(SecurityMode mode = SecurityMode.None, bool portSharing = true)
         {
             var netTcpBinding = new NetTcpBinding(mode);
-            netTcpBinding.MaxReceivedMessageSize = 2147483647;
-            netTcpBinding.MaxBufferSize = 2147483647;
+            netTcpBinding.MaxReceivedMessageSize = Int32.MaxValue;
+            netTcpBinding.MaxBufferSize = Int32.MaxValue;
             netTcpBinding.ReceiveTimeout = TimeSpan.MaxValue;
-            netTcpBinding.MaxBufferPoolSize = 2147483647;
+            netTcpBinding.MaxBufferPoolSize = Int32.MaxValue;
             netTcpBinding.PortSharingEnabled = portSharing;
             netTcpBinding.ReaderQuotas = new XmlDictionaryReaderQuotas { MaxStringContentLength = Int32.MaxValue, MaxArrayLength = Int32.MaxValue, MaxBytesPerRead = Int32.MaxValue, MaxDepth = Int32.MaxValue, MaxNameTableCharCount = Int32.MaxValue };
 

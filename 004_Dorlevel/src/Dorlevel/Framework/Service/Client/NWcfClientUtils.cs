@@ -26,9 +26,9 @@ namespace Dorlevel.Framework.Service.Client
         {
             var binding = new NetTcpBinding(security);
             binding.ReceiveTimeout = TimeSpan.MaxValue;
-            binding.MaxBufferPoolSize = 2147483647;
-            binding.MaxBufferSize = 2147483647;
-            binding.MaxReceivedMessageSize = 2147483647;
+            binding.MaxBufferPoolSize = Int32.MaxValue;
+            binding.MaxBufferSize = Int32.MaxValue;
+            binding.MaxReceivedMessageSize = Int32.MaxValue;
             binding.PortSharingEnabled = portSharingEnabled;
             binding.ReaderQuotas = new XmlDictionaryReaderQuotas { MaxStringContentLength = Int32.MaxValue, MaxArrayLength = Int32.MaxValue, MaxBytesPerRead = Int32.MaxValue, MaxDepth = Int32.MaxValue, MaxNameTableCharCount = Int32.MaxValue};
 
@@ -48,9 +48,9 @@ namespace Dorlevel.Framework.Service.Client
             binding.ReliableSession.Enabled = true;
             binding.ReliableSession.Ordered = true;
             binding.ReliableSession.InactivityTimeout = TimeSpan.MaxValue;
-            binding.MaxBufferPoolSize = 2147483647;
-            binding.MaxBufferSize = 2147483647;
-            binding.MaxReceivedMessageSize = 2147483647;
+            binding.MaxBufferPoolSize = Int32.MaxValue;
+            binding.MaxBufferSize = Int32.MaxValue;
+            binding.MaxReceivedMessageSize = Int32.MaxValue;
             binding.PortSharingEnabled = portSharingEnabled;
             binding.ReaderQuotas = new XmlDictionaryReaderQuotas { MaxStringContentLength = Int32.MaxValue, MaxArrayLength = Int32.MaxValue, MaxBytesPerRead = Int32.MaxValue, MaxDepth = Int32.MaxValue, MaxNameTableCharCount = Int32.MaxValue };
 
