@@ -213,9 +213,9 @@ namespace Dorlevel.EFatura
                     throw new Exception(string.Format("{0} Registry degeri bulunamadi", _registryKey));
                 }
 
-                bool? d = EFaturaContracts.Helpers.UnmanagedDllIs64Bit(SignatureSettings.SEAL_LIBRARY);
+                bool? is64Bit = EFaturaContracts.Helpers.UnmanagedDllIs64Bit(SignatureSettings.SEAL_LIBRARY);
 
-                return d == null ? false : !d.Value;
+                return is64Bit == null ? false : !is64Bit.Value;
 
             }
             catch (Exception)

@@ -103,10 +103,10 @@ namespace Dorlevel.EFatura
                 var data = NRegistry.GetTemelsetInfo();
                 _programDirectory = data.RegistryInfo.ProgramDirectory;
                 _connectionString = data.RegistryInfo.ConnectionString;
-                var x = new DbConnectionStringBuilder() { ConnectionString = _connectionString };
-                if (x.ContainsKey("initial catalog"))
-                    x["initial catalog"] = _company;
-                BaseRepository.Configure(x.ConnectionString, _company,
+                var builder = new DbConnectionStringBuilder() { ConnectionString = _connectionString };
+                if (builder.ContainsKey("initial catalog"))
+                    builder["initial catalog"] = _company;
+                BaseRepository.Configure(builder.ConnectionString, _company,
                     data.RegistryInfo.DatabaseType.Equals("MSSQL", StringComparison.InvariantCultureIgnoreCase)
                     ? ProviderType.SystemDataSqlClient
                     : ProviderType.SystemDataOracleClient);
@@ -114,14 +114,14 @@ namespace Dorlevel.EFatura
                 _signatureSettings = EnvelopeHelper.Instance.GetSignatureSettings(_company, _entityId,
                     data.RegistryInfo, BranchId);
                 TBLEIMZAREG
-                    arserSettings = null;
+                    eArsivSettings = null;
                 try
                 {
-                    arserSettings = EArsivHelper.Instance.GetEArchiveSettings(_company, _entityId);
+                    eArsivSettings = EArsivHelper.Instance.GetEArchiveSettings(_company, _entityId);
                 }
                 catch
                 {
-                    arserSettings = null;
+                    eArsivSettings = null;
                 }
                 TBLEIMZAREG
                     mustahsilSettings = null;
@@ -135,7 +135,7 @@ namespace Dorlevel.EFatura
                     mustahsilSettings = null;
                 }
 
-                if (_signatureSettings == null && arserSettings == null && ModuleId != 999 && mustahsilSettings == null)
+                if (_signatureSettings == null && eArsivSettings == null && ModuleId != 999 && mustahsilSettings == null)
                     throw new Exception(string.Format("{0} için sertifika ayarları bulunamadı. İlgili data için sertifika ayarlarını tanımlandıktan sonra işlemi tekrar deneyiniz.", RegistryKey));
 
                 if (_signatureSettings != null)
