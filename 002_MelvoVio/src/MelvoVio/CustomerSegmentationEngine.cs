@@ -4,6 +4,7 @@ using System.Linq;
 using Python.Runtime;
 using System.Data.OleDb;
 using System.Data.SqlClient;
+using System.Text.RegularExpressions;
 
 
 namespace MelvoVio
@@ -93,15 +94,27 @@ namespace MelvoVio
                                 lQuery += " AND SB.ISLETME_KODU=" + cx.IsletmeKodu.ToString();
                             }
 
+                            PyList lParams = new PyList();
+
                             if (pPythonMusteriSegmentasyonuInput.fKisitlar != null && pPythonMusteriSegmentasyonuInput.fKisitlar.Length > 0)
                             {
-                                lQuery += pPythonMusteriSegmentasyonuInput.fKisitlar;
+                                // The restrictions are " AND <column> <operator> <value>" conditions; each value goes to
+                                // the query as a parameter, and text of any other form is refused.
+                                Match lKisit = Regex.Match(pPythonMusteriSegmentasyonuInput.fKisitlar, @"^(\s*AND\s+([A-Za-z_][\w.]*)\s*(=|<>|<=|>=|<|>|LIKE)\s*('(?:[^']|'')*'|-?\d+(?:\.\d+)?))+\s*$", RegexOptions.IgnoreCase);
+                                if (!lKisit.Success) throw new ArgumentException("fKisitlar");
+                                for (int i = 0; i < lKisit.Groups[2].Captures.Count; i++)
+                                {
+                                    string lDeger = lKisit.Groups[4].Captures[i].Value;
+                                    lQuery += " AND " + lKisit.Groups[2].Captures[i].Value + " " + lKisit.Groups[3].Captures[i].Value + " ?";
+                                    lParams.Append(lDeger.StartsWith("'") ? (PyObject)new PyString(lDeger.Substring(1, lDeger.Length - 2).Replace("''", "'")) : new PyFloat(double.Parse(lDeger, System.Globalization.CultureInfo.InvariantCulture)));
+                                }
                             }
 
                             lQuery += " ORDER BY FISNO";
 
                             scope.Set("lQuery", lQuery);
-                            scope.Exec("df=pd.read_sql(lQuery, engine)");
+                            scope.Set("lParams", lParams);
+                            scope.Exec("df=pd.read_sql(lQuery, engine, params=lParams)");
 
                             scope.Exec("df['TUTAR'] = df['MIKTAR'] * df['FIYAT']");
 
