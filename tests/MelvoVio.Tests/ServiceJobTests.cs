@@ -177,6 +177,13 @@ namespace MelvoVio.Tests
             input.fRefKodBazinda = true;
             result = Post<DorlevelAIResult>("RunOutlierDetection", input);
             Assert.Equal(new[] { "M003/1 600.01  10", "M005/2 770.01 R1 400" }, ((JArray)result.fResultObject).Select(line).OrderBy(s => s));
+
+            // Per account and project: M003's 10 stands alone in project P01, so Q1 = Q3 = 10 and IQR is 0: no line lies outside.
+            input.fRefKodBazinda = false;
+            input.fProjeKodBazinda = true;
+            result = Post<DorlevelAIResult>("RunOutlierDetection", input);
+            Assert.True(result.fIsSuccess, result.fErrorMessage);
+            Assert.Empty(((JArray)result.fResultObject).Select(line));
         }
 
         [Fact]

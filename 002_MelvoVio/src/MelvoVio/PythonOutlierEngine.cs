@@ -88,17 +88,16 @@ namespace MelvoVio
                 scope.Exec("result_df = pd.DataFrame()");
                 scope.Exec("list_of_GroupID = df['HES_KOD_ID'].unique()");
                 // Limits are computed per group from that group's TUTAR values. Example: Q1 = 10,
-                // Q3 = 20 gives IQR = 10, so rows at 35 or more and at -5 or less are flagged;
-                // rows exactly on a limit count. When IQR is 0, a row equal to both Q1 and Q3
-                // matches both filters and is appended twice.
+                // Q3 = 20 gives IQR = 10, so rows above 35 and below -5 are flagged; rows exactly
+                // on a limit don't count. When IQR is 0, only rows other than Q1 (= Q3) are flagged.
                 string pythonCode = "for GroupID in list_of_GroupID:" + Environment.NewLine
                                   + "\tfiltered_df = df[df['HES_KOD_ID'] == GroupID]" + Environment.NewLine
                                   + "\tQ1 = np.percentile(filtered_df['TUTAR'], 25, interpolation = 'midpoint')" + Environment.NewLine
                                   + "\tQ3 = np.percentile(filtered_df['TUTAR'], 75, interpolation = 'midpoint')" + Environment.NewLine
                                   + "\tIQR = Q3 - Q1" + Environment.NewLine
-                                  + "\tupper = filtered_df[filtered_df['TUTAR'] >= (Q3 + 1.5 * IQR)]" + Environment.NewLine
+                                  + "\tupper = filtered_df[filtered_df['TUTAR'] > (Q3 + 1.5 * IQR)]" + Environment.NewLine
                                   + "\tresult_df = result_df.append(upper, ignore_index = True)" + Environment.NewLine
-                                  + "\tlower = filtered_df[filtered_df['TUTAR'] <= (Q1 - 1.5 * IQR)]" + Environment.NewLine
+                                  + "\tlower = filtered_df[filtered_df['TUTAR'] < (Q1 - 1.5 * IQR)]" + Environment.NewLine
                                   + "\tresult_df = result_df.append(lower, ignore_index = True)";
                 scope.Exec(pythonCode);
                 dynamic resultDataFrame = scope.Eval("result_df.values.tolist()");
