@@ -107,6 +107,10 @@ namespace MelvoVio.Tests
             }
             foreach (var exact in new[] { "ftyARIMA", "ftyBATS", "ftyProphet", "ftyATA" })
                 Assert.Equal(new[] { 58.0, 60.0, 62.0 }, models[exact]["fResultList"].Skip(24).Select(v => Math.Round((double)v)));
+
+            // The R models' series starts in the input's year and period, January 2022.
+            Utils._REngine.Evaluate("ts_start <- start(ts)");
+            Assert.Equal(new[] { 2022.0, 1.0 }, Utils._REngine.GetSymbol("ts_start").AsNumeric());
         }
 
         [Fact]

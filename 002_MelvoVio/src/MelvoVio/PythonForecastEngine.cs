@@ -495,9 +495,9 @@ namespace MelvoVio
             if (ForecastInputData.fPeriodType == 0)
                 Utils._REngine.Evaluate("ts <- ts(input,start = c(" + ForecastInputData.fStartYear + "),frequency = 1)");
             else if (ForecastInputData.fPeriodType == 1)
-                Utils._REngine.Evaluate("ts <- ts(input,start = c(" + ForecastInputData.fStartPeriod + "," + ForecastInputData.fStartYear + "),frequency = 4)");
+                Utils._REngine.Evaluate("ts <- ts(input,start = c(" + ForecastInputData.fStartYear + "," + ForecastInputData.fStartPeriod + "),frequency = 4)");
             else if (ForecastInputData.fPeriodType == 2)
-                Utils._REngine.Evaluate("ts <- ts(input,start = c(" + ForecastInputData.fStartPeriod + "," + ForecastInputData.fStartYear + "),frequency = 12)");
+                Utils._REngine.Evaluate("ts <- ts(input,start = c(" + ForecastInputData.fStartYear + "," + ForecastInputData.fStartPeriod + "),frequency = 12)");
 
             //zoo library olmadan deltat parametresi tanınmıyor- require(zoo); car durumunda kullanmak icin. zoo kullanıldığı (veya)R içinde as.Date failed hatası aliniyor. bu nedenle ts2 olarak tanimlanip degistirilip yeniden denense de sorun devam ediyor.
 
