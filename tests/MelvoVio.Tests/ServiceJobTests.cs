@@ -111,6 +111,9 @@ namespace MelvoVio.Tests
             // The R models' series starts in the input's year and period, January 2022.
             Utils._REngine.Evaluate("ts_start <- start(ts)");
             Assert.Equal(new[] { 2022.0, 1.0 }, Utils._REngine.GetSymbol("ts_start").AsNumeric());
+            // The first fitted value stands in period 0 for ARIMA; ATA has none there, its first is in period 1.
+            Assert.Equal(0, (int)models["ftyARIMA"]["fActualResultFirstPeriod"]);
+            Assert.Equal(1, (int)models["ftyATA"]["fActualResultFirstPeriod"]);
         }
 
         [Fact]

@@ -559,9 +559,8 @@ namespace MelvoVio
                     // symbol, are not counted. They are still cast and added to Result.
                     if (Double.TryParse(item.ToString(), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out n) && item.ToString() != System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NaNSymbol)
                     {
-                        // Zero also marks the not-yet-set state, so this keeps being overwritten
-                        // while the value is zero.
-                        if (pForecastResult.fActualResultFirstPeriod == 0)
+                        // Set once, at the first valid entry: the count is still zero only there.
+                        if (pForecastResult.fActualResultCount == 0)
                             pForecastResult.fActualResultFirstPeriod = fActualPeriod;
                         pForecastResult.fActualResultCount++;
                     }
