@@ -55,7 +55,7 @@ namespace MelvoVio
                         }
                         else
                         {
-                            lfAnalizYontemi = new string[] { @" STHAR.STOK_KODU + (CASE WHEN NVL(STHAR.YAPKOD,'')<>'' THEN '**__**' + ISNULL(STHAR.YAPKOD,'') ELSE '' END) ",
+                            lfAnalizYontemi = new string[] { @" STHAR.STOK_KODU || (CASE WHEN NVL(STHAR.YAPKOD,CHR(0))<>CHR(0) THEN '**__**' || NVL(STHAR.YAPKOD,CHR(0)) ELSE '' END) ",
                                     @"STSABIT.GRUP_KODU ",
                                     @"STSABIT.KOD_1 ",
                                     @"STSABIT.KOD_2 ",
@@ -75,7 +75,7 @@ namespace MelvoVio
                         }
                         else
                         {
-                            lSelectQuery = @"SELECT DISTINCT CAST(STHAR.SUBE_KODU AS VARCHAR2(5))+'_'+FISNO FISNO, ";
+                            lSelectQuery = @"SELECT DISTINCT CAST(STHAR.SUBE_KODU AS VARCHAR2(5))||'_'||FISNO FISNO, ";
                         }
 
                         lSelectQuery += lfAnalizYontemi[loAprioriInput.fAnalizYontemi] + " STOK_YAPKOD ";
