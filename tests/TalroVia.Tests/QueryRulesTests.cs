@@ -55,11 +55,14 @@ public class QueryRulesTests
     [Fact]
     public void Filter_TurnsTheAppsODataIntoSqlServerConditions()
     {
-        Assert.Equal("TITLE LIKE '%Ege%' and DEBT > 0", OdataHelper.ConvertODataFilterToMSSQLWhereClause("contains(TITLE,'Ege') and DEBT gt 0"));
-        Assert.Equal("CODE LIKE '120%' or LOWER(CODE) <> 'x'", OdataHelper.ConvertODataFilterToMSSQLWhereClause("startswith(CODE,'120') or tolower(CODE) ne 'x'"));
+        Assert.Equal("TITLE LIKE '%Ege%' and DEBT > 0", OdataHelper.ConvertODataFilterToMSSQLWhereClause("contains(TITLE,'Ege') and DEBT gt 0", typeof(Customer)));
+        Assert.Equal("CODE LIKE '120%' or LOWER(CODE) <> 'x'", OdataHelper.ConvertODataFilterToMSSQLWhereClause("startswith(CODE,'120') or tolower(CODE) ne 'x'", typeof(Customer)));
         Assert.Equal("WHERE ( CODE LIKE '%Ege%' OR NAME LIKE '%Ege%')", Params("?search=Ege").GetWhereQuery(typeof(Stock)));
         // OData counts from 0 where SUBSTRING and CHARINDEX count from 1; words inside quotes stay.
         Assert.Equal("NAME = 'le' and substring(CODE, 2 + 1,LEN(CODE)) = '001' and (CHARINDEX('A',NAME)-1) >= 0",
-            OdataHelper.ConvertODataFilterToMSSQLWhereClause("NAME eq 'le' and substring(CODE, 2) eq '001' and indexof(NAME,'A') ge 0"));
+            OdataHelper.ConvertODataFilterToMSSQLWhereClause("NAME eq 'le' and substring(CODE, 2) eq '001' and indexof(NAME,'A') ge 0", typeof(Stock)));
+        // A value stays one SQL string whatever quotes and brackets it holds; a word that is no column is refused.
+        Assert.Equal("WHERE (TITLE LIKE '%Ege (''Merkez'')%')", Params("?filter=" + Uri.EscapeDataString("contains(TITLE,'Ege (''Merkez'')')")).GetWhereQuery(typeof(Customer)));
+        Assert.Throws<NtMblException>(() => Params("?filter=" + Uri.EscapeDataString("NOTE eq 'x'")).GetWhereQuery(typeof(Customer)));
     }
 }

@@ -1,10 +1,14 @@
 using System.Text.RegularExpressions;
+using TalroVia.Models;
 
 namespace TalroVia.Helpers
 {
     public static class OdataHelper
     {
         private const string OutsideQuotes = @"(?=(?:[^']*'[^']*')*[^']*$)";
+        // Words a filter may use besides its model's columns: the operators and functions turned below, and OData's that SQL Server knows by the same name.
+        private static readonly string[] FilterWords = { "eq", "ne", "gt", "ge", "lt", "le", "add", "sub", "div", "mod", "mul", "and", "or", "not", "in", "null",
+            "contains", "startswith", "endswith", "length", "substring", "indexof", "tolower", "toupper", "year", "month", "day", "concat", "trim", "floor", "ceiling" };
 
         private static string ConvertToLikeExpression(string funcName, string input, bool pStart, bool pEnd)
         {
@@ -29,8 +33,17 @@ namespace TalroVia.Helpers
             return output;
         }
 
-        public static string ConvertODataFilterToMSSQLWhereClause(string input)
+        public static string ConvertODataFilterToMSSQLWhereClause(string input, Type classType)
         {
+            // String values wait as v0, v1... inside their quotes and come back at the end; outside them stand only
+            // numbers, brackets, commas, the words above and the model's columns.
+            var values = new List<string>();
+            input = Regex.Replace(input, @"'((?:[^']|'')*)'", m => { values.Add(m.Groups[1].Value); return $"'v{values.Count - 1}'"; });
+            foreach (Match m in Regex.Matches(input, @"(?<word>[^\W\d]\w*)|'v\d+'|-?\d+(?:\.\d+)?|[\s(),]|(?<bad>.)"))
+            {
+                if (m.Groups["bad"].Success || m.Groups["word"].Success && !FilterWords.Contains(m.Value.ToLowerInvariant()) && classType.GetPropertyInfoOfClass(m.Value).isNotAssigned())
+                    throw new NtMblException(500, $"Invalid filter term '{m.Value}'");
+            }
             // Logical operators
             input = Regex.Replace(input, @"\b(eq)\b" + OutsideQuotes, "=");
             input = Regex.Replace(input, @"\b(ne)\b" + OutsideQuotes, "<>");
@@ -60,7 +73,7 @@ namespace TalroVia.Helpers
             input = Regex.Replace(input, @"toupper\((\w+)\)", "UPPER($1)");
             input = Regex.Replace(input, @"toupper\('(\w+)'\)", "UPPER('$1')");
 
-            return input;
+            return Regex.Replace(input, @"'(%?)v(\d+)(%?)'", m => $"'{m.Groups[1].Value}{values[int.Parse(m.Groups[2].Value)]}{m.Groups[3].Value}'");
         }
     }
 }

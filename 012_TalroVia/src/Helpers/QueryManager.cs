@@ -471,7 +471,7 @@ namespace TalroVia.Helpers
 
             if (Filter.isAssigned())
             {
-                whereClause = "WHERE (" + OdataHelper.ConvertODataFilterToMSSQLWhereClause(Filter) + ")";
+                whereClause = "WHERE (" + OdataHelper.ConvertODataFilterToMSSQLWhereClause(Filter, classType) + ")";
             }
 
             if (SearchText.isAssigned())
