@@ -39,6 +39,8 @@ public class DataJobsTests
         Assert.Equal(new[] { "120.002" }, Ids(Get("api/v1/Customers?filter=contains(title,'Ege')")));
         Assert.Equal(new[] { "120.002", "320.001" }, Ids(Get("api/v1/Customers?limit=2&offset=1")));
         Assert.Equal(new[] { "320.001", "120.002" }, Ids(Get("api/v1/Customers?limit=2&orderby=title%20desc")));
+        // A sort on a field the list lacks is passed over, and the rows still come.
+        Assert.Equal(new[] { "120.001", "120.002", "320.001" }, Ids(Get("api/v1/Customers?orderby=balance")).Order());
     }
 
     [Fact]

@@ -50,6 +50,9 @@ public class QueryRulesTests
         var next = Params(new Uri(Params("?orderby=code%20desc&filter=DEBT%20gt%200").GetNewFullUrl(isNext: true, totalCount: 20)).Query);
         Assert.Equal(("code DESC", "DEBT gt 0"), (next.Sort.Single().ToString(), next.Filter));
         Assert.Empty(next.CustomParam);
+
+        // With no sort and no unique column the page still has an order to skip rows by.
+        Assert.Contains("ORDER BY (SELECT NULL)", new QueryManager { qpm = Params("") }.GenerateSelectQuery(typeof(CustomerDetail), "T"));
     }
 
     [Fact]

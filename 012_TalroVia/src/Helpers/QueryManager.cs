@@ -136,7 +136,9 @@ namespace TalroVia.Helpers
             var qText = GetPagingQueryTemplate();
             qText = qText.Replace("#NOLOCK#", GetNoLockText(pUseNoLock));
             qText = qText.Replace("#TABLE#", table);
-            qText = qText.Replace("#ORDERBY#", qpm.GetSortQuery(classType));
+            // OFFSET/FETCH and ROW_NUMBER need an order; with no sort and no unique column the rows keep none.
+            var orderBy = qpm.GetSortQuery(classType);
+            qText = qText.Replace("#ORDERBY#", orderBy.isAssigned() ? orderBy : "(SELECT NULL)");
             var where = qpm.GetWhereQuery(classType);
             qText = qText.Replace("#WHERE#", where);
             qText = qText.Replace("#COLUMNS#", qpm.GetColumn(classType));
