@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Linq;
 using System.Xml.Linq;
 using EFaturaContracts;
 using EFaturaContracts.Result;
@@ -30,6 +32,36 @@ namespace EFaturaConsole.Tests
             Assert.Contains("<td>Dorlevel Yazılım A.Ş.</td>", html);
             Assert.Contains("<td>236.00 TRY</td>", html);
             Assert.Contains("Teslimat depodan yapılacaktır.<br>Ödeme 30 gün içindedir.<br>", html);
+        }
+
+        [Theory]
+        [InlineData("")]
+        public void Render_KeepsMarkupInTheInvoicesTextEscaped(string afterHtml)
+        {
+            XNamespace cac = "urn:oasis:names:specification:ubl:schema:xsd:CommonAggregateComponents-2";
+            XNamespace cbc = "urn:oasis:names:specification:ubl:schema:xsd:CommonBasicComponents-2";
+            var invoice = XDocument.Load(Data("invoice.xml"));
+            invoice.Root.Element(cac + "AccountingCustomerParty").Descendants(cbc + "Name").First().Value = "<b>x</b>";
+            var xml = Path.GetTempFileName();
+            invoice.Save(xml);
+            var xslt = Path.GetTempFileName();
+            File.WriteAllText(xslt, "<xsl:stylesheet version=\"1.0\" xmlns:xsl=\"http://www.w3.org/1999/XSL/Transform\" xmlns:cac=\"" + cac.NamespaceName + "\" xmlns:cbc=\"" + cbc.NamespaceName + "\">"
+                + "<xsl:template match=\"/\"><html><body><p id=\"customer\"><xsl:value-of select=\"//cac:AccountingCustomerParty//cbc:Name\"/></p></body></html>"
+                + afterHtml + "</xsl:template></xsl:stylesheet>");
+            var output = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                XmlProvider.Render(xml, xslt);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Contains("<p id=\"customer\">&lt;b&gt;x&lt;/b&gt;</p>", Text(output.ToString().Trim()));
+            File.Delete(xml);
+            File.Delete(xslt);
         }
 
         [Fact]

@@ -285,7 +285,6 @@ namespace EFaturaConsole
                     res.Load(r);
 
                     var resultToWrite = new StringBuilder(res.OuterXml);
-                    resultToWrite.Replace("&lt;", "<").Replace("&gt;", ">");
                     Console.WriteLine(Convert.ToBase64String(Encoding.UTF8.GetBytes(resultToWrite.ToString())));
                 }
             }
