@@ -36,6 +36,7 @@ namespace EFaturaConsole.Tests
 
         [Theory]
         [InlineData("")]
+        [InlineData("<p>Fatura</p>")] // a second root element: the fallback transform path
         public void Render_KeepsMarkupInTheInvoicesTextEscaped(string afterHtml)
         {
             XNamespace cac = "urn:oasis:names:specification:ubl:schema:xsd:CommonAggregateComponents-2";

@@ -270,7 +270,6 @@ namespace EFaturaConsole
                             }
 
                             var stringToWrite = new StringBuilder(File.ReadAllText(xmlPath2, Encoding.UTF8));
-                            stringToWrite.Replace("&lt;", "<").Replace("&gt;", ">");
                             Console.WriteLine(Convert.ToBase64String(Encoding.UTF8.GetBytes(stringToWrite.ToString())));
 
                             return;
