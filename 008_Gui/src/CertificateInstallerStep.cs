@@ -396,6 +396,7 @@ namespace Gui {
             var certs = (from X509ChainElement chainElement in x509Chain.ChainElements
                          from X509Extension extension in chainElement.Certificate.Extensions
                          where extension is X509BasicConstraintsExtension && ((X509BasicConstraintsExtension)extension).CertificateAuthority
+                               && chainElement.Certificate.Subject == chainElement.Certificate.Issuer
                          select chainElement.Certificate)
                          .ToArray();
             if (!certs.Any()) return;

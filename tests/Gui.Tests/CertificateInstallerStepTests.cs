@@ -1,4 +1,9 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
 using Dorlevel.EFatura.DataObjects.Entity;
 using EFaturaContracts;
@@ -84,6 +89,35 @@ namespace Gui.Tests
             foreach (var name in new[] { "ProviderDllShouldBeSelected", "PasswordMustBeProvided", "SlotInfoMustBeSelected", "CertificateMustBeSelected", "PrivateKeyMustBeSelected", "PublicKeyMustBeSelected" })
                 Assert.Contains(Text(name), Messages[0]);
             Assert.Null(Globals.GetVariable<TBLEIMZAREG>("eImzaReg").SEAL_LIBRARY);
+        }
+
+        [Fact]
+        public void AnUntrustedSignerChain_HasItsSelfSignedRootAloneTrusted()
+        {
+            var data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
+            var root = new X509Certificate2(Path.Combine(data, "root.pem"));
+            var intermediate = new X509Certificate2(Path.Combine(data, "intermediate.pem"));
+            var issuers = new X509Store(StoreName.CertificateAuthority, StoreLocation.CurrentUser);
+            var trusted = new X509Store(StoreName.Root, StoreLocation.LocalMachine);
+            issuers.Open(OpenFlags.ReadWrite);
+            trusted.Open(OpenFlags.ReadWrite);
+            issuers.AddRange(new X509Certificate2Collection(new[] { intermediate, root }));
+            try
+            {
+                RunWizard(wizard => typeof(CertificateInstallerStep).GetMethod("ImportRootCertificates", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(wizard.CurrentStep, new object[] { new X509Certificate2(Path.Combine(data, "sealer.pem")) }), () => new CertificateInstallerStep());
+                trusted.Close();
+                trusted.Open(OpenFlags.ReadWrite);
+                Assert.Contains(root, trusted.Certificates.Cast<X509Certificate2>());
+                Assert.DoesNotContain(intermediate, trusted.Certificates.Cast<X509Certificate2>());
+            }
+            finally
+            {
+                issuers.RemoveRange(new X509Certificate2Collection(new[] { intermediate, root }));
+                trusted.RemoveRange(new X509Certificate2Collection(new[] { intermediate, root }));
+                issuers.Close();
+                trusted.Close();
+            }
         }
     }
 }
