@@ -143,7 +143,6 @@ namespace Gui {
             // 
             resources.ApplyResources(this.btnRefreshSlot, "btnRefreshSlot");
             this.btnRefreshSlot.Image = Properties.Resources.refresh;
-            this.btnRefreshSlot.ImageKey = Properties.Resources.DBServerCompany;
             this.btnRefreshSlot.Name = "btnRefreshSlot";
             this.btnRefreshSlot.UseVisualStyleBackColor = true;
             this.btnRefreshSlot.Click += new System.EventHandler(this.btnRefreshSlot_Click);

@@ -36,6 +36,7 @@ namespace Gui.Tests
                 Assert.Equal(Library, provider.Path);
                 Assert.Equal(Slot, ((NSlot)Find<ComboBox>(wizard, "cmbSlot").SelectedItem).SlotId);
                 Assert.Equal(0, Find<ListBox>(wizard, "lstCertificates").Items.Count);
+                Assert.NotNull(Find<Button>(wizard, "btnRefreshSlot").Image);
             }, () => new CertificateInstallerStep());
             Assert.Empty(Messages);
         }
