@@ -197,7 +197,7 @@ namespace AlvoDex
 
         internal bool IsAuthorized(AppRight right)
         {
-            return true;
+            return UserRights.Any(userRight => userRight.tag == (int)right);
         }
 
         internal void ShowError(Exception ex)

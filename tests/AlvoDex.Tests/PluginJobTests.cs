@@ -1,4 +1,8 @@
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using AlvoDex.Shared.Enums;
+using LogoHost;
 using NetOpenX50;
 using Newtonsoft.Json.Linq;
 using UnityObjects;
@@ -132,6 +136,21 @@ namespace AlvoDex.Tests
             var answer = _fixture.Send(_fixture.Host("dorlevel"), 10);
             var info = JObject.Parse((string)answer["data"]);
             Assert.Equal(("DORLEVEL", 1, "ADMIN"), ((string)info["erpType"], (int)info["firmNr"], (string)info["userName"]));
+        }
+
+        [Fact]
+        public void A_right_is_granted_only_when_the_host_lists_it_among_the_users_rights()
+        {
+            var data = JObject.Parse(File.ReadAllText(Path.Combine(HostFixture.Folder, "tiger.json")));
+            data["config"]["userRights"] = new JArray(new JObject { ["tag"] = (int)AppRight.VerifyIban });
+            var file = Path.GetTempFileName();
+            File.WriteAllText(file, data.ToString());
+            new PluginHost(file).Load(Path.Combine(HostFixture.Folder, "AlvoDex.dll"), "AlvoDex.AppInit");
+            var logic = new Logic();
+            var isAuthorized = typeof(Logic).GetMethod("IsAuthorized", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.True((bool)isAuthorized.Invoke(logic, new object[] { AppRight.VerifyIban }));
+            Assert.False((bool)isAuthorized.Invoke(logic, new object[] { AppRight.ViewNotPostedPurchaseInvoices }));
+            File.Delete(file);
         }
 
         [Fact]
