@@ -1,6 +1,9 @@
+using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using AlvoDex.Model;
+using AlvoDex.Settings;
 using AlvoDex.Shared.Enums;
 using LogoHost;
 using NetOpenX50;
@@ -151,6 +154,21 @@ namespace AlvoDex.Tests
             Assert.True((bool)isAuthorized.Invoke(logic, new object[] { AppRight.VerifyIban }));
             Assert.False((bool)isAuthorized.Invoke(logic, new object[] { AppRight.ViewNotPostedPurchaseInvoices }));
             File.Delete(file);
+        }
+
+        [Fact]
+        public void Settings_whose_firm_and_user_info_cannot_be_read_fail_and_are_not_kept()
+        {
+            var instance = typeof(AppSettings).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static);
+            instance.SetValue(null, new AppSettings
+            {
+                DbInfo = new DbInfoModel { ServerName = "127.0.0.1,1433", Username = "sa", Password = "wrong", DatabaseName = "TIGER" },
+                FirmInfo = new FirmInfoModel { FirmNumber = 1, CurrentPeriod = 1, UserNumber = 1 },
+                UserInfo = new UserInfoModel()
+            });
+            var read = typeof(AppSettings).GetMethod("AssignFirmInfoAndUserInfoFromDb", BindingFlags.NonPublic | BindingFlags.Static);
+            Assert.IsType<SqlException>(Assert.Throws<TargetInvocationException>(() => read.Invoke(null, null)).InnerException);
+            Assert.Null(instance.GetValue(null));
         }
 
         [Fact]

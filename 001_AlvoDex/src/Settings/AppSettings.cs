@@ -156,8 +156,8 @@ L_CAPIUSER.KEY_MD5,L_CAPIUSER.USERNAME, L_CAPIUSER.USERSURNAME,L_CAPIUSER.PHONEN
             }
             catch (System.Exception e)
             {
-
-
+                instance = null;
+                throw;
             }
         }
 
