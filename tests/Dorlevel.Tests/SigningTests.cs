@@ -58,6 +58,21 @@ namespace Dorlevel.Tests
         }
 
         [Fact]
+        public void ASignatureValueThatDoesNotVerifyTheSignedInfo_IsAFaultySignatureStructure()
+        {
+            var doc = Unsigned();
+            new TestPfxSigner(doc, "4242").SignDocument();
+            var xml = doc.OuterXml;
+            var value = doc.GetElementsByTagName("SignatureValue", "http://www.w3.org/2000/09/xmldsig#")[0].InnerText;
+            var bytes = Convert.FromBase64String(value);
+            bytes[5] ^= 0x55;
+
+            // A value that no longer decrypts to a digest, and one whose SHA-256 digest is not the SHA-512 that SignatureMethod names.
+            foreach (var signed in new[] { xml.Replace(value, Convert.ToBase64String(bytes)), xml.Replace("#rsa-sha256\"", "#rsa-sha512\"") })
+                Assert.Equal(VerificationStatus.Nok, Verify(signed).Single(r => r.Label == "İmza Yapısı").Status);
+        }
+
+        [Fact]
         public void SmartCard_SignsAnInvoiceThatVerifies()
         {
             var token = Token.Instance;

@@ -500,6 +500,10 @@ namespace SignatureVerifier
                 if (lSigMetNode != null)
                     _signatureMethod = new SignatureMethod(lSigMetNode);
 
+                // A signature value that is not shown below to match the signed info stays a failure.
+                _xadesSigner.SetMatch(false, null, null);
+                _xadesSigner.getXmlMatch().signatureCoincidence = XadesMatch.state.Error;
+
                 byte[] lSigBytes = Convert.FromBase64String(_signatureValueNode.InnerText);
 
                 RsaKeyParameters lKey = _xmlSigner.GetRsaKey();
