@@ -8,6 +8,18 @@ using EFatura.Utility;
 using EFaturaConsole.Tests;
 using EFaturaContracts;
 using SignatureVerifier;
+using Org.BouncyCastle.Asn1;
+using Org.BouncyCastle.Asn1.Nist;
+using Org.BouncyCastle.Asn1.Pkcs;
+using Org.BouncyCastle.Asn1.Tsp;
+using Org.BouncyCastle.Asn1.X509;
+using Org.BouncyCastle.Cms;
+using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Crypto.Operators;
+using Org.BouncyCastle.Math;
+using Org.BouncyCastle.Security;
+using Org.BouncyCastle.X509;
+using Org.BouncyCastle.X509.Store;
 using Xunit;
 
 namespace Dorlevel.Tests
@@ -70,6 +82,36 @@ namespace Dorlevel.Tests
             // A value that no longer decrypts to a digest, and one whose SHA-256 digest is not the SHA-512 that SignatureMethod names.
             foreach (var signed in new[] { xml.Replace(value, Convert.ToBase64String(bytes)), xml.Replace("#rsa-sha256\"", "#rsa-sha512\"") })
                 Assert.Equal(VerificationStatus.Nok, Verify(signed).Single(r => r.Label == "İmza Yapısı").Status);
+        }
+
+        [Fact]
+        public void TimestampToken_ItsSignerTakesTheTokensGenerationTimeAsItsTimeOfSign()
+        {
+            var keys = GeneratorUtilities.GetKeyPairGenerator("RSA");
+            keys.Init(new KeyGenerationParameters(new SecureRandom(), 2048));
+            var key = keys.GenerateKeyPair();
+            var certificate = new X509V3CertificateGenerator();
+            certificate.SetSerialNumber(BigInteger.One);
+            certificate.SetIssuerDN(new X509Name("CN=Test TSA"));
+            certificate.SetSubjectDN(new X509Name("CN=Test TSA"));
+            certificate.SetNotBefore(DateTime.UtcNow.AddDays(-1));
+            certificate.SetNotAfter(DateTime.UtcNow.AddDays(1));
+            certificate.SetPublicKey(key.Public);
+            var tsa = certificate.Generate(new Asn1SignatureFactory("SHA256WithRSA", key.Private));
+
+            // The token of a signature value: its generation time, not the signer's own signing time (now), is the time of sign.
+            var signatureValue = new byte[] { 1, 2, 3 };
+            var genTime = new DateTime(2024, 3, 1, 10, 0, 0, DateTimeKind.Utc);
+            var tstInfo = new TstInfo(new DerObjectIdentifier("1.2.3"), new MessageImprint(new AlgorithmIdentifier(NistObjectIdentifiers.IdSha256), DigestUtilities.CalculateDigest("SHA256", signatureValue)),
+                new DerInteger(1), new DerGeneralizedTime(genTime), null, DerBoolean.False, null, null, null);
+            var token = new CmsSignedDataGenerator();
+            token.AddSigner(key.Private, tsa, CmsSignedGenerator.DigestSha256);
+            token.AddCertificates(X509StoreFactory.Create("Certificate/Collection", new X509CollectionStoreParameters(new[] { tsa })));
+            var signedData = token.Generate(PkcsObjectIdentifiers.IdCTTstInfo.Id, new CmsProcessableByteArray(tstInfo.GetEncoded()), true);
+
+            var cms = new Cms(new CmsSignedData(signedData.GetEncoded()), null, new TimeStampedDataReference(signatureValue));
+            Assert.True(cms.globalMatch);
+            Assert.Equal(genTime.ToLocalTime(), cms.signers.Single().timeOfSign);
         }
 
         [Fact]

@@ -25,6 +25,8 @@ namespace SignatureVerifier
         public Cms reference;
         public bool isCounterSigner;
         public bool revocationFromCades = false;
+        //the time of sign that SetupChain derives
+        public DateTime? timeOfSign;
         public CmsSigner(SignerInformation si, Cms cms, bool isCounterSigner) : this(si, cms)
         {
             this.isCounterSigner = isCounterSigner;
@@ -131,6 +133,7 @@ namespace SignatureVerifier
                 // null.
                 maxcertexp = CryptoUtils.getSigningTime(sig.SignedAttributes);
             }
+            timeOfSign = maxcertexp;
         }
     }
 }
