@@ -4,6 +4,7 @@ using Dorlevel.EFatura;
 using Dorlevel.EFatura.Common;
 using Dorlevel.EFatura.DataObjects;
 using Dorlevel.EFatura.DataObjects.Repository;
+using EFatura.Utility;
 using Xunit;
 
 namespace Integrators.Tests
@@ -67,6 +68,26 @@ namespace Integrators.Tests
             Assert.Null(Column("INCKEYNO", cancel));
             Facade.GetEArchiveDocumentStatus(id);
             Assert.Equal(40, Convert.ToInt32(Column("RESPONSECODE", id)));
+        }
+
+        [Fact]
+        public void CancelOfAGibPortalInvoice_WhenTheSessionHasEnded_LogsInAgainAndAnswersTheRetrysResult()
+        {
+            var id = SavedInvoice(1);
+            Facade.SendToEArchive(id, "123456");
+            var uuid = (string)Column("UUID", id);
+            // The e-Arşiv service as EArsivHelper makes it, whose session the integrator no longer knows.
+            var type = typeof(EArsivHelper).Assembly.GetType("EFatura.Utility.LogoService");
+            var service = Activator.CreateInstance(type, true, 0);
+            type.GetProperty("SignatureSettings").SetValue(service, EArsivHelper.Instance.GetEArchiveSettings(Company, 1));
+            type.GetMethod("Logout").Invoke(service, null);
+
+            Assert.Equal(0L, type.GetMethod("CancelGIBEArchiveDocument").Invoke(service, new object[] { uuid, "test" }));
+
+            type.GetMethod("Logout").Invoke(service, null);
+            var status = new object[] { uuid, null, null };
+            type.GetMethod("GetCancelGIBEArchiveStatus").Invoke(service, status);
+            Assert.Equal((60, "IPTAL EDILDI"), ((int)status[1], (string)status[2]));
         }
 
         [Fact]

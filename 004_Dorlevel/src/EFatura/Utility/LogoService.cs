@@ -663,7 +663,7 @@ namespace EFatura.Utility
                 if (ex.Code != null && ex.Code.Name != null && ex.Code.Name.Equals("LoginExpired"))
                 {
                     Login();
-                    CancelGIBEArchiveDocument(UUID, description);
+                    return CancelGIBEArchiveDocument(UUID, description);
                 }
                 EFaturaRepository.InsertLog(string.Format("CancelGIBEArchiveDocument:{0}, sessionID:{1}", ex, SessionId));
                 throw;
@@ -701,7 +701,7 @@ namespace EFatura.Utility
                 {
                     EFaturaRepository.InsertLog(string.Format("GetCancelGIBEArchiveStatus:{0}, sessionID:{1}", ex, SessionId));
                     Login();
-                    returnValue = _fClient.Get5K30KCancelObjectionStatus(_sessionId, UUID);
+                    GetCancelGIBEArchiveStatus(UUID, out responseCode, out responseDesc);
                 }
             }
             catch (Exception ex)
