@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.ServiceModel;
 using Dorlevel.EFatura.Common;
+using Dorlevel.EFatura.DataObjects.Repository;
 using Dorlevel.EFatura.MainDoc;
+using EFatura.Utility;
 using Xunit;
 using EnvelopeType = Dorlevel.EFatura.Enums.EnvelopeType;
 
@@ -22,6 +25,23 @@ namespace Integrators.Tests
             var answer = facade.GetApplicationResponse(Path.GetFileNameWithoutExtension(zip)).applicationResponse;
             Assert.Contains("<cbc:ResponseCode>1300</cbc:ResponseCode>", answer);
             Assert.Null(facade.GetApplicationResponse(Guid.NewGuid().ToString()));
+        }
+
+        [Fact]
+        public void GetApplicationResponseInvoiceByList_WritesTheFaultOfTheStatusCallToTheEnvelope()
+        {
+            var envelopeId = Facade(89, sealUsage: false).AddSelfEnvelope(EnvelopeZip(Invoice(Vkn, PartnerVkn), Alias, Vkn, PartnerAlias, PartnerVkn), 1);
+            var envelope = new EnvelopeParams { InstanceIdentifier = envelopeId, Inckeyno = Convert.ToInt32(Scalar("SELECT INCKEYNO FROM TBLEFATZARF WHERE ZARFID=@p0", envelopeId)) };
+            // The e-Logo service of the facade, whose session the integrator no longer knows, so that the status call faults.
+            var type = typeof(EnvelopeParams).Assembly.GetType("EFatura.Utility.LogoService");
+            var service = Activator.CreateInstance(type, true, 89);
+            type.GetProperty("SignatureSettings").SetValue(service, new EImzaRepository().Get(Environment.MachineName, Company, 1, -1));
+            type.GetMethod("Logout").Invoke(service, null);
+
+            type.GetMethod("GetApplicationResponseInvoiceByList").Invoke(service, new object[] { new List<EnvelopeParams> { envelope }, false, true });
+
+            Assert.Equal(-1, Convert.ToInt32(Scalar("SELECT DURUM FROM TBLEFATZARF WHERE ZARFID=@p0", envelopeId)));
+            Assert.Equal("Oturum bulunamadı, tekrar giriş yapınız", Scalar("SELECT ACIKLAMA FROM TBLEFATZARF WHERE ZARFID=@p0", envelopeId));
         }
 
         [Fact]

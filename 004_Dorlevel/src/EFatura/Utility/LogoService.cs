@@ -1427,6 +1427,7 @@ namespace EFatura.Utility
                             {
                                 responseCode = "-1";
                                 responseDesc = ex.Message;
+                                EFaturaRepository.UpdateZarfDurum(responseCode, responseDesc, envelopeParams[i].InstanceIdentifier);
                                 continue;
                             }
                         }
@@ -1435,6 +1436,9 @@ namespace EFatura.Utility
                         {
                             responseCode = tblefatZarf.ZARFTIP == 1 ? ((int)invoiceStatus).ToString() : ((int)appRespStatus).ToString();
                             responseDesc = returnText;
+                            EFaturaRepository.UpdateZarfDurum(responseCode, responseDesc, envelopeParams[i].InstanceIdentifier);
+                            if (string.Equals(responseCode, "1300", StringComparison.InvariantCultureIgnoreCase) || string.Equals(responseCode, "1220", StringComparison.InvariantCultureIgnoreCase))
+                                EFaturaRepository.UpdateZarfGuncellemeTarihi(envelopeParams[i].InstanceIdentifier);
                             continue;
                         }
                         else
