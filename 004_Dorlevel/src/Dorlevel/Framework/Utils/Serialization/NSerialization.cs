@@ -68,12 +68,48 @@ namespace Dorlevel.Framework.Utils.Serialization
 	}
     #endregion
 
+	#region NAllowedTypesBinder
+	/// <summary>
+	/// Resolves only the types the suite writes: those of Dorlevel, of the assemblies shipped with it and of the programs
+	/// built on it, enums, plain framework values, and arrays, lists and dictionaries of these.
+	/// </summary>
+	internal class NAllowedTypesBinder : DefaultSerializationBinder
+	{
+		static readonly string[] suiteAssemblies = { "Dorlevel", "Dorlevel.EFatura.DataObjects", "EFaturaContracts" };
+		static readonly Type[] plainTypes = { typeof(object), typeof(string), typeof(decimal), typeof(DateTime), typeof(TimeSpan), typeof(Guid),
+			typeof(Nullable<>), typeof(List<>), typeof(Dictionary<,>), typeof(KeyValuePair<,>) };
+
+		public override Type BindToType(string assemblyName, string typeName)
+		{
+			return Allowed(base.BindToType(assemblyName, typeName), assemblyName, typeName);
+		}
+
+		internal static Type Allowed(Type type, string assemblyName, string typeName)
+		{
+			if (type == null || !IsAllowed(type))
+				throw new SerializationException($"Type '{typeName}, {assemblyName}' is not allowed to be deserialized");
+			return type;
+		}
+
+		static bool IsAllowed(Type type)
+		{
+			if (type.IsArray)
+				return IsAllowed(type.GetElementType());
+			if (type.IsGenericType && !type.IsGenericTypeDefinition)
+				return type.GetGenericArguments().All(IsAllowed) && (IsAllowed(type.GetGenericTypeDefinition())
+					|| type.BaseType.IsGenericType && type.BaseType.GetGenericTypeDefinition() == typeof(EqualityComparer<>)); // a dictionary's comparer
+			return type.IsPrimitive || type.IsEnum || plainTypes.Contains(type) || suiteAssemblies.Contains(type.Assembly.GetName().Name)
+				|| type.Assembly.GetReferencedAssemblies().Any(a => a.Name == suiteAssemblies[0]);
+		}
+	}
+	#endregion
+
     #region NBinSerialization
     internal class NBinSerialization : NSerializationBase<NBinSerialization, BinaryFormatter>
 	{
 		protected override BinaryFormatter CreateSerializer()
 		{
-			return new BinaryFormatter();
+			return new BinaryFormatter { Binder = new NAllowedTypesBinder() };
 		}
 
 		public override string Serialize<TObjectType>(TObjectType objToSerialize)
