@@ -30,5 +30,11 @@ namespace Dorlevel.Tests
         {
             AssertReadsTheEntityAndRefusesOtherTypes(o => NSerializer.Binary.Deserialize(NSerializer.Binary.Serialize(o)));
         }
+
+        [Fact]
+        public void Bson_ReadsTheSuitesTypesOnly()
+        {
+            AssertReadsTheEntityAndRefusesOtherTypes(o => NSerializer.BSON.Deserialize(NSerializer.BSON.Serialize(o)));
+        }
     }
 }

@@ -147,7 +147,8 @@ namespace Dorlevel.Framework.Utils.Serialization
 			var jsonSerilizer = new JsonSerializer
 			{
 				TypeNameAssemblyFormat = System.Runtime.Serialization.Formatters.FormatterAssemblyStyle.Simple,
-				TypeNameHandling = TypeNameHandling.All
+				TypeNameHandling = TypeNameHandling.All,
+				SerializationBinder = new NAllowedTypesBinder()
 			};
 			return jsonSerilizer;
 		}
