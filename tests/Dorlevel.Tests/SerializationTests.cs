@@ -36,5 +36,11 @@ namespace Dorlevel.Tests
         {
             AssertReadsTheEntityAndRefusesOtherTypes(o => NSerializer.BSON.Deserialize(NSerializer.BSON.Serialize(o)));
         }
+
+        [Fact]
+        public void Json_ReadsTheSuitesTypesOnly()
+        {
+            AssertReadsTheEntityAndRefusesOtherTypes(o => NSerializer.JSON.Deserialize<object>(NSerializer.JSON.Serialize(o)));
+        }
     }
 }

@@ -265,6 +265,7 @@ namespace Dorlevel.Framework.Utils.Serialization
 			{
 				jss.TypeNameHandling = TypeNameHandling.Objects;
 				jss.TypeNameAssemblyFormat = System.Runtime.Serialization.Formatters.FormatterAssemblyStyle.Simple;
+				jss.SerializationBinder = new NAllowedTypesBinder();
 			}
 			else
 			{
