@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.IO;
 using Dorlevel.EFatura.DataObjects.Entity;
 using Dorlevel.Framework.Utils.Serialization;
 using Xunit;
@@ -42,5 +43,21 @@ namespace Dorlevel.Tests
         {
             AssertReadsTheEntityAndRefusesOtherTypes(o => NSerializer.JSON.Deserialize<object>(NSerializer.JSON.Serialize(o)));
         }
+
+#pragma warning disable CS0618 // NBinarySerializer is obsolete, yet public
+        [Fact]
+        public void ObsoleteBinarySerializer_ReadsTheSuitesTypesOnly()
+        {
+            AssertReadsTheEntityAndRefusesOtherTypes(o =>
+            {
+                using (var stream = new MemoryStream())
+                {
+                    new NBinarySerializer().Serialize(stream, o);
+                    stream.Position = 0;
+                    return new NBinarySerializer().Deserialize(stream);
+                }
+            });
+        }
+#pragma warning restore CS0618
     }
 }

@@ -429,7 +429,7 @@ namespace Dorlevel.Framework.Utils.Serialization
 		}
 		public override Type BindToType(string assemblyName, string typeName)
 		{
-			return Type.GetType(string.Format("{0}, {1}", typeName, assemblyName));
+			return NAllowedTypesBinder.Allowed(Type.GetType(string.Format("{0}, {1}", typeName, assemblyName)), assemblyName, typeName);
 		}
 	}
 
