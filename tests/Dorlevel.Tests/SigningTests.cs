@@ -1,9 +1,12 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Xml;
 using Dorlevel.EFatura;
 using Dorlevel.EFatura.DataObjects.Entity;
+using Dorlevel.EFatura.Utility;
 using EFatura.Utility;
 using EFaturaConsole.Tests;
 using EFaturaContracts;
@@ -112,6 +115,18 @@ namespace Dorlevel.Tests
             var cms = new Cms(new CmsSignedData(signedData.GetEncoded()), null, new TimeStampedDataReference(signatureValue));
             Assert.True(cms.globalMatch);
             Assert.Equal(genTime.ToLocalTime(), cms.signers.Single().timeOfSign);
+        }
+
+        [Fact]
+        public void XmlSign_SignsAnInvoiceWithACertificateAndItsKey()
+        {
+            var certificate = new X509Certificate2(Path.Combine(GibJobs.Root, "004_Dorlevel", "src", "EFatura", "Resources", "413031_testkurum01_test_com_tr.pfx"), "<pfx-password>");
+            var doc = Unsigned();
+            XMLSign.SignXml(doc, certificate, "4242");
+
+            var results = Verify(doc.OuterXml);
+            Assert.DoesNotContain(results, r => r.Status == VerificationStatus.Nok);
+            Assert.Equal(VerificationStatus.Ok, results.Single(r => r.Label == "İmza Tutarlılığı").Status);
         }
 
         [Fact]

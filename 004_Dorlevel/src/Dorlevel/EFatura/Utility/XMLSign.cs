@@ -85,6 +85,7 @@ namespace Dorlevel.EFatura.Utility
             #region [ Referanslar ]
 
             var xmlDocsd = new XmlDocument();
+            xmlDocsd.LoadXml(string.Format("<Object><xades:QualifyingProperties xmlns:xades=\"http://uri.etsi.org/01903/v1.3.2#\" Target=\"#{0}\"><xades:SignedProperties Id=\"{1}\" /></xades:QualifyingProperties></Object>", SIGNATURE + identifier, SIGNATURE_PROP + identifier));
 
             var data = new System.Security.Cryptography.Xml.DataObject();
             data.Data = xmlDocsd.DocumentElement.ChildNodes;
