@@ -134,5 +134,33 @@ namespace Dorlevel.Tests
             Assert.True(Eventually(() => Convert.ToInt32(Scalar("SELECT DURUM FROM TBLEFATZARF WHERE ZARFID=@p0 AND TIP=1", id)) == 1300));
             Assert.NotEqual(DBNull.Value, Scalar("SELECT GUNCELLEMETARIHI FROM TBLEFATZARF WHERE ZARFID=@p0 AND TIP=1", id));
         }
+
+        [Fact]
+        public void InternalService_LogsWhyItCannotBeConfigured()
+        {
+            // A web.config without DBConnectionString, read by a fresh InternalService in an application domain of its own.
+            var config = Path.Combine(Path.GetTempPath(), "internalservice-" + Guid.NewGuid() + ".config");
+            File.WriteAllText(config, "<configuration><appSettings><add key=\"Test\" value=\"0\" /></appSettings></configuration>");
+            var domain = AppDomain.CreateDomain("InternalService", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
+            try
+            {
+                domain.DoCallBack(ConfigureAndKeepTheTrace);
+                Assert.Contains("Sorgulama servisi ayarlari yapilamadi", (string)domain.GetData("trace"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+                File.Delete(config);
+            }
+        }
+
+        private static void ConfigureAndKeepTheTrace()
+        {
+            var trace = new StringWriter();
+            System.Diagnostics.Trace.Listeners.Add(new System.Diagnostics.TextWriterTraceListener(trace));
+            InternalService.Configure();
+            System.Diagnostics.Trace.Flush();
+            AppDomain.CurrentDomain.SetData("trace", trace.ToString());
+        }
     }
 }

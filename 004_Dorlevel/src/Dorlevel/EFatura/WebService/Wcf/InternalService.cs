@@ -64,9 +64,9 @@ namespace Dorlevel.EFatura.WebService.Wcf
                     StartTimer();
                     ServiceRepository.InsertLog("Sorgulama servisi ayarlari yapildi");
                 }
-                catch
+                catch (Exception ex)
                 {
-                    // ignored
+                    System.Diagnostics.Trace.TraceError("Sorgulama servisi ayarlari yapilamadi: {0}", ex);
                 }
             }
         }
