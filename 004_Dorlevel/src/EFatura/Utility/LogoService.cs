@@ -703,6 +703,8 @@ namespace EFatura.Utility
                     Login();
                     GetCancelGIBEArchiveStatus(UUID, out responseCode, out responseDesc);
                 }
+                else
+                    throw;
             }
             catch (Exception ex)
             {
