@@ -44,6 +44,24 @@ namespace Integrators.Tests
             Assert.Equal("Oturum bulunamadı, tekrar giriş yapınız", Scalar("SELECT ACIKLAMA FROM TBLEFATZARF WHERE ZARFID=@p0", envelopeId));
         }
 
+        [Theory]
+        [InlineData(0)]
+        [InlineData(1)]
+        public void GetApplicationResponseByList_GoesOnPastAnEnvelopeTheIntegratorHasNoAnswerFor(int belgeTip)
+        {
+            var facade = Facade(89, sealUsage: true);
+            var unanswered = facade.AddSelfEnvelope(EnvelopeZip(Invoice(Vkn, PartnerVkn), Alias, Vkn, PartnerAlias, PartnerVkn), 1);
+            var zip = EnvelopeZip(Invoice(Vkn, PartnerVkn), Alias, Vkn, PartnerAlias, PartnerVkn);
+            var sent = facade.AddSelfEnvelope(zip, 1);
+            facade.SendDocument(zip);
+            foreach (var id in new[] { unanswered, sent })
+                facade.AddEnvelopeParams(id, Convert.ToInt32(Scalar("SELECT INCKEYNO FROM TBLEFATZARF WHERE ZARFID=@p0", id)), null);
+
+            facade.GetApplicationResponseByList(belgeTip, false, true);
+
+            Assert.Equal(1300, Convert.ToInt32(Scalar("SELECT DURUM FROM TBLEFATZARF WHERE ZARFID=@p0", sent)));
+        }
+
         [Fact]
         public void WrongPassword_FailsTheLoginBeforeAnythingIsSent()
         {

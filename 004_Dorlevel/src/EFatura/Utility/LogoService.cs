@@ -1448,10 +1448,10 @@ namespace EFatura.Utility
 
                     }
                     if (!_fClient.getApplicationResponse(out applicationResponse, uuid, _sessionId))
-                        return;
+                        continue;
 
                     if (applicationResponse == null)
-                        return;
+                        continue;
 
                     StandardBusinessDocument standardBusinessDocument =
                             (StandardBusinessDocument)Serialization.DeSerializeObject(ZipOperations.Extract(applicationResponse.binaryData.Value), typeof(StandardBusinessDocument));
@@ -1530,10 +1530,10 @@ namespace EFatura.Utility
                     else if (tblefatZarf.ZARFTIP == 1)
                     {
                         if (!_fClient.getApplicationResponse(out applicationResponse, uuid, _sessionId))
-                            return;
+                            continue;
 
                         if (applicationResponse == null)
-                            return;
+                            continue;
 
                         StandardBusinessDocument standardBusinessDocument =
                                 (StandardBusinessDocument)Serialization.DeSerializeObject(ZipOperations.Extract(applicationResponse.binaryData.Value), typeof(StandardBusinessDocument));
