@@ -19,6 +19,7 @@ using Org.BouncyCastle.Asn1.X509;
 using Org.BouncyCastle.Cms;
 using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.Crypto.Operators;
+using Org.BouncyCastle.Pkcs;
 using Org.BouncyCastle.Math;
 using Org.BouncyCastle.Security;
 using Org.BouncyCastle.X509;
@@ -46,6 +47,21 @@ namespace Dorlevel.Tests
             doc.LoadXml(signedXml);
             using (var verifier = new SignatureVerifier.SignatureVerifier(doc))
                 return verifier.Verify().ToArray();
+        }
+
+        private static Org.BouncyCastle.X509.X509Certificate Certificate(string name, out AsymmetricCipherKeyPair key)
+        {
+            var keys = GeneratorUtilities.GetKeyPairGenerator("RSA");
+            keys.Init(new KeyGenerationParameters(new SecureRandom(), 2048));
+            key = keys.GenerateKeyPair();
+            var certificate = new X509V3CertificateGenerator();
+            certificate.SetSerialNumber(BigInteger.One);
+            certificate.SetIssuerDN(new X509Name(name));
+            certificate.SetSubjectDN(new X509Name(name));
+            certificate.SetNotBefore(DateTime.UtcNow.AddDays(-1));
+            certificate.SetNotAfter(DateTime.UtcNow.AddDays(1));
+            certificate.SetPublicKey(key.Public);
+            return certificate.Generate(new Asn1SignatureFactory("SHA256WithRSA", key.Private));
         }
 
         private static void AssertValidAndTamperProof(XmlDocument signed, string signer)
@@ -88,19 +104,42 @@ namespace Dorlevel.Tests
         }
 
         [Fact]
+        public void ASecondSignature_IsCheckedWithItsOwnCertificateAndOnItsOwn()
+        {
+            var doc = Unsigned();
+            new TestPfxSigner(doc, "4242").SignDocument();
+            doc.GetElementsByTagName("SignatureValue", "http://www.w3.org/2000/09/xmldsig#")[0].InnerText = "?";
+            var second = Certificate("CN=Second Signer", out var key);
+            var pfx = new Pkcs12StoreBuilder().Build();
+            pfx.SetKeyEntry("second", new AsymmetricKeyEntry(key.Private), new[] { new X509CertificateEntry(second) });
+            var bytes = new MemoryStream();
+            pfx.Save(bytes, "x".ToCharArray(), new SecureRandom());
+            XMLSign.SignXml(doc, new X509Certificate2(bytes.ToArray(), "x"), "4243");
+
+            var results = Verify(doc.OuterXml);
+            Assert.Equal(new[] { "testkurum01", "Second Signer" }, results.Where(r => r.Label == "İmza Sertifikası" && r.Status == VerificationStatus.Info).Select(r => r.Message));
+            Assert.Equal(new[] { VerificationStatus.Nok, VerificationStatus.Ok }, results.Where(r => r.Label == "İmza Yapısı").Select(r => r.Status).ToArray());
+        }
+
+        [Fact]
+        public void ATimestampThatIsNoBase64_IsReportedAsNoTimestamp()
+        {
+            var doc = Unsigned();
+            new TestPfxSigner(doc, "4242").SignDocument();
+            var properties = (XmlElement)doc.GetElementsByTagName("QualifyingProperties", "http://uri.etsi.org/01903/v1.3.2#")[0];
+            var unsigned = properties.AppendChild(doc.CreateElement(properties.Prefix, "UnsignedProperties", properties.NamespaceURI))
+                .AppendChild(doc.CreateElement(properties.Prefix, "UnsignedSignatureProperties", properties.NamespaceURI))
+                .AppendChild(doc.CreateElement(properties.Prefix, "SignatureTimeStamp", properties.NamespaceURI))
+                .AppendChild(doc.CreateElement(properties.Prefix, "EncapsulatedTimeStamp", properties.NamespaceURI));
+            unsigned.InnerText = "?";
+
+            Assert.Equal("İmza zaman damgası içermemektedir", Verify(doc.OuterXml).Single(r => r.Label == "Zaman Damgası").Message);
+        }
+
+        [Fact]
         public void TimestampToken_ItsSignerTakesTheTokensGenerationTimeAsItsTimeOfSign()
         {
-            var keys = GeneratorUtilities.GetKeyPairGenerator("RSA");
-            keys.Init(new KeyGenerationParameters(new SecureRandom(), 2048));
-            var key = keys.GenerateKeyPair();
-            var certificate = new X509V3CertificateGenerator();
-            certificate.SetSerialNumber(BigInteger.One);
-            certificate.SetIssuerDN(new X509Name("CN=Test TSA"));
-            certificate.SetSubjectDN(new X509Name("CN=Test TSA"));
-            certificate.SetNotBefore(DateTime.UtcNow.AddDays(-1));
-            certificate.SetNotAfter(DateTime.UtcNow.AddDays(1));
-            certificate.SetPublicKey(key.Public);
-            var tsa = certificate.Generate(new Asn1SignatureFactory("SHA256WithRSA", key.Private));
+            var tsa = Certificate("CN=Test TSA", out var key);
 
             // The token of a signature value: its generation time, not the signer's own signing time (now), is the time of sign.
             var signatureValue = new byte[] { 1, 2, 3 };

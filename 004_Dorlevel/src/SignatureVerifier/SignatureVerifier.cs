@@ -112,6 +112,9 @@ namespace SignatureVerifier
 
                 _xmlSigner = new XmlSigner();
                 _xadesSigner = new XadesSigner();
+                _certificates.Clear();
+                _xadesCertDigest = null;
+                _signinTimeDateTime = null;
                 
                 GetObjectReference(_signedInfoNode);
                 GetXadesInfo();
@@ -379,9 +382,9 @@ namespace SignatureVerifier
 
                     if (lSignedPropertiesList != null && lSignedPropertiesList.Count > 0)
                     {
-                        tsToken = Convert.FromBase64String(lSignedPropertiesList[0].InnerText);
                         try
                         {
+                            tsToken = Convert.FromBase64String(lSignedPropertiesList[0].InnerText);
                             CmsSignedData signedData = new CmsSignedData(tsToken);
                             Canonicalization canon = canonTS == null ? new Canonicalization(Canonicalization.canonType.XML_C14N_20010315) : new Canonicalization(canonTS);
                             var targetBytes =
