@@ -76,6 +76,28 @@ public class AuthAndCompanyTests
     }
 
     [Fact]
+    public void Session_WaitsForA64BitHelperThatIsSlowToListen()
+    {
+        var x64 = Path.Combine(Path.GetTempPath(), "talrovia-tests", "Dorlevel", "Servis", "x64");
+        var helper = new DirectoryInfo(x64).LinkTarget;
+        var slow = Directory.CreateTempSubdirectory().FullName;
+        var exe = Path.Combine(slow, "DorlevelRestService64.exe");
+        File.WriteAllText(exe, $"#!/bin/sh\nsleep 1\nexec {Path.Combine(helper, "DorlevelRestService64.exe")} \"$@\"\n");
+        File.SetUnixFileMode(exe, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+        Directory.Delete(x64);
+        Directory.CreateSymbolicLink(x64, slow);
+        try
+        {
+            Assert.True((bool)_host.Get("api/v1/CompanyInfo", _host.OpenSession().Login.Token)["result"]);
+        }
+        finally
+        {
+            Directory.Delete(x64);
+            Directory.CreateSymbolicLink(x64, helper);
+        }
+    }
+
+    [Fact]
     public void ChangeCompanyAndRefreshToken_GoThroughTheLicenceCheckAgain()
     {
         var (_, login) = _host.OpenSession();

@@ -41,13 +41,7 @@ public sealed class TalroViaHost
         // assembly is the test host's.
         var args = new[] { "--applicationName=TalroVia", $"--Kestrel:EndPoints:Https:Url={Url}", $@"--Registry:Software\WOW6432Node\Dorlevel\9.0:KokDizin={kokDizin}" };
         Configuration = new ConfigurationBuilder().AddJsonFile(Path.Combine(AppContext.BaseDirectory, "appsettings.json")).AddCommandLine(args).Build();
-        new Thread(() =>
-        {
-            // TalroVia gives the 64-bit helper 200 ms to listen; a busy machine may need another start.
-            for (var attempt = 1; ; attempt++)
-                try { typeof(TokenService).Assembly.EntryPoint.Invoke(null, new object[] { args }); return; }
-                catch (System.Reflection.TargetInvocationException e) when (attempt < 5 && e.InnerException is NtMblException) { }
-        }) { IsBackground = true }.Start();
+        new Thread(() => typeof(TokenService).Assembly.EntryPoint.Invoke(null, new object[] { args })) { IsBackground = true }.Start();
         for (var until = DateTime.Now.AddSeconds(60); ; Thread.Sleep(250))
         {
             try

@@ -95,13 +95,17 @@ namespace TalroVia.Helpers
                 // executable makes Process.Start throw, which lands in the catch below.
                 if (StartServerProcess())
                 {
-                    // Gives the new process a moment to bind its port before the first request.
-                    // Without the wait, the health check may hit a port nobody listens on yet.
+                    // Gives the new process time to bind its port before the first request: while
+                    // the process runs, a refused health check is tried again, for up to 10 s.
                     System.Threading.Thread.Sleep(200);
+                    bool healthy;
+                    for (var waited = 200; ; waited += 200)
+                        try { healthy = ServiceHealthCheck(); break; }
+                        catch (AggregateException) when (waited < 10000 && ProcessExists(_Pid)) { System.Threading.Thread.Sleep(200); }
 
                     // The pid and port row is written only after a successful health check. A
                     // process that starts but is unhealthy is killed and never recorded.
-                    if (ServiceHealthCheck())
+                    if (healthy)
                     {
                         SavePidAndPortInfosToDB();
                         _Started = true;
@@ -117,8 +121,8 @@ namespace TalroVia.Helpers
             }
             catch (Exception e)
             {
-                // Any failure, including a refused health check connection, kills the started
-                // process before rethrowing. The caller always gets NtMblException with status
+                // Any failure, including a health check connection still refused after the wait,
+                // kills the started process before rethrowing. The caller always gets NtMblException with status
                 // 500.
                 KillServer();
                 throw new NtMblException(500, $"The service {cns_DorlevelRestServiceName} failed to start : {e.Message}");
