@@ -122,8 +122,8 @@ namespace TalroVia.Helpers
             catch (Exception e)
             {
                 // Any failure, including a health check connection still refused after the wait,
-                // kills the started process before rethrowing. The caller always gets NtMblException with status
-                // 500.
+                // kills the started process before rethrowing. The caller always gets NtMblException
+                // with status 500.
                 KillServer();
                 throw new NtMblException(500, $"The service {cns_DorlevelRestServiceName} failed to start : {e.Message}");
             }
